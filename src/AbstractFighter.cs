@@ -1281,7 +1281,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
         return GetHitAnimation(_attackResult.target, _attackResult.attackType, _attackResult.pushedCells);
     }
 
-    public HIT_ANIMATIONS GetHitAnimation(AbstractFighter _target, AttackTypes _type, int _pushedCells)
+    public HIT_ANIMATIONS GetHitAnimation(AbstractFighter _target, AttackTypes _type, int _pushedCells = 0)
     {
         HIT_ANIMATIONS _hitAnimation = HIT_ANIMATIONS.Front;
         if (_target.IsGrounded())
@@ -4142,7 +4142,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
                             HexCoord _forwardPoint = new HexCoord((int)_hexForward.x, (int)_hexForward.y);
 
                             HexCoord nextPointToCheck = _targetHexPoint - _forwardPoint;
-                            HexCoord wallPoint = null;
+                            HexCoord wallPoint = HexCoord.zero;
 
                             List<HexCoord> coords = new List<HexCoord>(HexKit.Line(myOwner.GetPoint(), nextPointToCheck, true));
                             coords.Insert(0, myOwner.GetPoint());

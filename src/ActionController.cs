@@ -192,7 +192,7 @@ public class ActionController : MonoBehaviour
         Executer.MyAnimator.SetTrigger(triggerName);
     }
 
-    protected void Refresh(bool _positiveChange)
+    protected void Refresh(bool _positiveChange = false)
     {
         if (OnRefresh != null)
         {

@@ -122,7 +122,7 @@ public class ChargeActionController : ActionController
             {
 
                 FENLAREXGridCell cell = grid.GetCell(potentialBackPoint);
-                if (cell.celltype != FENLAREXGridCell.CellType.FLOOR)
+                if (cell.celltype != FENLAREXGridCell.CellTypes.FLOOR)
                 {
                     weight = 2;
                 }
@@ -134,7 +134,7 @@ public class ChargeActionController : ActionController
                 {
 
                     FENLAREXGridCell cell = grid.GetCell(potentialBackPoint2);
-                    if (cell.celltype != FENLAREXGridCell.CellType.FLOOR)
+                    if (cell.celltype != FENLAREXGridCell.CellTypes.FLOOR)
                     {
                         weight = 2;
                     }

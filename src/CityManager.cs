@@ -1211,8 +1211,7 @@ public partial class CityManager : MonoBehaviour
                 yield return new WaitForEndOfFrame();
                 CityHud.Instance.OpenGladiatorPresentationWindow(
                         GameFSM.gameData.GetPendingFighterToHire(),
-                        buttonAvailable: false,
-                        isFightersMax: true
+                        false
                     );
             }
         }

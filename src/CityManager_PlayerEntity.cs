@@ -201,6 +201,17 @@ public partial class CityManager : MonoBehaviour
                 }
                 break;
             }
+            case UniqueBuildingTypes.SCULPTOR:
+            {
+                foreach (KeyValuePair<string, AbstractEntity> kp in cityEntities)
+                {
+                    if (kp.Value.GetComponent<Sculptor>())
+                    {
+                        return kp.Value as Building;
+                    }
+                }
+                break;
+            }
             case UniqueBuildingTypes.CLAN:
             {
                 foreach (KeyValuePair<string, AbstractEntity> kp in cityEntities)
@@ -286,7 +297,7 @@ public partial class CityManager : MonoBehaviour
             BuildingData bd = _building.BuildingData;
             if (bd == null)
             {
-                bd = new BuildingData(transform.position, 0, _building.GetOriginalPrefabName());
+                bd = new BuildingData(_building.transform.position, 0, _building.GetOriginalPrefabName());
                 EventTracker.Instance.BuildingActionDDNA(bd, "buildingLevelUp", EventTracker.ProcessStatus.OPEN, time, hardCoins, _costs);
             }
             _callback(true, 0);
@@ -363,7 +374,7 @@ public partial class CityManager : MonoBehaviour
         hardCoins = FENLAREXBuyHardWindow.Instance.hardButton.TotalHardCost;
         if (_building.BuildingData == null)
         {
-            BuildingData bd = new BuildingData(transform.position, 0, _building.GetOriginalPrefabName());
+            BuildingData bd = new BuildingData(_building.transform.position, 0, _building.GetOriginalPrefabName());
             EventTracker.Instance.BuildingActionDDNA(bd, "buildingLevelUp", EventTracker.ProcessStatus.OPEN, time, hardCoins, _costs);
         }
         else
@@ -499,7 +510,7 @@ public partial class CityManager : MonoBehaviour
     /// The flag only snaps to the grid, for buildings still being placed. Otherwise the building
     /// takes its cells now.
     /// </summary>
-    public Building InstantiateBuilding(Building _buildingPrefab, Vector3 _position, bool _avoidGridRegister)
+    public Building InstantiateBuilding(Building _buildingPrefab, Vector3 _position, bool _avoidGridRegister = false)
     {
         Building newBuilding = null;
 
@@ -754,8 +765,7 @@ public partial class CityManager : MonoBehaviour
 
     /// <summary>
     /// Removes the building from the save, entities, scene and grid, and refunds level-0 costs plus
-    /// statue orbs on request. It then goes idle. The building is not removed from
-    /// buildingsInsideCity.
+    /// statue orbs on request. It then goes idle.
     /// </summary>
     public void DeleteBuilding(Building _target, bool _returnResources)
     {
@@ -763,6 +773,7 @@ public partial class CityManager : MonoBehaviour
         {
             cityData.RemoveBuilding(_target.GetId());
             cityEntities.Remove(_target.GetId());
+            buildingsInsideCity.Remove(_target);
 
             if (_target.gameObject != null)
             {

@@ -248,7 +248,7 @@ public class ClanBuilding : Building
                 currentFighter.RefreshStats();
             }
         }
-        else if (_donationParamaters.bonusType == BonusTypes.PRODUCTION_OUTPUT)
+        else if (_donationParamaters.bonusType == BonusTypes.PRODUCTION)
         {
             List<ProductionBuilding> productionList = CityManager.Instance.GetEntitiesOfType<ProductionBuilding>();
             for (int i = 0; i < productionList.Count; ++i)

@@ -1,4 +1,3 @@
-using CombatStates;
 using GameSparks.Core;
 using System;
 using System.Collections;
@@ -33,7 +32,8 @@ public class CombatManager : MonoBehaviour
         EXIT,
 		CHAINED_MATCH_GIVE_UP,
 		CHAINED_MATCH_NEXT_COMBAT,
-        MATCH_ENDED_BACK_TO_MAP
+        MATCH_ENDED_BACK_TO_MAP,
+        NO_ENERGY
     }
 
     public delegate void HandleFighterAdded(AbstractFighter _fighter, bool _isPlayer);
@@ -384,7 +384,7 @@ public class CombatManager : MonoBehaviour
             {
                 foreach(AbstractFighter f in myOwner.GetFighters(false))
                 {
-                    Vector3 distance = _point.Position3D - f.transform.position;
+                    Vector3 distance = _point.Position3D() - f.transform.position;
                     float distanceMagnitude = distance.magnitude;
 
                     if(distanceMagnitude <= myOwner.placeFighterSecurityMargin)
@@ -400,7 +400,7 @@ public class CombatManager : MonoBehaviour
                     NavMeshHit hit = new NavMeshHit();
                     // The point is sampled just above the floor (y 0.03) within 0.3 units. A miss
                     // means the cell lies in an area carved out by the enemy obstacles.
-                    if (!NavMesh.SamplePosition(new Vector3(_point.Position3D.x, 0.03f, _point.Position3D.z), out hit, 0.3f, NavMesh.AllAreas))
+                    if (!NavMesh.SamplePosition(new Vector3(_point.Position3D().x, 0.03f, _point.Position3D().z), out hit, 0.3f, NavMesh.AllAreas))
                     {
                         errorMessage = RebornLocalization.Get(minimumDistanceError);
                         validPosition = false;
@@ -416,11 +416,11 @@ public class CombatManager : MonoBehaviour
                 return;
             }
 
-			ParticleSystemManager.Instance.Emit (placeFighterFeedback, _point.Position3D + Vector3.up * 0.1f, false);
+			ParticleSystemManager.Instance.Emit (placeFighterFeedback, _point.Position3D() + Vector3.up * 0.1f, false);
 
 			// A new fighter initially faces the grid origin, before it is turned toward the
 			// nearest enemy.
-			Quaternion intialRotation = Quaternion.LookRotation (new HexCoord (0, 0).Position3D - _point.Position3D);
+			Quaternion intialRotation = Quaternion.LookRotation (new HexCoord (0, 0).Position3D() - _point.Position3D());
 
             FighterBeingPlaced = fighterData;
 
@@ -428,7 +428,7 @@ public class CombatManager : MonoBehaviour
 				OnFighterPlaced (fighterData, true);
 			}
 
-            CombatManager.Instance.AddPlayerFighterManually(fighterData, _point.Position3D, intialRotation, isPlayer, (AbstractFighter _newFighter) =>
+            CombatManager.Instance.AddPlayerFighterManually(fighterData, _point.Position3D(), intialRotation, isPlayer, (AbstractFighter _newFighter) =>
             {
                 FighterBeingPlaced = null;
                 GameObject[] enemies = GameObject.FindGameObjectsWithTag(myOwner.enemyTag);
@@ -441,7 +441,7 @@ public class CombatManager : MonoBehaviour
                 AbstractFighter nearestEnemy = myOwner.Grid.GetNearestEnemy(_newFighter, fighters);
                 if (nearestEnemy != null)
                 {
-                    _newFighter.FighterMovementRotation.LookAtPoint(nearestEnemy.GetPoint().Position3D, rotate: true);
+                    _newFighter.FighterMovementRotation.LookAtPoint(nearestEnemy.GetPoint().Position3D(), rotate: true);
                     _newFighter.MyIk.SetTarget(nearestEnemy.MyTransform, true);
                 }
             });
@@ -1059,7 +1059,7 @@ public class CombatManager : MonoBehaviour
 
                     for (int i = 0; i < myFighters.Length; i++)
                     {
-                        playerPositions.Add(myFighters[i].GetPoint().Position3D);
+                        playerPositions.Add(myFighters[i].GetPoint().Position3D());
                     }
 
                     MatchsFactory.Instance.GenerateNewRoundSnapshot(myOwner.MatchSnapshot, myOwner.BaseMatch.GetCombatModeSO<RoundsCombatMode>(),  myOwner.RoundIndex, playerPositions);
@@ -1475,7 +1475,7 @@ public class CombatManager : MonoBehaviour
                     AbstractFighter nearestPlayer = Grid.GetNearestEnemy(bastidor);
                     if (nearestPlayer != null)
                     { 
-                        bastidor.FighterMovementRotation.LookAtPoint(nearestPlayer.GetPoint().Position3D, rotate: true);
+                        bastidor.FighterMovementRotation.LookAtPoint(nearestPlayer.GetPoint().Position3D(), rotate: true);
                         bastidor.MyIk.SetTarget(nearestPlayer.MyTransform, false);
                     }
                 }
@@ -1495,7 +1495,7 @@ public class CombatManager : MonoBehaviour
                 AbstractFighter nearestPlayer = Grid.GetNearestEnemy(bastidor);
                 if (nearestPlayer != null)
                 {
-                    bastidor.FighterMovementRotation.LookAtPoint(nearestPlayer.GetPoint().Position3D, rotate: false);
+                    bastidor.FighterMovementRotation.LookAtPoint(nearestPlayer.GetPoint().Position3D(), rotate: false);
                     bastidor.MyIk.SetTarget(nearestPlayer.MyTransform, false);
                 }
             }

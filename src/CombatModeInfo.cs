@@ -35,7 +35,7 @@ public class CombatModeInfo : MonoBehaviour
 			matchModeLogo.gameObject.SetActive(false);
 		}
 
-		if(_chainedMatch !=null && _chainedMatch.chainedType == ChainedTypeEnum.CLEAR)
+		if(_chainedMatch !=null && _chainedMatch.chainedType == ChainedType.CHAINED)
 		{
 			int _roundFighterRestrictionIndex = 0;
 			if(_match.mode == MatchMode.ROUNDS)

@@ -11,7 +11,8 @@ public enum AttackTypes
     TRAP,
     WALL,
     DODGE,
-    DAMAGE_CONDITION
+    DAMAGE_CONDITION,
+    HIT
 }
 
 /// <summary>

@@ -91,7 +91,7 @@ public abstract class FENLAREXGladiatorActionInfo : FENLAREXSlotUI
 		// Skips a second request for the same fighter while one is still loading.
 		if (!FighterManager.Instance.IsRequesting(GetAsyncId(gladiator.Data)))
 		{
-			FighterManager.Instance.InstantiateAsyncFighter(GetAsyncId(gladiator.Data), gladiator.Data, _withAnim: true, _shadow: false, delegate(GameObject _fighter, FighterData _fighterData)
+			FighterManager.Instance.InstantiateAsyncFighter(GetAsyncId(gladiator.Data), gladiator.Data, true, false, delegate(GameObject _fighter, FighterData _fighterData)
 			{
 				iconGladiator.TakeSnapshot(gladiator.Data.id, _fighter, THUMBNAIL_CONFIG_ID);
 			}, null, FIGHTER_PREFABS.VISUAL, FIGHTER_PREFABS.CITY);
@@ -151,7 +151,7 @@ public abstract class FENLAREXGladiatorActionInfo : FENLAREXSlotUI
 		// complete them.
 		if (_task.type != TaskTypes.PRODUCTION && _task.type != TaskTypes.FINISH_CONSTRUCTION && _task.GetTarget() == gladiator)
 		{
-			_task.ChangeStatus(Status.COMPLETED, withTutorial: false);
+			_task.ChangeStatus(Status.COMPLETED, false);
 		}
 	}
 

@@ -67,7 +67,7 @@ public class FENLAREXMultiResourceButton : MonoBehaviour
         }
     }
 
-    public void Initialize(FENLAREXResourcesCollection[] _costs, float _seconds, Action<bool> _buyCallback, string _titleKey, List<Reborn.TaskManaging.Task<TaskTypes>> _tasks)
+    public void Initialize(FENLAREXResourcesCollection[] _costs, float _seconds, Action<bool> _buyCallback, string _titleKey, List<Reborn.TaskManaging.Task<TaskTypes>> _tasks = null)
     {
         buttonTitle.text = RebornLocalization.Get(_titleKey);
         buttonTitle.ArabicFix();

@@ -376,7 +376,7 @@ public class FighterDetailView : MonoBehaviour
     {
         if (_sold)
         {
-            CityManager.Instance.SellGladiator(CurrentFighter);
+            CityManager.Instance.SellGladiator(CurrentFighter, true);
             parent.Close(true);
         }
     }
@@ -483,7 +483,7 @@ public class FighterDetailView : MonoBehaviour
 
     private void ShareFighterButton_OnClickEvent(GameObject _source)
     {
-        CityHud.Instance.OpenGladiatorPresentationWindow(CurrentFighter.Data, true, shareToWhatsapp: true);
+        CityHud.Instance.OpenGladiatorPresentationWindow(CurrentFighter.Data, true);
     }
 
     private void ShowGladiator()
@@ -618,7 +618,7 @@ public class FighterDetailView : MonoBehaviour
                 // this result is stale and is thrown away instead of equipped.
                 if (!coroutinesDict.ContainsKey(coroutineId))
                 {
-                    Destroy(_equipableItem);
+                    Destroy(_equipableItem.gameObject);
                 }
                 else
                 {
@@ -970,7 +970,7 @@ public class FighterDetailView : MonoBehaviour
 
         foreach (var el in CurrentFighter.Data.GetSkillList(true))
         {
-            SkillScriptableObject skill = FighterManager.Instance.LoadSkill(el.Key, isPassive: true);
+            SkillScriptableObject skill = FighterManager.Instance.LoadSkill(el.Key, true);
 
             if (skill != null)
             {

@@ -151,8 +151,8 @@ public class FighterDeveloperWindow : MonoBehaviour
         bool util1Unlocked = false;
         bool util2Unlocked = false;
 
-        // Brawlers always get the second weapon slot, whatever they have unlocked.
-        if(MyFighterData.type == FighterType.BRAWLER)
+        // Sword-and-shield fighters always get the second weapon slot (the shield), whatever they have unlocked.
+        if(MyFighterData.type == FighterTypes.SWORD_SHIELD)
         {
             weapon2Unlocked = true;
         }
@@ -264,6 +264,8 @@ public class FighterDeveloperWindow : MonoBehaviour
         passiveSkill3.Close();
         healthBar.onValueChanged.RemoveAllListeners();
         trainingBar.onValueChanged.RemoveAllListeners();
+        xpBar.onValueChanged.RemoveAllListeners();
+        removeFighterButton.onClick.RemoveAllListeners();
         // Only this one handler is removed, since the input field may carry listeners set
         // elsewhere.
         fighterName.onEndEdit.RemoveListener( ChangeFighterName);

@@ -90,6 +90,11 @@ public class FighterIK : MonoBehaviour
 			weightTarget = 0.0f;
 	}
 
+	public void SetTarget(Transform _target)
+	{
+		SetTarget(_target, false);
+	}
+
 	public void SetTarget(Transform _target, bool _overrideCurrentLookAtPosition)
 	{
 		enabled = true;

@@ -850,8 +850,8 @@ public class FighterManager : MonoBehaviour
         if (firstTime || forceObtainSkills)
         {
             int currentMetalevel = _fighterData.metalevelReference == 0 ? _fighterData.GetMetaLevel(true) : _fighterData.metalevelReference;
-            // Metalevels 0 through current - 1 are replayed. The current level's unlock is not
-            // included.
+            // GetMetaLevel(true) counts from 1, so the fighter's own metalevel is replayed too; a
+            // metalevelReference counts from 0, so its own level is not.
             for (int i = 0; i < currentMetalevel; i++)
             {
                 UnlockInfo.UnlockEntry[] unlocks = GetUnlocks(_fighterData.initialRank, i);
@@ -1758,7 +1758,7 @@ public class FighterManager : MonoBehaviour
                             CharacterInfo.RarityVisualConfigs rarityConfigs = info.GetConfigForRarity(_data.rarity, true);
                             if (rarityConfigs != null)
                             {
-                                if (rarityConfigs.raritySkinConfig == RaritySkinConfigs.NORMAL)
+                                if (rarityConfigs.raritySkinConfig == RaritySkinConfigs.RANDOM)
                                 {
                                     config = visualConfig.GenerateRandomSkinConfig();
                                 }
@@ -2509,7 +2509,7 @@ public class FighterManager : MonoBehaviour
     /// Returns the metalevel where an unlock of this type and value appears, checking the common
     /// table first, or -1.
     /// </summary>
-    public int GetUnlockLevel(int _initialRank, UnlockTypes _type, int _value)
+    public int GetUnlockLevel(int _initialRank, UnlockTypes _type, int _value = 0)
     {
         int level = UnlockInfo.GetUnlockLevel(commonUnlocksTable.unlocks, _type, _value);
         if (level != -1)
@@ -2813,7 +2813,7 @@ public class FighterManager : MonoBehaviour
         return chosedSkills;
     }
 
-    public SkillScriptableObject LoadSkill(string _skillScriptableObjectName, bool _passive)
+    public SkillScriptableObject LoadSkill(string _skillScriptableObjectName, bool _passive = false)
     {
         string path = string.Empty;
         if (_passive)

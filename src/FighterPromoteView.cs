@@ -656,7 +656,7 @@ public class FighterPromoteView : MonoBehaviour {
 					FENLAREXResourcesCollection cost = trainingBuilding.GetLevelingUpCost (fighter, 0);
 					float time = trainingBuilding.GetLevelingUpTime (fighter, 0);
 
-					multiResourcesButtonInstance.Initialize (new FENLAREXResourcesCollection[]{cost}, time, TrainingPaid, "TRAINING_TO_LEVEL_UP");
+					multiResourcesButtonInstance.Initialize (new FENLAREXResourcesCollection[]{cost}, time, TrainingPaid, "TRAINING_TO_LEVEL_UP", null);
 
 					string _addContentText = !fighter.Data.CanPromote()? "LEVEL_UP" : "_PROMOTE";
 

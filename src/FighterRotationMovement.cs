@@ -28,6 +28,19 @@ public class FighterRotationMovement : MonoBehaviour
 	}
 
 	#region External Functions
+	public void LookAtPoint(Vector3 _point)
+	{
+		LookAtPoint(_point, false, null);
+	}
+
+	/// <summary>
+	/// With rotate the fighter faces the point at once; otherwise it turns towards it.
+	/// </summary>
+	public void LookAtPoint(Vector3 _point, bool rotate)
+	{
+		LookAtPoint(_point, rotate, null);
+	}
+
 	public void LookAtPoint(Vector3 _point, bool _inmediate, System.Action _turnFinished)
 	{
 		onFinishLookAt = _turnFinished;

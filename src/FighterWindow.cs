@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Reborn.TaskManaging;
-using RebornCharacterCustomization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -470,7 +469,7 @@ public class FighterWindow : FENLAREXWindow
 		// The handler removes itself after the first name entry, so the window never keeps more
 		// than one rename callback.
 		WriteTextWindow writeNameWindow = CityHud.Instance.OpenWriteTextWindow(_fighter.name, "NAME_FIGHTER_TITLE", FighterManager.FIGHTER_NAME_MAX_LENGH, null, _textsToModify);
-		WriteTextWindow.j writenameEnds = null;
+		WriteTextWindow.WriteNameEndHandler writenameEnds = null;
 		writenameEnds = delegate(string _newName)
 		{
 			_fighter.SetFighterName(_newName);

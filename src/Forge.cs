@@ -358,7 +358,7 @@ public class Forge : Building
         // This stays at int.MaxValue, meaning unlimited, when no warehouse stores this resource.
         int result = int.MaxValue;
 
-        for (int i = 0; i < CityManager.Instance.availableBuildings.Count; ++i)
+        for (int i = 0; i < CityManager.Instance.availableBuildings.Length; ++i)
         {
             Building currentBuilding = CityManager.Instance.availableBuildings[i];
             Warehouse currentWarehouse = currentBuilding.GetComponent<Warehouse>();

@@ -10,13 +10,11 @@ using DG.Tweening;
 using Facebook.Unity;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using Trackers;
 using GameSparks.Api.Messages;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
 using ZipUtils;
 using Reborn.TaskManaging;
-using Advertisements;
 #if UNITY_ANDROID
 using UniAndroidPermissionPlugin;
 #endif

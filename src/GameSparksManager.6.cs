@@ -17,6 +17,10 @@ using DG.Tweening;
 
 public partial class GameSparksManager : MonoBehaviour
 {
+    /// <summary>
+    /// Session state read before an attack result is posted (login, owner of the loaded war).
+    /// </summary>
+    private FENLAREXOnlineManager gameManager { get { return FENLAREXOnlineManager.Instance; } }
 
 
 

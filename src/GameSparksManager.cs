@@ -68,6 +68,7 @@ public partial class GameSparksManager : MonoBehaviour
         uploadCompleteErrorMessage = new GameSparks.Api.Messages.UploadCompleteMessage(errorResponseGSData);
         getUploadErrorResponse = new GetUploadedResponse(errorResponseGSData);
         logEventErrorResponse = new LogEventResponse(errorResponseGSData);
+        getPropertyErrorResponse = new GetPropertyResponse(errorResponseGSData);
         logEventOkResponse = new LogEventResponse(new GSData());
         pushRegistrationErrorResponse = new PushRegistrationResponse(errorResponseGSData);
         authenticateErrorResponse = new ServerTimedAuthenticationResponse(errorResponseGSData);
@@ -106,8 +107,10 @@ public partial class GameSparksManager : MonoBehaviour
         GameSparks.Api.Messages.TeamChatMessage.Listener = TeamChatListener;
         GameSparks.Api.Messages.ScriptMessage_CHAT_DELETED.Listener = ChatDeletedListener;
         GameSparks.Api.Messages.ScriptMessage_ORBS_DONATED.Listener = RecievedOrbsListener;
-        // Banned, push, non-push and match-finished messages all go to the same handler.
-        GameSparks.Api.Messages.ScriptMessage_BANNED_MESSAGE.Listener = RecievedOnlineMessage;
+        // Banned, push, non-push and match-finished messages all go to the same handler. The ban
+        // listener also carries GameFSM's ban window handler, so it is added, not assigned.
+        GameSparks.Api.Messages.ScriptMessage_BANNED_MESSAGE.Listener -= RecievedOnlineMessage;
+        GameSparks.Api.Messages.ScriptMessage_BANNED_MESSAGE.Listener += RecievedOnlineMessage;
         GameSparks.Api.Messages.ScriptMessage_ONLINE_MESSAGE_PUSH.Listener = RecievedOnlineMessage;
         GameSparks.Api.Messages.ScriptMessage_ONLINE_MESSAGE_NO_PUSH.Listener = RecievedOnlineMessage;
 

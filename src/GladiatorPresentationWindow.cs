@@ -1307,7 +1307,7 @@ public class GladiatorPresentationWindow : FENLAREXWindow
 
         classConfigured = true;
 
-        FighterType fType = fighterData.type;
+        FighterTypes fType = fighterData.type;
         string groupID = FighterManager.Instance.fighterTypeUnlockTable.SearchFighterUnlock(fighterData.visualPrefab).unlockGroup.ToString();
         classNameLabel.text = RebornLocalization.Get(groupID);
         RebornLocalizationExt.ArabicFix(classNameLabel);
@@ -1408,7 +1408,7 @@ public class GladiatorPresentationWindow : FENLAREXWindow
             Sprite statSprite = statEntry.Stat.sprite;
             float statPower = statEntry.GetTotalValue();
             
-            stDetail.Initialize(statSprite, statType, statPower);
+            stDetail.Initialize(statSprite, statType, statPower, false);
         }
         
         statTemplate.gameObject.SetActive(false);

@@ -271,7 +271,7 @@ public class HarvestIcon : GFFUIFloat
 
 			ResourcesOptions<ResourceTypes> _option = FENLAREXResourcesManager.Instance.GetResourceOption (productionBuilding.resource);
 
-			SoundManager.SoundManager.Instance.Play2DSound(_option.sound, SoundManager.SoundManager.SoundMangerAudiomixers.SoundTwoD);
+			SoundManager.Instance.Play2DSound(_option.sound, SoundManager.SoundMangerAudiomixers.SFX);
         }
         else if (productionBuilding.GetStoredResources() < 1)
         {

@@ -98,7 +98,7 @@ public class Intro1 : MatchIntro
         base.InitializeIntro();
         // The player's fighter is built from the preset as AI data, then added as the player's own
         // fighter once the match is set up.
-        FighterData data = FighterManager.Instance.GenerateAIFighterData(playerFighterPosition.type, 0, 1, passive: false, 1f, playerFighterPosition.fighterPreset, isMirrored: false);
+        FighterData data = FighterManager.Instance.GenerateAIFighterData(playerFighterPosition.type, 0, 1, false, 1f, playerFighterPosition.fighterPreset, false);
         newCombatHud = (FindObjectOfType(typeof(NewCombatHud)) as NewCombatHud);
         // Depth of field is added only when quality settings allow it; it stays disabled until
         // Cut1 turns it on, and antialiasing is switched off meanwhile.

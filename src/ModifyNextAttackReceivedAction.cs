@@ -80,7 +80,7 @@ public class ModifyNextAttackReceivedAction : ActionController
 
 	private void SubscribeToEnemiesAttacks(bool _subscribe)
 	{
-		List<AbstractFighter> enemies = CombatManager.Instance.GetFighters(!Executer.IsPlayer);
+		AbstractFighter[] enemies = CombatManager.Instance.GetFighters(!Executer.IsPlayer);
 		foreach (AbstractFighter enemy in enemies)
 		{
 			enemy.OnAttack -= HandleEnemyAttack;

@@ -20,7 +20,7 @@ public class MovementIncreaseAction : ModifyConsumablePointsAction
 		// done.
 		if (value >= 0)
 		{
-			List<AbstractFighter> enemies = CombatManager.Instance.GetFighters(!_executer.IsPlayer);
+			AbstractFighter[] enemies = CombatManager.Instance.GetFighters(!_executer.IsPlayer);
 			foreach (AbstractFighter enemy in enemies)
 			{
 				HexPathNode[] path = grid.GetAStarPath(_executer, enemy.GetPoint(), Color.clear, nearEnemyMovementCost);

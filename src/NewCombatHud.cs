@@ -228,7 +228,7 @@ public class NewCombatHud : MonoBehaviour
 		{
 			int restrictionCount = 0;
 			referenceFighterCounter.gameObject.SetActive(value: true);
-			FighterClassRestrictionsSV[] classRestrictions = CombatManager.Instance.ClassRestrictions;
+			FighterClassRestrictionsSV[] classRestrictions = CombatManager.Instance.ClassRestrictions.ToArray();
 			foreach (FighterClassRestrictionsSV fighterClassRestrictionsSV in classRestrictions)
 			{
 				if (fighterClassRestrictionsSV.fighterType == FighterTypes.ALL)
@@ -455,7 +455,7 @@ public class NewCombatHud : MonoBehaviour
 		protected override void OnFighterAdded(AbstractFighter _fighter, bool _isPlayer)
 		{
 			RecalculateDifficultyBar();
-			AbstractFighter[] fighters = CombatManager.Instance.GetFighters(_onlyAlive: true);
+			AbstractFighter[] fighters = CombatManager.Instance.GetFighters(true);
 			if (fighters.Length > 0)
 			{
 				toCombatButton.interactable = true;
@@ -466,7 +466,7 @@ public class NewCombatHud : MonoBehaviour
 		protected override void OnFighterRemoved(AbstractFighter _fighter, bool _isPlayer)
 		{
 			RecalculateDifficultyBar();
-			AbstractFighter[] fighters = CombatManager.Instance.GetFighters(_onlyAlive: true);
+			AbstractFighter[] fighters = CombatManager.Instance.GetFighters(true);
 			if (fighters.Length == 0)
 			{
 				toCombatButton.interactable = false;
@@ -504,8 +504,8 @@ public class NewCombatHud : MonoBehaviour
 		{
 			MatchMode mode = CombatManager.Instance.MatchSnapshot.mode;
 			MatchTypes type = CombatManager.Instance.MatchSnapshot.type;
-			bool validType = type == MatchTypes.NORMAL || type == MatchTypes.CHALLENGE;
-			bool validMode = mode == MatchMode.NORMAL || mode == MatchMode.RANDOM;
+			bool validType = type == MatchTypes.CAMPAIGN || type == MatchTypes.CHALLENGE;
+			bool validMode = mode == MatchMode.DEFAULT || mode == MatchMode.RANDOM;
 			if (validType && validMode && ARController.IsSupported())
 			{
 				arButton.gameObject.SetActive(value: true);
@@ -577,7 +577,7 @@ public class NewCombatHud : MonoBehaviour
 			eventName.text = RebornLocalization.Get(CONFIGURE_EVENT_TITLE_KEY);
 			eventName.ArabicFix();
 			saveConfigButton.OnClickEvent += SaveConfigButton_OnClickEvent;
-			AbstractFighter[] fighters = CombatManager.Instance.GetFighters(_onlyAlive: true);
+			AbstractFighter[] fighters = CombatManager.Instance.GetFighters(true);
 			if (fighters.Length > 0)
 			{
 				saveConfigButton.interactable = true;
@@ -604,7 +604,7 @@ public class NewCombatHud : MonoBehaviour
 		protected override void OnFighterAdded(AbstractFighter _fighter, bool _isPlayer)
 		{
 			base.OnFighterAdded(_fighter, _isPlayer);
-			AbstractFighter[] fighters = CombatManager.Instance.GetFighters(_onlyAlive: true);
+			AbstractFighter[] fighters = CombatManager.Instance.GetFighters(true);
 			if (fighters.Length > 0)
 			{
 				saveConfigButton.interactable = true;
@@ -618,7 +618,7 @@ public class NewCombatHud : MonoBehaviour
 		protected override void OnFighterRemoved(AbstractFighter _fighter, bool _isPlayer)
 		{
 			base.OnFighterRemoved(_fighter, _isPlayer);
-			AbstractFighter[] fighters = CombatManager.Instance.GetFighters(_onlyAlive: true);
+			AbstractFighter[] fighters = CombatManager.Instance.GetFighters(true);
 			if (fighters.Length == 0)
 			{
 				saveConfigButton.interactable = false;
@@ -782,7 +782,7 @@ public class NewCombatHud : MonoBehaviour
 		/// </summary>
 		private void CombatManager_Instance_OnFighterAdded(AbstractFighter _fighter, bool _isPlayer)
 		{
-			int fighterCount = CombatManager.Instance.GetFighters(_onlyAlive: true).Length;
+			int fighterCount = CombatManager.Instance.GetFighters(true).Length;
 			if (fighterCount > 0)
 			{
 				nextButton.gameObject.SetActive(value: false);
@@ -791,7 +791,7 @@ public class NewCombatHud : MonoBehaviour
 
 		private void CombatManager_Instance_OnFighterRemoved(AbstractFighter _fighter, bool _isPlayer)
 		{
-			int fighterCount = CombatManager.Instance.GetFighters(_onlyAlive: true).Length;
+			int fighterCount = CombatManager.Instance.GetFighters(true).Length;
 			MultiplayerEvent multiplayerEvent = CombatManager.Instance.BaseMatch as MultiplayerEvent;
 			if (fighterCount == 0 && multiplayerEvent.canChangeEnemy)
 			{
@@ -1113,7 +1113,7 @@ public class NewCombatHud : MonoBehaviour
 			skill = (_parameters["skill"] as SkillScriptableObject);
 			skillCombatInfo = (_parameters["skillCombatInfo"] as SkillCombatInfo);
 			skillsManager = CombatManager.Instance.SkillsManager;
-			if (skill.skillTarget != SkillTarget.ALLY)
+			if (skill.skillTarget != SkillTarget.MYSELF)
 			{
 				skillsManager.OnExecuterSelected += HandleOnExecuterSelected;
 			}
@@ -1199,7 +1199,7 @@ public class NewCombatHud : MonoBehaviour
 			{
 				result = FighterWorldMarker.ColorScheme.Enemy;
 			}
-			else if (skill.skillTarget == SkillTarget.ALLY || skill.skillTarget == SkillTarget.SOME_ALLY)
+			else if (skill.skillTarget == SkillTarget.MYSELF || skill.skillTarget == SkillTarget.SOME_ALLY)
 			{
 				result = FighterWorldMarker.ColorScheme.Friend;
 			}
@@ -1331,7 +1331,7 @@ public class NewCombatHud : MonoBehaviour
 					bool isValid = false;
 					if (skill.skillTarget != SkillTarget.FLOOR)
 					{
-						isValid = skillsManager.CheckSkillValidPosition(skill, skillHit.point, skillsManager.SelectedExecuter, _requireLOS: false);
+						isValid = skillsManager.CheckSkillValidPosition(skill, skillHit.point, skillsManager.SelectedExecuter, _showErrors: false);
 						if (isValid)
 						{
 							fingerMarker.DefaultMarker(0.5f);
@@ -1396,7 +1396,7 @@ public class NewCombatHud : MonoBehaviour
 				return;
 			}
 			slowMotion = true;
-			if (skill.skillTarget != SkillTarget.ALLY)
+			if (skill.skillTarget != SkillTarget.MYSELF)
 			{
 				lineController.Enable(myOwner.GetFighterMarker(skillsManager.SelectedExecuter), fingerMarker, 0f);
 			}
@@ -2380,12 +2380,12 @@ public class NewCombatHud : MonoBehaviour
 			}
 			else
 			{
-				CombatManager.Instance.Exit(CombatManager.EXIT_REASON.SURRENDER_BEFORE_BATTLE, _result: true, CombatManager.Instance.BaseMatch.returnMoney);
+				CombatManager.Instance.Exit(CombatManager.EXIT_REASON.SURRENDER_BEFORE_BATTLE, _toLastScene: true, CombatManager.Instance.BaseMatch.returnMoney);
 			}
 		}
 		else
 		{
-			CombatManager.Instance.Exit(CombatManager.EXIT_REASON.SURRENDER_DURING_BATTLE, _result: false);
+			CombatManager.Instance.Exit(CombatManager.EXIT_REASON.SURRENDER_DURING_BATTLE, _toLastScene: false);
 		}
 	}
 
@@ -2759,7 +2759,7 @@ public class NewCombatHud : MonoBehaviour
 	/// </summary>
 	private void CreateSkillCombatInfoCopies()
 	{
-		AbstractFighter[] fighters = CombatManager.Instance.GetFighters(_onlyAlive: true);
+		AbstractFighter[] fighters = CombatManager.Instance.GetFighters(true);
 		AbstractFighter[] sortedFighters = new AbstractFighter[fighters.Length];
 		Array.Copy(fighters, sortedFighters, fighters.Length);
 		// Compares by subtracting added indexes, which is fine as long as the indexes stay small

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using BaseCore.Items.ContainerComposition;
 using UnityEngine;
-using Reborn.Items.Definitions;
 
 /// <summary>
 /// Development tool: rolls a statue many times at a set HQ level and counts how often each fighter

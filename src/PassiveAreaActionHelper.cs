@@ -36,7 +36,7 @@ public class PassiveAreaActionHelper : MonoBehaviour
         level = Executer.HasData()? Executer.Data.GetSkillLevel(Skill.ID(), true, false) : 0;
 
         var target = Skill.skillTarget;
-        if (target == SkillTarget.ALLIES)
+        if (target == SkillTarget.SOME_ALLY)
             skillApplyToAllies = true;
 
         skillArea = Skill.GetArea(level);

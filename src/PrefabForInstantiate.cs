@@ -1,37 +1,8 @@
 using System;
 using UnityEngine;
-using Graphene.Common;
-using Graphene.Resources;
-using Graphene.Market;
 using DG.Tweening;
-using Gameplay;
-using GladiatorWars.Resources;
-using GladiatorWars.Configurations;
-using GladiatorWars.Tasks;
-using Graphene.Timers;
-using GladiatorWars.Equipable;
-using GladiatorWars.Gladiators;
-using GladiatorWars.Experience;
-using Graphene.Blocks;
-using GladiatorWars.BattleResults;
 using UnityEngine.EventSystems;
-using GladiatorWars.Online;
-using GladiatorWars.Consumables;
-using GladiatorWars.Offers;
-using GladiatorWars.Services;
-using GladiatorWars.Online.Messages;
-using GladiatorWars.DataConvertor;
-using GladiatorWars.Sound;
-using GladiatorWars.Tracker;
-using GladiatorWars.UI;
-using GladiatorWars.Story;
 using Facebook.Unity;
-using GladiatorWars.WelcomePack;
-using GladiatorWars.Attributes;
-using OnlineWindows;
-using GladiatorWars.Chest;
-using GladiatorWars.Shop;
-using GladiatorWars.ScriptableConfigiraturator;
 using Object = UnityEngine.Object;
 
 /// <summary>

@@ -209,7 +209,7 @@ public class SkillsAIEvaluator : MonoBehaviour
             {
                 int randomIndex = CombatRandom.Range(seedID, 0, skillApplyInfos.Count, "[SkillsEvaluation]");
                 SkillApplyInfo info = skillApplyInfos[randomIndex];
-                ret = skillsManager.ApplyActiveSkill(info.activeSkill, info.executer, info.target, info.position);
+                ret = skillsManager.ApplyActiveSkill(info.activeSkill, info.executer, info.target, info.position, true);
 
                 Log(string.Format("[APPLY SKILL] Index: {0} Succeded?: {1} - {2}", randomIndex, ret, info), ret);
                 if (!ret)
@@ -509,7 +509,7 @@ public class SkillsAIEvaluator : MonoBehaviour
                 FENLAREXGridCell cell = grid.GetCell(backHex);
                 // The cell is fetched before the inside-grid check, so GetCell must accept
                 // out-of-grid coordinates.
-                if (cell.IsAccessible() && grid.IsInsideGrid(backHex) && cell.celltype == FENLAREXGridCell.FENLAREXGridCellType.NORMAL)
+                if (cell.IsAccessible() && grid.IsInsideGrid(backHex) && cell.celltype == FENLAREXGridCell.CellTypes.FLOOR)
                 {
                     int distanceToBack = HexCoord.Distance(backHex, _executer.GetPoint());
                     if (distanceToBack <= radio)

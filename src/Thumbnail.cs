@@ -227,7 +227,7 @@ public class Thumbnail : MonoBehaviour
 
     // --------------------------------------------------------------------- //
 
-    public void TakeSnapshot(string _id, GameObject _go, string _thumbnailType, bool _waitEndOfFrame = false,
+    public void TakeSnapshot(string _id, GameObject _go, string _thumbnailType = "DEFAULT", bool _waitEndOfFrame = false,
                              Vector2 _frameSize = new Vector2(), bool _useShared = false)
     {
         // An inactive object cannot start coroutines, so it returns at once. Here _go is neither

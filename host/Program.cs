@@ -1,0 +1,113 @@
+// The start: plays Unity's part. Sets the data folder, fills the scene table, opens "Splash" and steps frames; typed
+// commands on standard input stand in for the player's screen and touch.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Program
+    {
+        public const int BOOT_FRAMES = 300;
+
+        public static int Main(string[] _args)
+        {
+            string data = _args.Length > 0 ? _args[0] : Path.Combine(Path.GetTempPath(), "game-host-data");
+            Start(data);
+            EngineLoop.Step(BOOT_FRAMES);
+            string line;
+            while ((line = Console.In.ReadLine()) != null)
+            {
+                if (!Command(line.Trim(), Console.Out))
+                {
+                    break;
+                }
+            }
+            EngineLoop.Quit();
+            return 0;
+        }
+
+        /// <summary>Sets the data folder, fills the scene table and opens Splash (its objects are built on the next frame).</summary>
+        public static void Start(string _dataFolder)
+        {
+            Directory.CreateDirectory(_dataFolder);
+            Application.persistentDataPath = _dataFolder;
+            Scenes.RegisterAll();
+            SceneManager.LoadScene("Splash");
+            EngineLoop.Step();
+        }
+
+        /// <summary>Runs one typed command; false on quit.</summary>
+        public static bool Command(string _line, TextWriter _out)
+        {
+            string[] parts = _line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return true;
+            }
+            string arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0])
+            {
+                case "frames":
+                    int n;
+                    EngineLoop.Step(int.TryParse(arg, out n) ? n : 1);
+                    break;
+                case "click":
+                    Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == arg && b.isActiveAndEnabled);
+                    if (button == null)
+                    {
+                        _out.WriteLine("[Host] no active button " + arg);
+                    }
+                    else
+                    {
+                        button.onClick.Invoke();
+                        EngineLoop.Step();
+                    }
+                    break;
+                case "tree":
+                    _out.Write(Tree());
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    _out.WriteLine("[Host] commands: frames N, click NAME, tree, quit");
+                    break;
+            }
+            return true;
+        }
+
+        /// <summary>The active objects of every loaded scene, indented, with Text contents.</summary>
+        public static string Tree()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
+            {
+                Append(sb, root.transform, 0);
+            }
+            return sb.ToString();
+        }
+
+        private static void Append(StringBuilder _sb, Transform _t, int _depth)
+        {
+            if (!_t.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+            Text text = _t.GetComponent<Text>();
+            _sb.Append(new string(' ', _depth * 2)).Append(_t.name);
+            if (text != null)
+            {
+                _sb.Append(" \"").Append(text.text).Append('"');
+            }
+            _sb.AppendLine();
+            for (int i = 0; i < _t.childCount; i++)
+            {
+                Append(_sb, _t.GetChild(i), _depth + 1);
+            }
+        }
+    }
+}

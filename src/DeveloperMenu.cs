@@ -1,0 +1,82 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The developer scene's menu: its presence turns the developer mode on; its toggles choose
+/// whether saving and tutorials run, and it lists the save's gladiators for editing.
+/// </summary>
+public class DeveloperMenu : MonoBehaviour
+{
+    public static DeveloperMenu instance;
+    public static bool DeveloperMenuEnabled;
+    public static bool SaveGameEnabled = true;
+    public static bool TutorialEnabled = true;
+    public static bool VideoMode;
+
+    public Toggle saveGameToggle;
+    public Toggle tutorialToggle;
+    public Toggle videoModeToggle;
+    public FighterDeveloperWindow fighterDeveloperWindow;
+    public FighterDeveloperInfo fighterInfoPrefab;
+    public Transform fightersContainer;
+
+    private void Awake()
+    {
+        instance = this;
+        DeveloperMenuEnabled = true;
+        if (this.saveGameToggle != null)
+        {
+            this.saveGameToggle.isOn = SaveGameEnabled;
+        }
+        if (this.tutorialToggle != null)
+        {
+            this.tutorialToggle.isOn = TutorialEnabled;
+        }
+        if (this.videoModeToggle != null)
+        {
+            this.videoModeToggle.isOn = VideoMode;
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
+
+    /// <summary>
+    /// Takes the menu's choices into the game before leaving the developer scene.
+    /// </summary>
+    public void ConfigureGameFSMBeforeExitting()
+    {
+        SaveGameEnabled = this.saveGameToggle == null || this.saveGameToggle.isOn;
+        TutorialEnabled = this.tutorialToggle == null || this.tutorialToggle.isOn;
+        VideoMode = this.videoModeToggle != null && this.videoModeToggle.isOn;
+
+        GameFSM.Instance.EnableSaveGame = SaveGameEnabled;
+        GameFSM.Instance.enableTutorial = TutorialEnabled;
+        GameFSM.Instance.enableDebugPanel = true;
+    }
+
+    /// <summary>
+    /// Rebuilds one entry per gladiator of the save.
+    /// </summary>
+    public void RefreshFightersInfos()
+    {
+        if (this.fighterInfoPrefab == null || this.fightersContainer == null)
+        {
+            return;
+        }
+        foreach (FighterDeveloperInfo info in this.fightersContainer.GetComponentsInChildren<FighterDeveloperInfo>(true))
+        {
+            Destroy(info.gameObject);
+        }
+        foreach (FighterData fighter in GameFSM.gameData.fighters)
+        {
+            FighterDeveloperInfo info = Instantiate(this.fighterInfoPrefab, this.fightersContainer);
+            info.Initialize(fighter, this);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+public enum TaskTypes
+{
+    NONE,
+    BUILD,
+    BUILDING,
+    BUILDING_BUILD,
+    BUILDING_UPGRADE,
+    CONSTRUCT,
+    FINISH_CONSTRUCTION,
+    UPGRADE,
+    PRODUCTION,
+    HEALING,
+    TRAINING,
+    LEVELING_UP
+}

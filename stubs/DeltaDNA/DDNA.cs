@@ -1,0 +1,45 @@
+// Stand-in for the DeltaDNA analytics SDK (DeltaDNA.DDNA, Engagement, Singleton): records nothing;
+// an engagement request answers with an empty decision (no parameters), as when no campaign applies.
+using System;
+using System.Collections.Generic;
+
+namespace DeltaDNA
+{
+    public class Singleton<T> where T : class, new()
+    {
+        private static T instance;
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new T();
+                }
+                return instance;
+            }
+        }
+    }
+
+    public class Engagement
+    {
+        public string DecisionPoint { get; private set; }
+
+        public Engagement(string _decisionPoint)
+        {
+            this.DecisionPoint = _decisionPoint;
+        }
+    }
+
+    public class DDNA
+    {
+        public void RequestEngagement(Engagement _engagement, Action<Dictionary<string, object>> _callback)
+        {
+            if (_callback != null)
+            {
+                _callback(new Dictionary<string, object>());
+            }
+        }
+    }
+}
