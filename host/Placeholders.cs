@@ -2,29 +2,45 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
 namespace Host
 {
     /// <summary>
-    /// A reference to a component already in the scene is pointed at that object (one manager, one HUD); any other null
-    /// reference gets a placeholder: a child object named after the field carrying the declared component, or a blank asset
-    /// (sprite, clip, material...). Fields of a class named like a prefab holder, and fields named "*prefab*", get prefab
-    /// assets (no lifecycle until instantiated). Placeholders are filled the same way, down to a depth limit.
+    /// A null reference to a manager or HUD (a type with a static Instance) that is already in the scene is pointed at
+    /// that object; any other null reference gets a placeholder: a child object named after the field carrying the
+    /// declared component, or a blank asset (sprite, clip, material...). A field the game clones (its name passed to
+    /// Instantiate or CreateChild in src/), a field named "*prefab*" and every field of a class named like a prefab
+    /// holder get prefab assets (no lifecycle until cloned). Inside a prefab everything made is part of the asset.
+    /// Each component made gets its values from Scenes.values first. Placeholders are filled the same way, down to a
+    /// depth limit.
     /// </summary>
     public static class Placeholders
     {
         public static int maxDepth = 3;
 
+        /// <summary>Fills a scene object's component.</summary>
         public static void Fill(Component _owner, int _depth = 0)
         {
-            FillObject(_owner, _owner.gameObject, _depth, false, new HashSet<object>());
+            FillObject(_owner, _owner.gameObject, _depth, false, false, new HashSet<object>());
         }
 
-        private static void FillObject(object _target, GameObject _host, int _depth, bool _asPrefab, HashSet<object> _seen)
+        /// <summary>Fills the components of a prefab asset loaded from Resources (what its file doesn't list).</summary>
+        public static void FillPrefab(GameObject _root)
+        {
+            HashSet<object> seen = new HashSet<object>();
+            foreach (MonoBehaviour mb in _root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                FillObject(mb, mb.gameObject, 1, false, true, seen);
+            }
+        }
+
+        private static void FillObject(object _target, GameObject _host, int _depth, bool _asPrefab, bool _inAsset, HashSet<object> _seen)
         {
             if (_target == null || !_seen.Add(_target) || _depth > maxDepth)
             {
@@ -35,14 +51,14 @@ namespace Host
             {
                 object value = field.GetValue(_target);
                 Type type = field.FieldType;
-                bool prefab = prefabHolder || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+                bool prefab = prefabHolder || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || ClonedFields().Contains(field.Name);
                 if (typeof(Object).IsAssignableFrom(type))
                 {
                     if (value as Object != null)
                     {
                         continue;
                     }
-                    Object made = Make(type, field.Name, _host, _depth, prefab, _seen);
+                    Object made = Make(type, field.Name, _host, _depth, prefab, _inAsset, _seen);
                     if (made != null)
                     {
                         field.SetValue(_target, made);
@@ -50,16 +66,16 @@ namespace Host
                 }
                 else if (value != null && IsPlainSerializable(type))
                 {
-                    FillObject(value, _host, _depth + 1, prefab, _seen);
+                    FillObject(value, _host, _depth + 1, prefab, _inAsset, _seen);
                 }
             }
         }
 
-        private static Object Make(Type _type, string _name, GameObject _host, int _depth, bool _prefab, HashSet<object> _seen)
+        private static Object Make(Type _type, string _name, GameObject _host, int _depth, bool _prefab, bool _inAsset, HashSet<object> _seen)
         {
             if (_type == typeof(GameObject))
             {
-                return _prefab ? EngineLoop.CreatePrefab(_name) : Child(_host, _name);
+                return _prefab ? EngineLoop.CreatePrefab(_name) : Child(_host, _name, _inAsset);
             }
             if (typeof(Component).IsAssignableFrom(_type))
             {
@@ -68,7 +84,7 @@ namespace Host
                 {
                     return null;
                 }
-                if (!_prefab)
+                if (!_prefab && !_inAsset && IsSingleton(concrete))
                 {
                     Object existing = Object.FindObjectOfType(concrete);
                     if (existing != null)
@@ -76,11 +92,12 @@ namespace Host
                         return existing;
                     }
                 }
-                GameObject go = _prefab ? EngineLoop.CreatePrefab(_name) : Child(_host, _name);
+                GameObject go = _prefab ? EngineLoop.CreatePrefab(_name) : Child(_host, _name, _inAsset);
                 Component component = go.GetComponent(concrete) ?? go.AddComponent(concrete);
                 if (component is MonoBehaviour)
                 {
-                    FillObject(component, go, _depth + 1, false, _seen);
+                    Scenes.SetValues(component);
+                    FillObject(component, go, _depth + 1, false, _prefab || _inAsset, _seen);
                 }
                 return component;
             }
@@ -98,11 +115,28 @@ namespace Host
             return null;
         }
 
-        private static GameObject Child(GameObject _host, string _name)
+        private static GameObject Child(GameObject _host, string _name, bool _inAsset)
         {
-            GameObject child = new GameObject(_name);
+            GameObject child = _inAsset ? EngineLoop.CreatePrefab(_name) : new GameObject(_name);
             child.transform.SetParent(_host.transform, false);
             return child;
+        }
+
+        /// <summary>A manager or HUD: the type (or a base) declares a static Instance of its own kind.</summary>
+        public static bool IsSingleton(Type _type)
+        {
+            for (Type t = _type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+                PropertyInfo p = t.GetProperty("Instance", flags);
+                FieldInfo f = t.GetField("instance", flags) ?? t.GetField("Instance", flags);
+                Type held = p != null ? p.PropertyType : (f != null ? f.FieldType : null);
+                if (held != null && held.IsAssignableFrom(_type))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>The type itself, or for an abstract one the first concrete game type deriving from it.</summary>
@@ -121,6 +155,16 @@ namespace Host
         {
             if (s_gameTypes == null)
             {
+                foreach (string name in new[] { "Game", "Stubs" })
+                {
+                    try
+                    {
+                        Assembly.Load(name);
+                    }
+                    catch (IOException)
+                    {
+                    }
+                }
                 s_gameTypes = AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).ToList();
             }
             return s_gameTypes;
@@ -141,6 +185,49 @@ namespace Host
         public static Type FindType(string _name)
         {
             return GameTypes().FirstOrDefault(t => t.FullName == _name) ?? GameTypes().FirstOrDefault(t => t.Name == _name);
+        }
+
+        private static HashSet<string> s_clonedFields;
+
+        /// <summary>
+        /// Names the game's scripts clone: the (last) name passed first to Instantiate or CreateChild anywhere in src/.
+        /// A scene holds those as prefab references. Empty when src/ is not found above the running assembly.
+        /// </summary>
+        public static HashSet<string> ClonedFields()
+        {
+            if (s_clonedFields != null)
+            {
+                return s_clonedFields;
+            }
+            s_clonedFields = new HashSet<string>();
+            string src = FindSourceFolder();
+            if (src == null)
+            {
+                return s_clonedFields;
+            }
+            Regex call = new Regex(@"\b(?:Instantiate|CreateChild)\s*(?:<[\w.]+>)?\s*\(\s*(?:\(\s*[\w.]+\s*\)\s*)?([\w.]+)\s*(?:[,)]|as\b)");
+            foreach (string file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
+            {
+                foreach (Match m in call.Matches(File.ReadAllText(file)))
+                {
+                    string chain = m.Groups[1].Value;
+                    s_clonedFields.Add(chain.Substring(chain.LastIndexOf('.') + 1));
+                }
+            }
+            return s_clonedFields;
+        }
+
+        private static string FindSourceFolder()
+        {
+            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+            {
+                string src = Path.Combine(d.FullName, "src");
+                if (File.Exists(Path.Combine(src, "Game.csproj")))
+                {
+                    return src;
+                }
+            }
+            return null;
         }
 
         private static bool IsPlainSerializable(Type _type)

@@ -16,9 +16,22 @@ namespace Host
 
         public static int Main(string[] _args)
         {
-            string data = _args.Length > 0 ? _args[0] : Path.Combine(Path.GetTempPath(), "game-host-data");
+            string data = Path.Combine(Path.GetTempPath(), "game-host-data");
+            int bootFrames = BOOT_FRAMES;
+            for (int i = 0; i < _args.Length; i++)
+            {
+                if (_args[i] == "--frames" && i + 1 < _args.Length)
+                {
+                    int.TryParse(_args[++i], out bootFrames);
+                }
+                else
+                {
+                    data = _args[i];
+                }
+            }
             Start(data);
-            EngineLoop.Step(BOOT_FRAMES);
+            EngineLoop.Step(bootFrames);
+            Console.Out.WriteLine("[Host] scene " + SceneManager.GetActiveScene().name + " after " + bootFrames + " frames");
             string line;
             while ((line = Console.In.ReadLine()) != null)
             {
@@ -71,13 +84,57 @@ namespace Host
                 case "tree":
                     _out.Write(Tree());
                     break;
+                case "touch":
+                    Touch(arg);
+                    break;
+                case "key":
+                    KeyCode key;
+                    if (Enum.TryParse(arg, true, out key))
+                    {
+                        Input.SetKey(key, true);
+                        EngineLoop.Step();
+                        Input.SetKey(key, false);
+                        EngineLoop.Step();
+                    }
+                    break;
+                case "pause":
+                    EngineLoop.ApplicationPause(true);
+                    EngineLoop.Step();
+                    break;
+                case "resume":
+                    EngineLoop.ApplicationPause(false);
+                    EngineLoop.Step();
+                    break;
+                case "scene":
+                    _out.WriteLine("[Host] scene " + SceneManager.GetActiveScene().name);
+                    break;
                 case "quit":
                     return false;
                 default:
-                    _out.WriteLine("[Host] commands: frames N, click NAME, tree, quit");
+                    _out.WriteLine("[Host] commands: frames N, click NAME, touch X Y, key NAME, pause, resume, scene, tree, quit");
                     break;
             }
             return true;
+        }
+
+        /// <summary>A tap at a screen point: the finger (and mouse button 0) goes down for one frame, then up.</summary>
+        private static void Touch(string _arg)
+        {
+            string[] xy = _arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            float x, y;
+            if (xy.Length < 2 || !float.TryParse(xy[0], out x) || !float.TryParse(xy[1], out y))
+            {
+                return;
+            }
+            Vector2 point = new Vector2(x, y);
+            Input.mousePosition = new Vector3(x, y, 0f);
+            Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = point, phase = TouchPhase.Began, tapCount = 1 });
+            Input.SetMouseButton(0, true);
+            EngineLoop.Step();
+            Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = point, phase = TouchPhase.Ended, tapCount = 1 });
+            Input.SetMouseButton(0, false);
+            EngineLoop.Step();
+            Input.SetTouches();
         }
 
         /// <summary>The active objects of every loaded scene, indented, with Text contents.</summary>

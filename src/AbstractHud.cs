@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FighterSchemaInterface;
 
 public abstract class AbstractHud : MonoBehaviour
 {

@@ -131,7 +131,7 @@ public class BuildInfirmaryTutorial : CityTutorial
 					RaiseEvent(6);
 
 					// Only pay the gems if this building is the only one upgrading.
-					List<Task<TaskTypes>> activeTasks = TaskManager<TaskTypes>.Instance.GetActiveTasks(TaskTypes.UPGRADE);
+					activeTasks = TaskManager<TaskTypes>.Instance.GetActiveTasks(TaskTypes.UPGRADE);
 
 					// Only the first active upgrade is checked. If it belongs to another building,
 					// the buy-hard window's answer decides whether the tutorial resumes or goes

@@ -46,9 +46,9 @@ public class CampaignMissionWindow : MissionInfoWindow {
 		if(match.GetResultsData() != null)
 		{
 			int difficulty = match.GetResultsData().stars;
-			// The earned star count is reused as a difficulty value; EXPERT is lowered one step,
-			// so a three-star result opens on the difficulty below it.
-			if(difficulty == (int)MatchDifficulties.EXPERT)
+			// The earned star count is reused as a difficulty value; three stars (one past EPIC)
+			// are lowered one step, so a three-star result opens on EPIC.
+			if(difficulty == (int)MatchDifficulties.EPIC + 1)
 			{
 				difficulty--;
 			}

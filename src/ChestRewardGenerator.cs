@@ -127,6 +127,14 @@ public class ChestRewardGenerator : MonoBehaviour
     }
 
     /// <summary>
+    /// A chest's rewards with no chest model, not stored in the pending rewards.
+    /// </summary>
+    public RewardsRegistry GenerateReward(ChestReward.ChestRewardInfo _chestRewardInfo, int _lootMetalevel)
+    {
+        return GenerateReward(_chestRewardInfo, _lootMetalevel, null, false);
+    }
+
+    /// <summary>
     /// Counts rolls for random and guaranteed equipment, but one per entry for forge stones,
     /// consumables, boosters and highlighted items, whatever their quantity. For example, two
     /// random entries of 3 rolls plus one consumable entry of quantity 5 give 7.

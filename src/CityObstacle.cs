@@ -9,7 +9,7 @@ public class CityObstacle : MonoBehaviour
 {
     public int xSize = 1;
     public int ySize = 1;
-    public ResourcesCollection<ResourceTypes> cost;
+    public FENLAREXResourcesCollection cost;
     public FENLAREXResourcesCollection resource;
 
     [Tooltip("Id kept in the save once removed; empty uses the name and position")]

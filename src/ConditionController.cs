@@ -167,6 +167,11 @@ public class ConditionController : MonoBehaviour
         this.Remove();
     }
 
+    private void OnDestroy()
+    {
+        TurnsManager.OnTurnStepEnds -= this.HandleOnTurnStepEnds;
+    }
+
     public void Remove()
     {
         if (this.removed)

@@ -64,12 +64,12 @@ public class ConsumableBoosterPrefab : ConsumableItemPrefab
     }
 
     /// <summary>
-    /// Starts the booster; the fighter is not used.
+    /// Starts the booster; the fighter is not used (BoosterManager.OnBoosterActive tells the
+    /// listeners, as no fighter received it).
     /// </summary>
     public override void UseConsumable(CityFighter _fighter)
     {
         BoosterManager.Instance.ActivateBooster(this);
         EventTracker.Instance.ItemActioned("Storehouse", this.infoPrefabPath, this.consumableDef.type.ToString());
-        this.TriggerUsedEvent(this.consumableDef.type, _fighter);
     }
 }

@@ -329,7 +329,8 @@ public enum Rarity
     /// <summary>
     /// NONE is last at 5, so a default Rarity is R1, not NONE.
     /// </summary>
-    NONE
+    NONE,
+    LOCKED
 }
 
 public enum RaritySkinConfigs

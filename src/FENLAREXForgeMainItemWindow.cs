@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RebornCore.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RebornCore.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -309,8 +309,9 @@ public class FENLAREXOnlineManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Compares this device with the one that last saved the player's info. The callback gets:
-    /// the account is used on several devices, the device changed since the last save, success.
+    /// Compares this device with the one that last saved the player's info (its device name,
+    /// which the identifier is built from). The callback gets: the account is used on several
+    /// devices, the device changed since the last save, success.
     /// </summary>
     public void RegisterUserDevice(string _deviceIdentifier, Action<bool, bool, bool> _onFinished)
     {
@@ -326,7 +327,7 @@ public class FENLAREXOnlineManager : MonoBehaviour
         this.gameSparksManager.DownloadUserInfo((UserInfo _onlineUserInfo, bool _success) =>
         {
             string onlineDevice = _onlineUserInfo != null ? _onlineUserInfo.GetDeviceName() : null;
-            bool hasDeviceChanged = !string.IsNullOrEmpty(onlineDevice) && onlineDevice != _deviceIdentifier;
+            bool hasDeviceChanged = !string.IsNullOrEmpty(onlineDevice) && !_deviceIdentifier.Contains(onlineDevice);
             if (_onFinished != null)
             {
                 // A player without saved info yet (new account) registers fine on this device.

@@ -94,7 +94,7 @@ public class FENLAREXSingleResourceButton : MonoBehaviour
 		{
 			// Missing hard coins open the shop instead, and the callback is not invoked on this
 			// path.
-			GladiatorShopWindows.Instance.Open(context, openOnStore: true);
+			GladiatorShopWindows.Instance.Open(context, _showItems: true);
 		}
 		else
 		{

@@ -103,7 +103,7 @@ public class GameOfferWindowLayoutBase : MonoBehaviour
 
         string _chestPath = "MerchantChest/Merchant_SpecialOffer_Chest_Prefab";
         RewardsRegistry _shopOffer = new RewardsRegistry();
-        _shopOffer = rewardGenerator.GenerateReward(currentOffer.content.offer1, _level, _chestPath, shopFormat: true);
+        _shopOffer = rewardGenerator.GenerateReward(currentOffer.content.offer1, _level, _chestPath, _storeReward: false);
         _shopOffer.isAGift = true;
 
         _reward.isAGift = true;

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using BaseCore.Items.ContainerComposition;
 
-using Reborn.Items.Definitions;
-using Reborn.Resolution.Dialog.Buttons;
 
 /// <summary>
 /// Window layout that features one statue in the centre and, depending on the offer's layout,

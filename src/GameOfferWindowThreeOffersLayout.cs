@@ -1,6 +1,4 @@
 using System;
-using Reborn.Gameplay;
-using Reborn.Resolution.Dialog.Buttons;
 using UnityEngine;
 using UnityEngine.UI;
 

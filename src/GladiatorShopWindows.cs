@@ -203,7 +203,7 @@ public class GladiatorShopWindows : MonoBehaviour
 	{
 		shopGrp.gameObject.SetActive(false);
 		offerWindow.gameObject.SetActive(true);
-		offerWindow.Open(_offer, _titleKey, isFromGTS: true);
+		offerWindow.Open(_offer, _titleKey, _openFromStore: true);
 	}
 
 	public void OpenOffersWindowFromOutside(string _menuWhereOpened, GameOffer _offer, string _titleKey)
@@ -213,7 +213,7 @@ public class GladiatorShopWindows : MonoBehaviour
 		Open(_menuWhereOpened);
 		shopGrp.gameObject.SetActive(false);
 		offerWindow.gameObject.SetActive(true);
-		offerWindow.Open(_offer, _titleKey, isFromGTS: false);
+		offerWindow.Open(_offer, _titleKey, _openFromStore: false);
 	}
 
 	public void CloseOfferWindow()

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Reborn.Core;
 using Reborn.TaskManaging;
 
 /// <summary>

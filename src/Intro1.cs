@@ -246,8 +246,8 @@ public class Intro1 : MatchIntro
         newCombatHud.surrenderButton.gameObject.SetActive(false);
         newCombatHud.placeFightersState.recordCombatButton.gameObject.SetActive(false);
         newCombatHud.placeFightersState.arButton.gameObject.SetActive(false);
-        newCombatHud.ToggleSpeedButton(_enable: false);
-        newCombatHud.ToggleAutoButton(_enable: false);
+        newCombatHud.ToggleSpeedButton(_toggle: false);
+        newCombatHud.ToggleAutoButton(_toggle: false);
     }
 
     private void Cut1()
@@ -345,8 +345,8 @@ public class Intro1 : MatchIntro
         playerFighter.MyIk.enabled = false;
         newCombatHud.GetComponent<Canvas>().worldCamera.enabled = true;
         newCombatHud.surrenderButton.gameObject.SetActive(value: false);
-        playerFighter.ToggleSnapToDesiredPosition(snapTo: true, playerFighter.transform.position);
-        mindundi.ToggleSnapToDesiredPosition(snapTo: true, mindundi.transform.position);
+        playerFighter.ToggleSnapToDesiredPosition(_toggle: true, playerFighter.transform.position);
+        mindundi.ToggleSnapToDesiredPosition(_toggle: true, mindundi.transform.position);
         // A short delay lets base.IntroEnds finish its setup before the healing tutorial begins.
         Invoke("AddHealthTutorial", 0.3f);
     }
@@ -354,7 +354,7 @@ public class Intro1 : MatchIntro
     private void AddHealthTutorial()
     {
         AddHealthTutorial addHealthTutorial = tutorial.FindStage<AddHealthTutorial>();
-        addHealthTutorial.StartTutorial(_showToast: false);
+        addHealthTutorial.StartTutorial(_skipQueue: false);
         tutorial.OnTutorialComplete += delegate (Type _stage)
         {
             if (_stage == typeof(AddHealthTutorial))
@@ -389,10 +389,10 @@ public class Intro1 : MatchIntro
 
     private void StunJumpTutorial()
     {
-        playerFighter.gameObject.GetComponent<FighterRotationMovement>().LookAtPoint(hulk.transform.position, _smoothTransition: false, delegate
+        playerFighter.gameObject.GetComponent<FighterRotationMovement>().LookAtPoint(hulk.transform.position, _inmediate: true, delegate
         {
             StunJumpTutorial stunJumpTutorial = tutorial.FindStage<StunJumpTutorial>();
-            stunJumpTutorial.StartTutorial(_showToast: false);
+            stunJumpTutorial.StartTutorial(_skipQueue: false);
         });
         // Every active skill made from here on lands at the preset stun-jump spot, which lines the
         // jump up with the fixed camera.
@@ -445,7 +445,7 @@ public class Intro1 : MatchIntro
             if (fighterMarker != null)
             {
                 fighterMarker.ToggleOff();
-                fighterMarker.ToggleLifeBar(_enable: false);
+                fighterMarker.ToggleLifeBar(_toggle: false);
             }
         }
         newCombatHud.combatPanel.SetActive(value: false);

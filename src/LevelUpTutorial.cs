@@ -313,9 +313,9 @@ public class LevelUpTutorial : CityTutorial {
 	/// </summary>
 	public Task<TaskTypes> GetLevelingActiveTaskFromSource(AbstractEntity _source) {
 		Task<TaskTypes> activeTask = null;
-		foreach (KeyValuePair<string, Task<TaskTypes>> t in GameFSM.TaskSaveGame.activeTasks) {
-			if (t.Value.sourceId == _source.GetId() && t.Value.type == TaskTypes.LEVELING_UP) {
-				activeTask = t.Value;
+		foreach (Task<TaskTypes> t in GameFSM.TaskSaveGame.activeTasks) {
+			if (t.sourceId == _source.GetId() && t.type == TaskTypes.LEVELING_UP) {
+				activeTask = t;
 				break;
 			}
 		}

@@ -76,6 +76,9 @@ public partial class MapManager : MonoBehaviour
             generateSinglePlayerEvents,
             consumeLastChallengeState
         });
+
+        // The states are only registered above; the sequence starts from the idle hub.
+        Fsm.ChangeState(idleState);
     }
 
     public void ExitScene()

@@ -24,14 +24,12 @@ public class MatchIntro : MonoBehaviour
     [SerializeField]
     private float introDuration;
 
-    [SerializeField]
-    private bool initializedOnStart = true;
-
     public bool AlreadyInitialized { get; private set; }
 
     public virtual void InitializeIntro()
     {
-        if (this.initializedOnStart)
+        // A plain intro is ready at once; a scripted one calls Initialized when its setup is done.
+        if (this.GetType() == typeof(MatchIntro))
         {
             this.Initialized();
         }

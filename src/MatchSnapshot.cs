@@ -99,6 +99,15 @@ public class MatchSnapshot
     /// </summary>
     public T LoadBaseMatch<T>() where T : BaseMatch
     {
+        // A single-player event stage is played with the match its event configured in memory.
+        if (this.IsPartOfSinglePlayerEvent() && SinglePlayerEventsManager.Instance != null)
+        {
+            SerializableSinglePlayerEvent singlePlayerEvent = SinglePlayerEventsManager.Instance.SearchEventInAllLists(this.singlePlayerEventId);
+            if (singlePlayerEvent != null)
+            {
+                return singlePlayerEvent.GetStageBaseMatch(this.stageIndex) as T;
+            }
+        }
         if (string.IsNullOrEmpty(this.baseMatchPath))
         {
             return null;

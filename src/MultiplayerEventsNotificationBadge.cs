@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Reborn.Core;
 
 /// <summary>
 /// Shows the number of outdated multiplayer events and hides when there are none.

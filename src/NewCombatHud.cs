@@ -926,7 +926,7 @@ public class NewCombatHud : MonoBehaviour
 			TurnsManager.OnTurnStepStarts += HandleOnTurnStepStarts;
 			// Both handlers are bound to the start event, so the "end" handler also runs at step
 			// start, after the first one.
-			TurnsManager.OnTurnStepStarts += HandleOnTurnStepEnds;
+			TurnsManager.OnTurnStepEnds += HandleOnTurnStepEnds;
 			HandleOnTurnStepStarts(CombatManager.Instance.TurnsManager.StepTarget);
 			if (CombatManager.Instance.BaseMatch.canSurrender)
 			{
@@ -955,7 +955,7 @@ public class NewCombatHud : MonoBehaviour
 			base.Exit(_nextState);
 			SkillCombatInfo.OnSkillStatusChanged -= HandleOnSkillStatusChanged;
 			TurnsManager.OnTurnStepStarts -= HandleOnTurnStepStarts;
-			TurnsManager.OnTurnStepStarts -= HandleOnTurnStepEnds;
+			TurnsManager.OnTurnStepEnds -= HandleOnTurnStepEnds;
 			AbstractFighter[] fighters = CombatManager.Instance.GetFighters();
 			foreach (AbstractFighter abstractFighter in fighters)
 			{
@@ -1781,7 +1781,7 @@ public class NewCombatHud : MonoBehaviour
 			replayPanel.gameObject.SetActive(value: true);
 			myOwner.surrenderButton.gameObject.SetActive(value: true);
 			TurnsManager.OnTurnStepStarts += HandleOnTurnStepStarts;
-			TurnsManager.OnTurnStepStarts += HandleOnTurnStepEnds;
+			TurnsManager.OnTurnStepEnds += HandleOnTurnStepEnds;
 			HandleOnTurnStepStarts(CombatManager.Instance.TurnsManager.StepTarget);
 			AbstractFighter[] fighters = CombatManager.Instance.GetFighters();
 			foreach (AbstractFighter abstractFighter in fighters)

@@ -426,9 +426,8 @@ public class NorrizaMission : ScriptableObject
 
     public RewardCollection GetRewardAt(int _index)
     {
-        // Clamped to the tier count, not count minus one, so an index at or past that count reads
-        // beyond the last slot.
-        _index = Mathf.Clamp(_index, 0, GetMaxDifficulty());
+        // Clamped to the last tier.
+        _index = Mathf.Clamp(_index, 0, GetMaxDifficulty() - 1);
         return rewards[_index];
     }
 
@@ -486,7 +485,7 @@ public class NorrizaMission : ScriptableObject
 
     public float GetSkipCostAt(int _index)
     {
-        _index = Mathf.Clamp(_index, 0, GetMaxDifficulty());
+        _index = Mathf.Clamp(_index, 0, GetMaxDifficulty() - 1);
         return skipCost[_index];
     }
 

@@ -239,7 +239,7 @@ public class NorrizaMissionManager : MonoBehaviour
             NorrizaMission mission = Get(aMissionName);
             if (!mission.persistent)
             {
-                Reset(mission.name);
+                Reset(aMissionName);
             }
 
             // Achievements are never cached here; only regular missions snapshot their values

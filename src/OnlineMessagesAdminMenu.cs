@@ -102,7 +102,7 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
         messageOfferId.onValueChanged.AddListener(OnMessageOfferIdValueChange);
         playerIds.onValueChanged.AddListener(OnPlayerdIdsValueChange);
 
-        quality.SetQuality(QualitySettingsConfigurator.QualitySelector.Quality5);
+        quality.SetQuality(QualitySettingsConfigurator.QualitySelector.Quality5, 1f);
     }
 
     public void OnDestroy()

@@ -25,7 +25,7 @@ public class OnlineMessagesAndSocialWindow : FENLAREXWindow
     /// <summary>
     /// Opens the inbox with the list of messages.
     /// </summary>
-    public new void Open()
+    public override void Open()
     {
         base.Open();
         this.RefreshList();

@@ -167,6 +167,7 @@ public class ProductionBuilding : Building
         int added = Mathf.Max(0, FENLAREXResourcesManager.Instance.TryAdd(this.resource, stored, this.transform));
         int left = stored - added;
         EventTracker.Instance.AddResource(this.resource, added, EventTracker.ResourcesEventsTypes.Collect, _context);
+        this.LaunchCollectParticles(added);
 
         Task<TaskTypes> task = this.GetProductionTask();
         float filled = (float)left / Mathf.Max(1, this.GetCurrentLevel().maxCapacity);
@@ -185,6 +186,25 @@ public class ProductionBuilding : Building
             this.OnResourcesCollected(this);
         }
         SaveGameManager.Instance.SaveGame();
+    }
+
+    /// <summary>
+    /// The collected amount flies from the building to the resource's bar in the HUD.
+    /// </summary>
+    private void LaunchCollectParticles(int _quantity)
+    {
+        if (_quantity <= 0 || CityHud.Instance == null)
+        {
+            return;
+        }
+        foreach (FENLAREXResourcesBar bar in CityHud.Instance.resourcesBars)
+        {
+            if (bar != null && bar.type == this.resource)
+            {
+                CityHud.Instance.particlesFeedback.Launch(this.resource, this.transform.position, bar.transform, _quantity);
+                return;
+            }
+        }
     }
 
     /// <summary>

@@ -42,9 +42,10 @@ public class RandomMissionButton : AbstractMissionButton
         // With no end date the span is null and counts as 0, which removes the challenge.
         float timeSpan = span == null ? 0 : (float) span.Value.TotalSeconds;
 
-        // One second or less left triggers removal. The repeating invoke is not cancelled here.
+        // One second or less left triggers removal, once.
         if (timeSpan <= 1.0f)
         {
+            CancelInvoke("RefreshTime");
             Sequence sequence = MapManager.Instance.consumeLastChallengeState.RemoveChallengeFromMapSequence(randomMapMission);
             sequence.Play();
         }

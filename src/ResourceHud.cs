@@ -16,6 +16,7 @@ public class ResourceHud : AbstractHud
     }
 
     public FENLAREXResourcesBar[] resourcesBars = new FENLAREXResourcesBar[0];
+    public FENLAREXResourcesBar goldBar;
     public RebornButton addHardCoinsButton;
     public ResourcesParticlesFeedback particlesFeedback;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using RebornTextureAssetBundle;
 
 /// <summary>
 /// Reward preview for resource rewards, naming the resource and showing the amount as "+N".

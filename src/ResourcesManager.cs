@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ElmeNex.Core;
 
 /// <summary>
 /// Backup of the default resources values

@@ -1,12 +1,9 @@
 using UnityEngine;
 
 // COMPONENTS
-using Reborn.Rendering;
 using Reborn.TaskManaging;
 
 // UI COMPONENTS
-using BezierSystem;
-using Reborn.Rendering.Raw;
 
 /// <summary>
 /// Loads a chest prefab and renders it into a UI image through the shared render-to-texture camera.

@@ -147,7 +147,7 @@ public class SaveGameManager : MonoBehaviour
             return;
         }
 
-        this.GetGameSparksManager().GetPlayerFilesId(GameFSM.userSaveGame.GetUserInfo().GetUserId(), (string _gameDataId, string _taskManagerId) =>
+        this.GetGameSparksManager().GetPlayerFilesId(GameFSM.userSaveGame.GetUserInfo().GetUserId(false), (string _gameDataId, string _taskManagerId) =>
         {
             string uploadId = _fileName == TASK_MANAGER_FILE_NAME ? _taskManagerId : _gameDataId;
             if (string.IsNullOrEmpty(uploadId))
@@ -176,6 +176,12 @@ public class SaveGameManager : MonoBehaviour
             if (_response != null && !_response.HasErrors && _bytes != null)
             {
                 data = FENLAREXSerializator<T>.TryToDeserialize(_bytes, out success, ConversionMode.None);
+            }
+            // A downloaded task file remembers its upload, so it can be deleted once taken.
+            OnlineTaskManagerData taskData = data as OnlineTaskManagerData;
+            if (taskData != null)
+            {
+                taskData.uploadId = _uploadId;
             }
             _onFinished(success ? data : null, success);
         });

@@ -111,7 +111,7 @@ public class SeasonEventMerchantWindowChest : MonoBehaviour
 
         window.Close();
         // The merchant window opens again once the buy window is done, whatever the result.
-        FENLAREXBuyHardWindow.Instance.Open("SPECIAL_SEASON_KEY_MESSAGE", (bool _b) => { window.Open(); }, null, resourcesToTake);
+        FENLAREXBuyHardWindow.Instance.Open("SPECIAL_SEASON_KEY_MESSAGE", (bool _b) => { window.Open(); }, resourcesToTake);
     }
     /// <summary>
     /// Callback linked when the open button form the UI is pressed -which implicts there are resources to open it-.

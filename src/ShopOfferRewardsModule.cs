@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using BaseCore.Items.Rarities;
 
 /// <summary>
 /// One reward row: quantity, icon tint by rarity, and a localization key made of the given prefix

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BaseCore.Items.ContainerComposition;
 using GameSparks.Core;
-using Reborn.Items.Definitions;
 using UnityEngine;
 using UnityEngine.SocialPlatforms.GameCenter;
 
@@ -133,9 +131,7 @@ public class ShopOffersManager : MonoBehaviour
 
        public void DownloadAtributtionGift(Action<bool> _callback)
        {
-              // The claimed flag is reset first, so the check below always passes and the gift is
-              // always requested again.
-              GameFSM.gameData.isClaimedAttributionGift = false;
+              // The gift is requested only until it has been claimed once.
               if (!GameFSM.gameData.isClaimedAttributionGift)
               {
                      GetGameOfferPropertiesFromDeltaDna(ATRIBUTTION_GIFT_DECISION_POINT, _gameOfferProperties =>

@@ -90,7 +90,7 @@ public class SinglePlayerEventWindow : FENLAREXWindow
             this.nextStageNumber = 0;
         }
 
-        if(this.singlePlayerEvent.chainedMatches.chainedType == ChainedType.NORMAL)
+        if(this.singlePlayerEvent.chainedMatches.chainedType == ChainedType.CHAINED)
         {
             this.ChainedMatchMode();
         }

@@ -146,7 +146,7 @@ public class StageInfoWindow : FENLAREXWindow {
         // SetParent with false keeps the prefab's local layout instead of its world position.
         frame.transform.SetParent(this.framePlaceHolder.transform, false);
         frame.transform.localPosition = new Vector3(0, 0, 0); 
-        frame.Initialize(match);
+        frame.Initialize(match, null);
         garbage.Add(frame.gameObject);
     }
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System.Ex;
 
-using RebornTextureAssetBundle;
 
 /// <summary>
 /// Reward preview for statue rewards, using a snapshot of the statue's 3D model.

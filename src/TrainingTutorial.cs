@@ -33,7 +33,7 @@ public class TrainingTutorial : CityTutorial {
                 }else if(f.Data.normalizedHealth == 1){
                     // Keeps the first full-health gladiator found; later fighters never replace
                     // it.
-                    if(cachedFighter==null && f.Data.type == FighterTypes.GLADIATOR){
+                    if(cachedFighter==null && f.Data.type == FighterTypes.SWORD_SHIELD){
                         cachedFighter = f;
                     }
 

@@ -108,15 +108,14 @@ public class UserInfo
 
     #region Ids and device
     /// <summary>
-    /// The player id; while the studio plays as a maintained player, that player's id unless
-    /// _maintenanceAware is false.
+    /// The player id given by the server; before there is one, this device's id stands in unless
+    /// _deviceFallback is false (then it is empty).
     /// </summary>
-    public string GetUserId(bool _maintenanceAware = true)
+    public string GetUserId(bool _deviceFallback = true)
     {
-        if (_maintenanceAware && FENLAREXOnlineManager.PerformingMaintenance && FENLAREXOnlineManager.Instance != null &&
-            !string.IsNullOrEmpty(FENLAREXOnlineManager.Instance.UserMaintenanceID))
+        if (string.IsNullOrEmpty(this.userId) && _deviceFallback)
         {
-            return FENLAREXOnlineManager.Instance.UserMaintenanceID;
+            return SystemInfo.deviceUniqueIdentifier;
         }
         return this.userId;
     }

@@ -1,8 +1,4 @@
 using UnityEngine;
-using System.Ex;
-
-using RebornTextureAssetBundle;
-using Slidingbutton.Dragging.Buttons;
 
 /// <summary>
 /// Map-side wrapper that hosts a ChestRewardsWindow and closes together with it.

@@ -58,10 +58,10 @@ namespace UnityEngine
         }
         [Obsolete] public bool active { get { return this.activeInHierarchy; } set { this.SetActive(value); } }
 
-        public void SetActive(bool _value)
+        public void SetActive(bool value)
         {
-            if (this.m_activeSelf == _value || this.m_destroyed) { return; }
-            this.m_activeSelf = _value;
+            if (this.m_activeSelf == value || this.m_destroyed) { return; }
+            this.m_activeSelf = value;
             EngineLoop.RefreshTree(this);
         }
 

@@ -4,6 +4,7 @@
 // UnloadAsset. File formats:
 //   *.txt *.json *.csv *.bytes *.xml *.html *.yaml   -> TextAsset (text and bytes of the file)
 //   *.asset   ScriptableObject as JSON of its serialized fields, naming its type:  {"$type": "RewardSO", "amount": 5, ...}
+//             (also other engine assets given as data, e.g. {"$type": "UnityEngine.AnimationClip", "m_Length": 0.8, ...})
 //   *.prefab  GameObject kept as a prefab asset (no lifecycle, not in a scene; Instantiate clones it), JSON:
 //             {"name": "Chest", "active": true, "tag": "Untagged", "layer": 0, "rect": false,
 //              "localPosition": {"x":0,"y":0,"z":0}, "localEulerAngles": {...}, "localScale": {...},
@@ -16,7 +17,7 @@
 //   any other extension (.png, .wav, .anim, .mat, ...) -> a blank asset of the requested type (Sprite, Texture2D,
 //             AudioClip, ...), named after the file: art is blank in this project.
 // Load<T> for a Component type loads the prefab and returns that component of its root. LoadAll searches a folder and its
-// subfolders. LoadAsync finishes at once.
+// subfolders. LoadAsync finishes at once. Stand-in only: Resources.prefabLoaded is called with each prefab read.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,6 +47,9 @@ namespace UnityEngine
         }
 
         internal static void ClearCache() { s_cache.Clear(); }
+
+        /// <summary>Stand-in only: called with each prefab read from a file, once its listed fields are set (the host fills the rest).</summary>
+        public static Action<GameObject> prefabLoaded;
 
         #region Load
         public static Object Load(string _path) { return Load(_path, typeof(Object)); }
@@ -244,17 +248,21 @@ namespace UnityEngine
             JObject json = JObject.Parse(File.ReadAllText(_file));
             string typeName = (string)json["$type"];
             Type type = typeName != null ? TypeFinder.Find(typeName) : null;
-            if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type))
+            // Other engine assets given as data (AnimationClip, RuntimeAnimatorController, Material...) load the same way.
+            bool plainAsset = type != null && typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject)
+                && !type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+            if (type == null || !(typeof(ScriptableObject).IsAssignableFrom(type) || plainAsset))
             {
                 Debug.LogError("Resources: " + _file + " names no ScriptableObject type (\"$type\").");
                 return null;
             }
             json.Remove("$type");
-            ScriptableObject so = ScriptableObject.CreateInstance(type, false);
-            so.name = Path.GetFileNameWithoutExtension(_file);
-            Serializer(null).Populate(json.CreateReader(), so);
-            ScriptableObject.SendCreated(so);
-            return so;
+            ScriptableObject so = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type, false) : null;
+            Object asset = so != null ? so : (Object)Activator.CreateInstance(type, true);
+            asset.name = Path.GetFileNameWithoutExtension(_file);
+            Serializer(null).Populate(json.CreateReader(), asset);
+            if (so != null) { ScriptableObject.SendCreated(so); }
+            return asset;
         }
 
         private static Object LoadPrefab(string _file)
@@ -264,6 +272,7 @@ namespace UnityEngine
             GameObject root = EngineLoop.AsAsset(() => BuildNode(json, Path.GetFileNameWithoutExtension(_file), null, fields));
             JsonSerializer s = Serializer(root);
             foreach (KeyValuePair<Component, JObject> p in fields) { s.Populate(p.Value.CreateReader(), p.Key); }
+            if (prefabLoaded != null) { prefabLoaded(root); }
             return root;
         }
 

@@ -124,11 +124,11 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (t.m_parent != null) { t = t.m_parent; } return t; } }
         public int childCount { get { return this.m_children.Count; } }
 
-        public void SetParent(Transform _parent) { this.SetParent(_parent, true); }
-        public void SetParent(Transform _parent, bool _worldPositionStays)
+        public void SetParent(Transform parent) { this.SetParent(parent, true); }
+        public void SetParent(Transform parent, bool worldPositionStays)
         {
-            if (_parent == this.m_parent || this.m_destroyed) { return; }
-            for (Transform t = _parent; t != null; t = t.m_parent)
+            if (parent == this.m_parent || this.m_destroyed) { return; }
+            for (Transform t = parent; t != null; t = t.m_parent)
             {
                 if (t == this) { Debug.LogError("Can't parent a transform to its own child."); return; }
             }
@@ -136,8 +136,8 @@ namespace UnityEngine
             Quaternion rot = this.rotation;
             Vector3 scale = this.lossyScale;
             bool wasActive = this.gameObject.activeInHierarchy;
-            this.SetParentRaw(_parent);
-            if (_worldPositionStays)
+            this.SetParentRaw(parent);
+            if (worldPositionStays)
             {
                 this.position = pos;
                 this.rotation = rot;

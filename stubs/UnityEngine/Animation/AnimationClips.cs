@@ -1,7 +1,18 @@
 // Stand-in for Unity's animation assets (AnimationClip, AnimationEvent, RuntimeAnimatorController,
 // AnimatorOverrideController, Avatar, StateMachineBehaviour) and the legacy Animation component: data holders.
 // A RuntimeAnimatorController here is a small state machine described by its fields (states with clip and tag,
-// transitions with conditions on the parameters), so a controller can be written as JSON data; Animator plays it.
+// transitions with conditions on the parameters), so a controller is written as data; Animator plays it. As Resources
+// .asset files:
+//   {"$type": "UnityEngine.AnimationClip", "m_Length": 0.8, "m_Loop": false, "averageSpeed": {"x":0,"y":0,"z":1.2},
+//    "m_Events": [{"functionName": "OnHit", "time": 0.35, "floatParameter": 0, "intParameter": 0, "stringParameter": ""}]}
+//   {"$type": "UnityEngine.RuntimeAnimatorController", "clips": ["Anims/Idle", "Anims/Attack"],
+//    "states": [{"name": "Idle", "tag": "IdleAnimationStateTag", "clip": "Idle"}, {"name": "Attack", "clip": "Attack",
+//               "speed": 1, "behaviours": ["Anims/AttackNotification"]}],
+//    "transitions": [{"name": "ToAttack", "from": "", "to": "Attack", "duration": 0.1,
+//                     "conditions": [{"parameter": "attack", "mode": "If"}]},
+//                    {"from": "Attack", "to": "Idle", "hasExitTime": true, "exitTime": 1, "duration": 0.1}]}
+// (the first state is the default one; "from" empty = any state; condition modes If, IfNot, Greater, Less, Equals,
+// NotEqual against "threshold"; a state's clip is named as in "clips"; durations in seconds).
 using System;
 using System.Collections.Generic;
 

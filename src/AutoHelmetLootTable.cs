@@ -1,0 +1,6 @@
+/// <summary>
+/// The equipable loot table of helmets (looked up by component among the loot tables).
+/// </summary>
+public class AutoHelmetLootTable : AutoEquipableLootTable
+{
+}
