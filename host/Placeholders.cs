@@ -22,7 +22,7 @@ namespace Host
     /// </summary>
     public static class Placeholders
     {
-        public static int maxDepth = 3;
+        public static int maxDepth = 12;
 
         /// <summary>Fills a scene object's component.</summary>
         public static void Fill(Component _owner, int _depth = 0)
@@ -71,16 +71,21 @@ namespace Host
             }
         }
 
+        /// <summary>The component types being filled, outermost first: a type is not placed again inside itself.</summary>
+        private static readonly List<Type> s_chain = new List<Type>();
+
         private static Object Make(Type _type, string _name, GameObject _host, int _depth, bool _prefab, bool _inAsset, HashSet<object> _seen)
         {
             if (_type == typeof(GameObject))
             {
-                return _prefab ? EngineLoop.CreatePrefab(_name) : Child(_host, _name, _inAsset);
+                GameObject made = _prefab ? EngineLoop.CreatePrefab(_name) : Child(_host, _name, _inAsset);
+                AddComponents(made, Wanted(_name), _depth, _prefab || _inAsset, _seen);
+                return made;
             }
             if (typeof(Component).IsAssignableFrom(_type))
             {
                 Type concrete = Concrete(_type);
-                if (concrete == null || _depth >= maxDepth)
+                if (concrete == null || _depth >= maxDepth || (typeof(MonoBehaviour).IsAssignableFrom(concrete) && s_chain.Contains(concrete)))
                 {
                     return null;
                 }
@@ -93,13 +98,8 @@ namespace Host
                     }
                 }
                 GameObject go = _prefab ? EngineLoop.CreatePrefab(_name) : Child(_host, _name, _inAsset);
-                Component component = go.GetComponent(concrete) ?? go.AddComponent(concrete);
-                if (component is MonoBehaviour)
-                {
-                    Scenes.SetValues(component);
-                    FillObject(component, go, _depth + 1, false, _prefab || _inAsset, _seen);
-                }
-                return component;
+                AddComponents(go, new[] { concrete }.Concat(Wanted(_name)), _depth, _prefab || _inAsset, _seen);
+                return go.GetComponent(concrete);
             }
             if (typeof(ScriptableObject).IsAssignableFrom(_type))
             {
@@ -113,6 +113,60 @@ namespace Host
                 return blank;
             }
             return null;
+        }
+
+        /// <summary>The component types the scripts ask of a field of that name.</summary>
+        private static IEnumerable<Type> Wanted(string _name)
+        {
+            HashSet<string> names;
+            return WantedComponents().TryGetValue(_name, out names) ? names.Select(FindType) : Enumerable.Empty<Type>();
+        }
+
+        /// <summary>
+        /// Adds the components (and those each asks of itself with GetComponent), then gives each its values and fills it.
+        /// </summary>
+        public static void AddComponents(GameObject _go, IEnumerable<Type> _types, int _depth, bool _inAsset, HashSet<object> _seen)
+        {
+            List<Component> added = new List<Component>();
+            Queue<Type> queue = new Queue<Type>(_types);
+            while (queue.Count > 0)
+            {
+                Type type = queue.Dequeue();
+                if (type == null || !typeof(Component).IsAssignableFrom(type) || (type = Concrete(type)) == null || _go.GetComponent(type) != null)
+                {
+                    continue;
+                }
+                Component component = _go.AddComponent(type);
+                if (component == null)
+                {
+                    continue;
+                }
+                added.Add(component);
+                HashSet<string> self;
+                if (SelfWanted().TryGetValue(type.Name, out self))
+                {
+                    foreach (string name in self)
+                    {
+                        queue.Enqueue(FindType(name));
+                    }
+                }
+            }
+            foreach (Component component in added)
+            {
+                if (component is MonoBehaviour)
+                {
+                    Scenes.SetValues(component);
+                    s_chain.Add(component.GetType());
+                    try
+                    {
+                        FillObject(component, _go, _depth + 1, false, _inAsset, _seen);
+                    }
+                    finally
+                    {
+                        s_chain.RemoveAt(s_chain.Count - 1);
+                    }
+                }
+            }
         }
 
         private static GameObject Child(GameObject _host, string _name, bool _inAsset)
@@ -182,12 +236,32 @@ namespace Host
             }
         }
 
+        private static readonly Dictionary<string, Type> s_byName = new Dictionary<string, Type>();
+
         public static Type FindType(string _name)
         {
-            return GameTypes().FirstOrDefault(t => t.FullName == _name) ?? GameTypes().FirstOrDefault(t => t.Name == _name);
+            Type found;
+            if (!s_byName.TryGetValue(_name, out found))
+            {
+                found = GameTypes().FirstOrDefault(t => t.FullName == _name) ?? GameTypes().FirstOrDefault(t => t.Name == _name);
+                s_byName[_name] = found;
+            }
+            return found;
         }
 
         private static HashSet<string> s_clonedFields;
+        private static Dictionary<string, HashSet<string>> s_wantedComponents;
+        private static Dictionary<string, HashSet<string>> s_selfWanted;
+
+        /// <summary>
+        /// Class name -> the component types its file asks of its own object (GetComponent&lt;T&gt;() unqualified or through
+        /// this/gameObject): what a scene or prefab gives that object beside it.
+        /// </summary>
+        public static Dictionary<string, HashSet<string>> SelfWanted()
+        {
+            Scan();
+            return s_selfWanted;
+        }
 
         /// <summary>
         /// Names the game's scripts clone: the (last) name passed first to Instantiate or CreateChild anywhere in src/.
@@ -195,26 +269,69 @@ namespace Host
         /// </summary>
         public static HashSet<string> ClonedFields()
         {
+            Scan();
+            return s_clonedFields;
+        }
+
+        /// <summary>
+        /// Name -> the component types the game's scripts ask of it (name.GetComponent&lt;T&gt;(), also through .gameObject
+        /// and InChildren): a placeholder for a field of that name carries them.
+        /// </summary>
+        public static Dictionary<string, HashSet<string>> WantedComponents()
+        {
+            Scan();
+            return s_wantedComponents;
+        }
+
+        private static void Scan()
+        {
             if (s_clonedFields != null)
             {
-                return s_clonedFields;
+                return;
             }
             s_clonedFields = new HashSet<string>();
+            s_wantedComponents = new Dictionary<string, HashSet<string>>();
+            s_selfWanted = new Dictionary<string, HashSet<string>>();
             string src = FindSourceFolder();
             if (src == null)
             {
-                return s_clonedFields;
+                return;
             }
             Regex call = new Regex(@"\b(?:Instantiate|CreateChild)\s*(?:<[\w.]+>)?\s*\(\s*(?:\(\s*[\w.]+\s*\)\s*)?([\w.]+)\s*(?:[,)]|as\b)");
+            Regex get = new Regex(@"\b(\w+)\s*\.\s*(?:gameObject\s*\.\s*)?GetComponent(?:InChildren)?\s*<\s*([\w.]+)\s*>");
+            Regex own = new Regex(@"(?:(?<![\w.])|\bthis\s*\.\s*|\bgameObject\s*\.\s*)GetComponent\s*<\s*([\w.]+)\s*>\s*\(");
+            Regex declared = new Regex(@"\bclass\s+(\w+)");
             foreach (string file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
             {
-                foreach (Match m in call.Matches(File.ReadAllText(file)))
+                string text = File.ReadAllText(file);
+                foreach (Match m in call.Matches(text))
                 {
                     string chain = m.Groups[1].Value;
                     s_clonedFields.Add(chain.Substring(chain.LastIndexOf('.') + 1));
                 }
+                foreach (Match m in get.Matches(text))
+                {
+                    Add(s_wantedComponents, m.Groups[1].Value, m.Groups[2].Value);
+                }
+                Match owner = declared.Match(text);
+                if (owner.Success)
+                {
+                    foreach (Match m in own.Matches(text))
+                    {
+                        Add(s_selfWanted, owner.Groups[1].Value, m.Groups[1].Value);
+                    }
+                }
             }
-            return s_clonedFields;
+        }
+
+        private static void Add(Dictionary<string, HashSet<string>> _map, string _key, string _value)
+        {
+            HashSet<string> values;
+            if (!_map.TryGetValue(_key, out values))
+            {
+                values = _map[_key] = new HashSet<string>();
+            }
+            values.Add(_value);
         }
 
         private static string FindSourceFolder()

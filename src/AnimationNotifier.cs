@@ -8,7 +8,6 @@ using Object = UnityEngine.Object;
 /// events' functions) and relays them: to one-shot callbacks registered for the next occurrence,
 /// and to the events for steady listeners (sounds, particles, trails).
 /// </summary>
-[RequireComponent(typeof(Animator))]
 public class AnimationNotifier : MonoBehaviour
 {
     public event Action OnSkillTickIncrease;

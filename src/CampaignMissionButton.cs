@@ -18,6 +18,7 @@ public class CampaignMissionButton : AbstractMissionButton
 
     public override bool Setup(MapMission _mission)
     {
+        this.missionType = MatchTypes.CAMPAIGN;
         bool available = base.Setup(_mission);
 
         int stars = 0;

@@ -4,11 +4,14 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The row of stages of a chained event: one node per stage the HQ level lets play, marked as won,
-/// current or still to come, with a chest on the stages with a special reward. When interactable
-/// a node opens that stage's details.
+/// current or still to come (its "Number" child), with its "Chest" child shown on the stages with a
+/// special reward. When interactable a node opens that stage's details.
 /// </summary>
 public class ChainedModule : MonoBehaviour
 {
+    private const string NUMBER_CHILD = "Number";
+    private const string CHEST_CHILD = "Chest";
+
     public GameObject stageNodeTemplate;
     public Text fighterRestrictionLabel;
     public Color wonColor = Color.green;
@@ -45,14 +48,15 @@ public class ChainedModule : MonoBehaviour
             node.SetActive(true);
             this.nodes.Add(node);
 
-            Text label = node.GetComponentInChildren<Text>();
+            Transform numberChild = node.transform.Find(NUMBER_CHILD);
+            Text label = numberChild != null ? numberChild.GetComponent<Text>() : null;
             if (label != null)
             {
                 label.text = number.ToString();
                 label.color = i < _currentStage ? this.wonColor : i == _currentStage ? this.currentColor : this.lockedColor;
             }
 
-            Image chest = node.GetComponentInChildren<Image>();
+            Transform chest = node.transform.Find(CHEST_CHILD);
             if (chest != null)
             {
                 chest.gameObject.SetActive(stage.hasSpecialReward);

@@ -84,6 +84,9 @@ public class FENLAREXGridManager : MonoBehaviour
     {
         int startX, startY;
         this.GetCorner(_object.position, _size, out startX, out startY);
+        // A spot outside the grid starts the search from the nearest spot inside it.
+        startX = Mathf.Clamp(startX, 0, Mathf.Max(0, this.width - (int)_size.x));
+        startY = Mathf.Clamp(startY, 0, Mathf.Max(0, this.height - (int)_size.y));
         int maxRadius = Mathf.Max(this.width, this.height);
         for (int radius = 0; radius <= maxRadius; radius++)
         {

@@ -15,13 +15,13 @@ using UnityEngine;
 [Serializable]
 public class MapManagerGenerateChallengeState : FSM.FSMState
 {
-    public MatchDifficulties difficulty;
     public RandomMatchesCollection[] randomMatchesCollections;
     public GameObject appearParticles;
     public AudioClip appearSound;
     public float appearDuration = 0.5f;
 
     private MapManager myOwner;
+    private MatchDifficulties difficulty;
     private Coroutine appearCoroutine;
     private List<RandomMissionButton> newButtons = new List<RandomMissionButton>();
 
@@ -31,6 +31,9 @@ public class MapManagerGenerateChallengeState : FSM.FSMState
     {
         base.Init();
         this.myOwner = this.owner as MapManager;
+        // Each of the map's three challenge stages generates the difficulty it is named after.
+        this.difficulty = this == this.myOwner.generateEpicChallenges ? MatchDifficulties.EPIC :
+                          this == this.myOwner.generateHardChallenges ? MatchDifficulties.HARD : MatchDifficulties.NORMAL;
         this.ChallengesButtonsCreated = new List<RandomMissionButton>();
         if (this.appearParticles != null)
         {
@@ -39,6 +42,7 @@ public class MapManagerGenerateChallengeState : FSM.FSMState
 
         GameProgress.CampaignProgress campaign = GetCampaignProgress();
         DateTime now = TimeManager.Instance.GetServerTime();
+        int index = 0;
         foreach (RandomMatchSnapshot snapshot in campaign.randomMatches.FindAll(x => x.difficulty == this.difficulty))
         {
             bool pending = snapshot.id == GameFSM.gameData.progress.GetIdOfPendingChallenge();
@@ -49,7 +53,7 @@ public class MapManagerGenerateChallengeState : FSM.FSMState
                 campaign.RemoveRandomMatch(snapshot.id);
                 continue;
             }
-            point.SetRandomMatchSnapshot(snapshot, campaign.randomMatches.IndexOf(snapshot));
+            point.SetRandomMatchSnapshot(snapshot, index++);
             this.CreateButton(point);
         }
     }
@@ -214,6 +218,7 @@ public class MapManagerGenerateChallengeState : FSM.FSMState
         RandomMissionButton button = GameObject.Instantiate(this.myOwner.randomMissionsPrefab) as RandomMissionButton;
         button.transform.SetParent(_point.transform, false);
         button.transform.localPosition = Vector3.zero;
+        button.missionType = MatchTypes.CHALLENGE;
         button.Setup(_point);
         this.ChallengesButtonsCreated.Add(button);
         return button;

@@ -217,6 +217,10 @@ public class MatchsFactory : MonoBehaviour
         FighterStats referenceStats = FighterManager.Instance.GetFighterStats(FighterTypes.SWORD_SHIELD).GetComponent<FighterStatsMonobehaviourWrapper>().fighterStats;
         player.fighterStatBonus = GameFSM.gameData.GetGlobalAccumulatedStatsBonus(referenceStats);
 
+        // The player's lineup of the first round starts empty: CombatManager reads it before the
+        // fighters are placed.
+        snapshot.GetRoundSnapshot(0, true);
+
         snapshot.enemyInfo.id = AI_PLAYER_ID;
         snapshot.enemyInfo.name = RebornLocalization.Get(_match.missionNameKey);
         return snapshot;

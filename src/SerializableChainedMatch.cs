@@ -106,15 +106,21 @@ public class SerializableChainedMatch
 
     [NonSerialized]
     private BaseMatch[] configuredMatches;
+    [NonSerialized]
+    private string eventId;
 
     public bool IsConfigured
     {
         get { return this.configuredMatches != null && this.configuredMatches.Length == this.stages.Length; }
     }
 
-    public void SetConfiguredMatches(BaseMatch[] _matches)
+    /// <summary>
+    /// The stages' matches, made for the event with that id.
+    /// </summary>
+    public void SetConfiguredMatches(BaseMatch[] _matches, string _eventId)
     {
         this.configuredMatches = _matches;
+        this.eventId = _eventId;
     }
 
     /// <summary>
@@ -179,12 +185,13 @@ public class SerializableChainedMatch
     }
 
     /// <summary>
-    /// The snapshot of a configured stage, with its enemies, traps and rounds.
+    /// The snapshot of a configured stage of the event, with its enemies, traps and rounds.
     /// </summary>
     public MatchSnapshot GenerateMatchSnapshot(int _stageIndex, int _hqLevel)
     {
         Stage stage = this.stages[_stageIndex];
         MatchSnapshot snapshot = MatchsFactory.Instance.GenerateMatchSnapshot(this.GetConfiguredMatch(_stageIndex), stage.difficulty, true);
+        snapshot.singlePlayerEventId = this.eventId;
         snapshot.stageIndex = _stageIndex;
         snapshot.trapsConfis = stage.trapPreset;
         snapshot.maxRounds = stage.GetRoundsCount(true, _hqLevel);

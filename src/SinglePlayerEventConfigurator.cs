@@ -37,7 +37,7 @@ public class SinglePlayerEventConfigurator : ScriptableObject
                 return false;
             }
         }
-        _event.chainedMatches.SetConfiguredMatches(matches);
+        _event.chainedMatches.SetConfiguredMatches(matches, _event.GetId());
         return true;
     }
 
