@@ -122,10 +122,8 @@ namespace Host
             return WantedComponents().TryGetValue(_name, out names) ? names.Select(FindType) : Enumerable.Empty<Type>();
         }
 
-        /// <summary>
-        /// Adds the components (and those each asks of itself with GetComponent), then gives each its values and fills it.
-        /// </summary>
-        public static void AddComponents(GameObject _go, IEnumerable<Type> _types, int _depth, bool _inAsset, HashSet<object> _seen)
+        /// <summary>Adds the components, and those each asks of itself with GetComponent, that the object lacks.</summary>
+        public static List<Component> AddWithOwn(GameObject _go, IEnumerable<Type> _types)
         {
             List<Component> added = new List<Component>();
             Queue<Type> queue = new Queue<Type>(_types);
@@ -151,7 +149,13 @@ namespace Host
                     }
                 }
             }
-            foreach (Component component in added)
+            return added;
+        }
+
+        /// <summary>Adds the components (AddWithOwn), then gives each its values and fills it.</summary>
+        private static void AddComponents(GameObject _go, IEnumerable<Type> _types, int _depth, bool _inAsset, HashSet<object> _seen)
+        {
+            foreach (Component component in AddWithOwn(_go, _types))
             {
                 if (component is MonoBehaviour)
                 {

@@ -33,7 +33,7 @@ public class BuildingTaskProperty : FENLAREXTaskProperty
     {
         base.DoTaskAction(_task);
 
-        if (_task.type == TaskTypes.UPGRADE)
+        if (_task.type == TaskTypes.BUILDING)
         {
             Building building = _task.GetTarget() as Building;
             if (building == null) {

@@ -438,7 +438,7 @@ public class CityHud : ResourceHud
 	
 	private void HandleOnTaskComplete(Task<TaskTypes> _task)
 	{
-		if (_task.type == TaskTypes.UPGRADE || _task.type == TaskTypes.TRAINING || _task.type == TaskTypes.LEVELING_UP)
+		if (_task.type == TaskTypes.BUILD || _task.type == TaskTypes.TRAINING || _task.type == TaskTypes.LEVELING_UP)
 		{
 			Building building = _task.GetTarget() as Building;
 			

@@ -134,7 +134,7 @@ public class GameData
                 this.tutorialStagesByType = new Dictionary<Type, Tutorial.TutorialSaveInfo>();
                 foreach (KeyValuePair<string, Tutorial.TutorialSaveInfo> kp in this.tutorialStagesByName)
                 {
-                    Type type = Type.GetType(kp.Key);
+                    Type type = FindType(kp.Key);
                     if (type != null)
                     {
                         this.tutorialStagesByType[type] = kp.Value;
@@ -143,6 +143,23 @@ public class GameData
             }
             return this.tutorialStagesByType;
         }
+    }
+
+    private static Type FindType(string _fullName)
+    {
+        Type type = Type.GetType(_fullName);
+        if (type == null)
+        {
+            foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                type = assembly.GetType(_fullName);
+                if (type != null)
+                {
+                    break;
+                }
+            }
+        }
+        return type;
     }
 
     public void AddTutorialStage(Type _stage, Tutorial.TutorialSaveInfo _info)

@@ -3,9 +3,10 @@ using DG.Tweening;
 using Reborn;
 
 /// <summary>
-/// Adds no stages of its own; all of its behaviour comes from the base class.
+/// Adds no stages of its own; all of its behaviour comes from the base class, and it ends as soon
+/// as it begins so it does not hold the tutorial queue.
 /// </summary>
 public class HireGladiatorsTutorial : BuildingsCompletedTutorial
 {
-	protected override void UpdateStages(){}
+	protected override void UpdateStages(){ EndTutorialModule(); }
 }

@@ -382,7 +382,8 @@ public partial class MapManager
             // of 3 with 1 left respawns 2, capped by the free points.
             if (hoursSinceLastChestCreation > hoursToRespawnChests)
             {
-                int upgradesBought = Mathf.Clamp(campaignProgress.pathProgress.Count, 0, chestCount.Length - 1);
+                // Path 0 comes without an upgrade: the upgrades are the unlocked paths minus one.
+                int upgradesBought = Mathf.Clamp(campaignProgress.pathProgress.Count - 1, 0, chestCount.Length - 1);
                 int chestsToPick = chestCount[upgradesBought];
 
                 int chestsToRespawn = chestsToPick - campaignProgress.chestsToPick;

@@ -206,7 +206,7 @@ public class MultiChestsRewardsWindow : FENLAREXWindow {
 		if (_paid) {
 
 			// Move on to the next price tier before re-initialising the button below. The next
-			// offer then uses the cost for this purchase count.
+			// offer then uses the cost for this purchase count, the last tier once all are used.
 			buyKeysCount++;
 			ExtraKeysAdquired(false, true);
 
@@ -214,7 +214,7 @@ public class MultiChestsRewardsWindow : FENLAREXWindow {
 			EventTracker.Instance.KeysPurchased(CombatManager.Instance, false, true, rarityCards.Count, canBuyMoreCards);
 			EventTracker.Instance.RemoveResource(ResourceTypes.HARD_COIN, buyMoreKeys.TotalHardCost, EventTracker.ResourcesEventsTypes.Combat, "Multichest");
 
-			buyMoreKeys.Initialize("GET_MORE_KEYS", "MultiChests Buy More Keys", BuyMoreKeysHandler, multiChestController.buyKeysHardCoinCost[buyKeysCount]);
+			buyMoreKeys.Initialize("GET_MORE_KEYS", "MultiChests Buy More Keys", BuyMoreKeysHandler, multiChestController.buyKeysHardCoinCost[Mathf.Min(buyKeysCount, multiChestController.buyKeysHardCoinCost.Length - 1)]);
 		}
 	}
 

@@ -23,7 +23,7 @@ public class SculptorStatueTaskProperty : FENLAREXTaskProperty
 			return; 
 		}
 
-		if (_task.type == TaskTypes.UPGRADE) {
+		if (_task.type == TaskTypes.BUILDING) {
 			statue.IncreaseBuildingLevel();
 		}
 

@@ -106,8 +106,10 @@ public abstract class ShopManager : MonoBehaviour, IStoreListener {
                         builder.AddProduct(item.GetProductId(NorrizaShopItem.ShopItemStore.ITUNES), ProductType.Consumable);
                 }
 
-                // Subscriptions are registered only with their iTunes id.
+                // Subscriptions are registered under their Google id too, the id NorrizaShopItem.Buy asks for.
                 if (item.isSubcription) {
+                    if (!string.IsNullOrEmpty(item.GetProductId(NorrizaShopItem.ShopItemStore.GOOGLE)))
+                        builder.AddProduct(item.GetProductId(NorrizaShopItem.ShopItemStore.GOOGLE), ProductType.Subscription);
                     if (!string.IsNullOrEmpty(item.GetProductId(NorrizaShopItem.ShopItemStore.ITUNES)))
                         builder.AddProduct(item.GetProductId(NorrizaShopItem.ShopItemStore.ITUNES), ProductType.Subscription);
                 }

@@ -42,10 +42,9 @@ public class TrainingTutorial : CityTutorial {
                     if(!hasOngoingTraining && cachedFighter != null && !cachedFighter.Data.CanLevelUp()){
                         cachedTraining = (TrainingBuilding)CityManager.Instance.FindBuilding(UniqueBuildingTypes.SWORD_SHIELD_TRAINING);
 
-                        TrainingBuilding statueTraining = null;
-                        // The training building's max gladiator level must reach the fighter's
-                        // meta level before the tutorial starts.
-                        if (cachedTraining.GetMaxGladiatorLevel() >= cachedFighter.Data.GetMetaLevel() && statueTraining != null) {
+                        // The training building must exist and its max gladiator level must reach
+                        // the fighter's meta level before the tutorial starts.
+                        if (cachedTraining != null && cachedTraining.GetMaxGladiatorLevel() >= cachedFighter.Data.GetMetaLevel()) {
                             StartTutorial();
                         }
                     }else if(hasOngoingTraining){

@@ -203,6 +203,8 @@ namespace UnityEngine
             protected override JsonProperty CreateProperty(MemberInfo _member, MemberSerialization _memberSerialization)
             {
                 JsonProperty p = base.CreateProperty(_member, _memberSerialization);
+                // Unity's serializer knows nothing of Newtonsoft's [JsonIgnore]: an asset still holds such a field.
+                p.Ignored = false;
                 p.Readable = true;
                 p.Writable = true;
                 return p;

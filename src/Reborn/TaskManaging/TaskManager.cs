@@ -232,7 +232,15 @@ namespace Reborn.TaskManaging
 
 		private bool IsManualType(Task<T> _task)
 		{
-			return Array.IndexOf(this.manualCompleteTypes, _task.type.ToString()) >= 0;
+			// By value: a type has several names (aliases), so its ToString name may be another of them.
+			foreach (string name in this.manualCompleteTypes)
+			{
+				if (_task.type.Equals(Enum.Parse(typeof(T), name)))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		private List<Task<T>> FindTasks(Predicate<Task<T>> _match)

@@ -1,0 +1,121 @@
+// The start: what a combat needs from the scenes beyond the generic scene table: the values the battle scene's
+// managers hold (armour curve, the skills AI's evaluators) and the fighter classes the FighterManager prefab holds
+// (stats templates made from the stat assets in Resources/FighterStats, the fighter prefabs by name, names, curves).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+    public static class BattleScene
+    {
+        /// <summary>The fighter prefabs every class uses (Resources/Fighters/Visual|Combat|City).</summary>
+        public const string VISUAL_PREFAB = "Gladiator";
+        public const string COMBAT_PREFAB = "GladiatorCombat";
+        public const string CITY_PREFAB = "GladiatorCity";
+
+        /// <summary>Adds the battle's and the fighter classes' values to the scene table's values (entries already there win).</summary>
+        public static void Register()
+        {
+            Add("CombatManager", new Dictionary<string, Func<object>>
+            {
+                { "damageArmorRelation", () => AnimationCurve.Linear(0f, 1f, 100f, 0.2f) },
+                { "healthStat", () => Resources.Load<FighterStatSO>(FighterStatSO.RESOURCES_FOLDER + "HEALTH") },
+                { "moduleTypesAndPrefabs", () => new CombatManager.ModuleTypeAndPrefab[0] },
+                { "defaultModule", () => Scenes.Prefab("CombatModule", "CombatModule") },
+            });
+            Add("SkillsAIDirector", new Dictionary<string, Func<object>>
+            {
+                { "attackerEvaluator", () => Evaluator("AttackerEvaluator") },
+                { "defenderEvaluator", () => Evaluator("DefenderEvaluator") },
+            });
+            Add("FighterManager", new Dictionary<string, Func<object>>
+            {
+                { "gladiatorTypesArray", () => Classes() },
+                { "statsForAI", () => Stats() },
+                { "modifiersByRarity", () => new FighterManager.StatsModifiersByRarity[0] },
+                { "commonUnlocksTable", () => UnlocksTable() },
+                { "unlocksTables", () => Enumerable.Range(0, FighterManager.MAX_RANKS_WITH_OFFSET + 1).Select(i => UnlocksTable()).ToArray() },
+                { "maleNames", () => new[] { "Marcus", "Brutus", "Cassius", "Titus" } },
+                { "femaleNames", () => new[] { "Livia", "Aurelia", "Julia" } },
+                { "randomSurnames", () => new[] { "the Bold", "Ironhand", "of Capua" } },
+                { "saveRollChancesByPowerDifference", () => AnimationCurve.Linear(-100f, 0.1f, 100f, 0.9f) },
+            });
+        }
+
+        private static void Add(string _type, Dictionary<string, Func<object>> _fields)
+        {
+            Dictionary<string, Func<object>> existing;
+            if (!Scenes.values.TryGetValue(_type, out existing))
+            {
+                Scenes.values[_type] = _fields;
+                return;
+            }
+            foreach (KeyValuePair<string, Func<object>> pair in _fields.Where(p => !existing.ContainsKey(p.Key)))
+            {
+                existing[pair.Key] = pair.Value;
+            }
+        }
+
+        /// <summary>A child evaluator of the director (the scene holds two, one a side).</summary>
+        private static object Evaluator(string _name)
+        {
+            SkillsAIDirector director = UnityEngine.Object.FindObjectOfType<SkillsAIDirector>();
+            GameObject go = new GameObject(_name);
+            if (director != null)
+            {
+                go.transform.SetParent(director.transform, false);
+            }
+            return go.AddComponent<SkillsAIEvaluator>();
+        }
+
+        private static FighterStatSO[] Stats()
+        {
+            return Resources.LoadAll<FighterStatSO>(FighterStatSO.RESOURCES_FOLDER.TrimEnd('/')).OrderBy(s => (int)s.statType).ToArray();
+        }
+
+        private static UnlocksTableSO UnlocksTable()
+        {
+            UnlocksTableSO table = ScriptableObject.CreateInstance<UnlocksTableSO>();
+            table.unlocks = new FighterManager.UnlockInfo[0];
+            return table;
+        }
+
+        /// <summary>One class per fighter type: its stats template (every stat asset) and the shared fighter prefabs.</summary>
+        private static FighterManager.GladiatorClass[] Classes()
+        {
+            List<FighterManager.GladiatorClass> classes = new List<FighterManager.GladiatorClass>();
+            foreach (FighterTypes type in Enum.GetValues(typeof(FighterTypes)))
+            {
+                if (type == FighterTypes.ALL)
+                {
+                    continue;
+                }
+                GameObject statsPrefab = EngineLoop.CreatePrefab(type + "Stats");
+                FighterStatsMonobehaviourWrapper wrapper = statsPrefab.AddComponent<FighterStatsMonobehaviourWrapper>();
+                wrapper.fighterStats = new FighterStats
+                {
+                    baseStats = Stats().Select(s => new FighterStatSO.SerializableFighterStat { stat = s, modiferByClass = 1f }).ToArray(),
+                };
+                FighterManager.CharacterInfo info = new FighterManager.CharacterInfo
+                {
+                    visualPrefab = VISUAL_PREFAB,
+                    cityPrefab = CITY_PREFAB,
+                    combatPrefab = COMBAT_PREFAB,
+                    raritySkinConfigs = new FighterManager.CharacterInfo.RarityVisualConfigs[0],
+                };
+                classes.Add(new FighterManager.GladiatorClass
+                {
+                    gladiatorType = type,
+                    prefabsCollection = new[] { info },
+                    defaultHelmet = string.Empty,
+                    defaultLeftWeapon = string.Empty,
+                    defaultRightWeapon = string.Empty,
+                    statsWrapper = wrapper,
+                });
+            }
+            return classes.ToArray();
+        }
+    }
+}

@@ -1,0 +1,159 @@
+// The start: what the WorldMap scene holds beyond the generic scene table: the map's routes ("Path N" objects with their
+// campaign mission points, challenge and event spawn points, chest spawn points, mission chests, caravan anchor and
+// clouds), the MapManager's numbers and prefabs, the challenge collections, and the HUD windows' lists (stars, flags,
+// difficulty buttons) a window prefab holds.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class MapScene
+    {
+        /// <summary>The routes: caravan distance needed, campaign missions (Resources paths), challenge points, event
+        /// points, chest spawn points, mission chests; the last mission of Path 1 is a boss.</summary>
+        public const int PATHS = 3;
+        public const int MISSIONS_PER_PATH = 2;
+        public const int CHALLENGE_POINTS_PER_PATH = 2;
+        public const int EVENT_POINTS_PER_PATH = 1;
+        public const int CHEST_POINTS_PER_PATH = 2;
+        public const string MISSIONS_FOLDER = "Matches/CampaignMatches/Map/";
+        public const string CHALLENGES = "Matches/Challenges/AllLevelsChallenges";
+
+        public static void Register()
+        {
+            Scenes.values["MapManager"] = new Dictionary<string, Func<object>>
+            {
+                { "hoursToGenerateRandomMissions", () => 3 },
+                { "normalChallengesToUnlockHard", () => 3 },
+                { "hardChallengesToUnlockEpic", () => 2 },
+                { "secondsToOutdateHardChallenges", () => 24 * 3600 },
+                { "secondsToOutdateEpicChallenges", () => 12 * 3600 },
+                { "randomMissionCount", () => new[] { 2, 3 } },
+                { "randomMissionsPrefab", () => Scenes.Prefab("RandomMissionButton", "RandomMissionButton") },
+                { "generateAndUnlockPathsState.caravan", () => Scenes.Prefab("Caravan", "Caravan") },
+                { "generateAndUnlockPathsState.campaignMissionPrefab", () => Scenes.Prefab("CampaignMissionButton", "CampaignMissionButton") },
+                { "generateAndUnlockPathsState.chestPrefab", () => Scenes.Prefab("MapChest", "ChestController") },
+                { "generateAndUnlockPathsState.missionChestPrefab", () => Scenes.Prefab("MissionChest", "ChestController") },
+                { "generateAndUnlockPathsState.hoursToRespawnChests", () => 8 },
+                { "generateAndUnlockPathsState.chestCount", () => new[] { 1, 2, 3 } },
+                { "generateNormalChallenges.randomMatchesCollections", Collections },
+                { "generateHardChallenges.randomMatchesCollections", Collections },
+                { "generateEpicChallenges.randomMatchesCollections", Collections },
+            };
+            Scenes.afterBuild["WorldMap"] = Build;
+        }
+
+        private static object Collections()
+        {
+            return new[] { Resources.Load<RandomMatchesCollection>(CHALLENGES) };
+        }
+
+        /// <summary>The routes under a "Paths" root, given to the MapManager; then the HUD windows' lists.</summary>
+        private static void Build()
+        {
+            MapManager manager = UnityEngine.Object.FindObjectOfType<MapManager>();
+            GameObject root = new GameObject("Paths");
+            List<MissionPath> paths = new List<MissionPath>();
+            for (int p = 0; p < PATHS; p++)
+            {
+                paths.Add(BuildPath(root.transform, p));
+            }
+            manager.paths = paths.ToArray();
+            MapHud hud = UnityEngine.Object.FindObjectOfType<MapHud>();
+            FillCampaignWindow((CampaignMissionWindow)hud.campaignMissionWindow);
+            hud.randomMissionWindow = FillRandomWindow();
+        }
+
+        private static MissionPath BuildPath(Transform _root, int _index)
+        {
+            GameObject go = new GameObject("Path " + _index);
+            go.transform.SetParent(_root, false);
+            go.transform.position = new Vector3(_index * 20f, 0f, 0f);
+            MissionPath path = go.AddComponent<MissionPath>();
+            path.availableAtCaravanDistance = _index;
+            path.campaignMissions = Enumerable.Range(0, MISSIONS_PER_PATH).Select(m =>
+            {
+                CampaignMapMission mission = Child(go, "Mission " + m, new Vector3(m * 5f, 0f, 0f)).AddComponent<CampaignMapMission>();
+                mission.mission = Resources.Load<CampaignMatch>(MISSIONS_FOLDER + "Path" + _index + "Mission" + m);
+                if (_index == 1 && m == MISSIONS_PER_PATH - 1)
+                {
+                    MapBossInfo boss = mission.gameObject.AddComponent<MapBossInfo>();
+                    boss.bossAnchor = Child(mission.gameObject, "BossAnchor", Vector3.zero).transform;
+                    boss.dialogKey = "BOSS_DIALOG";
+                }
+                return mission;
+            }).ToArray();
+            path.randomMissions = Enumerable.Range(0, CHALLENGE_POINTS_PER_PATH)
+                .Select(c => Child(go, "Challenge " + c, new Vector3(c * 5f, 0f, 5f)).AddComponent<RandomMapMission>()).ToArray();
+            path.singlePlayerEvents = Enumerable.Range(0, EVENT_POINTS_PER_PATH)
+                .Select(e => Child(go, "Event " + e, new Vector3(e * 5f, 0f, -5f)).AddComponent<RandomMapMission>()).ToArray();
+            // Chest spawn points sit three levels below their path (the game reads the path id from there).
+            GameObject spawns = Child(Child(go, "Chests", Vector3.zero), "Spawns", Vector3.zero);
+            path.chestSpawnPoints = Enumerable.Range(0, CHEST_POINTS_PER_PATH)
+                .Select(c => Child(spawns, "Chest " + c, new Vector3(c * 5f, 0f, 10f)).transform).ToArray();
+            MissionChestInMap missionChest = Child(go, "MissionChest 0", new Vector3(0f, 0f, -10f)).AddComponent<MissionChestInMap>();
+            missionChest.reward = new ChestReward.ChestRewardInfo();
+            path.missionChests = new[] { missionChest };
+            path.caravanTransform = Child(go, "Caravan", new Vector3(12f, 0f, 0f)).transform;
+            path.cloudsParent = Child(go, "Clouds", Vector3.zero);
+            return path;
+        }
+
+        private static GameObject Child(GameObject _parent, string _name, Vector3 _localPosition)
+        {
+            GameObject go = new GameObject(_name);
+            go.transform.SetParent(_parent.transform, false);
+            go.transform.localPosition = _localPosition;
+            return go;
+        }
+
+        /// <summary>A window prefab's child carrying a component.</summary>
+        private static T PrefabChild<T>(GameObject _parent, string _name) where T : Component
+        {
+            GameObject go = EngineLoop.CreatePrefab(_name);
+            go.transform.SetParent(_parent.transform, false);
+            T component = go.GetComponent<T>() ?? go.AddComponent<T>();
+            Placeholders.FillPrefab(go);
+            return component;
+        }
+
+        private static void FillMissionWindow(MissionInfoWindow _window)
+        {
+            _window.stars = Enumerable.Range(0, 3).Select(i => PrefabChild<Image>(_window.gameObject, "Star " + i)).ToArray();
+            _window.flags = Enumerable.Range(0, 3).Select(i => new Sprite { name = "Flag " + i }).ToArray();
+        }
+
+        /// <summary>The campaign window's stars, flags and one difficulty button per difficulty (each with two dots,
+        /// each dot holding its unplayed and played look).</summary>
+        private static void FillCampaignWindow(CampaignMissionWindow _window)
+        {
+            FillMissionWindow(_window);
+            MatchDifficulties[] difficulties = { MatchDifficulties.NORMAL, MatchDifficulties.HARD, MatchDifficulties.EPIC };
+            _window.difficultyButtons = difficulties.Select(d =>
+            {
+                MissionWindowDifficulty button = PrefabChild<MissionWindowDifficulty>(_window.gameObject, "Difficulty " + d);
+                button.difficulty = d;
+                button.dots = Enumerable.Range(0, 2).Select(i =>
+                {
+                    GameObject dot = PrefabChild<Transform>(button.gameObject, "Dot " + i).gameObject;
+                    PrefabChild<Transform>(dot, "Unplayed");
+                    PrefabChild<Transform>(dot, "Played");
+                    return dot;
+                }).ToArray();
+                return button;
+            }).ToArray();
+        }
+
+        /// <summary>The challenge window (a RandomMissionWindow prefab) with a difficulty icon per difficulty.</summary>
+        private static RandomMissionWindow FillRandomWindow()
+        {
+            RandomMissionWindow window = (RandomMissionWindow)Scenes.Prefab("RandomMissionWindow", "RandomMissionWindow").GetComponent<RandomMissionWindow>();
+            FillMissionWindow(window);
+            window.difficultyIcons = Enumerable.Range(0, 3).Select(i => PrefabChild<Transform>(window.gameObject, "DifficultyIcon " + i).gameObject).ToArray();
+            return window;
+        }
+    }
+}

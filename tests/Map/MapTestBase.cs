@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Shared start of the world map tests: the program is booted as the host does (a first run ends in the first
+    /// combat), the save is prepared as a test needs, then the map is entered through GameFSM.GoToMapScene and the
+    /// frames run until MapManager's entry sequence is back in idle with every stage done.
+    /// </summary>
+    public abstract class MapTestBase : GameTest
+    {
+        protected const string CAMPAIGN = "Default";
+
+        protected MapTestBase()
+        {
+            GameFSM.gameData = null;
+            GameFSM.userSaveGame = null;
+            AbstractMissionButton.OnMissionButtonClicked = null;
+            MissionChestInMap.OnMissionChestOpened = null;
+        }
+
+        protected GameProgress.CampaignProgress Campaign
+        {
+            get { return GameFSM.gameData.progress.GetCampaignProgress(CAMPAIGN); }
+        }
+
+        /// <summary>Boots, lets the test change the save, then enters the map.</summary>
+        protected void BootAndEnterMap(Action<GameData> _prepare = null)
+        {
+            this.Boot();
+            if (_prepare != null)
+            {
+                _prepare(GameFSM.gameData);
+            }
+            this.EnterMap();
+        }
+
+        /// <summary>Goes to the world map and runs frames until its entry sequence has finished.</summary>
+        protected void EnterMap()
+        {
+            GameFSM.Instance.GoToMapScene();
+            Assert(this.StepUntil(() => SceneManager.GetActiveScene().name == "WorldMap" && MapManager.Instance != null
+                && MapManager.Instance.Fsm != null && MapManager.Instance.IsIdle()), "map entry sequence did not finish");
+        }
+
+        protected bool StepUntil(Func<bool> _condition, int _maxFrames = 1500)
+        {
+            for (int i = 0; i < _maxFrames; i++)
+            {
+                if (_condition())
+                {
+                    return true;
+                }
+                EngineLoop.Step();
+            }
+            return _condition();
+        }
+
+        private static void Assert(bool _ok, string _message)
+        {
+            Xunit.Assert.True(_ok, _message + " (" + EngineLoop.lastException + ")");
+        }
+
+        /// <summary>The caravan at a level, as the city saves it.</summary>
+        protected static void SetCaravanLevel(GameData _data, int _level)
+        {
+            _data.AddBuilding("Caravan", new BuildingData { originalPrefab = "Caravan", id = "Caravan", level = _level });
+        }
+
+        protected static MissionPath Path(int _index)
+        {
+            return MapManager.Instance.paths[_index];
+        }
+
+        protected static int HardCoins()
+        {
+            return (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+        }
+
+        /// <summary>A win of the current user in a match, as the combat hands it back.</summary>
+        protected static MatchResult Win(MatchSnapshot _snapshot)
+        {
+            return new MatchResult
+            {
+                matchSnapshot = _snapshot,
+                winner = new MatchSnapshot.MatchPlayerInfo { id = GameFSM.userSaveGame.GetUserInfo().GetUserId() },
+                loser = new MatchSnapshot.MatchPlayerInfo { id = "AI" },
+            };
+        }
+    }
+}

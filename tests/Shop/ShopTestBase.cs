@@ -1,0 +1,75 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Shared start of the shop and tutorial tests: the game's statics that outlive a scene (the store controller, the
+    /// loaded save) are cleared, the program is booted as the host does, and the store is started as the final init
+    /// state does when the boot has not got that far.
+    /// </summary>
+    public abstract class ShopTestBase : GameTest
+    {
+        protected ShopTestBase()
+        {
+            ClearStatic(typeof(ShopManager), "unityStoreController");
+            ClearStatic(typeof(ShopManager), "unityStoreExtensionProvider");
+            ClearStatic(typeof(ShopManager), "instance");
+            GameFSM.gameData = null;
+            GameFSM.userSaveGame = null;
+        }
+
+        private static void ClearStatic(System.Type _type, string _field)
+        {
+            _type.GetField(_field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        /// <summary>Boots, then loads the save (LocalInitState's call) and starts the store (FinalInit's call) if the
+        /// boot has not done so yet.</summary>
+        protected FENLAREXShopManager BootStore()
+        {
+            this.Boot();
+            if (GameFSM.gameData == null)
+            {
+                GameFSM.Instance.LoadAll(GameFSM.Instance.writeMode, false);
+            }
+            if (ShopManager.Instance.GetShopInfoProductById("hard_coin_pack_0") == null)
+            {
+                ShopManager.Instance.Init();
+            }
+            return (FENLAREXShopManager)ShopManager.Instance;
+        }
+
+        /// <summary>Opens the first arena through the host's scene table (the game state becomes Combat).</summary>
+        protected static void LoadArena()
+        {
+            SceneManager.LoadScene(Host.Scenes.BATTLE_SCENES[0]);
+            EngineLoop.Step(2);
+        }
+
+        protected static NorrizaShopItem Item(string _inGameName)
+        {
+            return ShopManager.Instance.ShopItems.Find(x => x.inGameItemName == _inGameName);
+        }
+
+        /// <summary>A tap on a game button: its UI Button's click, or the tap on a 3D button's collider.</summary>
+        protected static void Click(RebornButton _button)
+        {
+            if (_button.Button != null)
+            {
+                _button.Button.onClick.Invoke();
+            }
+            else
+            {
+                _button.SendMessage("OnMouseUpAsButton");
+            }
+            EngineLoop.Step();
+        }
+
+        protected static int HardCoins()
+        {
+            return (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+        }
+    }
+}

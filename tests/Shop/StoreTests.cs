@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using BazaarPlugin;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>SHOP-1, SHOP-2 (packs, VIP, class unlock), SHOP-9 and SHOP-11: the store and the billing stand-ins.</summary>
+    public class StoreTests : ShopTestBase
+    {
+        private readonly List<string> failures = new List<string>();
+        private readonly List<string> grants = new List<string>();
+
+        private FENLAREXShopManager StartStore()
+        {
+            FENLAREXShopManager shop = this.BootStore();
+            shop.OnGHPurchaseFailed += (_product, _log) => this.failures.Add((_product == null ? "none" : _product.definition.id) + ": " + _log);
+            shop.OnGHPurchaseSuccesfull += (_item, _valid, _receipt, _signature, _transaction) => this.grants.Add(_item.inGameItemName);
+            return shop;
+        }
+
+        [Fact]
+        public void SHOP1_StoreStartsAndPricesEveryProduct()
+        {
+            FENLAREXShopManager shop = this.StartStore();
+
+            foreach (NorrizaShopItem item in shop.ShopItems)
+            {
+                Product product = shop.GetShopInfoProductById(item.GetProductId(shop.GetStorePlatform()));
+                Assert.True(product != null, item.inGameItemName + " is unknown to the store");
+                Assert.Equal("$0.99", product.metadata.localizedPriceString);
+            }
+        }
+
+        [Fact]
+        public void SHOP2_UnpaidHardCoinPackGrantsNothingAndTheNextPurchaseStillReachesTheStore()
+        {
+            FENLAREXShopManager shop = this.StartStore();
+            int coins = HardCoins();
+
+            Item("hardCoinPack2").Buy();
+            Item("hardCoinPack0").Buy();
+
+            Assert.Equal(new[] { "hard_coin_pack_2: Payment Declined", "hard_coin_pack_0: Payment Declined" }, this.failures);
+            Assert.False(shop.PendingTransactions);
+            Assert.Empty(this.grants);
+            Assert.Equal(coins, HardCoins());
+        }
+
+        [Fact]
+        public void SHOP2_PaidPurchaseWhoseReceiptIsRefusedGrantsNothingAndStaysPending()
+        {
+            FENLAREXShopManager shop = this.StartStore();
+            int coins = HardCoins();
+
+            UnityPurchasing.PayNextPurchaseForTest();
+            Item("hardCoinPack2").Buy();
+
+            Assert.Empty(this.failures);
+            Assert.Empty(this.grants);
+            Assert.True(shop.PendingTransactions);
+            Assert.Equal(coins, HardCoins());
+        }
+
+        [Fact]
+        public void SHOP2_ValidatedPackGrantsExactlyItsCoins()
+        {
+            FENLAREXShopManager shop = this.StartStore();
+            LoadArena();
+            int coins = HardCoins();
+
+            shop.DoInGamePurchaseActions(Item("hardCoinPack2"), "Passed");
+
+            Assert.Equal(coins + 2500, HardCoins());
+        }
+
+        [Fact]
+        public void SHOP2_VipSubscriptionReachesTheStoreUnpaid()
+        {
+            FENLAREXShopManager shop = this.StartStore();
+
+            Item("vipSubscription").Buy();
+
+            Assert.Equal(new[] { "vip_subscription: Payment Declined" }, this.failures);
+            Assert.False(GameFSM.gameData.GetImVIP(false));
+            Assert.False(shop.PendingTransactions);
+        }
+
+        [Fact]
+        public void SHOP2_ValidatedSubscriptionMakesThePlayerVipUntilItsExpiry()
+        {
+            FENLAREXShopManager shop = this.StartStore();
+
+            shop.DoSuscriptionPurchaseActions(Item("vipSubscription"), "Passed", DateTime.UtcNow.AddMonths(1), false);
+            Assert.True(GameFSM.gameData.GetImVIP(false));
+
+            shop.DoSuscriptionPurchaseActions(Item("vipSubscription"), "Passed", DateTime.UtcNow.AddDays(-1), false);
+            Assert.True(GameFSM.gameData.GetImVIP(false));
+        }
+
+        [Fact]
+        public void SHOP9_RewardedVideoFindsNoAdReadyAndRewardsNothing()
+        {
+            this.StartStore();
+            bool? rewarded = null;
+            FENLAREXAdsManager.OnRewardedVideo += _finished => rewarded = _finished;
+
+            Assert.False(FENLAREXAdsManager.Instance.IsVideoAvailable());
+            FENLAREXAdsManager.Instance.ShowVideo();
+            EngineLoop.Step(10);
+
+            Assert.Null(rewarded);
+        }
+
+        [Fact]
+        public void SHOP11_BazaarUnpaidPurchaseClearsTheBridgeAndAPaidOneGrantsNothing()
+        {
+            FENLAREXShopManager shop = this.StartStore();
+            BazaarManager.BazaarIABManager bazaar = UnityEngine.Object.FindObjectOfType<BazaarManager.BazaarIABManager>();
+            List<string> answers = new List<string>();
+            Action<string> failed = _error => answers.Add("failed");
+            Action<BazaarPurchase> paid = _purchase => answers.Add("paid " + _purchase.ProductId);
+            IABEventManager.purchaseFailedEvent += failed;
+            IABEventManager.purchaseSucceededEvent += paid;
+            try
+            {
+                int coins = HardCoins();
+                bazaar.Init(shop.ShopItems);
+
+                bazaar.Buy("hard_coin_pack_1");
+                BazaarIAB.ApproveNextPurchase("hard_coin_pack_1");
+                bazaar.Buy("hard_coin_pack_1");
+
+                Assert.Equal(new[] { "failed", "paid hard_coin_pack_1" }, answers);
+                Assert.Equal(coins, HardCoins());
+            }
+            finally
+            {
+                IABEventManager.purchaseFailedEvent -= failed;
+                IABEventManager.purchaseSucceededEvent -= paid;
+            }
+        }
+    }
+}
