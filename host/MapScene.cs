@@ -13,7 +13,8 @@ namespace Host
     public static class MapScene
     {
         /// <summary>The routes: caravan distance needed, campaign missions (Resources paths), challenge points, event
-        /// points, chest spawn points, mission chests; the last mission of Path 1 is a boss.</summary>
+        /// points, chest spawn points, mission chests. No mission carries a MapBossInfo yet: a boss stands on the map as a
+        /// city fighter (Resources Fighters/City), which is not there yet.</summary>
         public const int PATHS = 3;
         public const int MISSIONS_PER_PATH = 2;
         public const int CHALLENGE_POINTS_PER_PATH = 2;
@@ -39,6 +40,9 @@ namespace Host
                 { "generateAndUnlockPathsState.missionChestPrefab", () => Scenes.Prefab("MissionChest", "ChestController") },
                 { "generateAndUnlockPathsState.hoursToRespawnChests", () => 8 },
                 { "generateAndUnlockPathsState.chestCount", () => new[] { 1, 2, 3 } },
+                { "consumeLastChallengeState.removeNormalChallengeParticles", () => Scenes.Prefab("RemoveNormalChallengeParticles", "ParticleSystem") },
+                { "consumeLastChallengeState.removeHardChallengeParticles", () => Scenes.Prefab("RemoveHardChallengeParticles", "ParticleSystem") },
+                { "consumeLastChallengeState.removeEpicChallengeParticles", () => Scenes.Prefab("RemoveEpicChallengeParticles", "ParticleSystem") },
                 { "generateNormalChallenges.randomMatchesCollections", Collections },
                 { "generateHardChallenges.randomMatchesCollections", Collections },
                 { "generateEpicChallenges.randomMatchesCollections", Collections },
@@ -65,6 +69,41 @@ namespace Host
             MapHud hud = UnityEngine.Object.FindObjectOfType<MapHud>();
             FillCampaignWindow((CampaignMissionWindow)hud.campaignMissionWindow);
             hud.randomMissionWindow = FillRandomWindow();
+            foreach (Component window in new Component[] { hud.campaignMissionWindow, hud.randomMissionWindow, hud.singlePlayerEventWindow, hud.stageInfoWindow })
+            {
+                foreach (FENLAREXMultiResourceButton button in window.GetComponentsInChildren<FENLAREXMultiResourceButton>(true))
+                {
+                    FillCostButton(button);
+                }
+            }
+            FillCountersModule(hud.campaignMissionWindow.countersModule);
+            FillCountersModule(hud.randomMissionWindow.countersModule);
+        }
+
+        /// <summary>The class counters' template and ALL counter sit in the module's counters group (clones go beside them).</summary>
+        public static void FillCountersModule(CounterCombatWindowModule _module)
+        {
+            Transform group = _module.gladiatorsCountersGameObject.transform;
+            _module.referenceFighterCounter.transform.SetParent(group, false);
+            _module.fighterCounterForAll.transform.SetParent(group, false);
+        }
+
+        /// <summary>A cost button's cost slots (an icon-and-amount pair per resource, under a background image) and its
+        /// time label inside a group of its own (the button shows or hides that group).</summary>
+        public static void FillCostButton(FENLAREXMultiResourceButton _button)
+        {
+            if (_button.time != null && _button.time.transform.parent == _button.transform)
+            {
+                _button.time.transform.SetParent(PrefabChild<Transform>(_button.gameObject, "Time").transform, false);
+            }
+            FENLAREXResourceIconPair[] pairs = _button.resourceIconPairs;
+            if (pairs != null && pairs.Length > 0 && pairs[0] != null && pairs[0].transform.parent != null
+                && pairs[0].transform.parent.GetComponent<Image>() != null)
+            {
+                return;
+            }
+            Image costs = PrefabChild<Image>(_button.gameObject, "Costs");
+            _button.resourceIconPairs = Enumerable.Range(0, 3).Select(i => PrefabChild<FENLAREXResourceIconPair>(costs.gameObject, "Cost " + i)).ToArray();
         }
 
         private static MissionPath BuildPath(Transform _root, int _index)
@@ -78,12 +117,6 @@ namespace Host
             {
                 CampaignMapMission mission = Child(go, "Mission " + m, new Vector3(m * 5f, 0f, 0f)).AddComponent<CampaignMapMission>();
                 mission.mission = Resources.Load<CampaignMatch>(MISSIONS_FOLDER + "Path" + _index + "Mission" + m);
-                if (_index == 1 && m == MISSIONS_PER_PATH - 1)
-                {
-                    MapBossInfo boss = mission.gameObject.AddComponent<MapBossInfo>();
-                    boss.bossAnchor = Child(mission.gameObject, "BossAnchor", Vector3.zero).transform;
-                    boss.dialogKey = "BOSS_DIALOG";
-                }
                 return mission;
             }).ToArray();
             path.randomMissions = Enumerable.Range(0, CHALLENGE_POINTS_PER_PATH)

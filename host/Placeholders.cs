@@ -46,12 +46,14 @@ namespace Host
             {
                 return;
             }
+            Scan();
             bool prefabHolder = _asPrefab || _target.GetType().Name.Contains("Prefab");
             foreach (FieldInfo field in SerializedFields(_target.GetType()))
             {
                 object value = field.GetValue(_target);
                 Type type = field.FieldType;
-                bool prefab = prefabHolder || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || ClonedFields().Contains(field.Name);
+                bool prefab = prefabHolder || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
+                    || (ClonedFields().Contains(field.Name) && !s_parented.Contains(field.Name));
                 if (typeof(Object).IsAssignableFrom(type))
                 {
                     if (value as Object != null)
@@ -67,6 +69,17 @@ namespace Host
                 else if (value != null && IsPlainSerializable(type))
                 {
                     FillObject(value, _host, _depth + 1, prefab, _inAsset, _seen);
+                }
+                else if (type.IsArray && typeof(Object).IsAssignableFrom(type.GetElementType()) && s_indexed.ContainsKey(field.Name)
+                    && (value == null || ((Array)value).Length == 0))
+                {
+                    // An array the scripts index with a number ([0]) holds at least that many objects.
+                    Array items = Array.CreateInstance(type.GetElementType(), s_indexed[field.Name] + 1);
+                    for (int i = 0; i < items.Length; i++)
+                    {
+                        items.SetValue(Make(type.GetElementType(), field.Name + i, _host, _depth, prefab, _inAsset, _seen), i);
+                    }
+                    field.SetValue(_target, items);
                 }
             }
         }
@@ -140,16 +153,44 @@ namespace Host
                     continue;
                 }
                 added.Add(component);
-                HashSet<string> self;
-                if (SelfWanted().TryGetValue(type.Name, out self))
+                if (!(_go.transform is RectTransform) && IsUi(type))
                 {
-                    foreach (string name in self)
+                    _go.AddComponent<RectTransform>();
+                }
+                // What the class and its base classes ask of their own object (a UI widget's base wants its RectTransform).
+                for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                {
+                    HashSet<string> self;
+                    if (SelfWanted().TryGetValue(t.Name, out self))
                     {
-                        queue.Enqueue(FindType(name));
+                        foreach (string name in self)
+                        {
+                            queue.Enqueue(FindType(name));
+                        }
                     }
                 }
             }
             return added;
+        }
+
+        private static readonly Dictionary<Type, bool> s_ui = new Dictionary<Type, bool>();
+
+        /// <summary>A UI object (laid out by a RectTransform): a UI widget, or a script holding widgets or rect transforms.</summary>
+        public static bool IsUi(Type _type)
+        {
+            bool ui;
+            if (s_ui.TryGetValue(_type, out ui))
+            {
+                return ui;
+            }
+            ui = typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(_type) || typeof(Canvas).IsAssignableFrom(_type)
+                || SerializedFields(_type).Any(f =>
+                {
+                    Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                    return typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(t) || typeof(RectTransform).IsAssignableFrom(t);
+                });
+            s_ui[_type] = ui;
+            return ui;
         }
 
         /// <summary>Adds the components (AddWithOwn), then gives each its values and fills it.</summary>
@@ -157,9 +198,9 @@ namespace Host
         {
             foreach (Component component in AddWithOwn(_go, _types))
             {
+                Scenes.SetValues(component);
                 if (component is MonoBehaviour)
                 {
-                    Scenes.SetValues(component);
                     s_chain.Add(component.GetType());
                     try
                     {
@@ -256,6 +297,10 @@ namespace Host
         private static HashSet<string> s_clonedFields;
         private static Dictionary<string, HashSet<string>> s_wantedComponents;
         private static Dictionary<string, HashSet<string>> s_selfWanted;
+        /// <summary>Names whose transform's parent the scripts use: templates inside the scene, cloned beside themselves.</summary>
+        private static HashSet<string> s_parented = new HashSet<string>();
+        /// <summary>Names the scripts index with a number literal, with the highest index used.</summary>
+        private static Dictionary<string, int> s_indexed = new Dictionary<string, int>();
 
         /// <summary>
         /// Class name -> the component types its file asks of its own object (GetComponent&lt;T&gt;() unqualified or through
@@ -301,10 +346,12 @@ namespace Host
             {
                 return;
             }
-            Regex call = new Regex(@"\b(?:Instantiate|CreateChild)\s*(?:<[\w.]+>)?\s*\(\s*(?:\(\s*[\w.]+\s*\)\s*)?([\w.]+)\s*(?:[,)]|as\b)");
+            Regex call = new Regex(@"\b\w*(?:Instantiate|CreateChild)\w*\s*(?:<[\w.]+>)?\s*\(\s*(?:\(\s*[\w.]+\s*\)\s*)?([\w.]+)\s*(?:[,)]|as\b)");
             Regex get = new Regex(@"\b(\w+)\s*\.\s*(?:gameObject\s*\.\s*)?GetComponent(?:InChildren)?\s*<\s*([\w.]+)\s*>");
             Regex own = new Regex(@"(?:(?<![\w.])|\bthis\s*\.\s*|\bgameObject\s*\.\s*)GetComponent\s*<\s*([\w.]+)\s*>\s*\(");
             Regex declared = new Regex(@"\bclass\s+(\w+)");
+            Regex indexed = new Regex(@"\b(\w+)\s*\[\s*(\d+)\s*\]");
+            Regex parent = new Regex(@"\b(\w+)\s*\.\s*(?:gameObject\s*\.\s*)?transform\s*\.\s*parent\b");
             foreach (string file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
             {
                 string text = File.ReadAllText(file);
@@ -316,6 +363,19 @@ namespace Host
                 foreach (Match m in get.Matches(text))
                 {
                     Add(s_wantedComponents, m.Groups[1].Value, m.Groups[2].Value);
+                }
+                foreach (Match m in indexed.Matches(text))
+                {
+                    int index = int.Parse(m.Groups[2].Value);
+                    int known;
+                    if (index < 8 && (!s_indexed.TryGetValue(m.Groups[1].Value, out known) || known < index))
+                    {
+                        s_indexed[m.Groups[1].Value] = index;
+                    }
+                }
+                foreach (Match m in parent.Matches(text))
+                {
+                    s_parented.Add(m.Groups[1].Value);
                 }
                 Match owner = declared.Match(text);
                 if (owner.Success)

@@ -2223,7 +2223,7 @@ public class FighterManager : MonoBehaviour
         public EquipableItem rightWeapon;
         public GameObject fighter;
 
-        public FighterCoroutine(IEnumerator _coroutine) : base(_coroutine)
+        public FighterCoroutine(IEnumerator _coroutine) : base(_coroutine, false)
         { }
 
         /// <summary>

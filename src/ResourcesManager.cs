@@ -296,15 +296,15 @@ public abstract class ResourcesManager<T> : MonoBehaviour where T : struct, Syst
             AddSkippingCapacity(_resource, aAdded + qCurrent, _source);
         }
 
-        // scrambledData receives the clamped amount, which can be negative, even when nothing was
-        // added.
+        // scrambledData receives what was added: nothing when the balance is already over its cap
+        // (a negative clamped amount would lower it).
         if (HasScrambledInt(_resource))
         {
-            GetScrambledInt(_resource).Add(aAdded);
+            GetScrambledInt(_resource).Add(Mathf.Max(0, aAdded));
         }
         else
         {
-            SetScrambledInt(_resource, aAdded);
+            SetScrambledInt(_resource, Mathf.Max(0, aAdded));
         }
 
         // The unclamped amount goes to savings. Payments (_isPayment) are excluded, so overflowing

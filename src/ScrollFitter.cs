@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Fits a scroll view's content to its active children, so the scroll covers exactly them.
 /// </summary>
+[RequireComponent(typeof(RectTransform))]
 public class ScrollFitter : MonoBehaviour
 {
     public bool vertical = true;

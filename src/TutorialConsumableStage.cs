@@ -47,10 +47,11 @@ public abstract class TutorialConsumableStage : ScriptableObject
     {
         EventTracker.Instance.TutorialStartEvent(GetType().ToString());
         CurrentStage = 0;
-        UpdateStages();
         // Saving stays off while a lesson runs and is turned back on only in Tutorial.EndModule,
-        // so a mid-lesson state is never written.
+        // so a mid-lesson state is never written; it is turned off before the first step, which
+        // may already end the lesson.
         SaveGameManager.Instance.ToggleSaving(false);
+        UpdateStages();
     }
 
     protected abstract void UpdateStages();

@@ -300,10 +300,11 @@ namespace UnityEngine
         {
             if (--s_building > 0) { return; }
             s_building = 0;
-            while (s_pendingAwake.Count > 0)
+            // This build's objects only: an Instantiate inside one of their Awakes wakes its clone alone, not the rest.
+            List<GameObject> pending = new List<GameObject>(s_pendingAwake);
+            s_pendingAwake.Clear();
+            foreach (GameObject go in pending)
             {
-                GameObject go = s_pendingAwake[0];
-                s_pendingAwake.RemoveAt(0);
                 if (go.m_destroyed) { continue; }
                 foreach (Component c in go.m_components.ToArray()) { Refresh(c); }
             }

@@ -20,6 +20,11 @@ namespace Game.Tests
             GameFSM.userSaveGame = null;
             AbstractMissionButton.OnMissionButtonClicked = null;
             MissionChestInMap.OnMissionChestOpened = null;
+            // The loaded saves are kept in statics across scenes (and across tests in one process).
+            foreach (Type saved in new[] { typeof(GameData), typeof(UserLocalData), typeof(NorrizaMissionsDataModel) })
+            {
+                typeof(LocalSaveGame<>).MakeGenericType(saved).GetProperty("LoadedSaveGame").SetValue(null, null);
+            }
         }
 
         protected GameProgress.CampaignProgress Campaign
@@ -31,6 +36,8 @@ namespace Game.Tests
         protected void BootAndEnterMap(Action<GameData> _prepare = null)
         {
             this.Boot();
+            Assert(this.StepUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.combatState
+                || GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.cityState), "boot did not end in the first combat or the city");
             if (_prepare != null)
             {
                 _prepare(GameFSM.gameData);
@@ -41,8 +48,9 @@ namespace Game.Tests
         /// <summary>Goes to the world map and runs frames until its entry sequence has finished.</summary>
         protected void EnterMap()
         {
+            MapManager previous = MapManager.Instance;
             GameFSM.Instance.GoToMapScene();
-            Assert(this.StepUntil(() => SceneManager.GetActiveScene().name == "WorldMap" && MapManager.Instance != null
+            Assert(this.StepUntil(() => MapManager.Instance != previous && MapManager.Instance != null
                 && MapManager.Instance.Fsm != null && MapManager.Instance.IsIdle()), "map entry sequence did not finish");
         }
 
@@ -64,6 +72,28 @@ namespace Game.Tests
             Xunit.Assert.True(_ok, _message + " (" + EngineLoop.lastException + ")");
         }
 
+        /// <summary>A tap on a button as the player would: a UI button's onClick, or the tap message on a 3D button's collider.</summary>
+        protected static void Tap(RebornButton _button)
+        {
+            if (_button.Button != null)
+            {
+                _button.Button.onClick.Invoke();
+            }
+            else
+            {
+                _button.SendMessage("OnMouseUpAsButton");
+            }
+            EngineLoop.Step();
+        }
+
+        /// <summary>The snapshot the game handed to GameFSM.GoToCombatScene (the loading state holds it for the combat).</summary>
+        protected static MatchSnapshot SnapshotSentToCombat()
+        {
+            GameFSM fsm = GameFSM.Instance;
+            Xunit.Assert.Same(fsm.combatState, fsm.loadingState.nextState);
+            return fsm.loadingState._newStateParameters["matchSnapshot"] as MatchSnapshot;
+        }
+
         /// <summary>The caravan at a level, as the city saves it.</summary>
         protected static void SetCaravanLevel(GameData _data, int _level)
         {
@@ -73,6 +103,19 @@ namespace Game.Tests
         protected static MissionPath Path(int _index)
         {
             return MapManager.Instance.paths[_index];
+        }
+
+        /// <summary>A gladiator in the team, healthy and free.</summary>
+        protected static void AddGladiator(GameData _data)
+        {
+            _data.AddFighter(new FighterData { id = "gladiator-" + _data.fighters.Count, name = "Marcus", normalizedHealth = 1f });
+        }
+
+        protected static void SetResource(ResourceTypes _type, int _quantity)
+        {
+            FENLAREXResourcesManager manager = FENLAREXResourcesManager.Instance;
+            manager.TrySubstract(new FENLAREXResourcesCollection(_type, manager.GetResource(_type)));
+            manager.TryAdd(_type, _quantity, null, false, false);
         }
 
         protected static int HardCoins()

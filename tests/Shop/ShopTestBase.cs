@@ -18,6 +18,9 @@ namespace Game.Tests
             ClearStatic(typeof(ShopManager), "instance");
             GameFSM.gameData = null;
             GameFSM.userSaveGame = null;
+            LocalSaveGame<GameData>.OverwriteData(null);
+            LocalSaveGame<UserLocalData>.OverwriteData(null);
+            LocalSaveGame<NorrizaMissionsDataModel>.OverwriteData(null);
         }
 
         private static void ClearStatic(System.Type _type, string _field)
@@ -30,6 +33,11 @@ namespace Game.Tests
         protected FENLAREXShopManager BootStore()
         {
             this.Boot();
+            // The boot goes on to the first scene after Splash (the first combat on a first run): wait for it to settle.
+            for (int i = 0; i < 3000 && (SceneManager.GetActiveScene().name == "Splash" || SceneLoader.AlreadyLoading); i += 10)
+            {
+                EngineLoop.Step(10);
+            }
             if (GameFSM.gameData == null)
             {
                 GameFSM.Instance.LoadAll(GameFSM.Instance.writeMode, false);
@@ -44,8 +52,11 @@ namespace Game.Tests
         /// <summary>Opens the first arena through the host's scene table (the game state becomes Combat).</summary>
         protected static void LoadArena()
         {
-            SceneManager.LoadScene(Host.Scenes.BATTLE_SCENES[0]);
-            EngineLoop.Step(2);
+            if (GameFSM.Instance.ActualGameState() != GameFSM.GameStates.Combat)
+            {
+                SceneManager.LoadScene(Host.Scenes.BATTLE_SCENES[0]);
+                EngineLoop.Step(2);
+            }
         }
 
         protected static NorrizaShopItem Item(string _inGameName)

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Reborn.TaskManaging;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Shared start of the city tests: a local save holding a city (buildings, wallet) is written as the game writes
+    /// it, then the program boots as the host does and, the save not being a first run, opens the City.
+    /// </summary>
+    public abstract class CityTestBase : GameTest
+    {
+        protected readonly GameData save = new GameData();
+
+        protected CityTestBase()
+        {
+            Forget();
+            GameFSM.gameData = null;
+            GameFSM.userSaveGame = null;
+            this.AddBuilding("HQ", 1, new Vector3(0f, 0f, 0f));
+            this.save.resources["GOLD"] = 800;
+            this.save.resources["WOOD"] = 800;
+            this.save.resources["HARD_COIN"] = 100;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            Forget();
+        }
+
+        /// <summary>The save files the game keeps loaded between scenes are read again by the next test.</summary>
+        private static void Forget()
+        {
+            LocalSaveGame<GameData>.OverwriteData(null);
+            LocalSaveGame<UserLocalData>.OverwriteData(null);
+        }
+
+        protected BuildingData AddBuilding(string _prefab, int _level, Vector3 _position)
+        {
+            BuildingData data = new BuildingData(_position, _level, _prefab);
+            this.save.AddBuilding(data.id, data);
+            return data;
+        }
+
+        /// <summary>Writes the save, boots and steps until the City is initialised.</summary>
+        protected void BootCity()
+        {
+            LocalSaveGame<GameData>.Save(typeof(GameData).ToString(), this.save, ConversionMode.CompressedAndEncrypted);
+            this.Boot();
+            for (int i = 0; i < 20 && (CityManager.Instance == null || !CityManager.Instance.IsInitialized); i++)
+            {
+                EngineLoop.Step(30);
+            }
+            EngineLoop.Step(10);
+        }
+
+        protected static CityManager City
+        {
+            get { return CityManager.Instance; }
+        }
+
+        protected static int Res(ResourceTypes _type)
+        {
+            return FENLAREXResourcesManager.Instance.GetResource(_type);
+        }
+
+        protected static List<Task<TaskTypes>> Tasks(AbstractEntity _source, TaskTypes _type)
+        {
+            return TaskManager<TaskTypes>.Instance.GetActiveTasksFromSource(_source, _type);
+        }
+
+        protected static Building Catalogue(string _name)
+        {
+            return City.availableBuildings.First(b => b.name == _name);
+        }
+
+        /// <summary>Server time moves on by the given seconds (as if that much time had passed), then a frame runs.</summary>
+        protected static void PassServerTime(double _seconds)
+        {
+            FieldInfo field = typeof(TimeManager).GetField("initialServerTime", BindingFlags.Instance | BindingFlags.NonPublic);
+            field.SetValue(TimeManager.Instance, ((DateTime)field.GetValue(TimeManager.Instance)).AddSeconds(_seconds));
+            EngineLoop.Step(2);
+        }
+
+        /// <summary>A tap as the player's button makes it.</summary>
+        protected static void Click(RebornButton _button)
+        {
+            _button.Button.onClick.Invoke();
+            EngineLoop.Step();
+        }
+    }
+}
