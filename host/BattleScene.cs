@@ -15,9 +15,25 @@ namespace Host
         public const string COMBAT_PREFAB = "GladiatorCombat";
         public const string CITY_PREFAB = "GladiatorCity";
 
+        /// <summary>The weapon each class carries when its data holds none (by FighterTypes; Resources/Weapons).</summary>
+        private static readonly string[] DEFAULT_WEAPONS = { "Weapons/OneHand/Gladius", "Weapons/Dual/Sica", "Weapons/Spear/Hasta", "Weapons/TwoHands/Falx" };
+
         /// <summary>Adds the battle's and the fighter classes' values to the scene table's values (entries already there win).</summary>
         public static void Register()
         {
+            foreach (string battle in Scenes.BATTLE_SCENES)
+            {
+                Action built;
+                Scenes.afterBuild.TryGetValue(battle, out built);
+                Scenes.afterBuild[battle] = () =>
+                {
+                    if (built != null)
+                    {
+                        built();
+                    }
+                    SetUpHud();
+                };
+            }
             Add("CombatManager", new Dictionary<string, Func<object>>
             {
                 { "damageArmorRelation", () => AnimationCurve.Linear(0f, 1f, 100f, 0.2f) },
@@ -42,6 +58,18 @@ namespace Host
                 { "randomSurnames", () => new[] { "the Bold", "Ironhand", "of Capua" } },
                 { "saveRollChancesByPowerDifference", () => AnimationCurve.Linear(-100f, 0.1f, 100f, 0.9f) },
             });
+        }
+
+        /// <summary>After a battle scene is built: the HUD canvas renders through its own camera (widgets over the fighters
+        /// map the main camera's view onto it).</summary>
+        private static void SetUpHud()
+        {
+            foreach (Canvas canvas in UnityEngine.Object.FindObjectsOfType<Canvas>().Where(c => c.CompareTag("HudCamera") && c.worldCamera == null))
+            {
+                GameObject camera = new GameObject("HudCamera");
+                camera.transform.SetParent(canvas.transform, false);
+                canvas.worldCamera = camera.AddComponent<Camera>();
+            }
         }
 
         private static void Add(string _type, Dictionary<string, Func<object>> _fields)
@@ -110,8 +138,8 @@ namespace Host
                     gladiatorType = type,
                     prefabsCollection = new[] { info },
                     defaultHelmet = string.Empty,
-                    defaultLeftWeapon = string.Empty,
-                    defaultRightWeapon = string.Empty,
+                    defaultLeftWeapon = type == FighterTypes.SWORD_SHIELD ? "Weapons/Shield/Scutum" : string.Empty,
+                    defaultRightWeapon = DEFAULT_WEAPONS[(int)type],
                     statsWrapper = wrapper,
                 });
             }

@@ -33,7 +33,7 @@ namespace Host
                 { "secondsToOutdateHardChallenges", () => 24 * 3600 },
                 { "secondsToOutdateEpicChallenges", () => 12 * 3600 },
                 { "randomMissionCount", () => new[] { 2, 3 } },
-                { "randomMissionsPrefab", () => Scenes.Prefab("RandomMissionButton", "RandomMissionButton") },
+                { "randomMissionsPrefab", RandomMissionButton },
                 { "generateAndUnlockPathsState.caravan", () => Scenes.Prefab("Caravan", "Caravan") },
                 { "generateAndUnlockPathsState.campaignMissionPrefab", () => Scenes.Prefab("CampaignMissionButton", "CampaignMissionButton") },
                 { "generateAndUnlockPathsState.chestPrefab", () => Scenes.Prefab("MapChest", "ChestController") },
@@ -47,7 +47,22 @@ namespace Host
                 { "generateHardChallenges.randomMatchesCollections", Collections },
                 { "generateEpicChallenges.randomMatchesCollections", Collections },
             };
+            // The single-player events are configured with the stage cost of the game's configurator asset.
+            Scenes.values["SinglePlayerEventsManager"] = new Dictionary<string, Func<object>>
+            {
+                { "singlePlayerEventConfigurator", () => Resources.Load<SinglePlayerEventConfigurator>("Events/SinglePlayerEventConfigurator") },
+            };
             Scenes.afterBuild["WorldMap"] = Build;
+        }
+
+        /// <summary>The challenge button prefab with its labels (name, power, time left).</summary>
+        private static object RandomMissionButton()
+        {
+            RandomMissionButton button = Scenes.Prefab("RandomMissionButton", "RandomMissionButton").GetComponent<RandomMissionButton>();
+            button.missionName = button.missionName ?? PrefabChild<EasyFontTextMesh>(button.gameObject, "missionName");
+            button.power = button.power ?? PrefabChild<EasyFontTextMesh>(button.gameObject, "power");
+            button.timeLeftLabel = button.timeLeftLabel ?? PrefabChild<EasyFontTextMesh>(button.gameObject, "timeLeftLabel");
+            return button;
         }
 
         private static object Collections()

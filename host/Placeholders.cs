@@ -56,7 +56,7 @@ namespace Host
                     || (ClonedFields().Contains(field.Name) && !s_parented.Contains(field.Name));
                 if (typeof(Object).IsAssignableFrom(type))
                 {
-                    if (value as Object != null)
+                    if (value as Object != null || (!prefabHolder && SetFromParameter(field)))
                     {
                         continue;
                     }
@@ -102,13 +102,11 @@ namespace Host
                 {
                     return null;
                 }
-                if (!_prefab && !_inAsset && IsSingleton(concrete))
+                if (!_prefab && IsSingleton(concrete))
                 {
-                    Object existing = Object.FindObjectOfType(concrete);
-                    if (existing != null)
-                    {
-                        return existing;
-                    }
+                    // A scene points at the manager it holds; a prefab holds none, and a service the game spawns at run
+                    // time is in no scene: left empty, so no second instance takes its Instance.
+                    return _inAsset ? null : Object.FindObjectOfType(concrete);
                 }
                 GameObject go = _prefab ? EngineLoop.CreatePrefab(_name) : Child(_host, _name, _inAsset);
                 AddComponents(go, new[] { concrete }.Concat(Wanted(_name)), _depth, _prefab || _inAsset, _seen);
@@ -299,6 +297,21 @@ namespace Host
         private static Dictionary<string, HashSet<string>> s_selfWanted;
         /// <summary>Names whose transform's parent the scripts use: templates inside the scene, cloned beside themselves.</summary>
         private static HashSet<string> s_parented = new HashSet<string>();
+        /// <summary>Names the scripts set from a method parameter (name = _param): references made at run time, not held by
+        /// a scene, so left empty.</summary>
+        private static Dictionary<string, HashSet<string>> s_fromParameter = new Dictionary<string, HashSet<string>>();
+
+        /// <summary>The field's own class (its file) sets it from a method parameter.</summary>
+        private static bool SetFromParameter(FieldInfo _field)
+        {
+            Type owner = _field.DeclaringType;
+            while (owner.DeclaringType != null)
+            {
+                owner = owner.DeclaringType;
+            }
+            HashSet<string> names;
+            return s_fromParameter.TryGetValue(owner.Name, out names) && names.Contains(_field.Name);
+        }
         /// <summary>Names the scripts index with a number literal, with the highest index used.</summary>
         private static Dictionary<string, int> s_indexed = new Dictionary<string, int>();
 
@@ -350,6 +363,7 @@ namespace Host
             Regex get = new Regex(@"\b(\w+)\s*\.\s*(?:gameObject\s*\.\s*)?GetComponent(?:InChildren)?\s*<\s*([\w.]+)\s*>");
             Regex own = new Regex(@"(?:(?<![\w.])|\bthis\s*\.\s*|\bgameObject\s*\.\s*)GetComponent\s*<\s*([\w.]+)\s*>\s*\(");
             Regex declared = new Regex(@"\bclass\s+(\w+)");
+            Regex assigned = new Regex(@"(?<![\w.])(?:this\s*\.\s*)?(\w+)\s*=\s*_\w+\s*;");
             Regex indexed = new Regex(@"\b(\w+)\s*\[\s*(\d+)\s*\]");
             Regex parent = new Regex(@"\b(\w+)\s*\.\s*(?:gameObject\s*\.\s*)?transform\s*\.\s*parent\b");
             foreach (string file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
@@ -380,6 +394,10 @@ namespace Host
                 Match owner = declared.Match(text);
                 if (owner.Success)
                 {
+                    foreach (Match m in assigned.Matches(text))
+                    {
+                        Add(s_fromParameter, owner.Groups[1].Value, m.Groups[1].Value);
+                    }
                     foreach (Match m in own.Matches(text))
                     {
                         Add(s_selfWanted, owner.Groups[1].Value, m.Groups[1].Value);

@@ -166,7 +166,7 @@ public class FighterManager : MonoBehaviour
                 return allowed;
             };
 
-            StaticLootTable lootTable = Resources.Load(FIGHTER_TYPES_TABLE_PATH) as StaticLootTable;
+            StaticLootTable lootTable = Resources.Load<StaticLootTable>(FIGHTER_TYPES_TABLE_PATH);
             RandomItemOptions itemOptions = new RandomItemOptions(Rarity.NONE, string.Empty, false);
             StaticLootItem randomFighterType = lootTable.RandomItem(itemOptions, -1, filter);
             fighterClass = (FighterTypes)Enum.Parse(typeof(FighterTypes), randomFighterType.ID);
@@ -201,7 +201,7 @@ public class FighterManager : MonoBehaviour
                 return allowed;
             };
 
-            StaticLootTable lootTable = Resources.Load(FIGHTER_RARITY_TABLE_PATH) as StaticLootTable;
+            StaticLootTable lootTable = Resources.Load<StaticLootTable>(FIGHTER_RARITY_TABLE_PATH);
             RandomItemOptions itemOptions = new RandomItemOptions(Rarity.NONE, string.Empty, false);
             int rarityId = int.Parse(lootTable.RandomItem(itemOptions, -1, filter).ID) - 1;
             fighterRarity = (Rarity)rarityId;
@@ -243,7 +243,7 @@ public class FighterManager : MonoBehaviour
         };
 
         RandomItemOptions itemOptions2 = new RandomItemOptions(Rarity.NONE, string.Empty, false);
-        AutoStaticLootTable visualLootTable = Resources.Load(FIGHTER_VISUALS_TABLE_PATH) as AutoStaticLootTable;
+        AutoStaticLootTable visualLootTable = Resources.Load<AutoStaticLootTable>(FIGHTER_VISUALS_TABLE_PATH);
         string visualId = visualLootTable.RandomItem(itemOptions2, -1, visualFilter).ID;
         GladiatorClass gladiatorClass = GetFighterClass(fighterClass);
         CharacterInfo fighterInfo = gladiatorClass.GetCharacterInfo(visualId);
@@ -2779,7 +2779,7 @@ public class FighterManager : MonoBehaviour
 
         if (_passive)
         {
-            lootTable = Resources.Load("LootTables/AutoLootTablePassiveSkills") as AutoStaticLootTable;
+            lootTable = Resources.Load<AutoStaticLootTable>("LootTables/AutoLootTablePassiveSkills");
             if (fighterInfo.availablePassiveSkills.Count > 0)
             {
                 availableSkills.UnionWith(fighterInfo.availablePassiveSkills.ConvertAll(input => input.ID));
@@ -2793,7 +2793,7 @@ public class FighterManager : MonoBehaviour
         }
         else
         {
-            lootTable = Resources.Load("LootTables/AutoLootTableActiveSkills") as AutoStaticLootTable;
+            lootTable = Resources.Load<AutoStaticLootTable>("LootTables/AutoLootTableActiveSkills");
             availableSkills.UnionWith(fighterInfo.availableActiveSkills.ConvertAll(input => input.ID));
             availableSkills.ExceptWith(_fighter.activeSkills.Keys);
             filter = delegate (GenericLootInfo x) { return availableSkills.Contains(x.name) && !alreadyPopped.Contains(x.name); };

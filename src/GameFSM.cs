@@ -3921,7 +3921,7 @@ public class GameFSM : MonoBehaviour
                 this.myOwner.StopCoroutine(this.downloadCoroutine);
                 if (_retries < MAX_RETIRES)
                 {
-                    this.downloadCoroutine = this.myOwner.StartCoroutine(this.DownloadEnemyInfo(_enemyCandidate, _eventId, _retries + 1));
+                    this.downloadCoroutine = this.myOwner.StartCoroutine(this.DownloadEnemyInfo(_enemyCandidate, _eventId, _retries + 1, _idOfMatchResultSummaryIfRevenge));
                 }
                 else
                 {

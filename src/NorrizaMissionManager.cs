@@ -115,10 +115,10 @@ public class NorrizaMissionManager : MonoBehaviour
         // writes out.
         SavedData = LocalSaveGame<NorrizaMissionsDataModel>.LoadedSaveGame;
 
-        //There is no saved data
+        //There is no saved data: a fresh model, kept by the loader so the next save writes it
         if (SavedData == null || SavedData.assignedMissions == null)
         {
-            SavedData = new NorrizaMissionsDataModel();
+            SavedData = LocalSaveGame<NorrizaMissionsDataModel>.OverwriteData(new NorrizaMissionsDataModel());
         }
 
         // Resize the slots whenever the saved count differs from the inspector count; this drops

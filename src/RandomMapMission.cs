@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A spawn point of a map path for a random challenge or a single-player event building. It is
-/// free while no snapshot is placed on it; Reset frees it again after a removal.
+/// free while no snapshot is placed on it (its mission is then the snapshot's challenge); Reset
+/// frees it again after a removal.
 /// </summary>
 public class RandomMapMission : MapMission
 {
@@ -25,6 +26,8 @@ public class RandomMapMission : MapMission
         this.RandomMatchSnapshot = _snapshot;
         this.MissionIndex = _missionIndex;
         this.isAvailable = _snapshot != null;
+        // The match played here is the challenge the snapshot was made from.
+        this.mission = _snapshot != null ? _snapshot.LoadBaseMatch<BaseMatch>() : null;
     }
 
     public bool ItsFree()
@@ -52,6 +55,7 @@ public class RandomMapMission : MapMission
             this.uiBtn = null;
         }
         this.RandomMatchSnapshot = null;
+        this.mission = null;
         this.MissionIndex = 0;
         this.isAvailable = false;
         this.transform.localScale = this.originalScale;

@@ -4,6 +4,7 @@ using UnityEngine;
 /// The row of skill feedbacks over one fighter, following it on screen at an offset; one
 /// feedback per skill id, made from the template on first use.
 /// </summary>
+[RequireComponent(typeof(RectTransform))]
 public class SkillsUiFeedbackGroup : MonoBehaviour
 {
     public Vector3 offset;

@@ -14,16 +14,20 @@ namespace Game.Tests
     public abstract class CityTestBase : GameTest
     {
         protected readonly GameData save = new GameData();
+        protected readonly BuildingData hq;
 
         protected CityTestBase()
         {
             Forget();
             GameFSM.gameData = null;
             GameFSM.userSaveGame = null;
-            this.AddBuilding("HQ", 1, new Vector3(0f, 0f, 0f));
+            this.hq = this.AddBuilding("Headquarters", 1, new Vector3(0f, 0f, 0f));
             this.save.resources["GOLD"] = 800;
             this.save.resources["WOOD"] = 800;
             this.save.resources["HARD_COIN"] = 100;
+            // The server time offset an earlier online session stored: the server clock runs offline.
+            PlayerPrefs.SetString("TIME_OFFSET_SERVER", TimeSpan.Zero.ToString());
+            PlayerPrefs.Save();
         }
 
         public override void Dispose()
@@ -58,6 +62,16 @@ namespace Game.Tests
             EngineLoop.Step(10);
         }
 
+        /// <summary>Answers no to the questions the city asks on entry (the notification permission), as a player would.</summary>
+        protected static void DismissPopUps()
+        {
+            for (int i = 0; i < 5 && CityHud.Instance.yesNoWindow.IsOpened; i++)
+            {
+                Click(CityHud.Instance.yesNoWindow.noButton);
+                EngineLoop.Step(5);
+            }
+        }
+
         protected static CityManager City
         {
             get { return CityManager.Instance; }
@@ -84,6 +98,25 @@ namespace Game.Tests
             FieldInfo field = typeof(TimeManager).GetField("initialServerTime", BindingFlags.Instance | BindingFlags.NonPublic);
             field.SetValue(TimeManager.Instance, ((DateTime)field.GetValue(TimeManager.Instance)).AddSeconds(_seconds));
             EngineLoop.Step(2);
+        }
+
+        /// <summary>A press and release of the mouse (a tap) at a screen point.</summary>
+        protected static void Tap(Vector3 _screen)
+        {
+            Input.mousePosition = _screen;
+            Input.SetMouseButton(0, true);
+            EngineLoop.Step();
+            Input.SetMouseButton(0, false);
+            EngineLoop.Step(2);
+        }
+
+        /// <summary>A new building from the catalogue, dropped where it stands and confirmed with the Ok button.</summary>
+        protected static void PlaceAndConfirm(string _name)
+        {
+            City.PlaceTempBuilding(Catalogue(_name));
+            EngineLoop.Step();
+            Tap(new Vector3(-1000f, -1000f, 0f));
+            Click(CityHud.Instance.placeBuildingsButtons.okButton);
         }
 
         /// <summary>A tap as the player's button makes it.</summary>

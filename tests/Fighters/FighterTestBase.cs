@@ -19,11 +19,15 @@ namespace Game.Tests
         protected void BootCity()
         {
             this.Boot();
-            if (SceneManager.GetActiveScene().name != "City")
+            for (int i = 0; i < 1200 && (CityManager.Instance == null || SceneManager.GetActiveScene().name != "City"); i += 50)
             {
-                GameFSM.Instance.GoToCityScene();
-                EngineLoop.Step(200);
+                if (i == 600)
+                {
+                    GameFSM.Instance.GoToCityScene();
+                }
+                EngineLoop.Step(50);
             }
+            EngineLoop.Step(30);
         }
 
         /// <summary>A new player gladiator from the default preset at the given meta level, added to the city.</summary>

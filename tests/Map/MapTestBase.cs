@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using GameSparks.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -27,6 +29,32 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>The game server's answers by event key or request class (ServeOnline): sign-ins get an id, no ban,
+        /// properties unknown, any other event an empty result list.</summary>
+        protected readonly Dictionary<string, Func<GSRequestData, GSData>> answers = new Dictionary<string, Func<GSRequestData, GSData>>();
+
+        /// <summary>Puts the game server stand-in's handler in place, answering from this.answers.</summary>
+        protected void ServeOnline()
+        {
+            FENLAREXOnlineManager.PerformingMaintenance = false;
+            this.answers[".AuthenticationRequest"] = _r => Json("{'userId': 'ID-" + _r.GetString("userName") + "'}");
+            this.answers["GET_USER_BAN"] = _r => Json("{}");
+            this.answers[".GetPropertyRequest"] = _r => Json("{'error': {'DETAILS': 'UNKNOWN_PROPERTY'}}");
+            GS.RequestHandler = _request =>
+            {
+                string key = _request.GetString("eventKey") ?? _request.GetString("@class");
+                Func<GSRequestData, GSData> answer;
+                return this.answers.TryGetValue(key, out answer) ? answer(_request) : Json("{'scriptData': {'result': []}}");
+            };
+        }
+
+        protected static GSData Json(string _json)
+        {
+            GSData data = new GSData();
+            data.JSON = _json.Replace('\'', '"');
+            return data;
+        }
+
         protected GameProgress.CampaignProgress Campaign
         {
             get { return GameFSM.gameData.progress.GetCampaignProgress(CAMPAIGN); }
@@ -35,14 +63,20 @@ namespace Game.Tests
         /// <summary>Boots, lets the test change the save, then enters the map.</summary>
         protected void BootAndEnterMap(Action<GameData> _prepare = null)
         {
-            this.Boot();
-            Assert(this.StepUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.combatState
-                || GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.cityState), "boot did not end in the first combat or the city");
+            this.BootToPlay();
             if (_prepare != null)
             {
                 _prepare(GameFSM.gameData);
             }
             this.EnterMap();
+        }
+
+        /// <summary>Boots and runs frames until the game is playing (the first combat or the city).</summary>
+        protected void BootToPlay()
+        {
+            this.Boot();
+            Assert(this.StepUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.combatState
+                || GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.cityState), "boot did not end in the first combat or the city");
         }
 
         /// <summary>Goes to the world map and runs frames until its entry sequence has finished.</summary>

@@ -49,6 +49,18 @@ namespace Game.Tests
             return (FENLAREXShopManager)ShopManager.Instance;
         }
 
+        /// <summary>Goes to the City as the game does (GameFSM.GoToCityScene) and waits for it to load.</summary>
+        protected static void GoToCityScene()
+        {
+            GameFSM.Instance.GoToCityScene();
+            for (int i = 0; i < 600 && (SceneManager.GetActiveScene().name != "City" || SceneLoader.AlreadyLoading); i += 10)
+            {
+                EngineLoop.Step(10);
+            }
+            EngineLoop.Step();
+            Xunit.Assert.Equal("City", SceneManager.GetActiveScene().name);
+        }
+
         /// <summary>Opens the first arena through the host's scene table (the game state becomes Combat).</summary>
         protected static void LoadArena()
         {

@@ -31,12 +31,7 @@ namespace Game.Tests
         {
             this.BootStore();
             _before();
-            GameFSM.Instance.GoToCityScene();
-            for (int i = 0; i < 600 && (SceneManager.GetActiveScene().name != "City" || SceneLoader.AlreadyLoading); i += 10)
-            {
-                EngineLoop.Step(10);
-            }
-            Assert.Equal("City", SceneManager.GetActiveScene().name);
+            GoToCityScene();
             if (Tutorial.Instance == null)
             {
                 Tutorial.Init();

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>ONLINE-8: other server data: the game variables read at boot and the server clock (online, failed, offline).</summary>
-    public class ServerDataTests : OnlineTestBase
+    public class OnlineServerDataTests : OnlineTestBase
     {
         [Fact]
         public void Boot_ReadsTheGameVarsProperty()

@@ -5,9 +5,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>ONLINE-4: a clan at war has its war details read by the clan-wars manager; a refused read keeps none.</summary>
-    public class ClanWarTests : OnlineTestBase
+    public class OnlineClanWarTests : OnlineTestBase
     {
-        public ClanWarTests()
+        public OnlineClanWarTests()
         {
             this.answers["GET_MY_TEAM"] = _r => this.MyClan(ClanWarState.InWar);
             this.answers["CLAN_WARS_GET_DETAILS"] = _r => Json("{'scriptData': {'YourScore': 12, 'EnemyScore': 9, 'TimeLeft': 60000, 'IsDetailed': true, "

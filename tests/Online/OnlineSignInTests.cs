@@ -6,8 +6,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>ONLINE-1: signing in at boot (device, first-time registration, refused, offline) and push registration.</summary>
-    public class SignInTests : OnlineTestBase
+    /// <summary>ONLINE-1: signing in at boot (device, first-time registration, refused, offline), as admin, and push registration.</summary>
+    public class OnlineSignInTests : OnlineTestBase
     {
         private static string Device
         {
@@ -48,6 +48,23 @@ namespace Game.Tests
             Assert.Equal(Device + GameFSM.Instance.gamePWD, registration.GetString("password"));
             Assert.Equal(2, this.Sent(".AuthenticationRequest").Count);
             Assert.Equal("NEW-" + Device, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
+        }
+
+        [Fact]
+        public void AdminSignIn_IsMarkedAsAdminAndSignsInAsUserPass()
+        {
+            this.BootOnline();
+            ServerTimedAuthenticationResponse answer = null;
+
+            FENLAREXOnlineManager.Instance.AuthenticateAsAdmin("support", "secret", _r => answer = _r);
+            EngineLoop.Step(2);
+
+            GSRequestData auth = this.Sent(".AuthenticationRequest")[1];
+            Assert.Equal("support", auth.GetString("userName"));
+            Assert.Equal("secret", auth.GetString("password"));
+            Assert.Equal("true", auth.GetGSData("scriptData").GetString("ghAdmin"));
+            Assert.Equal("ID-support", answer.UserId);
+            Assert.Equal(LoginTypeEnum.UserPass, FENLAREXOnlineManager.Instance.LoginType);
         }
 
         [Fact]

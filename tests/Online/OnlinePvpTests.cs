@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>ONLINE-2: PvP matchmaking on the event's board, and the results of matches played against the player.</summary>
-    public class PvpTests : OnlineTestBase
+    public class OnlinePvpTests : OnlineTestBase
     {
         [Fact]
         public void Matchmaking_AsksTheEventBoard_TriesItsOfflineEnemy_AndWithoutOneGoesBackToTheCity()
@@ -30,6 +30,45 @@ namespace Game.Tests
             Assert.Equal(1L, board.GetLong("useShield"));
             Assert.Equal(new[] { "E1" }, this.Sent("LOAD_USER_INFO").ConvertAll(r => r.GetString("playerIdTarget")).FindAll(id => id != null));
             Assert.Equal("City", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void Matchmaking_TurnsTheBoardIntoAnEnemyAndAMatchSnapshot()
+        {
+            this.BootOnline();
+            LeagueEvent league = GameFSM.Instance.multiplayerCombatHandshakeState.leagueEvent;
+            league.scene = "Battle_Arena_1";
+            // The enemy's save as the server keeps its upload: a gladiator in a defence lineup for the league.
+            GameData enemySave = new GameData();
+            enemySave.fighters.Add(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 1, 1, true, 1f,
+                Resources.Load<FighterPresetSO>("DefaultFighterPreset"), false));
+            MultiplayerEventData defence = MultiplayerEventData.NewFromMultiplayerEvent(league);
+            defence.fightersConfig.Add(new MultiplayerEventData.FighterEventConfig { fighterId = enemySave.fighters[0].id, position = new Vector3(2, 0, 3) });
+            enemySave.UpdateOrCreateMultiplayerEvent(defence);
+            string upload = System.IO.Path.Combine(this.dataFolder, "UP1");
+            System.IO.File.WriteAllBytes(upload, FENLAREXSerializator<GameData>.SerializeToBytes(enemySave, ConversionMode.None));
+            string joined = UserInfo.MultiplayerEvent.ToJSON(new UserInfo.MultiplayerEvent { eventId = league.name });
+            this.answers["AROUND_DIFFICULTY_LEADERBOARD_REQUEST"] = _r => Json("{'scriptData': {'" + _r.GetString("lbShortCode") + "': [{'userId': 'E1', 'userName': 'One'}]}}");
+            this.answers["LOAD_USER_INFO"] = _r => _r.GetString("playerIdTarget") == null ? Json("{'scriptData': {}}") : Json("{'scriptData': {'player': {"
+                + "'playerID': '" + _r.GetString("playerIdTarget") + "', 'customUserName': 'One', 'fame': 321, 'gameDataUploadId': 'UP1', "
+                + "'compatibilityVersion': " + GameFSM.userSaveGame.user.compatibilityVersion + ", 'multiplayerEvents': {'" + league.name + "': " + Quoted(joined) + "}}}}");
+            this.answers[".GetUploadedRequest"] = _r => Json("{'url': 'file://" + this.dataFolder + "/" + _r.GetString("uploadId") + "'}");
+            this.answers["GET_SERVER_TIME"] = _r => Json("{'scriptData': {'serverTime': 1700000000000}}");
+
+            GameFSM.Instance.GoToMultiplayerCombat(league, MatchDifficulties.NORMAL, null, null, true);
+            EngineLoop.Step(300);
+
+            MatchSnapshot snapshot = CombatManager.Instance.MatchSnapshot;
+            Assert.Equal(MatchTypes.MULTIPLAYER, snapshot.type);
+            Assert.Equal("E1", snapshot.enemyInfo.id);
+            Assert.Equal(321, snapshot.enemyInfo.fame);
+            Assert.True(snapshot.enemyInfo.isHuman);
+            Assert.Equal(enemySave.fighters[0].id, Assert.Single(snapshot.enemyInfo.fighters).Key);
+        }
+
+        private static string Quoted(string _text)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(_text).Replace('"', '\'');
         }
 
         [Fact]

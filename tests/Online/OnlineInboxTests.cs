@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>ONLINE-5: inbox messages arriving live and read from the server, and a live ban.</summary>
-    public class InboxTests : OnlineTestBase
+    public class OnlineInboxTests : OnlineTestBase
     {
         private static string Serialized(string _titleKey, bool _showAutomatically)
         {

@@ -6,9 +6,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>ONLINE-3: the player's clan read at sign-in (and kept when up to date), its chat, and a refused read.</summary>
-    public class ClanTests : OnlineTestBase
+    public class OnlineClanTests : OnlineTestBase
     {
-        public ClanTests()
+        public OnlineClanTests()
         {
             this.answers["GET_MY_TEAM"] = _r => _r.GetLong("lastEventSeen") == 42 ? Json("{'scriptData': {'upToDate': true}}") : this.MyClan(ClanWarState.None);
         }

@@ -1,0 +1,103 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>MAP-5: a campaign mission starts from its window once its cost is paid (or the shortfall bought with hard
+    /// coins), the match snapshot going to the combat; the result coming back updates the progress.</summary>
+    public class CampaignMissionTests : MapTestBase
+    {
+        private CampaignMissionWindow OpenMission(int _path, int _mission)
+        {
+            Tap(Path(_path).campaignMissions[_mission].uiBtn.btn);
+            CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+            Assert.True(window.IsOpened);
+            return window;
+        }
+
+        [Fact]
+        public void FreeMission_Attack_HandsItsSnapshotToTheCombat()
+        {
+            this.BootAndEnterMap(AddGladiator);
+            CampaignMissionWindow window = this.OpenMission(0, 0);
+
+            Tap(window.costButton.buyButton);
+
+            MatchSnapshot snapshot = SnapshotSentToCombat();
+            Assert.Equal("Path0Mission0", snapshot.LoadBaseMatch<CampaignMatch>().GetName());
+            Assert.Equal(MatchDifficulties.NORMAL, snapshot.difficulty);
+            Assert.Equal("Battle_Arena_1", snapshot.scene);
+            Assert.False(window.IsOpened);
+        }
+
+        [Theory]
+        [InlineData(500, 400, false)]
+        [InlineData(0, 0, true)]
+        public void PaidMission_PaysItsCostOrBuysTheShortfallWithHardCoins(int _gold, int _goldAfter, bool _buysShortfall)
+        {
+            this.BootAndEnterMap(d =>
+            {
+                AddGladiator(d);
+                d.progress.SetCampaignResultStars(CAMPAIGN, "Path 0", "Path0Mission0", 1);
+            });
+            SetResource(ResourceTypes.GOLD, _gold);
+            SetResource(ResourceTypes.HARD_COIN, 1000);
+            CampaignMissionWindow window = this.OpenMission(0, 1);
+
+            Tap(window.costButton.buyButton);
+            if (_buysShortfall)
+            {
+                Assert.True(FENLAREXBuyHardWindow.Instance.IsOpened);
+                Assert.NotSame(GameFSM.Instance.combatState, GameFSM.Instance.loadingState.nextState);
+                int price = FENLAREXBuyHardWindow.Instance.hardButton.TotalHardCost;
+                Assert.True(price > 0);
+                Tap(FENLAREXBuyHardWindow.Instance.hardButton.buyHardButton);
+                Assert.Equal(1000 - price, HardCoins());
+            }
+
+            Assert.Equal("Path0Mission1", SnapshotSentToCombat().LoadBaseMatch<CampaignMatch>().GetName());
+            Assert.Equal(_goldAfter, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+        }
+
+        [Fact]
+        public void MissionWon_RaisesItsStarsAndOpensTheNextMission()
+        {
+            this.BootAndEnterMap(AddGladiator);
+            CampaignMissionWindow window = this.OpenMission(0, 0);
+            Tap(window.difficultyButtons.First(b => b.difficulty == MatchDifficulties.HARD).rebornButton);
+            MatchSnapshot snapshot = window.MatchSnapshot;
+            Assert.Equal(MatchDifficulties.HARD, snapshot.difficulty);
+
+            // The combat hands its result back to the match before leaving.
+            snapshot.LoadBaseMatch<BaseMatch>().DoSaveGameOperationsBeforeExit(Win(snapshot));
+            this.EnterMap();
+
+            Assert.Equal(2, GameFSM.gameData.progress.GetCampaignResult(CAMPAIGN, "Path 0", "Path0Mission0").stars);
+            CampaignMissionButton played = (CampaignMissionButton)Path(0).campaignMissions[0].uiBtn;
+            Assert.True(played.centerStarImg.activeSelf);
+            Assert.False(played.rightStarImg.activeSelf);
+            Assert.Equal("Path0Mission1", GameFSM.gameData.lastAvailableStoryMission);
+            Assert.True(Path(0).campaignMissions[1].uiBtn.btn.interactable);
+        }
+    
+
+        [Fact]
+        public void Challenge_Attack_PaysItsCostAndPlaysThePointsSnapshot()
+        {
+            this.BootAndEnterMap(AddGladiator);
+            SetResource(ResourceTypes.GOLD, 120);
+            RandomMapMission point = Path(0).randomMissions[0];
+            Tap(point.uiBtn.btn);
+            MissionInfoWindow window = MapHud.Instance.randomMissionWindow;
+            Assert.True(window.IsOpened);
+
+            Tap(window.costButton.buyButton);
+
+            MatchSnapshot snapshot = SnapshotSentToCombat();
+            Assert.Same(point.RandomMatchSnapshot, snapshot);
+            Assert.Equal(MatchTypes.CHALLENGE, snapshot.type);
+            Assert.Equal(70, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+        }
+    }
+}
