@@ -1,7 +1,7 @@
 // The start: what the City's gladiator windows hold beyond the generic placeholders: the fighter window's stat labels
 // hold a number (its detail view reads the last shown value back from them); the FighterManager prefab's hiring cost
 // of a gladiator by rarity (hard coins), its class unlocks, level unlocks and the skills each class may learn (data in
-// Resources/Fighters and Resources/LootTables).
+// Resources/Fighters and Resources/LootTables); the hiring window's statues.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +13,9 @@ namespace Host
     public static class FighterScenes
     {
         private static bool s_registered;
+
+        /// <summary>The statues the hiring window offers, in its scroll order.</summary>
+        private static readonly string[] STATUES = { "Fighter_Statue_Wood", "Fighter_Statue_Marble", "Fighter_Statue_Silver", "Fighter_Statue_Gold", "Fighter_Statue_Equiped" };
 
         /// <summary>Runs the City's window values after the scene's own afterBuild (once per process).</summary>
         public static void Register()
@@ -29,6 +32,14 @@ namespace Host
             manager["commonUnlocksTable"] = () => Resources.Load<UnlocksTableSO>("Fighters/Unlocks/CommonUnlocks");
             manager["unlocksTables"] = () => Enumerable.Range(0, FighterManager.MAX_RANKS_WITH_OFFSET + 1)
                 .Select(i => Resources.Load<UnlocksTableSO>("Fighters/Unlocks/RankUnlocks")).ToArray();
+            Scenes.values["GladiatorsHiringWindow"] = new Dictionary<string, Func<object>>
+            {
+                { "statues", () => STATUES.Select(n => Resources.Load<StatueSO>("Statues/" + n)).ToList() },
+                { "statueIcons", () => STATUES.Select(n => Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero)).ToList() },
+                { "fighterTypesUnlocks", () => Resources.Load<FighterTypeUnlockSO>("Fighters/FighterTypeUnlockTable") },
+            };
+            manager["trainingLossTimes"] = () => Resources.Load<TrainingLossTimes>("Fighters/TrainingLossTimes");
+            manager["firstTwoSkills"] = () => new SkillScriptableObject[] { Resources.Load<ActiveSkillSO>("Skills/Active/PowerStrike"), Resources.Load<ActiveSkillSO>("Skills/Active/ShieldBash") };
             manager["fighterCostsByRarity"] = () => new Scenes.Json(
                 "[{\"costPerMetalevel\":[10]},{\"costPerMetalevel\":[20]},{\"costPerMetalevel\":[40]},{\"costPerMetalevel\":[80]},{\"costPerMetalevel\":[160]}]");
             Action city;
@@ -56,8 +67,21 @@ namespace Host
             return _classes;
         }
 
+        private static T Child<T>(Transform _parent, string _name) where T : Component
+        {
+            GameObject go = Scenes.Prefab(_name, typeof(T).FullName);
+            go.transform.SetParent(_parent, false);
+            return go.GetComponent<T>();
+        }
+
+        private static FighterDetailSkill Slot(Transform _parent, string _name)
+        {
+            return Child<FighterDetailSkill>(_parent, _name);
+        }
+
         /// <summary>The stat labels of the fighter window prefab start at "0", as the window prefab holds them; the
-        /// promote error label sits in its own panel (the view shows or hides the label's parent).</summary>
+        /// promote error label sits in its own panel (the view shows or hides the label's parent); the class unlock
+        /// window lists the store's products; the hiring window holds a class tile a class unlock group; the presentation window its stars, blood materials and skill slots; a skill card its canvas group.</summary>
         private static void CityWindows()
         {
             CityHud hud = UnityEngine.Object.FindObjectOfType<CityHud>();
@@ -72,6 +96,41 @@ namespace Host
                 {
                     label.text = "0";
                 }
+            }
+            if (hud.unlockNewClassWindow != null && ShopManager.Instance != null)
+            {
+                hud.unlockNewClassWindow.listOfShopItems = ShopManager.Instance.ShopItems;
+            }
+            // One class tile a class unlock group.
+            GladiatorsHiringWindow hiring = hud.gladiatorHiringWindow;
+            if (hiring != null && hiring.fighterTypesUnlocks != null)
+            {
+                hiring.gladiatorsType = hiring.fighterTypesUnlocks.GetUnlocksGroups().Select((g, i) =>
+                {
+                    GameObject tile = Scenes.Prefab("GladiatorType" + i, "GladiatorUnlockedUI");
+                    tile.transform.SetParent(hiring.transform, false);
+                    return tile.GetComponent<GladiatorUnlockedUI>();
+                }).ToList();
+            }
+            // The presentation window's five rarity stars (each with its fill image), their sounds and its skill slots.
+            GladiatorPresentationWindow presentation = hud.gladiatorPresentationWindow;
+            if (presentation != null)
+            {
+                presentation.stars = Enumerable.Range(0, 5).Select(i => Child<Image>(presentation.transform, "Star" + i)).ToArray();
+                foreach (Image star in presentation.stars)
+                {
+                    Child<Image>(star.transform, "Fill");
+                }
+                presentation.firstPartState.originalTopBloodMaterial = new Material(Shader.Find("Standard"));
+                presentation.firstPartState.originalBottomBloodMaterial = new Material(Shader.Find("Standard"));
+                presentation.firstPartState.starAppearSounds = Enumerable.Range(0, 5).Select(i => new AudioClip()).ToArray();
+                presentation.activeSkillsSlots = Enumerable.Range(0, 2).Select(i => Slot(presentation.transform, "ActiveSkill" + i)).ToArray();
+                presentation.passiveSkillsSlots = Enumerable.Range(0, 3).Select(i => Slot(presentation.transform, "PassiveSkill" + i)).ToArray();
+            }
+            // The skill cards fade: each carries a canvas group.
+            if (hud.skillSelectionWindow != null && hud.skillSelectionWindow.originalSkillInfo.GetComponent<CanvasGroup>() == null)
+            {
+                hud.skillSelectionWindow.originalSkillInfo.gameObject.AddComponent<CanvasGroup>();
             }
             if (view.cantPromoteError != null)
             {

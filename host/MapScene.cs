@@ -52,7 +52,23 @@ namespace Host
             {
                 { "singlePlayerEventConfigurator", () => Resources.Load<SinglePlayerEventConfigurator>("Events/SinglePlayerEventConfigurator") },
             };
+            // The season events are turned into single-player events by the game's season configurator asset.
+            Scenes.values["SeasonEventsManager"] = new Dictionary<string, Func<object>>
+            {
+                { "defaultSeasonEventConfigurator", () => Resources.Load<SeasonEventConfigurator>("Events/SeasonEventConfigurator") },
+            };
             Scenes.afterBuild["WorldMap"] = Build;
+            Action city;
+            Scenes.afterBuild.TryGetValue("City", out city);
+            Scenes.afterBuild["City"] = () =>
+            {
+                if (city != null)
+                {
+                    city();
+                }
+                FillSeasonMerchant();
+                AddMultiplayerEventsBadge();
+            };
         }
 
         /// <summary>The challenge button prefab with its labels (name, power, time left).</summary>
@@ -101,6 +117,36 @@ namespace Host
             Transform group = _module.gladiatorsCountersGameObject.transform;
             _module.referenceFighterCounter.transform.SetParent(group, false);
             _module.fighterCounterForAll.transform.SetParent(group, false);
+        }
+
+        /// <summary>The City HUD's badge counting the multiplayer events whose defence is missing or outdated.</summary>
+        private static void AddMultiplayerEventsBadge()
+        {
+            CityHud hud = UnityEngine.Object.FindObjectOfType<CityHud>();
+            if (hud == null)
+            {
+                return;
+            }
+            GameObject badge = Child(hud.gameObject, "MultiplayerEventsBadge", Vector3.zero);
+            Placeholders.Fill(badge.AddComponent<MultiplayerEventsNotificationBadge>());
+        }
+
+        /// <summary>The season merchant window (a City HUD prefab) sells two chests: the regular and the special one.</summary>
+        private static void FillSeasonMerchant()
+        {
+            CityHud hud = UnityEngine.Object.FindObjectOfType<CityHud>();
+            SeasonEventMerchantWindow window = hud != null ? hud.seasonEventMerchantWindow : null;
+            if (window == null || (window.chests != null && window.chests.Length > 0))
+            {
+                return;
+            }
+            window.chests = new[] { SeasonEventMerchantWindowChest.ChestType.REGULAR, SeasonEventMerchantWindowChest.ChestType.SPECIAL }.Select(t =>
+            {
+                SeasonEventMerchantWindowChest chest = PrefabChild<SeasonEventMerchantWindowChest>(window.gameObject, "Chest " + t);
+                chest.type = t;
+                FillCostButton(chest.openButton);
+                return chest;
+            }).ToArray();
         }
 
         /// <summary>A cost button's cost slots (an icon-and-amount pair per resource, under a background image) and its

@@ -168,6 +168,25 @@ namespace Host
                     }
                 }
             }
+            // What a class asks of its children (GetComponentInChildren<T>()): a child named after the type carrying it.
+            foreach (Component component in added.ToArray())
+            {
+                for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                {
+                    HashSet<string> inChildren;
+                    if (!s_childWanted.TryGetValue(t.Name, out inChildren))
+                    {
+                        continue;
+                    }
+                    foreach (Type wanted in inChildren.Select(FindType).Where(w => w != null && typeof(Component).IsAssignableFrom(w)))
+                    {
+                        if (_go.GetComponentInChildren(wanted, true) == null && Concrete(wanted) != null)
+                        {
+                            added.AddRange(AddWithOwn(Child(_go, wanted.Name, !_go.scene.IsValid()), new[] { wanted }));
+                        }
+                    }
+                }
+            }
             return added;
         }
 
@@ -202,7 +221,7 @@ namespace Host
                     s_chain.Add(component.GetType());
                     try
                     {
-                        FillObject(component, _go, _depth + 1, false, _inAsset, _seen);
+                        FillObject(component, component.gameObject, _depth + 1, false, _inAsset, _seen);
                     }
                     finally
                     {
@@ -295,6 +314,7 @@ namespace Host
         private static HashSet<string> s_clonedFields;
         private static Dictionary<string, HashSet<string>> s_wantedComponents;
         private static Dictionary<string, HashSet<string>> s_selfWanted;
+        private static Dictionary<string, HashSet<string>> s_childWanted = new Dictionary<string, HashSet<string>>();
         /// <summary>Names whose transform's parent the scripts use: templates inside the scene, cloned beside themselves.</summary>
         private static HashSet<string> s_parented = new HashSet<string>();
         /// <summary>Names the scripts set from a method parameter (name = _param): references made at run time, not held by
@@ -361,7 +381,7 @@ namespace Host
             }
             Regex call = new Regex(@"\b\w*(?:Instantiate|CreateChild)\w*\s*(?:<[\w.]+>)?\s*\(\s*(?:\(\s*[\w.]+\s*\)\s*)?([\w.]+)\s*(?:[,)]|as\b)");
             Regex get = new Regex(@"\b(\w+)\s*\.\s*(?:gameObject\s*\.\s*)?GetComponent(?:InChildren)?\s*<\s*([\w.]+)\s*>");
-            Regex own = new Regex(@"(?:(?<![\w.])|\bthis\s*\.\s*|\bgameObject\s*\.\s*)GetComponent\s*<\s*([\w.]+)\s*>\s*\(");
+            Regex own = new Regex(@"(?:(?<![\w.])|\bthis\s*\.\s*|\bgameObject\s*\.\s*)GetComponent(InChildren)?\s*<\s*([\w.]+)\s*>\s*\(");
             Regex declared = new Regex(@"\bclass\s+(\w+)");
             Regex assigned = new Regex(@"(?<![\w.])(?:this\s*\.\s*)?(\w+)\s*=\s*_\w+\s*;");
             Regex indexed = new Regex(@"\b(\w+)\s*\[\s*(\d+)\s*\]");
@@ -400,7 +420,7 @@ namespace Host
                     }
                     foreach (Match m in own.Matches(text))
                     {
-                        Add(s_selfWanted, owner.Groups[1].Value, m.Groups[1].Value);
+                        Add(m.Groups[1].Value.Length > 0 ? s_childWanted : s_selfWanted, owner.Groups[1].Value, m.Groups[2].Value);
                     }
                 }
             }

@@ -12,7 +12,9 @@ namespace Host
 {
     public static class Program
     {
-        public const int BOOT_FRAMES = 300;
+        /// <summary>Frames stepped before reading commands: 20 s at 30 frames a second, enough for the boot (the online init
+        /// waits up to 10 s for a server the stand-in never makes available) and the first scene load.</summary>
+        public const int BOOT_FRAMES = 600;
 
         public static int Main(string[] _args)
         {

@@ -370,13 +370,17 @@ public class FENLAREXConsumableStorehouseSlotBase : FENLAREXSlotUI
     }
 
     /// <summary>
-    /// Recovery charges the same hard-coin amount that a sale credits. The slot is hidden before
+    /// Recovery charges the same hard-coin amount that a sale credits; a player who cannot pay
+    /// recovers nothing. The slot is hidden before
     /// OnConsumableRecovered fires, while selling raises its event first.
     /// </summary>
     protected void RecoverConsumible()
     {
         int consumablePrice = FENLAREXConsumableItemManager.Instance.GetCosumablePrice(Item);
-        FENLAREXResourcesManager.Instance.TrySubstract(new FENLAREXResourcesCollection(ResourceTypes.HARD_COIN, consumablePrice), null);
+        if (FENLAREXResourcesManager.Instance.TrySubstract(new FENLAREXResourcesCollection(ResourceTypes.HARD_COIN, consumablePrice), null).quantity < 0)
+        {
+            return;
+        }
         GameFSM.gameData.RecoverConsumableItem(Item.id);
        
         gameObject.SetActive(false);

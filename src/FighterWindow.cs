@@ -149,9 +149,8 @@ public class FighterWindow : FENLAREXWindow
 		{
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("ShowBackButton", true);
-			// The key is "HiringCost", but MoreInfoViewState reads "HiringCosts", so this path
-			// passes a null cost array.
-			hashtable.Add("HiringCost", null);
+			// An owned fighter has no hiring costs.
+			hashtable.Add("HiringCosts", null);
 			Hashtable _parameters = hashtable;
 			fsm.ChangeState(parent.moreInfoView, _parameters);
 		}

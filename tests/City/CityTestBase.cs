@@ -50,8 +50,9 @@ namespace Game.Tests
             return data;
         }
 
-        /// <summary>Writes the save, boots and steps until the City is initialised.</summary>
-        protected void BootCity()
+        /// <summary>Writes the save, boots and steps until the City is initialised; then, unless kept, answers the
+        /// questions asked on entry.</summary>
+        protected void BootCity(bool _keepPopUps = false)
         {
             LocalSaveGame<GameData>.Save(typeof(GameData).ToString(), this.save, ConversionMode.CompressedAndEncrypted);
             this.Boot();
@@ -60,6 +61,10 @@ namespace Game.Tests
                 EngineLoop.Step(30);
             }
             EngineLoop.Step(10);
+            if (!_keepPopUps)
+            {
+                DismissPopUps();
+            }
         }
 
         /// <summary>Answers no to the questions the city asks on entry (the notification permission), as a player would.</summary>

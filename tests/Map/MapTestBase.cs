@@ -29,6 +29,17 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A scene load a test started (to a combat, the city) is let finish before the engine is reset.</summary>
+        public override void Dispose()
+        {
+            GameFSM game = GameFSM.Instance;
+            if (game != null && game.fsm != null)
+            {
+                this.StepUntil(() => game.fsm.GetCurrentState() != game.loadingState, 600);
+            }
+            base.Dispose();
+        }
+
         /// <summary>The game server's answers by event key or request class (ServeOnline): sign-ins get an id, no ban,
         /// properties unknown, any other event an empty result list.</summary>
         protected readonly Dictionary<string, Func<GSRequestData, GSData>> answers = new Dictionary<string, Func<GSRequestData, GSData>>();

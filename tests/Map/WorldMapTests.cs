@@ -132,7 +132,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MissionClicks_AreRoutedToTheirWindow_OneAtATime()
+        public void HudClicks_AreRoutedToTheMissionsWindowOneAtATime_AndToTheCity()
         {
             this.BootAndEnterMap();
             AbstractMissionButton campaign = Path(0).campaignMissions[0].uiBtn;
@@ -147,6 +147,12 @@ namespace Game.Tests
             Tap(challenge.btn);
             Assert.True(MapHud.Instance.randomMissionWindow.IsOpened);
             Assert.Same(Path(0).randomMissions[0].RandomMatchSnapshot, MapHud.Instance.randomMissionWindow.MatchSnapshot);
+
+            // The HUD's city button leaves the map for the city.
+            MapHud.Instance.randomMissionWindow.Close();
+            Tap(MapHud.Instance.cityBtn);
+            Assert.Same(GameFSM.Instance.cityState, GameFSM.Instance.loadingState.nextState);
+            Assert.True(this.StepUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.cityState));
         }
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>ONLINE-6: the support tool's send builds the broadcast or the direct-message request; an expired message is not sent.</summary>
+    /// <summary>ONLINE-6: the admin menu and the raw support tool: their send builds the broadcast or the direct-message request; an expired message is not sent.</summary>
     public class OnlineAdminMessageTests : OnlineTestBase
     {
         private OnlineMessagingMenu OpenTool()
@@ -19,9 +19,44 @@ namespace Game.Tests
             return menu;
         }
 
+        private static void Tap(RebornButton _button)
+        {
+            _button.Button.onClick.Invoke();
+        }
+
         private static OnlineMessage Message(GSRequestData _request)
         {
             return FENLAREXSerializator<OnlineMessage>.Deserialize(_request.GetString("messageText"), null);
+        }
+
+        [Fact]
+        public void AdminMenu_SignsInAsAdmin_AndSendsThePickedMessageAsBroadcastOrToTypedPlayers()
+        {
+            this.BootOnline();
+            SceneManager.LoadScene("OnlineMessagesAdmin");
+            EngineLoop.Step(2);
+            OnlineMessagesAdminMenu menu = UnityEngine.Object.FindObjectOfType<OnlineMessagesAdminMenu>();
+
+            Tap(menu.messagesBtn);
+            Tap(menu.loginPreview);
+            EngineLoop.Step(3);
+            Assert.Equal("true", this.Sent(".AuthenticationRequest")[1].GetGSData("scriptData").GetString("ghAdmin"));
+            Assert.True(menu.messagesScreen.activeSelf);
+
+            menu.allMessages.value = 1;
+            Assert.True(menu.sendMessage.gameObject.activeSelf);
+            Tap(menu.sendMessage);
+            menu.allMessages.value = 2;
+            menu.playerIds.text = "P5";
+            Tap(menu.sendMessage);
+            EngineLoop.Step(2);
+
+            OnlineMessage broadcast = Message(Assert.Single(this.Sent("BROADCAST_MESSAGE")));
+            Assert.Equal("NEWS_TITLE", broadcast.titleKey);
+            Assert.Equal("NEWS_MSG", broadcast.descriptionKey);
+            GSRequestData direct = Assert.Single(this.Sent("DELIVER_DIRECT_MESSAGE"));
+            Assert.Equal("P5", direct.GetString("playerIDs"));
+            Assert.Equal("WELCOME_TITLE", Message(direct).titleKey);
         }
 
         [Fact]

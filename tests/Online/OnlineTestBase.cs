@@ -26,7 +26,6 @@ namespace Game.Tests
             LocalSaveGame<UserLocalData>.OverwriteData(null);
             Clan.Current = null;
             FENLAREXOnlineManager.PerformingMaintenance = false;
-            FENLAREXOnlineManager.Instance = null;
             this.answers[".AuthenticationRequest"] = _r =>
             {
                 this.signedInId = "ID-" + _r.GetString("userName");

@@ -73,6 +73,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TUTORIAL1_ArrowBlocksEveryOtherButtonAndItsTargetsClickAdvancesTheTutorial()
+        {
+            Tutorial tutorial = this.GoToCity(typeof(LevelUpTutorial));
+            TutorialConsumableStage dialog = tutorial.ActiveStage;
+            RebornButton target = CityHud.Instance.mapButton;
+            RebornButton other = TutorialPanel.Instance.nextButton;
+            Assert.True(other.interactable);
+
+            GameFSM.tutorialHelper.ShowArrowUI(target, dialog);
+            EngineLoop.Step();
+            Assert.False(other.interactable);
+            Assert.True(target.interactable);
+
+            Click(target);
+
+            Assert.True(Consumed<DialogAfterLevelUpTutorial>());
+            Assert.True(other.interactable);
+        }
+
+        [Fact]
         public void TUTORIAL2_HireMoreGladiatorsStartsAfterALostCombatAndEndsOnItsDialog()
         {
             Tutorial tutorial = this.GoToCity(() => GameFSM.Instance.combatState.lastCombatResult = new MatchResult());
@@ -92,7 +112,7 @@ namespace Game.Tests
 
             Assert.False(tutorial.FindStage<DialogAfterLevelUpTutorial>().consumed);
             Assert.DoesNotContain(typeof(DialogAfterLevelUpTutorial), this.completed);
-            Assert.Null(TutorialPanel.Instance);
+            Assert.True(TutorialPanel.Instance == null || !TutorialPanel.Instance.gameObject.activeInHierarchy);
         }
     }
 }

@@ -55,10 +55,12 @@ namespace GameSparks.Core
 
         public static bool Authenticated { get; private set; }
 
-        /// <summary>The platform started (DefaultPlatform.Init): tells the listeners whether the service is there.</summary>
+        /// <summary>The platform started (DefaultPlatform.Init; again after a Disconnect, which connects afresh): tells the
+        /// listeners whether the service is there.</summary>
         internal static void StartPlatform()
         {
             platformStarted = true;
+            disconnected = false;
             if (Available)
             {
                 NotifyAvailable(true);

@@ -1,0 +1,73 @@
+using System.Linq;
+using Reborn.TaskManaging;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>FIGHTERS-3 (level up as a timed training task, finished with hard coins) and FIGHTERS-6's refusal of a
+    /// busy gladiator.</summary>
+    public class TrainingTests : FighterTestBase
+    {
+        /// <summary>A gladiator with the experience for its next level, its detail open, its level-up bought from the
+        /// promote view (the training building's timed task).</summary>
+        private CityFighter StartLevelUp()
+        {
+            this.BootCity();
+            this.Hire(FighterTypes.SWORD_SHIELD, 2);
+            CityFighter fighter = this.Hire(FighterTypes.SWORD_SHIELD, 2);
+            FighterManager.Instance.AddExp(fighter.Data, fighter.Data.GetTotalExpToNextLevel() - fighter.Data.totalExperience);
+            CityHud.Instance.FighterWindow.OpenWithOwnedFighter(fighter);
+            EngineLoop.Step(30);
+
+            Click(CityHud.Instance.FighterWindow.fighterView.fighterView.promoteBtn);
+            FighterPromoteView promote = CityHud.Instance.FighterWindow.promoteView.promoteView;
+            Assert.True(promote.multiResourcesButtonInstance.gameObject.activeSelf);
+            Click(promote.multiResourcesButtonInstance.buyButton);
+            return fighter;
+        }
+
+        private static Task<TaskTypes> LevelingUp(CityFighter _fighter)
+        {
+            return TaskManager<TaskTypes>.Instance.GetActiveTasks(_fighter, TaskTypes.LEVELING_UP).SingleOrDefault();
+        }
+
+        [Fact]
+        public void LevelUpRunsAsATrainingTaskThatHardCoinsFinishNow()
+        {
+            CityFighter fighter = this.StartLevelUp();
+            Task<TaskTypes> task = LevelingUp(fighter);
+            Assert.NotNull(task);
+            Assert.Equal(TaskTypes.LEVELING_UP, FighterManager.Instance.GetFighterCurrentTask(fighter.Data));
+            Assert.Equal(2, fighter.Data.GetMetaLevel());
+            int coins = HardCoins();
+
+            CityHud.Instance.FighterWindow.OpenPromoteFighter(fighter, false, null, false, "Test");
+            FENLAREXBuyHardButton finishNow = CityHud.Instance.FighterWindow.promoteView.promoteView.buyHardButton;
+            Assert.True(finishNow.gameObject.activeSelf);
+            Click(finishNow.buyHardButton);
+            if (FENLAREXBuySellWindow.Instance.IsOpened)
+            {
+                Click(FENLAREXBuySellWindow.Instance.acceptButton);
+            }
+            EngineLoop.Step(30);
+
+            Assert.Null(LevelingUp(fighter));
+            Assert.Equal(3, fighter.Data.GetMetaLevel());
+            Assert.True(HardCoins() < coins);
+        }
+
+        [Fact]
+        public void ABusyGladiatorCannotBeSold()
+        {
+            CityFighter fighter = this.StartLevelUp();
+            CityHud.Instance.FighterWindow.OpenWithOwnedFighter(fighter);
+            EngineLoop.Step(5);
+
+            Click(CityHud.Instance.FighterWindow.fighterView.fighterView.sellBtn);
+
+            Assert.False(FENLAREXBuySellWindow.Instance.IsOpened);
+            Assert.Contains(fighter.Data, GameFSM.gameData.fighters);
+        }
+    }
+}
