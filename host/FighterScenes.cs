@@ -1,7 +1,8 @@
 // The start: what the City's gladiator windows hold beyond the generic placeholders: the fighter window's stat labels
 // hold a number (its detail view reads the last shown value back from them); the FighterManager prefab's hiring cost
 // of a gladiator by rarity (hard coins), its class unlocks, level unlocks and the skills each class may learn (data in
-// Resources/Fighters and Resources/LootTables); the hiring window's statues.
+// Resources/Fighters and Resources/LootTables); the hiring window's statues; the consumables' hard-coin prices by rarity;
+// the developer scene's gladiator editor pickers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +39,11 @@ namespace Host
                 { "statueIcons", () => STATUES.Select(n => Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero)).ToList() },
                 { "fighterTypesUnlocks", () => Resources.Load<FighterTypeUnlockSO>("Fighters/FighterTypeUnlockTable") },
             };
+            Scenes.values["FENLAREXConsumableItemManager"] = new Dictionary<string, Func<object>>
+            {
+                { "pricesByRarity", () => new[] { 5, 10, 20, 40, 80 } },
+            };
+            Scenes.afterBuild["DeveloperScene"] = DeveloperScene;
             manager["trainingLossTimes"] = () => Resources.Load<TrainingLossTimes>("Fighters/TrainingLossTimes");
             manager["firstTwoSkills"] = () => new SkillScriptableObject[] { Resources.Load<ActiveSkillSO>("Skills/Active/PowerStrike"), Resources.Load<ActiveSkillSO>("Skills/Active/ShieldBash") };
             manager["fighterCostsByRarity"] = () => new Scenes.Json(
@@ -52,6 +58,20 @@ namespace Host
                 }
                 CityWindows();
             };
+        }
+
+        /// <summary>The gladiator editor's pickers list the ranks, levels, initial ranks and rarities.</summary>
+        private static void DeveloperScene()
+        {
+            FighterDeveloperWindow editor = UnityEngine.Object.FindObjectOfType<FighterDeveloperWindow>();
+            if (editor == null)
+            {
+                return;
+            }
+            editor.rankDropdown.AddOptions(Enumerable.Range(1, FighterManager.MAX_RANKS_PLAYER).Select(i => "Rank " + i).ToList());
+            editor.levelDropdown.AddOptions(Enumerable.Range(1, FighterManager.LEVELS_PER_RANK).Select(i => "Level " + i).ToList());
+            editor.initialRankDropDown.AddOptions(Enumerable.Range(1, FighterManager.MAX_RANKS_PLAYER).Select(i => "Rank " + i).ToList());
+            editor.rarityDropdown.AddOptions(Enumerable.Range(1, 5).Select(i => "Rarity " + i).ToList());
         }
 
         /// <summary>Every class may learn the skills of the skill loot tables.</summary>
@@ -81,7 +101,7 @@ namespace Host
 
         /// <summary>The stat labels of the fighter window prefab start at "0", as the window prefab holds them; the
         /// promote error label sits in its own panel (the view shows or hides the label's parent); the class unlock
-        /// window lists the store's products; the hiring window holds a class tile a class unlock group; the presentation window its stars, blood materials and skill slots; a skill card its canvas group.</summary>
+        /// window lists the store's products; the hiring window holds a class tile a class unlock group; the presentation window its stars, blood materials and skill slots; a skill card its canvas group; each equipment slot of the detail view its slot type.</summary>
         private static void CityWindows()
         {
             CityHud hud = UnityEngine.Object.FindObjectOfType<CityHud>();
@@ -132,6 +152,12 @@ namespace Host
             {
                 hud.skillSelectionWindow.originalSkillInfo.gameObject.AddComponent<CanvasGroup>();
             }
+            // The detail view's equipment slots, each on its slot.
+            view.helmetItem.slotType = SlotType.Head;
+            view.leftItem.slotType = SlotType.LeftWeapon;
+            view.rightItem.slotType = SlotType.RightWeapon;
+            view.utility0Item.slotType = SlotType.Utility1;
+            view.utility1Item.slotType = SlotType.Utility2;
             if (view.cantPromoteError != null)
             {
                 GameObject panel = new GameObject("cantPromotePanel");

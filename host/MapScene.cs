@@ -1,7 +1,8 @@
 // The start: what the WorldMap scene holds beyond the generic scene table: the map's routes ("Path N" objects with their
 // campaign mission points, challenge and event spawn points, chest spawn points, mission chests, caravan anchor and
 // clouds), the MapManager's numbers and prefabs, the challenge collections, and the HUD windows' lists (stars, flags,
-// difficulty buttons) a window prefab holds.
+// difficulty buttons) a window prefab holds; the event managers' configurator assets; in the City, the season merchant's
+// chest slots and the multiplayer events badge.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,6 +59,12 @@ namespace Host
                 { "defaultSeasonEventConfigurator", () => Resources.Load<SeasonEventConfigurator>("Events/SeasonEventConfigurator") },
             };
             Scenes.afterBuild["WorldMap"] = Build;
+            // The table keeps its after-build actions across starts: the City's is extended once.
+            if (s_cityExtended)
+            {
+                return;
+            }
+            s_cityExtended = true;
             Action city;
             Scenes.afterBuild.TryGetValue("City", out city);
             Scenes.afterBuild["City"] = () =>
@@ -70,6 +77,8 @@ namespace Host
                 AddMultiplayerEventsBadge();
             };
         }
+
+        private static bool s_cityExtended;
 
         /// <summary>The challenge button prefab with its labels (name, power, time left).</summary>
         private static object RandomMissionButton()

@@ -12,13 +12,17 @@ using Object = UnityEngine.Object;
 namespace Host
 {
     /// <summary>
-    /// A null reference to a manager or HUD (a type with a static Instance) that is already in the scene is pointed at
-    /// that object; any other null reference gets a placeholder: a child object named after the field carrying the
-    /// declared component, or a blank asset (sprite, clip, material...). A field the game clones (its name passed to
-    /// Instantiate or CreateChild in src/), a field named "*prefab*" and every field of a class named like a prefab
-    /// holder get prefab assets (no lifecycle until cloned). Inside a prefab everything made is part of the asset.
+    /// A null reference to a manager or HUD (a type with a static Instance) points at the one in the scene, or stays
+    /// empty (a prefab holds none; a service spawned at run time is in no scene); any other null reference gets a
+    /// placeholder: a child object named after the field carrying the declared component, or a blank asset (sprite,
+    /// clip, material...). A field the game clones (its name passed to Instantiate or CreateChild in src/, unless the
+    /// scripts use its transform's parent: a template in the scene), a field named "*prefab*" and every field of a class
+    /// named like a prefab holder get prefab assets (no lifecycle until cloned). Inside a prefab everything made is part
+    /// of the asset. What the scripts in src/ ask tells the rest: the components asked of a field's name or of a class's
+    /// own object (GetComponent, GetComponentInChildren), a RectTransform for UI objects, the elements of an array they
+    /// index with a number; a field a class sets from a method parameter is a run-time reference and stays empty.
     /// Each component made gets its values from Scenes.values first. Placeholders are filled the same way, down to a
-    /// depth limit.
+    /// depth limit, never placing a script inside a placeholder of its own type.
     /// </summary>
     public static class Placeholders
     {
@@ -305,7 +309,8 @@ namespace Host
             Type found;
             if (!s_byName.TryGetValue(_name, out found))
             {
-                found = GameTypes().FirstOrDefault(t => t.FullName == _name) ?? GameTypes().FirstOrDefault(t => t.Name == _name);
+                found = GameTypes().FirstOrDefault(t => t.FullName == _name) ?? GameTypes().FirstOrDefault(t => t.Name == _name && typeof(Component).IsAssignableFrom(t))
+                    ?? GameTypes().FirstOrDefault(t => t.Name == _name);
                 s_byName[_name] = found;
             }
             return found;

@@ -284,9 +284,8 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
     private void HandleOnKill(GameObject _who)
     {
         AbstractFighter who = null;
-        // This compares the object with itself and is always false, so the killer passed on is
-        // always null.
-        if(gameObject != this.gameObject)
+        // The killer is passed on only when it is another object than this fighter.
+        if(_who != null && _who != this.gameObject)
         {
             who = _who.GetComponent<AbstractFighter>();
         }
@@ -450,18 +449,12 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
         {
             List<DamageCondition.DamageConditionSerializable> _conditionModifiers = damageModifiers[_damageType];
 
-            // Merging removes each entry as it goes: i is decremented only when above 0, so index
-            // 0 is then skipped and the loop can leave one modifier unmerged.
+            // Every registered modifier of the type is merged into one; the registry is kept.
             if (_conditionModifiers.Count > 1)
             {
                 for (int i = 0; i < _conditionModifiers.Count; ++i)
                 {
                     _damage.MergeWith(_conditionModifiers[i]);
-                    _conditionModifiers.RemoveAt(i);
-                    if (i > 0)
-                    {
-                        i--;
-                    }
                 }
             }
             else

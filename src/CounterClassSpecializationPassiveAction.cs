@@ -12,7 +12,7 @@ public class CounterClassSpecializationPassiveAction : PassiveActionController
     {
         base.StartExecutingAction(_callback);
 
-        // EndAction registers the negative of this value, which cancels it.
+        // Multipliers are multiplied together: EndAction registers the inverse of this value, which cancels it.
         Executer.RegisterDefenseMultiplierForType(increaseDefenseAgainst, Action.value);
 
         CombatManager.OnCombatStarted += CombatManager_OnCombatStarted;
@@ -39,7 +39,7 @@ public class CounterClassSpecializationPassiveAction : PassiveActionController
     {
         if (!HasFinished())
         {
-            Executer.RegisterDefenseMultiplierForType(increaseDefenseAgainst, -Action.value);
+            Executer.RegisterDefenseMultiplierForType(increaseDefenseAgainst, 1f / Action.value);
 
             foreach (var item in CombatManager.Instance.GetFighters(!Executer.IsPlayer))
             {

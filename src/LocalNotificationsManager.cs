@@ -166,7 +166,7 @@ public class LocalNotificationsManager : MonoBehaviour
 
     /// <summary>
     /// Returns true only when the task type has a notification text. The delay is the time left
-    /// until the task's local end date.
+    /// until the task's end date.
     /// </summary>
     private bool CreateLocalNotificationFromTask(Task<TaskTypes> _task, int _index)
     {
@@ -175,7 +175,7 @@ public class LocalNotificationsManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(body))
         {
-            TimeSpan dif = _task.GetLocalEndDate() - TimeManager.Instance.GetUTCNow();
+            TimeSpan dif = _task.GetUtcEndDate() - TimeManager.Instance.GetUTCNow();
 
             AndroidNotificationConfiguration androidNotification =
                 new AndroidNotificationConfiguration((long)dif.TotalSeconds, body, body, body);

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using GameSparks.Core;
 using UnityEngine;
 using Xunit;
@@ -17,9 +20,32 @@ namespace Game.Tests
     {
         protected readonly string dataFolder;
 
+        /// <summary>The game's static fields as they were before any test ran (the engine's objects die with each
+        /// test, but statics of the game outlive them: loaded saves, instances, event handlers of destroyed objects).</summary>
+        private static List<KeyValuePair<FieldInfo, object>> initialStatics;
+
+        private static void RestoreStatics()
+        {
+            if (initialStatics == null)
+            {
+                IEnumerable<Type> types = typeof(GameFSM).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+                    .Concat(new[] { typeof(GameData), typeof(UserLocalData), typeof(NorrizaMissionsDataModel), typeof(OnlineTaskManagerData) }
+                        .Select(t => typeof(LocalSaveGame<>).MakeGenericType(t)));
+                initialStatics = types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly)
+                    .Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
+            }
+            foreach (KeyValuePair<FieldInfo, object> field in initialStatics)
+            {
+                field.Key.SetValue(null, field.Value);
+            }
+        }
+
         protected GameTest()
         {
+            RestoreStatics();
             EngineLoop.Reset();
+            RestoreStatics();
             GS.RequestHandler = null;
             this.dataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(this.dataFolder);
@@ -37,6 +63,7 @@ namespace Game.Tests
         public virtual void Dispose()
         {
             EngineLoop.Reset();
+            RestoreStatics();
             GS.RequestHandler = null;
             try
             {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>FIGHTERS-1 (detail), FIGHTERS-5 (naming), FIGHTERS-6 (selling).</summary>
+    /// <summary>FIGHTERS-1 (detail, evolution path), FIGHTERS-5 (naming), FIGHTERS-6 (selling).</summary>
     public class FighterDetailTests : FighterTestBase
     {
         private FighterDetailView OpenDetail(CityFighter _fighter)
@@ -26,6 +26,23 @@ namespace Game.Tests
             Assert.Equal(fighter.GladiatorStats.GetStat(StatType.HEALTH).GetTotalIntValue().ToString(), view.healthTxt.text);
             Assert.Equal(Mathf.RoundToInt(fighter.GladiatorStats.GetPowerFloat()).ToString(), view.powerTxt.text);
             Assert.NotNull(CityHud.Instance.FighterWindow.FighterGO);
+        }
+
+        [Fact]
+        public void EvolutionPathListsEveryUnlockAndRankUp()
+        {
+            this.BootCity();
+            CityFighter fighter = this.Hire();
+            FighterDetailView view = this.OpenDetail(fighter);
+
+            Click(view.evolutionBtn);
+
+            FighterWindow window = CityHud.Instance.FighterWindow;
+            Assert.Same(window.evolutionState, window.Fsm.GetCurrentState());
+            UIFighterUnlockItemComponent[] rows = window.evolutionState.evolutionView.GetComponentsInChildren<UIFighterUnlockItemComponent>()
+                .Where(r => r.name.EndsWith("(Clone)")).ToArray();
+            // Four common unlocks, two of the rank's table and a rank-up every ten levels (10, 20, 30, 40).
+            Assert.Equal(10, rows.Length);
         }
 
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>FIGHTERS-8: hiring from a statue through its reveal, skill pick and name; buying a statue.</summary>
+    /// <summary>FIGHTERS-8: hiring from a statue through its reveal, skill pick and name; buying or re-rolling a statue.</summary>
     public class HiringTests : FighterTestBase
     {
         private static StatueSO Wood
@@ -56,6 +56,33 @@ namespace Game.Tests
             Assert.False(GameFSM.gameData.FighterHasPendingSkills(hired.id));
             Assert.InRange(hired.rarity, Wood.minRarity, Wood.maxRarity);
             Assert.Contains(CityManager.Instance.GetAllFighters(), f => f.Data == hired);
+        }
+
+        [Fact]
+        public void ReRollingPaysTheStatueLessTheGladiatorAndRevealsAnotherWithoutUsingAStatue()
+        {
+            this.BootCity();
+            GameFSM.gameData.AddStatue(Wood, 1u);
+            Click(OpenHiring().openButton);
+            GladiatorPresentationWindow presentation = CityHud.Instance.gladiatorPresentationWindow;
+            FighterData first = GameFSM.gameData.GetPendingFighterToHire();
+            StepUntil(presentation, presentation.selectSkillState);
+            Click(CityHud.Instance.skillSelectionWindow.GetComponentsInChildren<SkillInfo>().First().selectButton);
+            StepUntil(presentation, presentation.addOrRetireState);
+            int coins = HardCoins();
+            int cost = Wood.cost.quantity - FighterManager.Instance.GetFighterPrice(first, true)[0].quantity;
+
+            Click(presentation.addOrRetireState.reopenButton.buyHardButton);
+            if (FENLAREXBuySellWindow.Instance.IsOpened)
+            {
+                Click(FENLAREXBuySellWindow.Instance.acceptButton);
+            }
+
+            Assert.Equal(coins - cost, HardCoins());
+            Assert.Equal(0u, GameFSM.gameData.GetOwnedStatues(Wood));
+            Assert.NotSame(first, GameFSM.gameData.GetPendingFighterToHire());
+            Assert.True(presentation.IsOpened);
+            Assert.Empty(GameFSM.gameData.fighters);
         }
 
         [Fact]

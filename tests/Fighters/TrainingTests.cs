@@ -67,6 +67,7 @@ namespace Game.Tests
             Click(CityHud.Instance.FighterWindow.fighterView.fighterView.sellBtn);
 
             Assert.False(FENLAREXBuySellWindow.Instance.IsOpened);
+            Assert.Contains(Object.FindObjectsOfType<ErrorMessage>(), m => m.gameObject.activeInHierarchy);
             Assert.Contains(fighter.Data, GameFSM.gameData.fighters);
         }
     }

@@ -60,7 +60,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Send_BuildsTheBroadcastOrTheDirectMessageRequest()
+        public void RawSender_BuildsTheBroadcastOrTheDirectMessageRequest()
         {
             this.BootOnline();
             OnlineMessagingMenu menu = this.OpenTool();
@@ -83,7 +83,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ExpiredMessage_IsNotSent()
+        public void RawSender_DoesNotSendAnExpiredMessage()
         {
             this.BootOnline();
             OnlineMessagingMenu menu = this.OpenTool();

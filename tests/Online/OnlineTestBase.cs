@@ -20,12 +20,7 @@ namespace Game.Tests
 
         protected OnlineTestBase()
         {
-            GameFSM.gameData = null;
-            GameFSM.userSaveGame = null;
-            LocalSaveGame<GameData>.OverwriteData(null);
-            LocalSaveGame<UserLocalData>.OverwriteData(null);
-            Clan.Current = null;
-            FENLAREXOnlineManager.PerformingMaintenance = false;
+            ClearSessionState();
             this.answers[".AuthenticationRequest"] = _r =>
             {
                 this.signedInId = "ID-" + _r.GetString("userName");
@@ -33,6 +28,27 @@ namespace Game.Tests
             };
             this.answers["GET_USER_BAN"] = _r => Json("{}");
             this.answers[".GetPropertyRequest"] = _r => Error("UNKNOWN_PROPERTY");
+        }
+
+        /// <summary>The game's state that outlives the engine (loaded saves, the clan, support sessions): cleared before and
+        /// after each test, so no signed-in state reaches another test.</summary>
+        private static void ClearSessionState()
+        {
+            GameFSM.gameData = null;
+            GameFSM.userSaveGame = null;
+            LocalSaveGame<GameData>.OverwriteData(null);
+            LocalSaveGame<UserLocalData>.OverwriteData(null);
+            Clan.Current = null;
+            Clan.RequestRunning = false;
+            FENLAREXOnlineManager.PerformingMaintenance = false;
+            GameSparksSettings.PreviewBuild = false;
+            GameFSM.adminId = null;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            ClearSessionState();
         }
 
         /// <summary>Boots with the server answering.</summary>

@@ -16,6 +16,11 @@ namespace Game.Tests
             MultiChestsController controller = MatchsFactory.Instance.multiChestController;
             controller.InitializeRandomRewards(1, new RandomReward(), new RewardsRegistry(), null, 9);
             ChestController[] chests = Enumerable.Range(0, 9).Select(i => Object.Instantiate(Resources.Load<ChestController>("Gift_Chest"))).ToArray();
+            foreach (ChestController chest in chests)
+            {
+                // As the combat lays them out: a chest opens only when the game spends a key on it.
+                chest.openAutomatically = false;
+            }
             controller.SetChests(chests);
             MultiChestsRewardsWindow window = Object.FindObjectOfType<NewCombatHud>().multiChestsRewardsWindow;
             window.Open(new MatchResult(), controller);

@@ -36,7 +36,11 @@ namespace Game.Tests
             RewardCollection coins = chest.GetAllRewardsInOrder().Single(r => r.rewardType.name == "Hard Reward");
             Assert.Equal(100, coins.quantity);
             Assert.Equal(Rarity.R5, coins.rarity);
-            Assert.Equal(3, Rolls(chest));
+            Assert.All(chest.GetAllRewardsInOrder(), r => Assert.Contains(r.rewardType.name, new[] { "Hard Reward", "Gold Reward", "Forgestone Reward" }));
+            // Three rolls; equal rolls merge into one entry, and a chest holding fewer entries than it promises is
+            // topped up from the start table.
+            Assert.InRange(Rolls(chest), 3, 4);
+            Assert.True(chest.GetTotalNumberOfRewards() >= 3);
             Assert.Contains(chest, GameFSM.gameData.pendingRewards);
         }
 

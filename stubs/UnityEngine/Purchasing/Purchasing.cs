@@ -133,6 +133,9 @@ namespace UnityEngine.Purchasing
         private static bool payNext;
         private static readonly Dictionary<string, decimal> prices = new Dictionary<string, decimal>();
 
+        /// <summary>A test's request to pay lasts until the engine is reset (the next test), not beyond.</summary>
+        static UnityPurchasing() { EngineLoop.OnReset += () => payNext = false; }
+
         /// <summary>Stand-in only, for tests: the next InitiatePurchase pays (ProcessPurchase) instead of being declined.</summary>
         public static void PayNextPurchaseForTest() { payNext = true; }
 

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>CITY-14: the forge raises a weapon's level with the items sacrificed to it, paying gold (and stones).</summary>
+    public class CityForgeTests : CityTestBase
+    {
+        [Fact]
+        public void City14_ForgeAWeaponBySacrificingItems()
+        {
+            this.AddBuilding("Forge", 1, new Vector3(8f, 0f, 8f));
+            this.save.resources["GOLD"] = 1000;
+            this.save.resources["FORGESTONE"] = 100;
+            this.BootCity();
+            EquipableItemData main = new EquipableItemData("Weapons/OneHand/Gladius");
+            List<EquipableItemData> sacrificed = new List<EquipableItemData> { new EquipableItemData("Items/IronGladius"), new EquipableItemData("Items/IronGladius") };
+            GameFSM.gameData.AddArmoryItem(main, false);
+            sacrificed.ForEach(i => GameFSM.gameData.AddArmoryItem(i, false));
+            Forge forge = (Forge)City.FindBuilding(UniqueBuildingTypes.FORGE);
+
+            int exp = forge.forgeWeaponsScriptable.GetExpToSumFromWeapon(sacrificed);
+            FENLAREXResourcesCollection[] cost = forge.GetCostToForgeWeapon(main, sacrificed);
+            forge.ForgeWeapon(main, sacrificed);
+
+            // Gold above the storage cap is paid in forge stones instead.
+            Assert.Equal(1000 - cost.First(c => c.type == ResourceTypes.GOLD).quantity, Res(ResourceTypes.GOLD));
+            Assert.Equal(100 - cost.First(c => c.type == ResourceTypes.FORGESTONE).quantity, Res(ResourceTypes.FORGESTONE));
+            Assert.True(exp > 0);
+            Assert.True(main.GetForgeLevel(false) > 0 || main.GetXpCurrentLevel() == exp);
+            Assert.DoesNotContain(sacrificed[0], GameFSM.gameData.armory.GetAllItems());
+            Assert.Contains(main, GameFSM.gameData.armory.GetAllItems());
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>FIGHTERS-7: an XP potion used from a gladiator's detail, its refusal at the last level, and the
+    /// storehouse's sell and recover with the hard-coin payment honoured.</summary>
+    public class ConsumableTests : FighterTestBase
+    {
+        private const string XP_POTION = "Consumables/XPPotion";
+
+        private static ConsumableItemData Give()
+        {
+            ConsumableItemData item = new ConsumableItemData(XP_POTION);
+            GameFSM.gameData.AddConsumableItem(item);
+            return item;
+        }
+
+        /// <summary>Opens the gladiator's detail and its consumables overlay; the potion's entry.</summary>
+        private static FighterDetailConsumableSelect OpenConsumables(CityFighter _fighter)
+        {
+            CityHud.Instance.FighterWindow.OpenWithOwnedFighter(_fighter);
+            EngineLoop.Step(30);
+            FighterDetailView view = CityHud.Instance.FighterWindow.fighterView.fighterView;
+            Click(view.consumablesBtn);
+            return view.consumableOverlay.itemsList.Single();
+        }
+
+        private static bool Owned(ConsumableItemData _item)
+        {
+            return GameFSM.gameData.inventoryConsumable.GetAllItems(false).Contains(_item);
+        }
+
+        [Fact]
+        public void AnXPPotionAddsItsExperienceAndIsUsedUp()
+        {
+            this.BootCity();
+            CityFighter fighter = this.Hire(FighterTypes.SWORD_SHIELD, 2);
+            ConsumableItemData potion = Give();
+            int xp = fighter.Data.totalExperience;
+
+            Click(OpenConsumables(fighter).btn);
+
+            Assert.Equal(xp + 100, fighter.Data.totalExperience);
+            Assert.False(Owned(potion));
+        }
+
+        [Fact]
+        public void AtTheLastLevelThePotionIsRefusedAndKept()
+        {
+            this.BootCity();
+            CityFighter fighter = this.Hire(FighterTypes.SWORD_SHIELD, FighterManager.MAX_RANKS_PLAYER * FighterManager.LEVELS_PER_RANK - 1);
+            fighter.Data.totalExperience = fighter.Data.GetTotalExpToNextLevel();
+            ConsumableItemData potion = Give();
+            int xp = fighter.Data.totalExperience;
+
+            Click(OpenConsumables(fighter).btn);
+
+            Assert.Equal(xp, fighter.Data.totalExperience);
+            Assert.True(Owned(potion));
+            Assert.Contains(Object.FindObjectsOfType<ErrorMessage>(), m => m.gameObject.activeInHierarchy);
+        }
+
+        /// <summary>A storehouse slot (its window is not in the project: the slot prefab as the host fills it).</summary>
+        private static FENLAREXConsumableStorehouseSlotBase Slot(ConsumableItemData _item, bool _recovery)
+        {
+            GameObject prefab = Host.Scenes.Prefab("StorehouseSlot", "FENLAREXConsumableStorehouseSlotBase");
+            FENLAREXConsumableStorehouseSlotBase slot = Object.Instantiate(prefab).GetComponent<FENLAREXConsumableStorehouseSlotBase>();
+            slot.Initialize(_item, _recovery);
+            return slot;
+        }
+
+        [Fact]
+        public void StorehouseSellsForItsPriceAndRecoversOnlyWhenPaid()
+        {
+            this.BootCity();
+            ConsumableItemData potion = Give();
+            int coins = HardCoins();
+
+            Click(Slot(potion, false).sellButton);
+            Assert.False(Owned(potion));
+            Assert.Equal(coins + 10, HardCoins());
+
+            FENLAREXResourcesManager.Instance.TrySubstract(new FENLAREXResourcesCollection(ResourceTypes.HARD_COIN, HardCoins() - 5));
+            Click(Slot(potion, true).sellButton);
+            Assert.False(Owned(potion));
+            Assert.Equal(5, HardCoins());
+
+            FENLAREXResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, 20);
+            Click(Slot(potion, true).sellButton);
+            Assert.True(Owned(potion));
+            Assert.Equal(15, HardCoins());
+        }
+    }
+}

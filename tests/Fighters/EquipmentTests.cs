@@ -1,0 +1,56 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>FIGHTERS-2: equipping an item from the armory through the detail view's slot, its stats and save; the
+    /// stat totals with item modifiers.</summary>
+    public class EquipmentTests : FighterTestBase
+    {
+        private const string IRON_GLADIUS = "Items/IronGladius";
+
+        [Fact]
+        public void EquippingFromTheArmoryChangesEquipmentStatsAndSave()
+        {
+            this.BootCity();
+            CityFighter fighter = this.Hire();
+            EquipableItemData sword = new EquipableItemData(IRON_GLADIUS);
+            GameFSM.gameData.AddArmoryItem(sword, false);
+            int attack = fighter.GladiatorStats.GetStat(StatType.ATTACK).GetTotalIntValue();
+            CityHud.Instance.FighterWindow.OpenWithOwnedFighter(fighter);
+            EngineLoop.Step(30);
+            FighterDetailView view = CityHud.Instance.FighterWindow.fighterView.fighterView;
+
+            Click(view.rightItem.btn);
+            Click(view.itemsOverlay.itemsList.Single().btn);
+            EngineLoop.Step(10);
+
+            Assert.Same(sword, fighter.Data.GetItem(SlotType.RightWeapon));
+            Assert.DoesNotContain(sword, GameFSM.gameData.armory.GetAllItems(false));
+            Assert.Equal(attack + 5, fighter.GladiatorStats.GetStat(StatType.ATTACK).GetTotalIntValue());
+            Assert.Equal((attack + 5).ToString(), view.attackTxt.text);
+            Assert.NotNull(CityHud.Instance.FighterWindow.FighterGO.GetComponent<FighterEquipment>().GetItem(SlotType.RightWeapon));
+            // Saved: the save file read back holds the gladiator with the sword.
+            GameData saved = LocalSaveGame<GameData>.Load(typeof(GameData).ToString(), GameFSM.Instance.writeMode, true);
+            Assert.Equal(IRON_GLADIUS, saved.fighters.Single(f => f.id == fighter.Data.id).GetItem(SlotType.RightWeapon).objPath);
+        }
+
+        [Fact]
+        public void ItemModifiersAddThenMultiplyAndGrowWithForgeLevel()
+        {
+            this.BootCity();
+            CityFighter fighter = this.Hire();
+            float baseAttack = fighter.GladiatorStats.GetStat(StatType.ATTACK).GetTotalValue();
+            EquipableItemData sword = new EquipableItemData(IRON_GLADIUS);
+            sword.level = 2;
+
+            fighter.Data.AddItem(sword, SlotType.RightWeapon);
+            fighter.Data.AddItem(new EquipableItemData("Items/LionAmulet"), SlotType.Utility1);
+            fighter.RefreshStats();
+
+            // +5 grown by 10 % a forge level (6), then x1.5 grown the same way at level 0 (1.5).
+            Assert.Equal((baseAttack + 6f) * 1.5f, fighter.GladiatorStats.GetStat(StatType.ATTACK).GetTotalValue(), 3);
+        }
+    }
+}
