@@ -70,6 +70,20 @@ namespace Host
                 camera.transform.SetParent(canvas.transform, false);
                 canvas.worldCamera = camera.AddComponent<Camera>();
             }
+            // The placement states show and hide the class counters' row (the counter's parent): it is a panel of its
+            // own, not the HUD's root.
+            foreach (NewCombatHud hud in UnityEngine.Object.FindObjectsOfType<NewCombatHud>())
+            {
+                foreach (NewCombatHud.BasePlaceFightersState state in new NewCombatHud.BasePlaceFightersState[] { hud.placeFightersState, hud.multiplayerEventConfigState })
+                {
+                    if (state != null && state.referenceFighterCounter != null && state.referenceFighterCounter.transform.parent == hud.transform)
+                    {
+                        GameObject row = new GameObject("FighterCountersRow");
+                        row.transform.SetParent(hud.transform, false);
+                        state.referenceFighterCounter.transform.SetParent(row.transform, false);
+                    }
+                }
+            }
         }
 
         private static void Add(string _type, Dictionary<string, Func<object>> _fields)

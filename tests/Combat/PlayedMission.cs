@@ -17,7 +17,6 @@ namespace Game.Tests.Combat
         public readonly List<AttackTypes> attackTypes = new List<AttackTypes>();
         public readonly List<string> kills = new List<string>();
         public readonly List<string> skills = new List<string>();
-        public readonly List<string> passives = new List<string>();
         public MatchResult result;
         public string finalState;
 
@@ -25,7 +24,6 @@ namespace Game.Tests.Combat
         public Action Record(CombatManager _cm)
         {
             _cm.SkillsManager.OnActiveSkillActionCreated += _a => this.skills.Add(_a.Executer.tag + ":" + _a.GetType().Name);
-            _cm.SkillsManager.OnPassiveSkillApplied += (_s, _a, _e, _t, _p, _text) => this.passives.Add(_a.GetType().Name);
             _cm.StartCombat();
             TurnsManager.TurnStepHandler onStep = _t => this.steps.Add(((AbstractFighter)_t).name);
             Action<AbstractFighter> onKilled = _f => this.kills.Add(_f.tag + ":" + _f.name);

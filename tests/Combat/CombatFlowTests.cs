@@ -1,0 +1,120 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests.Combat
+{
+    /// <summary>The first run's combat: placement, start, the fight to its result, surrender, exit.</summary>
+    public class CombatFlowTests : CombatTestBase
+    {
+        [Fact]
+        public void FirstCombat_PlacedFighter_FightsToAResult_ThenExitsToTheNextScene()
+        {
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            PlaceFighter(cm, FighterTypes.SWORD_SHIELD, new Vector3(-3f, 0f, 0f));
+            Assert.True(cm.CanStartCombat());
+            cm.StartCombat();
+            Assert.Equal(cm.combatState, cm.Fsm.GetCurrentState());
+            Assert.True(PlayToResult(cm));
+            MatchResult result = cm.MatchResults;
+            Assert.Same(result, GameFSM.Instance.combatState.lastCombatResult);
+            Assert.Equal(cm.shwoingResultsState, cm.Fsm.GetCurrentState());
+            Assert.Equal(result.winner.id, result.rounds.Last().winnerId);
+
+            string battle = SceneManager.GetActiveScene().name;
+            cm.Exit(CombatManager.EXIT_REASON.MATCH_ENDED);
+            Assert.True(StepUntil(() => SceneManager.GetActiveScene().name != battle, 600));
+        }
+
+        [Fact]
+        public void Surrender_DuringTheBattle_EndsInALostResult()
+        {
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            PlaceFighter(cm, FighterTypes.SPEAR, new Vector3(-3f, 0f, 0f));
+            cm.StartCombat();
+            EngineLoop.Step(30);
+            cm.Surrender();
+            Assert.True(PlayToResult(cm, 2000));
+            Assert.True(cm.MatchResults.surrender);
+            Assert.False(cm.MatchResults.IAmTheWinner());
+        }
+
+        [Fact]
+        public void FirstCombat_PlayedAgainWithTheSameSeeds_TakesTheSameCourse()
+        {
+            CombatCourse first = PlayFirstCombat(this.dataFolder);
+            EngineLoop.Reset();
+            PlayerPrefs.DeleteAll();
+            ResetSaves();
+            CombatCourse again = PlayFirstCombat(Path.Combine(this.dataFolder, "again"));
+            Assert.NotEmpty(first.attacks);
+            Assert.Equal(first.attacks, again.attacks);
+            Assert.Equal(first.kills, again.kills);
+            Assert.Equal(first.result.winner.id, again.result.winner.id);
+        }
+
+        private static CombatCourse PlayFirstCombat(string _dataFolder)
+        {
+            // The fighters of the first combat are generated from the engine's random stream.
+            UnityEngine.Random.InitState(7);
+            CombatCourse course = new CombatCourse();
+            CombatManager cm = BootToFirstCombat(_dataFolder);
+            PlaceFighter(cm, FighterTypes.SWORD_SHIELD, new Vector3(-3f, 0f, 0f));
+            System.Action stop = course.Record(cm);
+            PlayToResult(cm);
+            stop();
+            return course;
+        }
+
+        [Fact]
+        public void HudSkill_CastByThePlayer_RunsItsAction_AndCostsSkillPoints()
+        {
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            PlaceFighter(cm, FighterTypes.SWORD_SHIELD, new Vector3(-3f, 0f, 0f));
+            cm.StartCombat();
+            AbstractFighter mine = cm.GetFighters(true).Single();
+            AbstractFighter enemy = cm.GetFighters(false).First();
+            ActiveSkillSO skill = mine.activeSkills.First();
+            cm.skillPointsManagerPlayer.AddSkillPoints(100, true);
+            int points = cm.skillPointsManagerPlayer.SkillPoints;
+            ActionController created = null;
+            cm.SkillsManager.OnActiveSkillActionCreated += _a => created = _a;
+
+            // What the HUD's drag end does once the skill may be applied.
+            Assert.True(cm.SkillsManager.ApplyActiveSkill(skill, mine, enemy, enemy.transform.position, false));
+            Assert.NotNull(created);
+            Assert.Same(mine, created.Executer);
+            Assert.True(cm.skillPointsManagerPlayer.SkillPoints < points);
+            Assert.True(StepUntil(() => created == null || created.HasFinished(), 1200));
+        }
+
+        [Fact]
+        public void PassiveSkill_OfCombatStart_IsAppliedWhenTheFighterJoins()
+        {
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            System.Collections.Generic.List<PassiveSkillSO> applied = new System.Collections.Generic.List<PassiveSkillSO>();
+            cm.SkillsManager.OnPassiveSkillApplied += (_skill, _action, _executer, _target, _positive, _text) => applied.Add(_skill);
+            PlaceFighter(cm, FighterTypes.SWORD_SHIELD, new Vector3(-3f, 0f, 0f));
+            AbstractFighter mine = cm.GetFighters(true).Single();
+            Assert.NotEmpty(mine.passiveSkills);
+            Assert.Equal(mine.passiveSkills.Where(p => p.applyEvent == PassiveSkillSO.APPLY_EVENT.OnCombatStart), applied);
+        }
+
+        [Fact]
+        public void SpeedButton_SwitchesTheCombatToDoubleSpeedAndBack()
+        {
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            PlaceFighter(cm, FighterTypes.SWORD_SHIELD, new Vector3(-3f, 0f, 0f));
+            cm.StartCombat();
+            NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
+            hud.speedButton.Button.onClick.Invoke();
+            Assert.Equal(CombatTimeController.CombatTimeControllerStates.X2, cm.CombatTimeController.GetCurrentState());
+            Assert.Equal(2f, Time.timeScale);
+            Assert.True(cm.Stats.speedModeUsed);
+            hud.speedButton.Button.onClick.Invoke();
+            Assert.Equal(1f, Time.timeScale);
+        }
+    }
+}
