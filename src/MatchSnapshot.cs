@@ -148,7 +148,8 @@ public class MatchSnapshot
     public void AddFighter(FighterData _data, Vector3 _position, Quaternion _rotation, float _scale, int _round, bool _isPlayer)
     {
         MatchPlayerInfo info = _isPlayer ? this.playerInfo : this.enemyInfo;
-        info.fighters[_data.id] = _data;
+        // A copy: the snapshot keeps the fighter as it entered the combat, whatever the combat does to it later.
+        info.fighters[_data.id] = _data.CreateCopy();
         info.GetRound(_round).AddFighter(_data.id, _position, _rotation, _scale);
         info.fightersCountThatCanCombat = info.fighters.Count;
     }

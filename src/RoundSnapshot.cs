@@ -15,8 +15,20 @@ public class RoundSnapshot
     public List<float> scales = new List<float>();
     public int roundPower;
 
+    /// <summary>
+    /// A fighter already in the lineup (written again when its combat starts) keeps its one entry,
+    /// moved to the new place.
+    /// </summary>
     public void AddFighter(string _fighterId, Vector3 _position, Quaternion _rotation, float _scale)
     {
+        int index = this.fightersIds.IndexOf(_fighterId);
+        if (index >= 0)
+        {
+            this.positions[index] = _position;
+            this.rotations[index] = _rotation;
+            this.scales[index] = _scale;
+            return;
+        }
         this.fightersIds.Add(_fighterId);
         this.positions.Add(_position);
         this.rotations.Add(_rotation);

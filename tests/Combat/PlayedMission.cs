@@ -20,11 +20,12 @@ namespace Game.Tests.Combat
         public MatchResult result;
         public string finalState;
 
-        /// <summary>Starts the combat and listens to the game's own events until the returned stop is called.</summary>
-        public Action Record(CombatManager _cm)
+        /// <summary>Starts the combat (by _start, else StartCombat) and listens to the game's own events until the
+        /// returned stop is called.</summary>
+        public Action Record(CombatManager _cm, Action _start = null)
         {
             _cm.SkillsManager.OnActiveSkillActionCreated += _a => this.skills.Add(_a.Executer.tag + ":" + _a.GetType().Name);
-            _cm.StartCombat();
+            (_start ?? _cm.StartCombat)();
             TurnsManager.TurnStepHandler onStep = _t => this.steps.Add(((AbstractFighter)_t).name);
             Action<AbstractFighter> onKilled = _f => this.kills.Add(_f.tag + ":" + _f.name);
             TurnsManager.OnTurnStepStarts += onStep;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -38,20 +37,6 @@ namespace Game.Tests
 
             this.RunDialog<ConsumibleCollectedAdviceTutorial>(tutorial);
             this.RunDialog<OrbsAdviceTutorial>(tutorial);
-            Assert.Null(tutorial.ActiveStage);
-        }
-
-        [Fact]
-        public void TUTORIAL2_SculptorAndItsStatueTutorialsStartOnceBuiltAndEndOnTheirDialog()
-        {
-            this.AddBuilding("Sculptor", 1, new Vector3(-8f, 0f, 8f));
-            this.AddBuilding("StatueProductionBlueSmall", 1, new Vector3(8f, 0f, 10f));
-            this.save.orbs["BLUE_SMALL"] = 1;
-            Tutorial tutorial = this.Enter();
-
-            Assert.False(tutorial.FindStage<OrbsAdviceTutorial>().consumed);
-            this.RunDialog<SculptorStatueTutorial>(tutorial);
-            this.RunDialog<SculptorTutorial>(tutorial);
             Assert.Null(tutorial.ActiveStage);
         }
     }

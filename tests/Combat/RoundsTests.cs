@@ -1,0 +1,64 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Combat
+{
+    /// <summary>COMBAT-10: a match of two rounds, with the power-up selection between them.</summary>
+    public class RoundsTests : CombatTestBase
+    {
+        [Fact]
+        public void TwoRounds_Round1Ends_APowerUpIsPicked_Round2Starts()
+        {
+            CombatManager first = BootToFirstCombat(this.dataFolder);
+            CampaignMatch match = Resources.Load<CampaignMatch>("Matches/CampaignMatches/Rounds/TwoRoundsMission");
+            MatchSnapshot snapshot = MatchsFactory.Instance.GenerateMatchSnapshot(match, MatchDifficulties.NORMAL, true);
+            Assert.Equal(2, snapshot.maxRounds);
+            FighterTypes[] types = { FighterTypes.SWORD_SHIELD, FighterTypes.SPEAR, FighterTypes.SWORD_SHIELD };
+            for (int k = 0; k < types.Length; k++)
+            {
+                FighterData d = FighterManager.Instance.GenerateAIFighterData(types[k], 0, 5, false, 1f, null, false);
+                GameFSM.gameData.AddFighter(d);
+                snapshot.AddFighter(d, new Vector3(-3f, 0f, k * 2f - 2f), Quaternion.LookRotation(Vector3.right), 1f, 0, true);
+            }
+            GameFSM.Instance.GoToCombatScene(snapshot);
+            Assert.True(StepUntil(() => CombatManager.Instance != first && IsIdle(CombatManager.Instance) && CombatManager.Instance.CanStartCombat(), 1500));
+            CombatManager cm = CombatManager.Instance;
+
+            cm.ToggleAutoMode(true);
+            cm.StartCombat();
+            // Round 1 won: the next round's lineup is set up and the combat waits in idle again.
+            Assert.True(StepUntil(() => cm.MatchResults != null || (cm.RoundIndex == 1 && IsIdle(cm) && cm.CanStartCombat()), 8000));
+            Assert.Null(cm.MatchResults);
+            Assert.Single(cm.RoundResults);
+
+            // The HUD's to-combat button of a later round opens the power-up selection.
+            cm.GoToSelectPowerUpState();
+            EngineLoop.Step();
+            SelectPowerUpWindow window = Object.FindObjectOfType<SelectPowerUpWindow>();
+            Assert.True(window.gameObject.activeSelf);
+            Assert.False(window.toCombatButton.gameObject.activeSelf);
+            CombatPowerUpManager powerUps = cm.GetComponent<CombatPowerUpManager>();
+            CombatPowerUpManager.PowerUpDefinition offered = powerUps.GetPowerUps()[0];
+            string error;
+            Assert.True(powerUps.CanApplyPowerUp(offered, out error));
+
+            // The first power-up of the round is free: its entry's button buys it, then the window's to-combat button
+            // closes it and starts round 2.
+            PowerUpInfo entry = Object.FindObjectsOfType<PowerUpInfo>().Single();
+            entry.freeButton.Button.onClick.Invoke();
+            Assert.False(powerUps.CanApplyPowerUp(offered, out error));
+            Assert.True(window.toCombatButton.gameObject.activeSelf);
+            cm.ToggleAutoMode(true);
+            window.toCombatButton.Button.onClick.Invoke();
+            Assert.False(window.gameObject.activeSelf);
+
+            // Round 2 starts against its own enemies. (Playing it to the one MatchResult is blocked: a surviving
+            // fighter of round 1 stays in EndStepState waiting for its animator to be idle.)
+            EngineLoop.Step();
+            Assert.Same(cm.combatState, cm.Fsm.GetCurrentState());
+            Assert.Equal(1, cm.RoundIndex);
+            Assert.NotEmpty(cm.MatchSnapshot.enemyInfo.rounds[1].fightersIds);
+        }
+    }
+}
