@@ -33,34 +33,7 @@ namespace HSMiniJSON
 
         private static object ToPlain(JToken _token)
         {
-            switch (_token.Type)
-            {
-                case JTokenType.Object:
-                    Dictionary<string, object> dictionary = new Dictionary<string, object>();
-                    foreach (JProperty property in ((JObject)_token).Properties())
-                    {
-                        dictionary[property.Name] = ToPlain(property.Value);
-                    }
-                    return dictionary;
-                case JTokenType.Array:
-                    List<object> list = new List<object>();
-                    foreach (JToken item in (JArray)_token)
-                    {
-                        list.Add(ToPlain(item));
-                    }
-                    return list;
-                case JTokenType.Integer:
-                    return _token.Value<long>();
-                case JTokenType.Float:
-                    return _token.Value<double>();
-                case JTokenType.Boolean:
-                    return _token.Value<bool>();
-                case JTokenType.Null:
-                case JTokenType.Undefined:
-                    return null;
-                default:
-                    return _token.ToString();
-            }
+            return GameSparks.Core.GSJson.ToPlain(_token);
         }
     }
 }
