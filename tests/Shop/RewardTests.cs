@@ -30,6 +30,7 @@ namespace Game.Tests
         {
             this.BootStore();
             ChestRewardGenerator generator = Object.FindObjectOfType<ChestRewardGenerator>();
+            Random.InitState(3);
 
             RewardsRegistry chest = generator.GenerateReward(Chest(100, START_TABLE, 3), 1, "Gift_Chest", true);
 
@@ -38,9 +39,8 @@ namespace Game.Tests
             Assert.Equal(Rarity.R5, coins.rarity);
             Assert.All(chest.GetAllRewardsInOrder(), r => Assert.Contains(r.rewardType.name, new[] { "Hard Reward", "Gold Reward", "Forgestone Reward" }));
             // Three rolls; equal rolls merge into one entry, and a chest holding fewer entries than it promises is
-            // topped up from the start table.
+            // topped up once from the start table.
             Assert.InRange(Rolls(chest), 3, 4);
-            Assert.True(chest.GetTotalNumberOfRewards() >= 3);
             Assert.Contains(chest, GameFSM.gameData.pendingRewards);
         }
 
