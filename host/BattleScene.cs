@@ -32,6 +32,7 @@ namespace Host
                         built();
                     }
                     SetUpHud();
+                    SetUpArena();
                 };
             }
             Add("CombatManager", new Dictionary<string, Func<object>>
@@ -83,6 +84,21 @@ namespace Host
                         state.referenceFighterCounter.transform.SetParent(row.transform, false);
                     }
                 }
+            }
+        }
+
+        /// <summary>After a battle scene is built: the camera looks down on the arena from the players' side, and the floor
+        /// under the grid takes the taps the grid turns into cells (FENLAREXGrid.clickLayer).</summary>
+        private static void SetUpArena()
+        {
+            Camera.main.transform.position = new Vector3(0f, 14f, -10f);
+            Camera.main.transform.LookAt(Vector3.zero);
+            GameObject floor = new GameObject("Floor", typeof(BoxCollider));
+            floor.layer = LayerMask.NameToLayer("Floor");
+            floor.GetComponent<BoxCollider>().size = new Vector3(60f, 0.1f, 60f);
+            foreach (FENLAREXGrid grid in UnityEngine.Object.FindObjectsOfType<FENLAREXGrid>())
+            {
+                grid.clickLayer = 1 << floor.layer;
             }
         }
 

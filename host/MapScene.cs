@@ -14,8 +14,7 @@ namespace Host
     public static class MapScene
     {
         /// <summary>The routes: caravan distance needed, campaign missions (Resources paths), challenge points, event
-        /// points, chest spawn points, mission chests. No mission carries a MapBossInfo yet: a boss stands on the map as a
-        /// city fighter (Resources Fighters/City), which is not there yet.</summary>
+        /// points, chest spawn points, mission chests. The first route's last mission is a boss fight (BOSS_MISSION).</summary>
         public const int PATHS = 3;
         public const int MISSIONS_PER_PATH = 2;
         public const int CHALLENGE_POINTS_PER_PATH = 2;
@@ -23,6 +22,8 @@ namespace Host
         public const int CHEST_POINTS_PER_PATH = 2;
         public const string MISSIONS_FOLDER = "Matches/CampaignMatches/Map/";
         public const string CHALLENGES = "Matches/Challenges/AllLevelsChallenges";
+        public const string BOSS_MISSION = "Path0Mission1";
+        public const string BOSS_DIALOG_KEY = "BOSS_PATH0_DIALOG";
 
         public static void Register()
         {
@@ -48,6 +49,11 @@ namespace Host
                 { "generateHardChallenges.randomMatchesCollections", Collections },
                 { "generateEpicChallenges.randomMatchesCollections", Collections },
             };
+            // The boss's speech bubble (a BossDialog prefab holding its text container).
+            Scenes.values["MapHud"] = new Dictionary<string, Func<object>>
+            {
+                { "bossMapDialogPrefab", () => Scenes.Prefab("BossMapDialog", "BossDialog", "CombatDialogContainer") },
+            };
             // The single-player events are configured with the stage cost of the game's configurator asset.
             Scenes.values["SinglePlayerEventsManager"] = new Dictionary<string, Func<object>>
             {
@@ -59,6 +65,7 @@ namespace Host
                 { "defaultSeasonEventConfigurator", () => Resources.Load<SeasonEventConfigurator>("Events/SeasonEventConfigurator") },
             };
             Scenes.afterBuild["WorldMap"] = Build;
+            Scenes.afterBuild["EventsCalendar"] = FillCalendar;
             // The table keeps its after-build actions across starts: the City's is extended once.
             if (s_cityExtended)
             {
@@ -128,6 +135,15 @@ namespace Host
             _module.fighterCounterForAll.transform.SetParent(group, false);
         }
 
+        /// <summary>The calendar's lists: the months, and the years last, this and next.</summary>
+        private static void FillCalendar()
+        {
+            EventsCalendar calendar = UnityEngine.Object.FindObjectOfType<EventsCalendar>();
+            int year = DateTime.UtcNow.Year;
+            calendar.YearDropDown.AddOptions(new List<string> { (year - 1).ToString(), year.ToString(), (year + 1).ToString() });
+            calendar.MonthDropDown.AddOptions(Enumerable.Range(1, 12).Select(m => m.ToString()).ToList());
+        }
+
         /// <summary>The City HUD's badge counting the multiplayer events whose defence is missing or outdated.</summary>
         private static void AddMultiplayerEventsBadge()
         {
@@ -187,6 +203,13 @@ namespace Host
             {
                 CampaignMapMission mission = Child(go, "Mission " + m, new Vector3(m * 5f, 0f, 0f)).AddComponent<CampaignMapMission>();
                 mission.mission = Resources.Load<CampaignMatch>(MISSIONS_FOLDER + "Path" + _index + "Mission" + m);
+                if ("Path" + _index + "Mission" + m == BOSS_MISSION)
+                {
+                    // The boss stands beside its mission's flag and says its line the first time it appears.
+                    MapBossInfo boss = mission.gameObject.AddComponent<MapBossInfo>();
+                    boss.bossAnchor = Child(mission.gameObject, "BossAnchor", new Vector3(0f, 0f, 2f)).transform;
+                    boss.dialogKey = BOSS_DIALOG_KEY;
+                }
                 return mission;
             }).ToArray();
             path.randomMissions = Enumerable.Range(0, CHALLENGE_POINTS_PER_PATH)

@@ -76,6 +76,7 @@ public class EventsCalendar : MonoBehaviour
     {
         SinglePlayerEventsManager.Instance.DownloadAllSinglePlayerEventsFromServer();
         SeasonEventsManager.Instance.DownloadAllSeasonEventsFromServer();
+        ShopOffersManager.Instance.GetAllEventsOffers(null);
     }
 
     void OnDisable()

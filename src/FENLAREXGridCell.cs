@@ -95,15 +95,17 @@ public class FENLAREXGridCell : MonoBehaviour
 
     public bool IsAccessible()
     {
-        return this.celltype != CellTypes.WALL && this.reservedBy == null;
+        return this.IsAccessible(null);
     }
 
     /// <summary>
-    /// Accessible for this fighter: not a wall and not reserved by another fighter.
+    /// Accessible for this fighter: not a wall, not reserved by another fighter and no other living
+    /// fighter standing on it.
     /// </summary>
     public bool IsAccessible(AbstractFighter _fighter)
     {
-        return this.celltype != CellTypes.WALL && (this.reservedBy == null || this.reservedBy == _fighter);
+        return this.celltype != CellTypes.WALL && (this.reservedBy == null || this.reservedBy == _fighter)
+            && this.GetFighterIfAny(true, _fighter) == null && this.GetFighterIfAny(false, _fighter) == null;
     }
 
     public void Reserve(AbstractFighter _fighter)

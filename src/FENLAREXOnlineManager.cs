@@ -463,6 +463,11 @@ public class FENLAREXOnlineManager : MonoBehaviour
         this.gameSparksManager.GetActiveSinglePlayerAndSeasonEvents<T>(_collectionName, _completedEventsIds, _onFinished);
     }
 
+    public void GetActiveEventOffer(OnlineOfferDefinition.TierCategory _tier, Action<LogEventResponse, OnlineOfferDefinition> _onFinished)
+    {
+        this.gameSparksManager.GetActiveEventOffer(_tier, _onFinished);
+    }
+
     public void GetForceUpdate(Action<UpdateInfo, LogEventResponse> _onFinished)
     {
         this.gameSparksManager.GetForceUpdate(_onFinished);

@@ -1,23 +1,15 @@
-using System;
-using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Device queries of the boot checks.
+/// Device queries of the boot checks, answered by the native platform plug-in.
 /// </summary>
 public static class PlatformUtilsManager
 {
     /// <summary>
-    /// Free bytes on the drive holding the game's data folder.
+    /// Free bytes on the device's storage holding the game's data folder.
     /// </summary>
     public static ulong GetFileSystemFreeSpace()
     {
-        string path = Application.persistentDataPath;
-        if (string.IsNullOrEmpty(path))
-        {
-            path = Directory.GetCurrentDirectory();
-        }
-        DriveInfo drive = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(path)));
-        return (ulong)drive.AvailableFreeSpace;
+        return (ulong)PlatformUtilsPlugin.GetAvailableBytes(Application.persistentDataPath);
     }
 }

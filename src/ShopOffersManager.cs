@@ -126,7 +126,28 @@ public class ShopOffersManager : MonoBehaviour
 
        public void GetAllEventsOffers(Action<bool> _callback)
        {
-
+              // The event offer of every tier of player is asked for; once all tiers have
+              // answered, the offers are announced (the events calendar draws them).
+              TotalOffers.Clear();
+              OnlineOfferDefinition.TierCategory[] tiers = (OnlineOfferDefinition.TierCategory[])Enum.GetValues(typeof(OnlineOfferDefinition.TierCategory));
+              int pending = tiers.Length;
+              bool success = true;
+              foreach (OnlineOfferDefinition.TierCategory tier in tiers)
+              {
+                     FENLAREXOnlineManager.Instance.GetActiveEventOffer(tier, (GameSparks.Api.Responses.LogEventResponse _response, OnlineOfferDefinition _offer) =>
+                     {
+                            success &= !_response.HasErrors;
+                            if (_offer != null && !TotalOffers.Exists(o => o.id == _offer.id))
+                                   TotalOffers.Add(_offer);
+                            if (--pending == 0)
+                            {
+                                   if (OnEventOfferLoaded != null)
+                                          OnEventOfferLoaded();
+                                   if (_callback != null)
+                                          _callback(success);
+                            }
+                     });
+              }
        }
 
        public void DownloadAtributtionGift(Action<bool> _callback)

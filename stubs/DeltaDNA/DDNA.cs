@@ -1,5 +1,6 @@
 // Stand-in for the DeltaDNA analytics SDK (DeltaDNA.DDNA, Engagement, Singleton): records nothing;
-// an engagement request answers with an empty decision (no parameters), as when no campaign applies.
+// an engagement request answers with an empty decision (no parameters), as when no campaign applies, unless a test set
+// DDNA.EngagementHandler (stand-in only), which answers as the campaign service would, from the decision point.
 using System;
 using System.Collections.Generic;
 
@@ -34,11 +35,14 @@ namespace DeltaDNA
 
     public class DDNA
     {
+        /// <summary>Stand-in only: a test's campaign service (null: every decision is empty).</summary>
+        public static Func<Engagement, Dictionary<string, object>> EngagementHandler;
+
         public void RequestEngagement(Engagement _engagement, Action<Dictionary<string, object>> _callback)
         {
             if (_callback != null)
             {
-                _callback(new Dictionary<string, object>());
+                _callback((EngagementHandler != null ? EngagementHandler(_engagement) : null) ?? new Dictionary<string, object>());
             }
         }
     }

@@ -54,6 +54,17 @@ namespace Game.Tests.Boot
         }
 
         [Fact]
+        public void NoFreeDiskBlocksPlayNamingTheSpaceNeeded()
+        {
+            PlatformUtilsPlugin.reportedFreeBytes = 74 * 1000000;
+
+            this.BootBlocked();
+
+            Assert.True(this.Game.prefabs.blockPlayWindow.IsOpened);
+            Assert.Contains("75 MB", this.Game.prefabs.blockPlayWindow.messageText.text);
+        }
+
+        [Fact]
         public void OnlineFirstRunWhileOfflineBlocksPlay()
         {
             Dictionary<string, Func<object>> values = Host.Scenes.values["GameFSM"];

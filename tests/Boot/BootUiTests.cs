@@ -6,9 +6,23 @@ using Xunit;
 
 namespace Game.Tests.Boot
 {
-    /// <summary>BOOT-10: the loading bar of the boot and the error toasts.</summary>
+    /// <summary>BOOT-10: the loading bar of the boot, the error toasts, the update news, the sync window, the input and
+    /// write-text windows and the terms button.</summary>
     public class BootUiTests : BootTestBase
     {
+        /// <summary>Boots a played save into the City.</summary>
+        private void BootCity()
+        {
+            LocalSaveGame<GameData>.Save(typeof(GameData).ToString(), PlayedSave(), ConversionMode.CompressedAndEncrypted);
+            this.BootToPlay();
+            this.StepUntil(() => CityManager.Instance != null && CityManager.Instance.IsInitialized);
+        }
+
+        private static void Click(RebornButton _button)
+        {
+            _button.Button.onClick.Invoke();
+            EngineLoop.Step();
+        }
         [Fact]
         public void LoadingBarFollowsTheInitProgress()
         {
@@ -64,6 +78,72 @@ namespace Game.Tests.Boot
             news.Close(false);
             UpdateNewsWindow.OpenAutomaticallyIfNeeded();
             Assert.False(news.IsOpened);
+        }
+
+        [Fact]
+        public void SyncWindowShowsWhileTheCityResyncsAfterAResumeThenCloses()
+        {
+            this.BootCity();
+            SyncWindow sync = this.Game.prefabs.syncWindow;
+            Assert.False(sync.gameObject.activeSelf);
+
+            EngineLoop.ApplicationPause(true);
+            EngineLoop.Step();
+            EngineLoop.ApplicationPause(false);
+
+            Assert.True(this.StepUntil(() => this.State == this.Game.onlineInitState, 100));
+            Assert.True(sync.gameObject.activeSelf);
+            Assert.Equal("Synchronizing", sync.title.text);
+            Assert.True(this.StepUntil(() => this.Game.InitCount == 2));
+            Assert.False(sync.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void InputMessageWindowAnswersOncePerOpenCancelOrSend()
+        {
+            this.BootCity();
+            InputMessageWindow window = CityHud.Instance.orbsRequestWindow;
+            List<string> answers = new List<string>();
+
+            window.Open((_sent, _text) => answers.Add(_sent + ":" + _text));
+            window.message.text = "draft";
+            Click(window.cancelButton);
+            window.Open((_sent, _text) => answers.Add(_sent + ":" + _text));
+            Assert.Equal(string.Empty, window.message.text);
+            window.message.text = "Need red orbs";
+            Click(window.sendButton);
+
+            Assert.Equal(new[] { "False:draft", "True:Need red orbs" }, answers);
+            Assert.False(window.IsOpened);
+        }
+
+        [Fact]
+        public void PasswordPromptHidesTheTypingAndHandsOverTheText()
+        {
+            this.BootCity();
+            WriteTextWindow window = CityHud.Instance.writeNameWindow;
+            string entered = null;
+
+            window.OpenForPassword();
+            window.OnWriteNameEnd += _text => entered = _text;
+            Assert.Equal(InputField.InputType.Password, window.inputText.inputType);
+            Assert.Equal("Enter the password", window.title.text);
+            window.inputText.text = "secret";
+            Click(window.okButton);
+
+            Assert.Equal("secret", entered);
+            Assert.False(window.IsOpen);
+        }
+
+        [Fact]
+        public void TermsButtonOpensTheTermsFaqSection()
+        {
+            this.BootCity();
+            Helpshift.HelpshiftSdk.getInstance().lastShown = null;
+
+            Click(GameObject.Find("TermsAndConditionsButton").GetComponent<RebornButton>());
+
+            Assert.Equal("faq:55", Helpshift.HelpshiftSdk.getInstance().lastShown);
         }
     }
 }

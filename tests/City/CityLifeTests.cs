@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using Reborn.TaskManaging;
 using UnityEngine;
@@ -10,8 +11,9 @@ namespace Game.Tests
     /// developer overlay.</summary>
     public class CityLifeTests : CityTestBase
     {
-        [Fact]
-        public void City13_SculptorStatuePaidWithOrbsGivesItsBonus()
+        /// <summary>A city with a sculptor, a mine and three small blue orbs, where a statue (2 orbs, 100 gold) is
+        /// placed beside the mine and confirmed.</summary>
+        private SculptorStatue BootAndPlaceStatue()
         {
             this.AddBuilding("Sculptor", 1, new Vector3(-8f, 0f, 8f));
             this.AddBuilding("GoldMine", 1, new Vector3(8f, 0f, 8f));
@@ -23,9 +25,19 @@ namespace Game.Tests
             EngineLoop.Step();
             Tap(new Vector3(-1000f, -1000f, 0f));
             Click(CityHud.Instance.placeBuildingsButtons.okButton);
+            return City.GetEntitiesOfType<SculptorStatue>().Single();
+        }
 
-            SculptorStatue statue = City.GetEntitiesOfType<SculptorStatue>().Single();
-            Assert.Equal(1, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL));
+        private static int BlueSmallOrbs()
+        {
+            return OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL);
+        }
+
+        [Fact]
+        public void City13_SculptorStatuePaidWithOrbsGivesItsBonus()
+        {
+            SculptorStatue statue = this.BootAndPlaceStatue();
+            Assert.Equal(1, BlueSmallOrbs());
             Assert.Equal(800 - 100, Res(ResourceTypes.GOLD));
 
             PassServerTime(statue.statueTaskProperty.timeInSeconds + 1);
@@ -41,6 +53,24 @@ namespace Game.Tests
             float production;
             City.FindBuilding("GoldMine").GetBonus(BonusTypes.PRODUCTION, false, true, out production);
             Assert.Equal(bonus, production);
+        }
+
+        [Fact]
+        public void City13_CancellingAStatueUnderConstructionRefundsItsOrbsAndCost()
+        {
+            SculptorStatue statue = this.BootAndPlaceStatue();
+            City.Fsm.ChangeState(City.selectBuildingState, new Hashtable { { "building", statue }, { "new", false } });
+            EngineLoop.Step();
+
+            Click(CityHud.Instance.buildingSelectedButtons.cancelButton);
+            Assert.True(CityHud.Instance.claimStatueWindow.IsOpened);
+            Click(CityHud.Instance.claimStatueWindow.yesButton);
+            EngineLoop.Step(2);
+
+            Assert.Empty(City.GetEntitiesOfType<SculptorStatue>());
+            Assert.DoesNotContain(statue.GetId(), GameFSM.gameData.buildings.Keys);
+            Assert.Equal(3, BlueSmallOrbs());
+            Assert.Equal(800, Res(ResourceTypes.GOLD));
         }
 
         [Fact]
@@ -98,16 +128,45 @@ namespace Game.Tests
         {
             this.AddBuilding("GoldMine", 2, new Vector3(8f, 0f, 8f));
             this.BootCity();
+            GameFSM.gameData.bannerBase64 = BANNER_PNG;
             VisitCityManager.instance.VisitMyCityAsSpectator();
             EngineLoop.Step(200);
 
             Assert.True(GameFSM.Instance.isSpectator);
             Assert.Equal(2, City.FindBuilding("GoldMine").GetLevel());
+            // A visitor sees the visited city's clan banner.
+            Assert.Equal(1, City.BannerCapture.CapturedTexture.width);
+            Assert.True(City.cityClanBanner.bannerObject.activeSelf);
+            Assert.Same(City.BannerCapture.CapturedTexture, City.cityClanBanner.bannerRenderer.material.mainTexture);
 
             VisitCityManager.instance.LeaveCity();
             EngineLoop.Step(200);
             Assert.False(GameFSM.Instance.isSpectator);
             Assert.True(City.IsInitialized);
+        }
+
+        /// <summary>A one-pixel PNG: the clan banner picture a city saves.</summary>
+        private const string BANNER_PNG = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
+
+        [Fact]
+        public void City20_WinterThemeDressesTheCityInTheSnowSkin()
+        {
+            this.BootCity();
+            Renderer ground = City.snowSwapGroups[0].renderers[0];
+            Assert.Equal("Ground", ground.sharedMaterial.name);
+
+            // The server's game variables turn the winter theme on; the city is entered again.
+            GameFSM.Instance.GameVars.winterTheme = true;
+            GameFSM.Instance.GoToCityScene();
+            EngineLoop.Step(200);
+
+            Assert.True(City.IsInitialized);
+            ground = City.snowSwapGroups[0].renderers[0];
+            Assert.Equal("GroundSnow", ground.sharedMaterial.name);
+            Assert.Equal("SnowTexture", City.snowBuildingTexture.name);
+            // Snow off puts the skin's default materials back.
+            City.SetSnowy(false);
+            Assert.Equal("GroundGrass", ground.sharedMaterial.name);
         }
 
         [Fact]

@@ -49,6 +49,8 @@ namespace Game.Tests.Combat
         /// <summary>Boots a first run and steps until the first combat waits in idle for the player's fighter.</summary>
         internal static CombatManager BootToFirstCombat(string _dataFolder)
         {
+            // The plain arena: the mission's scripted intro (tests/Boot/IntroTests.cs) is left out of the loaded asset.
+            Resources.Load<CampaignMatch>("Matches/CampaignMatches/FirstCombatMission/FirstCombatMission").intro = null;
             Host.Program.Start(_dataFolder);
             if (!StepUntil(() => IsIdle(CombatManager.Instance), 1500))
             {
@@ -70,9 +72,16 @@ namespace Game.Tests.Combat
         /// steps until its combat waits in idle.</summary>
         internal static CombatManager GoToMission(string _mission, params FighterTypes[] _types)
         {
+            return GoToMission(_mission, null, _types);
+        }
+
+        /// <summary>As above, in an arena laid with the named trap preset (as a chained match's stage names it).</summary>
+        internal static CombatManager GoToMission(string _mission, string _trapPreset, params FighterTypes[] _types)
+        {
             CombatManager first = CombatManager.Instance;
             CampaignMatch match = Resources.Load<CampaignMatch>("Matches/CampaignMatches/Map/" + _mission);
             MatchSnapshot snapshot = MatchsFactory.Instance.GenerateMatchSnapshot(match, MatchDifficulties.NORMAL, true);
+            snapshot.trapsConfis = _trapPreset;
             for (int k = 0; k < _types.Length; k++)
             {
                 FighterData d = FighterManager.Instance.GenerateAIFighterData(_types[k], 0, 1, false, 1f, null, false);

@@ -8,8 +8,10 @@ namespace Game.Tests.Combat
     public class RoundsTests : CombatTestBase
     {
         [Fact]
-        public void TwoRounds_Round1Ends_APowerUpIsPicked_Round2Starts()
+        public void TwoRounds_Round1Ends_APowerUpIsPicked_Round2IsPlayedToTheMatchResult()
         {
+            // The lineups and the match's seed are drawn from the engine's random stream.
+            Random.InitState(11);
             CombatManager first = BootToFirstCombat(this.dataFolder);
             CampaignMatch match = Resources.Load<CampaignMatch>("Matches/CampaignMatches/Rounds/TwoRoundsMission");
             MatchSnapshot snapshot = MatchsFactory.Instance.GenerateMatchSnapshot(match, MatchDifficulties.NORMAL, true);
@@ -53,12 +55,15 @@ namespace Game.Tests.Combat
             window.toCombatButton.Button.onClick.Invoke();
             Assert.False(window.gameObject.activeSelf);
 
-            // Round 2 starts against its own enemies. (Playing it to the one MatchResult is blocked: a surviving
-            // fighter of round 1 stays in EndStepState waiting for its animator to be idle.)
+            // Round 2 is played against its own enemies (round 1's survivors stand idle again after their celebration)
+            // to the one result of the match, won by the winner of its last round.
             EngineLoop.Step();
             Assert.Same(cm.combatState, cm.Fsm.GetCurrentState());
             Assert.Equal(1, cm.RoundIndex);
             Assert.NotEmpty(cm.MatchSnapshot.enemyInfo.rounds[1].fightersIds);
+            Assert.True(PlayToResult(cm, 12000));
+            Assert.Equal(new[] { 0, 1 }, cm.MatchResults.rounds.Select(_r => _r.roundIndex));
+            Assert.Equal(cm.MatchResults.rounds[1].winnerId, cm.MatchResults.winner.id);
         }
     }
 }

@@ -4,15 +4,16 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>FIGHTERS-7: an XP potion used from a gladiator's detail, its refusal at the last level, and the
-    /// storehouse's sell and recover with the hard-coin payment honoured.</summary>
+    /// <summary>FIGHTERS-7: an XP potion used from a gladiator's detail, its refusal at the last level, the
+    /// storehouse's sell and recover with the hard-coin payment honoured, and a booster used from the storehouse.</summary>
     public class ConsumableTests : FighterTestBase
     {
         private const string XP_POTION = "Consumables/XPPotion";
+        private const string TRAINING_BOOSTER = "Consumables/TrainingBooster";
 
-        private static ConsumableItemData Give()
+        private static ConsumableItemData Give(string _path = XP_POTION)
         {
-            ConsumableItemData item = new ConsumableItemData(XP_POTION);
+            ConsumableItemData item = new ConsumableItemData(_path);
             GameFSM.gameData.AddConsumableItem(item);
             return item;
         }
@@ -91,6 +92,58 @@ namespace Game.Tests
             Click(Slot(potion, true).sellButton);
             Assert.True(Owned(potion));
             Assert.Equal(15, HardCoins());
+        }
+
+        /// <summary>A city with a storehouse building (boots it).</summary>
+        private void BootCityWithStorehouse()
+        {
+            this.save.AddBuilding("storehouse", new BuildingData(new Vector3(8f, 0f, -8f), 1, "Storehouse"));
+            this.BootCity();
+        }
+
+        /// <summary>The storehouse's window, opened as a tap on the building opens it; its slot for the item.</summary>
+        private static FENLAREXConsumableStorehouseSlotBase StorehouseSlot(ConsumableItemData _item)
+        {
+            CityHud.Instance.OpenSpecialBuildingWindow(CityManager.Instance.FindBuilding(UniqueBuildingTypes.STOREHOUSE));
+            EngineLoop.Step();
+            return CityHud.Instance.storehouseWindow.slots.Cast<FENLAREXConsumableStorehouseSlotBase>().Single(s => s.Item == _item);
+        }
+
+        [Fact]
+        public void ATrainingBoosterUsedFromTheStorehouseRunsAndHoldsOffTrainingLoss()
+        {
+            this.BootCityWithStorehouse();
+            Random.InitState(13);
+            ConsumableItemData booster = Give(TRAINING_BOOSTER);
+
+            Click(StorehouseSlot(booster).useButton);
+
+            Assert.False(Owned(booster));
+            Assert.True(BoosterManager.Instance.CheckIfBoostersAreActive(BoosterType.TRAINING));
+            Assert.False(BoosterManager.Instance.CheckIfBoostersAreActive(BoosterType.XP));
+            // While it runs, a level-up schedules no training loss.
+            FighterData data = this.Hire(FighterTypes.SWORD_SHIELD, 2).Data;
+            data.training = 5;
+            data.trainingLostDate = default(System.DateTime);
+            FighterManager.Instance.ForceLevelUp(data);
+            Assert.False(data.HasTrainingLost());
+        }
+
+        [Fact]
+        public void ABoosterOfAKindAlreadyRunningIsKeptUntilTheConflictIsAnswered()
+        {
+            this.BootCityWithStorehouse();
+            ConsumableItemData first = Give(TRAINING_BOOSTER);
+            ConsumableItemData second = Give(TRAINING_BOOSTER);
+            ConsumableBoosterPrefab raised = null;
+            FENLAREXConsumableStorehouseSlotBase.OnBoosterConflictSelected += b => raised = b;
+            Click(StorehouseSlot(first).useButton);
+            CityHud.Instance.storehouseWindow.Close(false);
+
+            Click(StorehouseSlot(second).useButton);
+
+            Assert.True(Owned(second));
+            Assert.Equal(BoosterType.TRAINING, raised.consumableDef.boosterType);
         }
     }
 }

@@ -79,6 +79,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelUpSchedulesTheTrainingLossByTrainingAndNoneWithoutTraining()
+        {
+            this.BootCity();
+            Random.InitState(13);
+            FighterData trained = this.Hire(FighterTypes.SWORD_SHIELD, 2).Data;
+            FighterData untrained = this.Hire(FighterTypes.SWORD_SHIELD, 2).Data;
+            trained.training = 5;
+            untrained.training = 0;
+            untrained.trainingLostDate = default(System.DateTime);
+            System.DateTime before = TimeManager.Instance.GetServerTime();
+
+            FighterManager.Instance.ForceLevelUp(trained);
+            FighterManager.Instance.ForceLevelUp(untrained);
+
+            // Level 3 loses its training between 97200 s (none) and 270000 s (full): half way at 5 of 10.
+            System.DateTime after = TimeManager.Instance.GetServerTime();
+            Assert.InRange(trained.trainingLostDate, before.AddSeconds(183600), after.AddSeconds(183600));
+            Assert.Equal(default(System.DateTime), untrained.trainingLostDate);
+        }
+
+        [Fact]
         public void ASkillUnlockOffersSkillsTheFighterLacksAndKeepsThemPending()
         {
             this.BootCity();

@@ -96,6 +96,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NewEvent_IsAnnouncedInTheCity_AndNextShowsItOnTheMap()
+        {
+            this.ServeTheEvent();
+            this.answers["RETRIEVE_MATCH_RESULTS"] = _r => Json("{'scriptData': {'matchResults': []}}");
+            // A save whose tutorial is done: the boot goes to the City, whose automatic windows (the notifications question,
+            // the update news) end with the new event's announcement.
+            GameData save = new GameData();
+            BuildingData hq = new BuildingData(Vector3.zero, 1, "Headquarters");
+            save.AddBuilding(hq.id, hq);
+            LocalSaveGame<GameData>.Save(typeof(GameData).ToString(), save, ConversionMode.CompressedAndEncrypted);
+            this.BootToPlay();
+            Assert.True(this.StepUntil(() => CityHud.Instance != null && CityHud.Instance.yesNoWindow.IsOpened), "no notifications question");
+            Tap(CityHud.Instance.yesNoWindow.noButton);
+            Assert.True(this.StepUntil(() => CityHud.Instance.updateNewsWindow.IsOpened), "no update news");
+            Tap(CityHud.Instance.updateNewsWindow.closeButton);
+
+            SinglePlayerEventInfoWindow window = CityHud.Instance.singlePlayerEventInfoWindow;
+            Assert.True(this.StepUntil(() => window.IsOpened), "the new event was not announced");
+            Assert.Equal(RebornLocalization.Get("SPE_TITLE"), window.title.text);
+            // Opened as a preview, its timer finds the event started and turns it live.
+            EngineLoop.Step(2);
+            Assert.True(window.liveTimer.activeSelf);
+            Tap(window.nextButton);
+            Assert.True(this.StepUntil(() => MapManager.Instance != null && MapManager.Instance.Fsm != null && MapManager.Instance.IsIdle()));
+            EngineLoop.Step(60);
+            Assert.NotNull(Building());
+        }
+
+        [Fact]
         public void EndedEvent_Tapped_ClaimsTheRewardsOfTheStagesWon()
         {
             this.BootWithEvent();

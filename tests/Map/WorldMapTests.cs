@@ -26,6 +26,23 @@ namespace Game.Tests
             Assert.All(Path(0).randomMissions, p => Assert.NotNull(p.uiBtn));
         }
 
+        [Fact]
+        public void Boss_StandsOnItsUnplayedMission_AndSpeaksOnlyTheFirstTime()
+        {
+            this.BootAndEnterMap();
+            MapBossInfo boss = Path(0).campaignMissions[1].GetComponent<MapBossInfo>();
+            CityFighter fighter = boss.bossAnchor.GetComponentInChildren<CityFighter>();
+            Assert.NotNull(fighter);
+            BossDialog dialog = Assert.Single(UnityEngine.Object.FindObjectsOfType<BossDialog>());
+            Assert.Equal(fighter.Data.name, dialog.bossName.text);
+            Assert.Equal(RebornLocalization.Get(Host.MapScene.BOSS_DIALOG_KEY), dialog.GetComponent<CombatDialogContainer>().text.text);
+            Assert.Equal(Host.MapScene.BOSS_MISSION, GameFSM.gameData.currentBossLevel);
+
+            this.EnterMap();
+            Assert.NotNull(Path(0).campaignMissions[1].GetComponent<MapBossInfo>().bossAnchor.GetComponentInChildren<CityFighter>());
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<BossDialog>());
+        }
+
         [Theory]
         [InlineData(0, 1, 0)]
         [InlineData(1, 2, 1)]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -19,6 +20,70 @@ namespace Game.Tests
             offer.content.offer1.guaranteeStatues.Add(new ChestReward.ItemOrLootTable { itemOrPath = "Statues/Fighter_Statue_Gold", quantityOrRolls = 1 });
             offer.content.offer1.ramdomContent.Add(new ChestReward.ItemOrLootTable { itemOrPath = "LootTables/InitialTable/StartTable", quantityOrRolls = 1 });
             return offer;
+        }
+
+        /// <summary>The offer campaign (DeltaDNA) decides an offer at a decision point: its id, duration and product,
+        /// and the campaign it is consumed under; its content is the server's "shopOffers" entry of that id.</summary>
+        private void ServeOffers(params string[] _decisionPoints)
+        {
+            this.ServeOnline();
+            DeltaDNA.DDNA.EngagementHandler = _engagement => Array.IndexOf(_decisionPoints, _engagement.DecisionPoint) < 0 ? null : new Dictionary<string, object>
+            {
+                { "parameters", new Dictionary<string, object> { { "offerInfoId", _engagement.DecisionPoint + "_offer" }, { "offerInfoDuration", "2d5h" }, { "offerInfoInApp1Id", "offer_pack_1" } } },
+                { "eventParams", new Dictionary<string, object> { { "responseEngagementName", _engagement.DecisionPoint + "_campaign" } } },
+            };
+            this.answers["GET_COLLECTION_ENTRY"] = _r => Json("{'scriptData': {'result': {'_id': {'$oid': '" + _r.GetString("entryId") + "'}, 'body': "
+                + "{'windowLayout': 'STATUE', 'offer1': {'hardCoinsContent': 300, 'guaranteeStatues': [{'itemOrPath': 'Statues/Fighter_Statue_Gold', 'quantityOrRolls': 1}]}}}}}");
+        }
+
+        [Fact]
+        public void SHOP3_DownloadedStarterPackShowsItsCityButtonWhichOpensItsWindow()
+        {
+            this.ServeOffers("StarterPack");
+            this.BootStore();
+            GoToCityScene();
+
+            GameOffersButton button = CityHud.Instance.starterPackButton;
+            Assert.True(button.gameObject.activeSelf);
+            Assert.False(CityHud.Instance.specialOfferButton.gameObject.activeSelf);
+            GameOffer pack = ShopOffersManager.Instance.GetStarterPack();
+            Assert.Equal("StarterPack_campaign", pack.properties.consumeId);
+            Assert.InRange((pack.properties.expireDate - TimeManager.Instance.GetServerTime()).TotalHours, 52.5, 53);
+
+            Click(button.button);
+
+            GameOfferWindowStatueLayout layout = GladiatorShopWindows.Instance.offerWindow.statueLayout;
+            Assert.True(layout.gameObject.activeInHierarchy);
+            Assert.Equal("offer_pack_1", layout.GetComponentInChildren<GladiatorHeroesShopItemButton>(true).shopItem.premiumAndroidProductId);
+        }
+
+        [Fact]
+        public void SHOP3_StarterPackWhoseContentTheServerLacksIsNotShown()
+        {
+            this.ServeOffers("StarterPack");
+            this.answers["GET_COLLECTION_ENTRY"] = _r => Json("{'scriptData': {'result': {}}}");
+            this.BootStore();
+            GoToCityScene();
+
+            Assert.NotNull(GameFSM.gameData.GetStarterPackProperties());
+            Assert.False(ShopOffersManager.Instance.ThereIsAStarterPack());
+            Assert.False(CityHud.Instance.starterPackButton.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void SHOP3_AttributionGiftBecomesAPendingGiftChestOnlyOnce()
+        {
+            this.ServeOffers("Trophit");
+            this.BootStore();
+
+            RewardsRegistry gift = Assert.Single(GameFSM.gameData.pendingRewards, r => r.isAGift);
+            Assert.Contains(gift.GetAllRewardsInOrder(), r => r.rewardType.name == "Hard Reward" && r.quantity == 300);
+            Assert.True(GameFSM.gameData.isClaimedAttributionGift);
+
+            // The next launch's download asks no more.
+            ShopOffersManager.Instance.DownloadAtributtionGift(null);
+            EngineLoop.Step(2);
+            Assert.Single(GameFSM.gameData.pendingRewards, r => r.isAGift);
         }
 
         [Fact]

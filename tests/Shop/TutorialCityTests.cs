@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>TUTORIAL-2: the city tutorials whose buildings exist start on their condition when the City opens from a
-    /// save (Tutorial.Init in the City state) and run to their end on the dialog's next button, one after the other in the scene's stage order.</summary>
+    /// <summary>TUTORIAL-2: the city tutorials start on their condition when the City opens (Tutorial.Init in the City
+    /// state) and run to their end, one after the other in the scene's stage order: the dialogs on the next button, the
+    /// gear and consumables walks along their arrows (residence, its gladiators, the gladiator's slot or consumables).</summary>
     public class TutorialCityTests : CityTestBase
     {
         private readonly List<Type> completed = new List<Type>();
@@ -37,6 +39,119 @@ namespace Game.Tests
 
             this.RunDialog<ConsumibleCollectedAdviceTutorial>(tutorial);
             this.RunDialog<OrbsAdviceTutorial>(tutorial);
+            Assert.Null(tutorial.ActiveStage);
+        }
+
+        /// <summary>Opens the City with a building, hires a gladiator, lets the test give him what he may use, then
+        /// enters the City again (its state starts the tutorials whose condition is now met).</summary>
+        private CityFighter EnterWithGladiator(string _building, Action<CityFighter> _give)
+        {
+            this.AddBuilding(_building, 1, new Vector3(8f, 0f, 8f));
+            this.BootCity();
+            UnityEngine.Random.InitState(1);
+            CityFighter fighter = CityManager.Instance.AddGladiator(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 1, 1, true, 1f,
+                Resources.Load<FighterPresetSO>("DefaultFighterPreset"), false));
+            _give(fighter);
+            CityManager previous = CityManager.Instance;
+            GameFSM.Instance.GoToCityScene();
+            for (int i = 0; i < 40 && (CityManager.Instance == previous || CityManager.Instance == null || !CityManager.Instance.IsInitialized); i++)
+            {
+                EngineLoop.Step(15);
+            }
+            EngineLoop.Step(10);
+            Tutorial.Instance.OnTutorialComplete += _stage => this.completed.Add(_stage);
+            return fighter;
+        }
+
+        /// <summary>The tutorial's first dialog, then its arrows: the building (a tap on it) and its special button, whose
+        /// window then opens.</summary>
+        private static void WalkToBuildingWindow(UniqueBuildingTypes _building)
+        {
+            Click(TutorialPanel.Instance.nextButton);
+            // The camera's moves end, then the player looks at the building from above.
+            EngineLoop.Step(60);
+            Building building = City.FindBuilding(_building);
+            Transform view = ScreenResolutionChanger.RtCamera.transform;
+            view.position = building.transform.position + new Vector3(0f, 10f, -10f);
+            view.LookAt(building.transform.position);
+            Tap(ScreenResolutionChanger.RtCamera.WorldToScreenPoint(building.transform.position));
+            EngineLoop.Step(2);
+            Click(CityHud.Instance.buildingSelectedButtons.specialButton);
+            EngineLoop.Step(10);
+        }
+
+        /// <summary>The walk to the residence's gladiators, then the arrow on the gladiator in the list; the gladiator's
+        /// detail view is then open.</summary>
+        private FighterDetailView WalkToGladiator(CityFighter _fighter)
+        {
+            WalkToBuildingWindow(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
+            Click(CityHud.Instance.userFightersWindow.gladiatorsInfoArray.Find(g => g.fighter.Data == _fighter.Data).btn);
+            EngineLoop.Step(30);
+            return CityHud.Instance.FighterWindow.fighterView.fighterView;
+        }
+
+        [Fact]
+        public void TUTORIAL2_GearEquipLeadsFromTheResidenceToEquippingTheWeaponInTheArmory()
+        {
+            EquipableItemData sword = new EquipableItemData("Items/IronGladius");
+            CityFighter fighter = this.EnterWithGladiator("GladiatorResidence", _f => GameFSM.gameData.AddArmoryItem(sword, false));
+            Assert.IsType<GearEquipTutorial>(Tutorial.Instance.ActiveStage);
+
+            FighterDetailView detail = this.WalkToGladiator(fighter);
+            Click(detail.rightItem.btn);
+            Click(detail.itemsOverlay.itemsList.Find(i => i.Item == sword).btn);
+            EngineLoop.Step(10);
+            Click(TutorialPanel.Instance.nextButton);
+
+            Assert.Same(sword, fighter.Data.GetItem(SlotType.RightWeapon));
+            Assert.Contains(typeof(GearEquipTutorial), this.completed);
+            Assert.True(Tutorial.Instance.isTutorialDone<GearEquipTutorial>());
+        }
+
+        [Fact]
+        public void TUTORIAL2_ConsumablesLeadsFromTheResidenceToUsingAConsumableOnTheGladiator()
+        {
+            CityFighter fighter = this.EnterWithGladiator("GladiatorResidence", _f => GameFSM.gameData.AddConsumableItem(new ConsumableItemData("Consumables/XPPotion")));
+            Assert.IsType<ConsumablesTutorial>(Tutorial.Instance.ActiveStage);
+
+            FighterDetailView detail = this.WalkToGladiator(fighter);
+            Click(detail.consumablesBtn);
+            EngineLoop.Step(40);
+            Click(detail.consumableOverlay.itemsList[0].btn);
+            EngineLoop.Step(20);
+            Click(TutorialPanel.Instance.nextButton);
+
+            Assert.Contains(typeof(ConsumablesTutorial), this.completed);
+            Assert.True(Tutorial.Instance.isTutorialDone<ConsumablesTutorial>());
+        }
+
+        [Fact]
+        public void TUTORIAL2_HealGladiatorLeadsAWoundedGladiatorIntoTheInfirmary()
+        {
+            this.EnterWithGladiator("Infirmary", _f => _f.Data.normalizedHealth = 0.25f);
+            Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
+
+            WalkToBuildingWindow(UniqueBuildingTypes.INFIRMARY);
+            Click(((FENLAREXGladiatorActionInfo)CityHud.Instance.infirmaryWindow.gladiatorListInfo[0]).actionButton);
+            EngineLoop.Step(5);
+
+            Assert.Single(Tasks(City.FindBuilding(UniqueBuildingTypes.INFIRMARY), TaskTypes.HEALING));
+            Assert.Contains(typeof(HealGladiatorTutorial), this.completed);
+            Assert.True(Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>());
+        }
+
+        [Fact]
+        public void TUTORIAL2_SculptorAndItsStatueTutorialsStartOnceBuiltAndEndOnTheirDialog()
+        {
+            this.AddBuilding("Sculptor", 1, new Vector3(-8f, 0f, 8f));
+            this.AddBuilding("StatueProductionBlueSmall", 1, new Vector3(8f, 0f, 10f));
+            this.save.orbs["BLUE_SMALL"] = 1;
+            Tutorial tutorial = this.Enter();
+
+            // The orbs advice is for a player without the sculptor: it stays to come.
+            Assert.False(tutorial.FindStage<OrbsAdviceTutorial>().consumed);
+            this.RunDialog<SculptorStatueTutorial>(tutorial);
+            this.RunDialog<SculptorTutorial>(tutorial);
             Assert.Null(tutorial.ActiveStage);
         }
     }

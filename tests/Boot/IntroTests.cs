@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Boot
+{
+    /// <summary>
+    /// BOOT-11: a first run's first combat plays the scripted intro (Intro1): the camera cuts moved on by taps, the
+    /// healing lesson, the spear's scripted attack, the stun-jump lesson, the victory orbit with the logo
+    /// (IntroEndsLogo), and a tap on the logo leaves for the city.
+    /// </summary>
+    public class IntroTests : BootTestBase
+    {
+        [Fact]
+        public void FirstRun_PlaysTheIntroThroughItsLessonsToTheLogoAndTheCity()
+        {
+            UnityEngine.Random.InitState(11);
+            this.Boot(1);
+            Assert.True(this.StepUntil(() => CombatManager.Instance != null && CombatManager.Instance.MatchIntro != null
+                && CombatManager.Instance.MatchIntro.AlreadyInitialized), "the intro did not start: " + EngineLoop.lastException);
+            Intro1 intro = Assert.IsType<Intro1>(CombatManager.Instance.MatchIntro);
+            Assert.True(Camera.main.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Intro_Camera_Cut_1"));
+
+            Assert.True(this.TapUntil(() => Tutorial.Instance.ActiveStage is AddHealthTutorial), "the cuts did not reach the healing lesson");
+            AbstractFighter player = CombatManager.Instance.GetFighters(true)[0];
+            this.UseLessonSkill(((AddHealthTutorial)Tutorial.Instance.ActiveStage).skillToActive, player, player);
+
+            // The spear attacks with a scripted losing roll and falls to the player's counter; then the stun-jump lesson.
+            Assert.True(this.StepUntil(() => Tutorial.Instance.ActiveStage is StunJumpTutorial), "the stun-jump lesson did not start");
+            AbstractFighter[] alive = CombatManager.Instance.GetFighters(false).Where(f => !f.IsDead()).ToArray();
+            Assert.Single(alive);
+            this.UseLessonSkill(((StunJumpTutorial)Tutorial.Instance.ActiveStage).skillToActive, player, alive[0]);
+
+            Assert.True(this.StepUntil(() => intro.introEndsLogo.HasEnded), "the logo did not show");
+            Assert.True(alive[0].IsDead());
+            Assert.True(this.TapUntil(() => this.State == this.Game.cityState), "a tap on the logo did not lead to the city");
+        }
+
+        /// <summary>Taps the screen every 20 frames until the condition holds.</summary>
+        private bool TapUntil(Func<bool> _condition, int _maxFrames = 1500)
+        {
+            for (int i = 0; i < _maxFrames && !_condition(); i++)
+            {
+                Input.SetMouseButton(0, i % 20 == 0);
+                EngineLoop.Step();
+            }
+            Input.SetMouseButton(0, false);
+            return _condition();
+        }
+
+        /// <summary>The player taps the lesson's skill button, then drops the skill on the target (a drop ends in
+        /// SkillsManager.ApplyActiveSkill).</summary>
+        private void UseLessonSkill(ActiveSkillSO _skill, AbstractFighter _executer, AbstractFighter _target)
+        {
+            SkillCombatInfo button = UnityEngine.Object.FindObjectsOfType<SkillCombatInfo>().First(i => i.Skill == _skill);
+            button.rebornButton.Button.onClick.Invoke();
+            Assert.True(CombatManager.Instance.SkillsManager.ApplyActiveSkill(_skill, _executer, _target, _target.transform.position, false));
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>TUTORIAL-2: the world map's tutorials (the scene's Tutorial holds Resources/Tutorial/Stages/Map) start on
+    /// their condition when the map is entered (Tutorial.Init in the WorldMap state) and run to their end.</summary>
+    public class TutorialMapTests : MapTestBase
+    {
+        [Fact]
+        public void TUTORIAL2_CaravanTutorialStartsWhenTheFirstPathIsDoneAndEndsOnItsDialog()
+        {
+            this.BootAndEnterMap(_d =>
+            {
+                for (int i = 0; i < Host.MapScene.MISSIONS_PER_PATH; i++)
+                {
+                    _d.progress.SetCampaignResultStars(CAMPAIGN, "Path 0", "Path0Mission" + i, 1);
+                }
+            });
+            Tutorial tutorial = Tutorial.Instance;
+            Assert.IsType<CaravanTutorial>(tutorial.ActiveStage);
+            Assert.True(TutorialPanel.Instance.gameObject.activeSelf);
+
+            Tap(TutorialPanel.Instance.nextButton);
+
+            Assert.True(tutorial.FindStage<CaravanTutorial>().consumed);
+            Assert.True(tutorial.isTutorialDone<CaravanTutorial>());
+            Assert.Null(tutorial.ActiveStage);
+        }
+
+        [Fact]
+        public void TUTORIAL2_FirstChallengeTutorialWaitsForTheNewChallengesThenPointsAtOneAndEndsOnItsClick()
+        {
+            Random.InitState(1);
+            this.BootAndEnterMap(_d => _d.MarkTutorialStageConsumed(typeof(SelectCombatGladiatorTutorial)));
+            Tutorial tutorial = Tutorial.Instance;
+            Assert.IsType<FirstChallengeTutorial>(tutorial.ActiveStage);
+
+            Tap(TutorialPanel.Instance.nextButton);
+            Tap(TutorialPanel.Instance.nextButton);
+            RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated[0];
+            Assert.True(GameFSM.tutorialHelper.blockingButtons);
+
+            Tap(challenge.btn);
+
+            Assert.True(tutorial.isTutorialDone<FirstChallengeTutorial>());
+            Assert.Null(tutorial.ActiveStage);
+        }
+    }
+}
