@@ -1,6 +1,7 @@
 // The start: plays Unity's part. Sets the data folder, fills the scene table, opens "Splash" and steps frames; typed
 // commands on standard input stand in for the player's screen and touch.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -31,6 +32,7 @@ namespace Host
                     data = _args[i];
                 }
             }
+            PrintCombats(Console.Out);
             Start(data);
             EngineLoop.Step(bootFrames);
             Console.Out.WriteLine("[Host] scene " + SceneManager.GetActiveScene().name + " after " + bootFrames + " frames");
@@ -54,6 +56,34 @@ namespace Host
             Scenes.RegisterAll();
             SceneManager.LoadScene("Splash");
             EngineLoop.Step();
+        }
+
+        /// <summary>Prints a fight's course as the game reports it (turns, attacks received, deaths) and its result. The
+        /// game clears its combat events when a combat ends, so each new combat is joined on its first turn.</summary>
+        public static void PrintCombats(TextWriter _out)
+        {
+            CombatManager joined = null;
+            HashSet<AbstractFighter> watched = new HashSet<AbstractFighter>();
+            Action<AbstractFighter> killed = _fighter => _out.WriteLine("[Combat] " + _fighter.name + " dies");
+            TurnsManager.OnTurnStepStarts += _target =>
+            {
+                if (CombatManager.Instance != joined)
+                {
+                    joined = CombatManager.Instance;
+                    watched.Clear();
+                    joined.OnShowingResults += (_result, _time) =>
+                        _out.WriteLine("[Combat] result: " + (_result.IAmTheWinner() ? "won" : "lost") + " after " + _result.rounds.Count + " round(s)");
+                    AbstractFighter.OnKilled -= killed;
+                    AbstractFighter.OnKilled += killed;
+                }
+                foreach (AbstractFighter fighter in UnityEngine.Object.FindObjectsOfType<AbstractFighter>().Where(watched.Add))
+                {
+                    AbstractFighter target = fighter;
+                    target.OnAttackReceived += (_other, _type, _damage) =>
+                        _out.WriteLine("[Combat] " + (_other != null ? _other.name : "?") + " -> " + target.name + ": " + _type + ", " + _damage + " damage");
+                }
+                _out.WriteLine("[Combat] turn of " + _target.GetGameObject().name);
+            };
         }
 
         /// <summary>Runs one typed command; false on quit.</summary>

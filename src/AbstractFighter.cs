@@ -1521,8 +1521,9 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 
         AbstractFighter _newFighterInStep = (AbstractFighter)CombatManager.Instance.TurnsManager.StepTarget;
 
-        // Only a fighter that lost its step and is not in a skill is sent to idle.
-        if(_currentFighterInStep != _newFighterInStep)
+        // Only a fighter that lost its step and is not in a skill is sent to idle; with no step
+        // running (between steps, or once a death ended the last one) nobody lost it.
+        if(_currentFighterInStep != null && _currentFighterInStep != _newFighterInStep)
         {
             if(!_currentFighterInStep.IsExecutingASkill())
             {

@@ -275,10 +275,9 @@ public class ClanBuilding : Building
     {
         double result = 0;
 
-        // Remaining time is measured against the UTC clock rather than the server time used when
-        // registering, so the two clocks need to agree. A negative result means the bonus has
-        // expired.
-        result = (_bonusData.expirationDate - TimeManager.Instance.GetUTCNow()).TotalSeconds;
+        // Remaining time is measured against the server time used when registering. A negative
+        // result means the bonus has expired.
+        result = (_bonusData.expirationDate - TimeManager.Instance.GetServerTime()).TotalSeconds;
 
         return result;
     }

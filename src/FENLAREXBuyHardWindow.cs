@@ -18,6 +18,8 @@ public class FENLAREXBuyHardWindow : FENLAREXWindow
 
     private Action<bool> callback;
 
+    private ResourcesCollection<ResourceTypes>[] missing;
+
     public event Action<bool> OnYesNoEvent;
 
     protected override void Awake()
@@ -45,6 +47,7 @@ public class FENLAREXBuyHardWindow : FENLAREXWindow
     public void Open(string _message, Action<bool> _callback, List<Task<TaskTypes>> _activeTasks, params ResourcesCollection<ResourceTypes>[] _costs)
     {
         this.callback = _callback;
+        this.missing = _costs;
         this.messageText.text = RebornLocalization.Get(_message);
         this.messageText.ArabicFix();
         this.hardButton.Initialize(0f, _message, this.name, this.HandleBought, _activeTasks, _costs);
@@ -61,8 +64,22 @@ public class FENLAREXBuyHardWindow : FENLAREXWindow
         }
     }
 
+    /// <summary>
+    /// Paid: the missing resources (the negative entries of the differences it was opened with) are
+    /// handed to the player before the caller goes on and spends them.
+    /// </summary>
     private void HandleBought(bool _paid)
     {
+        if (_paid && this.missing != null)
+        {
+            foreach (ResourcesCollection<ResourceTypes> resource in this.missing)
+            {
+                if (resource != null && resource.quantity < 0 && resource.type != ResourceTypes.HARD_COIN)
+                {
+                    FENLAREXResourcesManager.Instance.TryAdd(resource.type, -resource.quantity, null, false, false);
+                }
+            }
+        }
         this.Answer(_paid);
         base.Close(true);
     }

@@ -154,6 +154,7 @@ public class HarvestIcon : GFFUIFloat
             productionBuilding.OnMinResourcesReached += HandleOnMinResourcesReached;
             productionBuilding.OnResourcesCollected += HandleOnResourcesCollected;
             productionBuilding.onSelectBuilding += OnSelectBuilding;
+            TaskManager<TaskTypes>.Instance.OnTaskAdded += OnTaskAdded;
             TaskManager<TaskTypes>.Instance.OnTaskCancel += OnTaskEnded;
             TaskManager<TaskTypes>.Instance.OnTaskComplete += OnTaskEnded;
 
@@ -172,8 +173,6 @@ public class HarvestIcon : GFFUIFloat
             // when it still exists.
             if (TaskManager<TaskTypes>.Instance != null)
             {
-                // OnTaskAdded is removed here but never added in the enable branch, so
-                // buildingBeingUpgraded is only set if subscribed elsewhere.
                 TaskManager<TaskTypes>.Instance.OnTaskAdded -= OnTaskAdded;
                 TaskManager<TaskTypes>.Instance.OnTaskCancel -= OnTaskEnded;
                 TaskManager<TaskTypes>.Instance.OnTaskComplete -= OnTaskEnded;

@@ -62,6 +62,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void City3_BuildButtonListsTheCatalogueAndStartsPlacing()
+        {
+            this.BootCity();
+            Click(CityHud.Instance.buildButton);
+            FENLAREXBuildingsWindow window = CityHud.Instance.constructionWindow;
+            Assert.True(window.IsOpened);
+
+            Assert.NotNull(window.SearchBuildingInfo("Sawmill"));
+            Click(window.buttons[1]);
+            Assert.Null(window.SearchBuildingInfo("Sawmill"));
+
+            Click(window.SearchBuildingInfo("Infirmary").buildButton);
+            Assert.False(window.IsOpened);
+            Assert.Same(City.movingState, City.Fsm.GetCurrentState());
+            Assert.Equal("Infirmary", City.movingState.SelectedBuilding.GetOriginalPrefabName());
+        }
+
+        [Fact]
         public void City3_RefusedWhenShortOrWithoutAFreeSlot()
         {
             this.save.resources["GOLD"] = 20;
@@ -144,6 +162,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void City5_AnUpgradeRunningWhenThePlayerLeavesGoesOnOnReturn()
+        {
+            BuildingData data = this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
+            this.BootCity();
+            City.FindBuilding("GoldMine").UpgradeBuilding(1, false);
+            EngineLoop.Step();
+            System.DateTime end = Tasks(City.FindBuilding("GoldMine"), TaskTypes.UPGRADE).Single().GetUtcEndDate();
+
+            GameFSM.Instance.GoToCityScene();
+            EngineLoop.Step(200);
+            Building mine = City.FindBuilding("GoldMine");
+            Task<TaskTypes> task = Tasks(mine, TaskTypes.UPGRADE).Single();
+            Assert.Equal(end, task.GetUtcEndDate());
+            Assert.Equal(Status.PROGRESS, task.status);
+            PassServerTime(mine.buildTaskProperty.levels[1].time + 1);
+            Assert.Equal(Status.WAITING_MANUAL_COMPLETE, task.status);
+            Click(ManualTaskIcon.GetManualTaskIcon(mine).button_Upgrade);
+            EngineLoop.Step(2);
+            Assert.Equal(2, GameFSM.gameData.buildings[data.id].level);
+        }
+
+        [Fact]
         public void City4_MoveAPlacedBuilding()
         {
             BuildingData data = this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
@@ -162,17 +202,57 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City6_CollectWhatTheMineMade_UpToTheWalletCap()
+        public void City4_DroppedOnATakenSpotGoesBack()
+        {
+            BuildingData data = this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
+            this.BootCity();
+            Building mine = City.FindBuilding("GoldMine");
+            City.Fsm.ChangeState(City.movingState, new Hashtable { { "building", mine } });
+            EngineLoop.Step();
+            mine.transform.position = City.FindBuilding(UniqueBuildingTypes.HQ).transform.position;
+            Tap(new Vector3(-1000f, -1000f, 0f));
+
+            Assert.Equal(new Vector3(6f, 0f, -4f), mine.transform.position);
+            Assert.Equal(new Vector3(6f, 0f, -4f), GameFSM.gameData.buildings[data.id].GetPosition());
+            Assert.Same(City.selectBuildingState, City.Fsm.GetCurrentState());
+        }
+
+        [Fact]
+        public void City6_HarvestIconCollectsWhatTheMineMade_UpToTheWalletCap()
         {
             this.save.resources["GOLD"] = 950;
             this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
             this.BootCity();
             ProductionBuilding mine = (ProductionBuilding)City.FindBuilding("GoldMine");
+            RebornButton icon = Object.FindObjectsOfType<HarvestIcon>().Single().GetComponent<RebornButton>();
             Assert.Equal(100, mine.GetStoredResources());
 
-            mine.CollectResources("test");
+            Click(icon);
             Assert.Equal(1000, Res(ResourceTypes.GOLD));
             Assert.Equal(50, mine.GetStoredResources());
+            // The warehouses are full now: the icon shows an error and collects nothing.
+            Assert.DoesNotContain(Object.FindObjectsOfType<ErrorMessage>(), e => e.gameObject.activeSelf);
+            Click(icon);
+            Assert.Equal(50, mine.GetStoredResources());
+            Assert.Contains(Object.FindObjectsOfType<ErrorMessage>(), e => e.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void City6_HarvestIconHidesWhileTheMineIsUpgraded()
+        {
+            this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
+            this.BootCity();
+            Building mine = City.FindBuilding("GoldMine");
+            HarvestIcon icon = Object.FindObjectsOfType<HarvestIcon>().Single();
+            Assert.True(icon.gameObject.activeSelf);
+
+            mine.UpgradeBuilding(1, false);
+            EngineLoop.Step();
+            Assert.False(icon.gameObject.activeSelf);
+            PassServerTime(mine.buildTaskProperty.levels[1].time + 1);
+            Click(ManualTaskIcon.GetManualTaskIcon(mine).button_Upgrade);
+            EngineLoop.Step(2);
+            Assert.True(icon.gameObject.activeSelf);
         }
 
         [Fact]

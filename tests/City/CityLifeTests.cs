@@ -53,6 +53,17 @@ namespace Game.Tests
             float production;
             City.FindBuilding("GoldMine").GetBonus(BonusTypes.PRODUCTION, false, true, out production);
             Assert.Equal(bonus, production);
+
+            // Claimed back, the statue returns its orbs and its bonus leaves the mine.
+            City.Fsm.ChangeState(City.selectBuildingState, new Hashtable { { "building", statue }, { "new", false } });
+            EngineLoop.Step();
+            Click(CityHud.Instance.buildingSelectedButtons.claimStatueButton);
+            Click(CityHud.Instance.claimStatueWindow.yesButton);
+            EngineLoop.Step(2);
+            Assert.Equal(3, BlueSmallOrbs());
+            Assert.Empty(City.GetEntitiesOfType<SculptorStatue>());
+            City.FindBuilding("GoldMine").GetBonus(BonusTypes.PRODUCTION, false, true, out production);
+            Assert.Equal(0f, production);
         }
 
         [Fact]
@@ -77,15 +88,24 @@ namespace Game.Tests
         public void City15_ClanDonationGivesATimedBonus()
         {
             this.AddBuilding("ClanBuilding", 1, new Vector3(-8f, 0f, 8f));
+            // The server's clock runs three hours behind the device's.
+            PlayerPrefs.SetString("TIME_OFFSET_SERVER", System.TimeSpan.FromHours(-3).ToString());
             this.BootCity();
             ClanBuilding clan = (ClanBuilding)City.FindBuilding(UniqueBuildingTypes.CLAN);
             Assert.False(clan.IsSomeDonationActive());
 
-            clan.RegisterDonation(ResourceTypes.WOOD, 1);
+            clan.RegisterDonation(ResourceTypes.CLAN_GREEN_ORB, 1);
             float left;
-            Assert.True(clan.IsDonationActive(ResourceTypes.WOOD, TimeManager.Instance.GetServerTime(), out left));
+            Assert.True(clan.IsDonationActive(ResourceTypes.CLAN_GREEN_ORB, TimeManager.Instance.GetServerTime(), out left));
             Assert.InRange(left, 2 * 3600 - 5, 2 * 3600);
             Assert.Equal(0.1f, GameFSM.gameData.GetGlobalAccumulatedBonus(BonusTypes.BUILD_TIME), 3);
+
+            // Selected, the building names the orb of the bonus running; its special button opens the clan window.
+            City.Fsm.ChangeState(City.selectBuildingState, new Hashtable { { "building", clan }, { "new", false } });
+            EngineLoop.Step();
+            Click(CityHud.Instance.buildingSelectedButtons.specialButton);
+            Assert.True(CityHud.Instance.clanWindow.IsOpened);
+            Assert.NotEqual(RebornLocalization.Get("CLAN_NO_DONATION_ACTIVE"), CityHud.Instance.clanWindow.donationText.text);
         }
 
         [Fact]
@@ -102,6 +122,15 @@ namespace Game.Tests
             Assert.Equal(2 + 3, City.CalculateFame());
             City.ChangeName("Rome");
             Assert.Equal("Rome", GameFSM.userSaveGame.GetUserInfo().Username);
+
+            // The league's divisions follow the fame the server gives the player.
+            City.leagueEvent.divisionsFame = new[] { 0, 10, 50 };
+            GameFSM.userSaveGame.GetUserInfo().OverrideFame(12);
+            int changedTo = -1;
+            City.OnDivisionChange += (_old, _new) => changedTo = _new;
+            Assert.Equal(0, City.CheckDivisionChange());
+            Assert.Equal(1, GameFSM.userSaveGame.GetUserInfo().GetDivision());
+            Assert.Equal(1, changedTo);
         }
 
         [Fact]
@@ -109,9 +138,14 @@ namespace Game.Tests
         {
             this.BootCity(true);
             Assert.True(CityHud.Instance.yesNoWindow.IsOpened);
+            // A gladiator an event gave waits to be presented until the question is answered.
+            GameFSM.gameData.SetPendingFighterToHire(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 1, 1, true, 1f, null, false));
+            EngineLoop.Step(5);
+            Assert.False(CityHud.Instance.gladiatorPresentationWindow.IsOpened);
             Click(CityHud.Instance.yesNoWindow.noButton);
             EngineLoop.Step(5);
             Assert.True(GameFSM.userSaveGame.hasBeenAskedAboutNotifications);
+            Assert.True(CityHud.Instance.gladiatorPresentationWindow.IsOpened);
         }
 
         [Fact]
@@ -121,6 +155,23 @@ namespace Game.Tests
             Click(CityHud.Instance.mapButton);
             EngineLoop.Step(200);
             Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void City18_FlagMenuFoldsOutToTheSettings()
+        {
+            this.BootCity();
+            FlagBehaviour flag = Object.FindObjectOfType<FlagBehaviour>();
+            Click(flag.xBtn);
+            Click(flag.settingsBtn);
+            Assert.True(CityHud.Instance.optionWindow.IsOpened);
+            CityHud.Instance.optionWindow.Close(false);
+            EngineLoop.Step();
+
+            // Folded again, its buttons do nothing.
+            Click(flag.xBtn);
+            Click(flag.settingsBtn);
+            Assert.False(CityHud.Instance.optionWindow.IsOpened);
         }
 
         [Fact]
@@ -167,6 +218,49 @@ namespace Game.Tests
             // Snow off puts the skin's default materials back.
             City.SetSnowy(false);
             Assert.Equal("GroundGrass", ground.sharedMaterial.name);
+        }
+
+        [Fact]
+        public void City20_GiftsBecomeRewardsToClaim()
+        {
+            this.BootCity();
+            RewardsRegistry gift = GiftManager.Instance.CreateGiftRegistry("GIFT_MSG", new FENLAREXResourcesCollection(ResourceTypes.HARD_COIN, 5));
+            Assert.True(gift.isAGift);
+            Assert.Equal(1, gift.GetTotalNumberOfRewards());
+            gift.TryToClaimAllRewards("test");
+            Assert.Equal(100 + 5, Res(ResourceTypes.HARD_COIN));
+            // A gift of a type no one knows gives nothing.
+            Assert.Null(GiftManager.Instance.CreateGiftRegistry("GIFT_MSG", new GiftManager.Gift("UnknownGift", "Hard Reward", 5)));
+        }
+
+        [Fact]
+        public void City20_CsvTablesFillABuildingsLevels()
+        {
+            this.BootCity();
+            ProductionBuilding mine = (ProductionBuilding)Object.Instantiate(Catalogue("GoldMine"));
+            BuildingConfigurator configurator = mine.gameObject.AddComponent<BuildingConfigurator>();
+            configurator.csvDictionary = new System.Collections.Generic.Dictionary<string, string[]>
+            {
+                { "LVL", new[] { "1", "2", "3" } },
+                { "HQ_LVL", new[] { "1", "1", "2" } },
+                { "XP_GAIN", new[] { "5", "10", "20" } },
+                { "UPGRADE_TIME", new[] { "30", "120", "600" } },
+                { "COST_GOLD", new[] { "50", "150" } },
+                { "CAPACITY_GOLD", new[] { "100", "300", "900" } },
+                { "PRODUCTION_GOLD", new[] { "360", "720", "1440" } },
+            };
+            configurator.ApplyConfig();
+
+            Assert.Equal(3, mine.buildTaskProperty.levels.Length);
+            Assert.Equal(600, mine.buildTaskProperty.levels[2].time);
+            Assert.Equal(150, mine.buildTaskProperty.levels[1].resources.First(r => r.type == ResourceTypes.GOLD).quantity);
+            // A row missing from a column reads as nothing to pay.
+            Assert.Equal(0, mine.buildTaskProperty.levels[2].resources.First(r => r.type == ResourceTypes.GOLD).quantity);
+            Assert.Equal(ResourceTypes.GOLD, mine.resource);
+            Assert.Equal(900, mine.productionLevels[2].maxCapacity);
+            // Per hour in the table, per second in the building.
+            Assert.Equal(0.1f, mine.productionLevels[0].ratioPerSecond, 4);
+            Assert.Equal(0.4f, mine.productionLevels[2].ratioPerSecond, 4);
         }
 
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests.Combat
 {
     /// <summary>The arena's cells: placing the player's fighter from its card by tapping a cell, and the taps refused
-    /// (COMBAT-3); a trap's damage to a fighter pushed across it (COMBAT-6).</summary>
+    /// (COMBAT-3), taking a placed fighter off again; a trap's damage to a fighter pushed across it (COMBAT-6).</summary>
     public class ArenaTests : CombatTestBase
     {
         [Fact]
@@ -40,6 +40,23 @@ namespace Game.Tests.Combat
             Assert.Same(place, cm.Fsm.GetCurrentState());
             EngineLoop.Step(30);
             Assert.Single(cm.GetFighters(true));
+        }
+
+        [Fact]
+        public void PlacedFighter_TappedBeforeTheBattle_LeavesTheLineup()
+        {
+            Random.InitState(5);
+            BootToFirstCombat(this.dataFolder);
+            CombatManager cm = GoToMission("Path0Mission0", FighterTypes.SWORD_SHIELD, FighterTypes.SPEAR);
+            AbstractFighter[] placed = cm.GetFighters(true);
+            Assert.Equal(2, placed.Length);
+
+            // A tap on the fighter on the field (its pointer-up) reaches the fighter's card, which takes it off.
+            placed[0].OnPointerUpDelegate(new UnityEngine.EventSystems.PointerEventData(null));
+            Assert.Same(placed[1], cm.GetFighters(true).Single());
+            EngineLoop.Step(40);
+            Assert.True(placed[0] == null);
+            Assert.True(cm.CanStartCombat());
         }
 
         [Fact]
@@ -77,7 +94,7 @@ namespace Game.Tests.Combat
         }
 
         /// <summary>A tap on the arena's floor at a world point, as the player's finger on the screen.</summary>
-        private static void Tap(Vector3 _point)
+        internal static void Tap(Vector3 _point)
         {
             Input.mousePosition = ScreenResolutionChanger.RtCamera.WorldToScreenPoint(_point);
             Input.SetMouseButton(0, true);

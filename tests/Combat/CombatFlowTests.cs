@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Settworks.Hexagons;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -66,6 +67,33 @@ namespace Game.Tests.Combat
             PlayToResult(cm);
             stop();
             return course;
+        }
+
+        [Fact]
+        public void PlayerManual_TappedCell_TheFighterWalksThereAlongTheGrid_ThenATapEndsItsStep()
+        {
+            Random.InitState(5);
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            PlaceFighter(cm, FighterTypes.SWORD_SHIELD, new Vector3(-3f, 0f, 0f));
+            AbstractFighter mine = cm.GetFighters(true).Single();
+            mine.MyStats.GetStat(StatType.INITIATIVE).HackBaseValue(cm.GetFighters(false).Max(_f => _f.GetInitiative()) + 5f);
+            // The scene's control mode in which the player moves its fighters by hand.
+            cm.autoMode = CombatManager.AUTO_MODE.PLAYER_MANUAL;
+            cm.StartCombat();
+            Assert.True(StepUntil(() => mine.Fsm.GetCurrentState() == mine.selectingTarget, 300));
+            int points = mine.GetConsumableStatPoints(StatType.MOVEMENT_POINTS);
+            HexCoord cell = mine.GetPoint() + new HexCoord(-2, 0);
+            Assert.True(cm.Grid.IsInsideGrid(cell));
+
+            ArenaTests.Tap(cell.Position3D());
+            Assert.True(StepUntil(() => mine.Fsm.GetCurrentState() == mine.endStepState, 600));
+            Assert.Equal(cell, mine.GetPoint());
+            Assert.Equal(points - 2, mine.GetConsumableStatPoints(StatType.MOVEMENT_POINTS));
+
+            // After the walk the player taps a neighbouring cell to face; that ends the step and hands the turn on.
+            Assert.Same(mine, cm.TurnsManager.StepTarget);
+            ArenaTests.Tap((cell + new HexCoord(1, 0)).Position3D());
+            Assert.True(StepUntil(() => (object)cm.TurnsManager.StepTarget != mine, 60));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using Settworks.Hexagons;
 using UnityEngine;
 using Xunit;
 
@@ -37,6 +38,23 @@ namespace Game.Tests.Combat
         }
 
         [Fact]
+        public void AttackTable_LostRollNextToTheDefender_IsADodgeOrACounterOfTheDefender()
+        {
+            // Side by side, the defender can answer a lost roll: a dodge keeps the roles, a counter turns them and hits.
+            this.mine.transform.position = (this.enemy.GetPoint() + new HexCoord(-1, 0)).Position3D();
+            AbstractFighter.AttackResult dodge = this.mine.fightingState.GenerateAttackResult(this.mine, this.enemy, -3, AttackTypes.NORMAL);
+            Assert.Equal(AttackTypes.DODGE, dodge.attackType);
+            Assert.Same(this.mine, dodge.attacker);
+            Assert.Same(this.enemy, dodge.target);
+
+            AbstractFighter.AttackResult counter = this.mine.fightingState.GenerateAttackResult(this.mine, this.enemy, -5, AttackTypes.NORMAL);
+            Assert.Equal(AttackTypes.COUNTER, counter.attackType);
+            Assert.Same(this.enemy, counter.attacker);
+            Assert.Same(this.mine, counter.target);
+            Assert.True(counter.damage > 0f);
+        }
+
+        [Fact]
         public void Damage_FallsAgainstMoreArmour_AndRisesOnACritical()
         {
             FighterStats.StatEntry armour = this.enemy.MyStats.GetStat(StatType.ARMOR);
@@ -53,13 +71,7 @@ namespace Game.Tests.Combat
         [Fact]
         public void Condition_BleedTicksAtTheEndOfItsFightersStep_AndExpires()
         {
-            DamageCondition bleed = ScriptableObject.CreateInstance<DamageCondition>();
-            bleed.damageType = DamageTypes.BLEED;
-            bleed.value = 0.1f;
-            bleed.actions = new AbstractDamageConditionAction[] { new GameObject("Bleed").AddComponent<BleedConditionAction>() };
-            DamageCondition.DamageConditionSerializable applied = new DamageCondition.DamageConditionSerializable(bleed);
-            applied.time = 2f;
-
+            DamageCondition.DamageConditionSerializable applied = NewCondition<BleedConditionAction>(DamageTypes.BLEED, 0.1f, 2f);
             TurnsManager turns = this.cm.TurnsManager;
             turns.autoStepsIncrease = false;
             turns.Initialize(this.cm.GetFighters());
@@ -82,6 +94,35 @@ namespace Game.Tests.Combat
         }
 
         [Fact]
+        public void Condition_ArmourBreakRaisesTheDamageTaken_UntilItExpires()
+        {
+            TurnsManager turns = this.cm.TurnsManager;
+            turns.autoStepsIncrease = false;
+            turns.Initialize(this.cm.GetFighters());
+            ConditionController.NewCondition(this.enemy, this.mine, NewCondition<ArmorBreakConditionAction>(DamageTypes.ARMOR_BREAK, 1.5f, 1f));
+            float life = this.mine.MyLifeModule.GetCurrentLife();
+            this.mine.ApplyTrapDamage(10f, null);
+            Assert.Equal(life - 15f, this.mine.MyLifeModule.GetCurrentLife(), 3);
+
+            turns.StartNextStep(this.mine);
+            turns.EndStep(this.mine);
+            Assert.False(this.mine.IsConditionActive(DamageTypes.ARMOR_BREAK));
+            this.mine.ApplyTrapDamage(10f, null);
+            Assert.Equal(life - 25f, this.mine.MyLifeModule.GetCurrentLife(), 3);
+        }
+
+        private static DamageCondition.DamageConditionSerializable NewCondition<T>(DamageTypes _type, float _value, float _time) where T : AbstractDamageConditionAction
+        {
+            DamageCondition condition = ScriptableObject.CreateInstance<DamageCondition>();
+            condition.damageType = _type;
+            condition.value = _value;
+            condition.actions = new AbstractDamageConditionAction[] { new GameObject(_type.ToString()).AddComponent<T>() };
+            DamageCondition.DamageConditionSerializable applied = new DamageCondition.DamageConditionSerializable(condition);
+            applied.time = _time;
+            return applied;
+        }
+
+        [Fact]
         public void TurnOrder_TheHighestInitiativeStartsTheRound()
         {
             this.mine.MyStats.GetStat(StatType.INITIATIVE).HackBaseValue(this.enemy.GetInitiative() + 5f);
@@ -95,6 +136,23 @@ namespace Game.Tests.Combat
             turns.Initialize(this.cm.GetFighters());
             turns.StartNextStep();
             Assert.NotSame(this.mine, turns.StepTarget);
+        }
+
+        [Fact]
+        public void AutoCast_WithNoStepRunning_TakesTheTurnAndRunsTheSkill()
+        {
+            // Between two steps (or once a death ended the last one) no fighter holds the turn when the skills AI casts.
+            TurnsManager turns = this.cm.TurnsManager;
+            turns.autoStepsIncrease = false;
+            turns.Initialize(this.cm.GetFighters());
+            turns.StartNextStep(this.enemy);
+            turns.EndStep(this.enemy);
+            Assert.Null(turns.StepTarget);
+
+            this.cm.skillPointsManagerPlayer.AddSkillPoints(100, true);
+            Assert.True(this.cm.SkillsManager.ApplyActiveSkill(this.mine.activeSkills.First(), this.mine, this.enemy, this.enemy.transform.position, true));
+            Assert.Same(this.mine, turns.StepTarget);
+            Assert.True(this.mine.IsExecutingASkill());
         }
 
         [Fact]

@@ -98,6 +98,8 @@ namespace Game.Tests
         private void BootCityWithStorehouse()
         {
             this.save.AddBuilding("storehouse", new BuildingData(new Vector3(8f, 0f, -8f), 1, "Storehouse"));
+            // A player past the storehouse's tutorial (it starts once a storehouse stands).
+            this.save.MarkTutorialStageConsumed(typeof(StoreHouseTutorial));
             this.BootCity();
         }
 

@@ -4,8 +4,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>FIGHTERS-2: equipping an item from the armory through the detail view's slot, its stats and save; the
-    /// stat totals with item modifiers.</summary>
+    /// <summary>FIGHTERS-2: equipping an item from the armory through the detail view's slot, its stats and save; taking it
+    /// off; an armory entry's rank and details; the stat totals with item modifiers.</summary>
     public class EquipmentTests : FighterTestBase
     {
         private const string IRON_GLADIUS = "Items/IronGladius";
@@ -34,6 +34,52 @@ namespace Game.Tests
             // Saved: the save file read back holds the gladiator with the sword.
             GameData saved = LocalSaveGame<GameData>.Load(typeof(GameData).ToString(), GameFSM.Instance.writeMode, true);
             Assert.Equal(IRON_GLADIUS, saved.fighters.Single(f => f.id == fighter.Data.id).GetItem(SlotType.RightWeapon).objPath);
+        }
+
+        /// <summary>The detail of a gladiator holding the sword, its right-hand slot touched (the armory picker open).</summary>
+        private FighterDetailView TouchRightSlot(CityFighter _fighter)
+        {
+            CityHud.Instance.FighterWindow.OpenWithOwnedFighter(_fighter);
+            EngineLoop.Step(30);
+            FighterDetailView view = CityHud.Instance.FighterWindow.fighterView.fighterView;
+            Click(view.rightItem.btn);
+            return view;
+        }
+
+        [Fact]
+        public void UnequippingPutsTheItemBackInTheArmory()
+        {
+            this.BootCity();
+            CityFighter fighter = this.Hire();
+            int attack = fighter.GladiatorStats.GetStat(StatType.ATTACK).GetTotalIntValue();
+            EquipableItemData sword = new EquipableItemData(IRON_GLADIUS);
+            fighter.Data.AddItem(sword, SlotType.RightWeapon);
+            fighter.RefreshStats();
+            FighterDetailView view = this.TouchRightSlot(fighter);
+
+            Click(view.itemsOverlay.unequipButton);
+            EngineLoop.Step(10);
+
+            Assert.Null(fighter.Data.GetItem(SlotType.RightWeapon));
+            Assert.Contains(sword, GameFSM.gameData.armory.GetAllItems(false));
+            Assert.Equal(attack, fighter.GladiatorStats.GetStat(StatType.ATTACK).GetTotalIntValue());
+        }
+
+        [Fact]
+        public void AnArmoryEntryShowsItsRankAndOpensItsDetails()
+        {
+            this.BootCity();
+            CityFighter fighter = this.Hire();
+            GameFSM.gameData.AddArmoryItem(new EquipableItemData(IRON_GLADIUS), false);
+            FighterDetailItemSelect entry = this.TouchRightSlot(fighter).itemsOverlay.itemsList.Single();
+
+            // The stored rank is zero-based: the gladius needs rank 1.
+            Assert.Equal("1", entry.rang.text);
+            Click(entry.infoButton);
+
+            FighterWindow window = CityHud.Instance.FighterWindow;
+            Assert.Same(window.itemView, window.Fsm.GetCurrentState());
+            Assert.True(CityHud.Instance.itemDetailInfoWindow.IsOpened);
         }
 
         [Fact]

@@ -4,7 +4,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>FIGHTERS-1 (detail, evolution path), FIGHTERS-5 (naming), FIGHTERS-6 (selling).</summary>
+    /// <summary>FIGHTERS-1 (detail, browsing, evolution path, more info), FIGHTERS-5 (naming), FIGHTERS-6 (selling and
+    /// its refusals: the last gladiator, one in a playable event's lineup).</summary>
     public class FighterDetailTests : FighterTestBase
     {
         private FighterDetailView OpenDetail(CityFighter _fighter)
@@ -26,6 +27,38 @@ namespace Game.Tests
             Assert.Equal(fighter.GladiatorStats.GetStat(StatType.HEALTH).GetTotalIntValue().ToString(), view.healthTxt.text);
             Assert.Equal(Mathf.RoundToInt(fighter.GladiatorStats.GetPowerFloat()).ToString(), view.powerTxt.text);
             Assert.NotNull(CityHud.Instance.FighterWindow.FighterGO);
+        }
+
+        [Fact]
+        public void BrowsingWrapsAroundTheCitysGladiators()
+        {
+            this.BootCity();
+            CityFighter first = this.Hire();
+            CityFighter last = this.Hire();
+            FighterDetailView view = this.OpenDetail(first);
+
+            Click(view.leftBtn);
+            Assert.Same(last, view.CurrentFighter);
+            Assert.Equal(last.Data.name, view.nameTxt.text);
+            Click(view.rightBtn);
+            Assert.Same(first, view.CurrentFighter);
+        }
+
+        [Fact]
+        public void MoreInfoListsTheStatsWithoutHiringCostsForAnOwnedGladiator()
+        {
+            this.BootCity();
+            CityFighter fighter = this.Hire();
+            FighterDetailView view = this.OpenDetail(fighter);
+
+            Click(view.moreStatsBtn);
+
+            FighterWindow window = CityHud.Instance.FighterWindow;
+            Assert.Same(window.moreInfoView, window.Fsm.GetCurrentState());
+            MoreInfoView info = window.moreInfoView.moreInfoView;
+            StatDetail[] rows = info.GetComponentsInChildren<StatDetail>().Where(r => r.name.EndsWith("(Clone)")).ToArray();
+            Assert.Equal(fighter.GladiatorStats.baseStats.Length, rows.Length);
+            Assert.False(info.hiringCostsGroup.activeSelf);
         }
 
         [Fact]
@@ -58,6 +91,32 @@ namespace Game.Tests
             Click(window.okButton);
 
             Assert.Equal(new string('x', FighterManager.FIGHTER_NAME_MAX_LENGH), fighter.Data.name);
+        }
+
+        [Fact]
+        public void TheOnlyGladiatorCannotBeSold()
+        {
+            this.BootCity();
+            FighterDetailView view = this.OpenDetail(this.Hire());
+
+            Assert.False(view.sellBtn.interactable);
+        }
+
+        [Fact]
+        public void AGladiatorInAPlayableEventsLineupCannotBeSold()
+        {
+            this.BootCity();
+            this.Hire();
+            CityFighter fighter = this.Hire();
+            MultiplayerEventData lineup = MultiplayerEventData.NewFromMultiplayerEvent(Resources.Load<MultiplayerEvent>("Matches/MultiplayerEvents/ArenaCup"));
+            lineup.fightersConfig.Add(new MultiplayerEventData.FighterEventConfig { fighterId = fighter.Data.id });
+            GameFSM.gameData.UpdateOrCreateMultiplayerEvent(lineup);
+            FighterDetailView view = this.OpenDetail(fighter);
+
+            Click(view.sellBtn);
+
+            Assert.False(FENLAREXBuySellWindow.Instance.IsOpened);
+            Assert.Contains(fighter.Data, GameFSM.gameData.fighters);
         }
 
         [Fact]

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>FIGHTERS-3 (level up as a timed training task, finished with hard coins) and FIGHTERS-6's refusal of a
-    /// busy gladiator.</summary>
+    /// <summary>FIGHTERS-3 (level up as a timed training task, finished with hard coins), FIGHTERS-4 (the skill a level-up
+    /// unlocks, picked in the promote view) and FIGHTERS-6's refusal of a busy gladiator.</summary>
     public class TrainingTests : FighterTestBase
     {
         /// <summary>A gladiator with the experience for its next level, its detail open, its level-up bought from the
@@ -55,6 +55,33 @@ namespace Game.Tests
             Assert.Null(LevelingUp(fighter));
             Assert.Equal(3, fighter.Data.GetMetaLevel());
             Assert.True(HardCoins() < coins);
+        }
+
+        [Fact]
+        public void AFinishedLevelUpThatUnlocksASkillOffersItAndKeepsThePick()
+        {
+            this.BootCity();
+            Random.InitState(7);
+            this.Hire(FighterTypes.SWORD_SHIELD, 2);
+            CityFighter fighter = this.Hire(FighterTypes.SWORD_SHIELD, 2);
+            // The preset's passive skill is taken off: before level 3 a gladiator has none.
+            fighter.Data.passiveSkills.Clear();
+            FighterManager.Instance.ForceLevelUp(fighter.Data);
+
+            // As a finished LEVELING_UP task reopens the promote view (level 3 unlocks the first passive skill).
+            CityHud.Instance.OpenPromoteFighter(fighter, true, Object.FindObjectOfType<TrainingBuilding>());
+            SkillSelectionWindow selection = CityHud.Instance.skillSelectionWindow;
+            for (int i = 0; i < 60 && !selection.IsOpen; i++)
+            {
+                EngineLoop.Step(10);
+            }
+            Assert.True(GameFSM.gameData.FighterHasPendingSkills(fighter.Data.id));
+            SkillInfo card = selection.GetComponentsInChildren<SkillInfo>().First(c => c.name.EndsWith("(Clone)"));
+            Click(card.selectButton);
+            EngineLoop.Step(60);
+
+            Assert.Equal(new[] { card.Skill.ID() }, fighter.Data.passiveSkills.Keys);
+            Assert.False(GameFSM.gameData.FighterHasPendingSkills(fighter.Data.id));
         }
 
         [Fact]

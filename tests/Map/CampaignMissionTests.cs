@@ -33,7 +33,7 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(500, 400, false)]
-        [InlineData(0, 0, true)]
+        [InlineData(60, 0, true)]
         public void PaidMission_PaysItsCostOrBuysTheShortfallWithHardCoins(int _gold, int _goldAfter, bool _buysShortfall)
         {
             this.BootAndEnterMap(d =>
@@ -58,6 +58,25 @@ namespace Game.Tests
 
             Assert.Equal("Path0Mission1", SnapshotSentToCombat().LoadBaseMatch<CampaignMatch>().GetName());
             Assert.Equal(_goldAfter, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+        }
+
+        [Fact]
+        public void Explore_IsFreeInExploreMode_AndNeedsAnAvailableGladiator()
+        {
+            this.BootAndEnterMap(d => d.progress.SetCampaignResultStars(CAMPAIGN, "Path 0", "Path0Mission0", 1));
+            SetResource(ResourceTypes.GOLD, 0);
+            CampaignMissionWindow window = this.OpenMission(0, 1);
+            Assert.False(window.exploreBtn.interactable);
+            Assert.False(window.costButton.buyButton.interactable);
+            window.Close(false);
+
+            AddGladiator(GameFSM.gameData);
+            window = this.OpenMission(0, 1);
+            Tap(window.exploreBtn);
+
+            Assert.Equal("Path0Mission1", SnapshotSentToCombat().LoadBaseMatch<CampaignMatch>().GetName());
+            Assert.Equal(true, GameFSM.Instance.loadingState._newStateParameters["exploreMode"]);
+            Assert.False(FENLAREXBuyHardWindow.Instance.IsOpened);
         }
 
         [Fact]

@@ -123,5 +123,28 @@ namespace Game.Tests
             RewardsRegistry reward = GameFSM.gameData.pendingRewards.Single(r => r.chestPath == "MerchantChest/Merchant_SpecialOffer_Chest_Prefab");
             Assert.True(reward.GetTotalNumberOfRewards(true) > 0);
         }
+
+        [Fact]
+        public void SeasonMerchant_SellsAKeyForHardCoins_AndOpensAgain()
+        {
+            this.BootWithSeason();
+            this.GoToCity();
+            SetResource(ResourceTypes.HALLOWEEN_REGULAR_KEY, 0);
+            SetResource(ResourceTypes.HARD_COIN, 1000);
+            CityHud.Instance.OpenSpecialBuildingWindow(UnityEngine.Object.FindObjectOfType<SeasonEventMerchant>());
+            SeasonEventMerchantWindow window = CityHud.Instance.seasonEventMerchantWindow;
+            SeasonEventMerchantWindowChest regular = window.chests.Single(c => c.type == SeasonEventMerchantWindowChest.ChestType.REGULAR);
+
+            Tap(regular.buyButton);
+            Assert.False(window.IsOpened);
+            Assert.True(FENLAREXBuyHardWindow.Instance.IsOpened);
+            int price = FENLAREXBuyHardWindow.Instance.hardButton.TotalHardCost;
+            Assert.True(price > 0);
+            Tap(FENLAREXBuyHardWindow.Instance.hardButton.buyHardButton);
+
+            Assert.Equal(1000 - price, HardCoins());
+            Assert.Equal(1, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.HALLOWEEN_REGULAR_KEY));
+            Assert.True(window.IsOpened);
+        }
     }
 }

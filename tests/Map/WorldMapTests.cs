@@ -81,6 +81,23 @@ namespace Game.Tests
             Assert.DoesNotContain("Path 0-" + point.name, this.Campaign.chestsPositions);
         }
 
+        [Fact]
+        public void MissionChest_Tapped_ShowsItsRewardsAndStaysOpenedOnTheNextEntry()
+        {
+            this.BootAndEnterMap();
+            MissionChestInMap spot = Path(0).missionChests[0];
+            ChestController chest = spot.GetComponentInChildren<ChestController>();
+            Assert.NotNull(chest);
+
+            chest.SendMessage("OnMouseUpAsButton");
+            EngineLoop.Step(60);
+
+            Assert.True(MapHud.Instance.worldMapRewardsWindow.IsOpened);
+            Assert.True(this.Campaign.GetPathProgress(Path(0).id).IsChestOpened(spot.name));
+            this.EnterMap();
+            Assert.Null(Path(0).missionChests[0].GetComponentInChildren<ChestController>());
+        }
+
         [Theory]
         [InlineData(1, 1)]
         [InlineData(9, 2)]

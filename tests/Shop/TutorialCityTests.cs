@@ -154,5 +154,25 @@ namespace Game.Tests
             this.RunDialog<SculptorTutorial>(tutorial);
             Assert.Null(tutorial.ActiveStage);
         }
+
+        [Fact]
+        public void TUTORIAL2_StoreHouseGivesABoosterAndLeadsFromTheStorehouseToUsingIt()
+        {
+            this.AddBuilding("Storehouse", 1, new Vector3(8f, 0f, 8f));
+            Tutorial tutorial = this.Enter();
+            Assert.IsType<StoreHouseTutorial>(tutorial.ActiveStage);
+            Assert.False(CityHud.Instance.buildingSelectedButtons.upgradeButton.interactable);
+
+            WalkToBuildingWindow(UniqueBuildingTypes.STOREHOUSE);
+            Click(TutorialPanel.Instance.nextButton);
+            FENLAREXConsumableStorehouseSlotBase slot = CityHud.Instance.storehouseWindow.slots[0].GetComponent<FENLAREXConsumableStorehouseSlotBase>();
+            Assert.Equal("Consumables/TrainingBooster", slot.Item.objPath);
+            Click(slot.useButton);
+
+            Assert.True(BoosterManager.Instance.CheckIfBoostersAreActive(BoosterType.TRAINING));
+            Assert.True(CityHud.Instance.buildingSelectedButtons.upgradeButton.interactable);
+            Assert.Contains(typeof(StoreHouseTutorial), this.completed);
+            Assert.True(tutorial.isTutorialDone<StoreHouseTutorial>());
+        }
     }
 }

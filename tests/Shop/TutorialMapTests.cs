@@ -46,5 +46,38 @@ namespace Game.Tests
             Assert.True(tutorial.isTutorialDone<FirstChallengeTutorial>());
             Assert.Null(tutorial.ActiveStage);
         }
+
+        [Fact]
+        public void TUTORIAL2_FirstEpicAndHardWaitForTheirChallengesToBeMadeOrFindThemMadeAndEndOnTheirDialog()
+        {
+            Random.InitState(1);
+            this.BootAndEnterMap(_d =>
+            {
+                _d.MarkTutorialStageConsumed(typeof(SelectCombatGladiatorTutorial));
+                _d.MarkTutorialStageConsumed(typeof(FirstChallengeTutorial));
+                for (int i = 0; i < 3; i++)
+                {
+                    _d.progress.AddChallengeWon(MatchDifficulties.NORMAL);
+                    _d.progress.AddChallengeWon(MatchDifficulties.HARD);
+                }
+            });
+            Tutorial tutorial = Tutorial.Instance;
+
+            // The epic challenge was made on entry: the epic dialog shows, the hard one waits its turn.
+            Assert.IsType<FirstEpicChallengeTutorial>(tutorial.ActiveStage);
+            Assert.True(Campaign.GetRandomMatchsCount(MatchDifficulties.EPIC) > 0);
+            Tap(TutorialPanel.Instance.nextButton);
+            Assert.True(tutorial.isTutorialDone<FirstEpicChallengeTutorial>());
+            Assert.False(tutorial.isTutorialDone<FirstHardChallengeTutorial>());
+
+            // On the next entry the hard challenge made meanwhile is found: its dialog shows at once.
+            this.EnterMap();
+            tutorial = Tutorial.Instance;
+            Assert.IsType<FirstHardChallengeTutorial>(tutorial.ActiveStage);
+            Tap(TutorialPanel.Instance.nextButton);
+
+            Assert.True(tutorial.isTutorialDone<FirstHardChallengeTutorial>());
+            Assert.Null(tutorial.ActiveStage);
+        }
     }
 }
