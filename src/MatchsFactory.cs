@@ -150,6 +150,8 @@ public class MatchsFactory : MonoBehaviour
         snapshot.type = MatchTypes.MULTIPLAYER_EVENT_CONFIG;
         snapshot.costs = new FENLAREXResourcesCollection[0];
         snapshot.enemyInfo.id = string.Empty;
+        // No enemies, but CombatManager reads the enemy's round as it reads the player's.
+        snapshot.GetRoundSnapshot(0, false);
         return snapshot;
     }
 

@@ -141,6 +141,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TUTORIAL2_BuildInfirmaryLeadsFromTheBuildButtonToTheInfirmaryBuiltAndSkipsTheQuickComplete()
+        {
+            this.EnterWithGladiator("GladiatorResidence", _f =>
+            {
+                _f.Data.normalizedHealth = 0.25f;
+                GameFSM.gameData.MarkTutorialStageConsumed(typeof(LevelUpTutorial));
+            });
+            Assert.IsType<BuildInfirmaryTutorial>(Tutorial.Instance.ActiveStage);
+
+            Click(TutorialPanel.Instance.nextButton);
+            Click(CityHud.Instance.buildButton);
+            Click(CityHud.Instance.constructionWindow.buttons[1]);
+            Click(CityHud.Instance.constructionWindow.SearchBuildingInfo("Infirmary").buildButton);
+            EngineLoop.Step();
+            Tap(new Vector3(-1000f, -1000f, 0f));
+            Click(CityHud.Instance.placeBuildingsButtons.okButton);
+            Building infirmary = City.FindBuilding(UniqueBuildingTypes.INFIRMARY);
+            PassServerTime(infirmary.buildTaskProperty.levels[0].time + 1);
+            Click(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
+            EngineLoop.Step(2);
+
+            Assert.Equal(1, infirmary.GetLevel());
+            Assert.Contains(typeof(BuildInfirmaryTutorial), this.completed);
+            Assert.True(Tutorial.Instance.isTutorialDone<BuildInfirmaryTutorial>());
+            Assert.True(Tutorial.Instance.isTutorialDone<QuickCompleteInfirmaryTutorial>());
+        }
+
+        [Fact]
         public void TUTORIAL2_SculptorAndItsStatueTutorialsStartOnceBuiltAndEndOnTheirDialog()
         {
             this.AddBuilding("Sculptor", 1, new Vector3(-8f, 0f, 8f));
