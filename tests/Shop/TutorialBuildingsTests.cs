@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>TUTORIAL-2: the tutorials of buildings the city does not start with (Resources/Buildings/Armory, /Merchant), started
+    /// on their condition when the City opens and run to their end.</summary>
+    public class TutorialBuildingsTests : CityTestBase
+    {
+        private readonly List<Type> completed = new List<Type>();
+
+        [Fact]
+        public void TUTORIAL2_ArmoryStartsOneItemShortOfTheQuotaAndLeadsFromTheBuildButtonToPlacingTheArmory()
+        {
+            this.hq.level = 2;
+            this.save.InitArmory(GameFSM.INITIAL_ARMORY_CAPACITY, false);
+            for (int i = 0; i < GameFSM.INITIAL_ARMORY_CAPACITY - 1; i++)
+            {
+                this.save.AddArmoryItem(new EquipableItemData("Items/IronGladius"), false);
+            }
+            this.BootCity();
+            Tutorial.Instance.OnTutorialComplete += _stage => this.completed.Add(_stage);
+            Assert.IsType<ArmoryTutorial>(Tutorial.Instance.ActiveStage);
+
+            Click(TutorialPanel.Instance.nextButton);
+            Click(CityHud.Instance.buildButton);
+            Click(CityHud.Instance.constructionWindow.buttons[1]);
+            Click(CityHud.Instance.constructionWindow.SearchBuildingInfo("Armory").buildButton);
+            EngineLoop.Step();
+            Tap(new Vector3(-1000f, -1000f, 0f));
+            Click(CityHud.Instance.placeBuildingsButtons.okButton);
+
+            Assert.NotNull(City.FindBuilding(UniqueBuildingTypes.ARMORY));
+            Assert.Contains(typeof(ArmoryTutorial), this.completed);
+            Assert.True(Tutorial.Instance.isTutorialDone<ArmoryTutorial>());
+        }
+
+        [Fact]
+        public void TUTORIAL2_MerchantStartsWithAWoodTokenUnveilsTheMerchantAndLeadsIntoItsWindow()
+        {
+            this.AddBuilding("Merchant", 1, new Vector3(8f, 0f, 8f));
+            this.save.resources["TOKEN_MULTIPLAYER_WOOD"] = 1;
+            this.BootCity();
+            Assert.IsType<MerchantTutorial>(Tutorial.Instance.ActiveStage);
+            Merchant merchant = (Merchant)City.FindBuilding(UniqueBuildingTypes.MERCHANT);
+
+            // The camera flies to the merchant, then its awning is taken away and the dialog shows.
+            EngineLoop.Step(90);
+            Assert.False(merchant.objectsToEnableWhenLocked[0].activeSelf);
+            Click(TutorialPanel.Instance.nextButton);
+            EngineLoop.Step(60);
+            Transform view = ScreenResolutionChanger.RtCamera.transform;
+            view.position = merchant.transform.position + new Vector3(0f, 10f, -10f);
+            view.LookAt(merchant.transform.position);
+            Tap(ScreenResolutionChanger.RtCamera.WorldToScreenPoint(merchant.transform.position));
+            EngineLoop.Step(2);
+            Click(CityHud.Instance.buildingSelectedButtons.specialButton);
+
+            Assert.True(CityHud.Instance.merchantWindow.IsOpened);
+            // The chest step: the window's chest columns hold no data yet, so the walk stops here.
+            Assert.Equal(4, ((MerchantTutorial)Tutorial.Instance.ActiveStage).CurrentStage);
+        }
+    }
+}
