@@ -60,6 +60,32 @@ namespace Game.Tests
             EngineLoop.Step(_frames);
         }
 
+        /// <summary>The game server's answers by event key or request class (ServeOnline).</summary>
+        protected readonly Dictionary<string, Func<GSRequestData, GSData>> answers = new Dictionary<string, Func<GSRequestData, GSData>>();
+
+        /// <summary>Puts the game server stand-in's handler in place: sign-ins get an id, no ban, properties unknown,
+        /// any other event an empty result list, unless the test answers it in this.answers.</summary>
+        protected void ServeOnline()
+        {
+            FENLAREXOnlineManager.PerformingMaintenance = false;
+            this.answers[".AuthenticationRequest"] = _r => Json("{'userId': 'ID-" + _r.GetString("userName") + "'}");
+            this.answers["GET_USER_BAN"] = _r => Json("{}");
+            this.answers[".GetPropertyRequest"] = _r => Json("{'error': {'DETAILS': 'UNKNOWN_PROPERTY'}}");
+            GS.RequestHandler = _request =>
+            {
+                string key = _request.GetString("eventKey") ?? _request.GetString("@class");
+                Func<GSRequestData, GSData> answer;
+                return this.answers.TryGetValue(key, out answer) ? answer(_request) : Json("{'scriptData': {'result': []}}");
+            };
+        }
+
+        protected static GSData Json(string _json)
+        {
+            GSData data = new GSData();
+            data.JSON = _json.Replace('\'', '"');
+            return data;
+        }
+
         public virtual void Dispose()
         {
             EngineLoop.Reset();

@@ -13,7 +13,6 @@ namespace Game.Tests.Boot
     public abstract class BootTestBase : GameTest
     {
         protected readonly List<string> entered = new List<string>();
-        protected readonly Dictionary<string, Func<GSRequestData, GSData>> answers = new Dictionary<string, Func<GSRequestData, GSData>>();
 
         protected BootTestBase()
         {
@@ -83,28 +82,6 @@ namespace Game.Tests.Boot
                 EngineLoop.Step();
             }
             return _condition();
-        }
-
-        /// <summary>Puts the game-server stand-in's handler in place: sign-ins get an id, no ban, properties unknown,
-        /// any other event an empty result list, unless the test answers it in this.answers.</summary>
-        protected void ServeOnline()
-        {
-            this.answers[".AuthenticationRequest"] = _r => Json("{'userId': 'ID-" + _r.GetString("userName") + "'}");
-            this.answers["GET_USER_BAN"] = _r => Json("{}");
-            this.answers[".GetPropertyRequest"] = _r => Json("{'error': {'DETAILS': 'UNKNOWN_PROPERTY'}}");
-            GS.RequestHandler = _request =>
-            {
-                string key = _request.GetString("eventKey") ?? _request.GetString("@class");
-                Func<GSRequestData, GSData> answer;
-                return this.answers.TryGetValue(key, out answer) ? answer(_request) : Json("{'scriptData': {'result': []}}");
-            };
-        }
-
-        protected static GSData Json(string _json)
-        {
-            GSData data = new GSData();
-            data.JSON = _json.Replace('\'', '"');
-            return data;
         }
 
         /// <summary>A save past the first run: the headquarters built, some gold.</summary>

@@ -13,7 +13,6 @@ namespace Game.Tests
     public abstract class OnlineTestBase : GameTest
     {
         protected readonly List<GSRequestData> sent = new List<GSRequestData>();
-        protected readonly Dictionary<string, Func<GSRequestData, GSData>> answers = new Dictionary<string, Func<GSRequestData, GSData>>();
 
         /// <summary>The player the server signed in last.</summary>
         protected string signedInId;
@@ -70,13 +69,6 @@ namespace Game.Tests
         protected List<GSRequestData> Sent(string _key)
         {
             return this.sent.Where(r => (r.GetString("eventKey") ?? r.GetString("@class")) == _key).ToList();
-        }
-
-        protected static GSData Json(string _json)
-        {
-            GSData data = new GSData();
-            data.JSON = _json.Replace('\'', '"');
-            return data;
         }
 
         protected static GSData Error(string _details)
