@@ -210,7 +210,9 @@ public class Building : AbstractEntity
 
         if (_rightNow)
         {
-            task.ChangeStatus(Status.QUICK_COMPLETED, true);
+            // Completed by the task manager's next pass, once the caller has put the building in the save (the
+            // completion reads the saved headquarters level).
+            task.ChangeStatus(Status.QUICK_COMPLETED, false);
         }
     }
 

@@ -32,6 +32,7 @@ public class FENLAREXWindow : MonoBehaviour
         {
             this.closeButton.OnClickEvent += this.HandleCloseButton;
         }
+        this.CreateBackground();
     }
 
     protected virtual void OnEnable()
@@ -46,7 +47,7 @@ public class FENLAREXWindow : MonoBehaviour
         if (this.IsOpened)
         {
             this.IsOpened = false;
-            this.DestroyBackground();
+            this.HideBackground();
             Unregister(this);
         }
     }
@@ -55,7 +56,7 @@ public class FENLAREXWindow : MonoBehaviour
     {
         this.gameObject.SetActive(true);
         this.transform.SetAsLastSibling();
-        this.CreateBackground();
+        this.ShowBackground();
         if (!this.IsOpened)
         {
             this.IsOpened = true;
@@ -71,7 +72,7 @@ public class FENLAREXWindow : MonoBehaviour
     {
         bool wasOpened = this.IsOpened;
         this.IsOpened = false;
-        this.DestroyBackground();
+        this.HideBackground();
         this.gameObject.SetActive(false);
         if (wasOpened)
         {
@@ -145,6 +146,10 @@ public class FENLAREXWindow : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The background is made once, with the window, and kept hidden while the window is closed: a
+    /// tutorial may set its button before the window opens.
+    /// </summary>
     private void CreateBackground()
     {
         if (this.backgroundPrefab == null || this.instancedBackground != null)
@@ -152,7 +157,7 @@ public class FENLAREXWindow : MonoBehaviour
             return;
         }
         this.instancedBackground = Instantiate(this.backgroundPrefab, this.transform.parent);
-        this.instancedBackground.transform.SetSiblingIndex(this.transform.GetSiblingIndex());
+        this.instancedBackground.SetActive(false);
         RebornButton button = this.instancedBackground.GetComponent<RebornButton>();
         if (button != null)
         {
@@ -160,12 +165,25 @@ public class FENLAREXWindow : MonoBehaviour
         }
     }
 
-    private void DestroyBackground()
+    /// <summary>
+    /// Shows the background just under the window.
+    /// </summary>
+    private void ShowBackground()
+    {
+        this.CreateBackground();
+        if (this.instancedBackground != null)
+        {
+            this.instancedBackground.transform.SetAsLastSibling();
+            this.transform.SetAsLastSibling();
+            this.instancedBackground.SetActive(true);
+        }
+    }
+
+    private void HideBackground()
     {
         if (this.instancedBackground != null)
         {
-            Destroy(this.instancedBackground);
-            this.instancedBackground = null;
+            this.instancedBackground.SetActive(false);
         }
     }
 }

@@ -79,6 +79,21 @@ namespace Game.Tests
             };
         }
 
+        /// <summary>The first run's tutorials of the City and the map (the city's start, the first hire, the first mission) saved as
+        /// done, as the game saves an ended tutorial, so a test of something else starts past them; with _firstCombat also the
+        /// first combat's (SelectCombatGladiator), whose end unlocks the tutorials that follow it (LevelUp, the challenges).</summary>
+        internal static void MarkFirstRunDone(GameData _save, bool _firstCombat = false)
+        {
+            foreach (Type stage in new[] { typeof(StartingTutorial), typeof(StatueTutorial), typeof(MissionOneTutorial) })
+            {
+                _save.MarkTutorialStageConsumed(stage);
+            }
+            if (_firstCombat)
+            {
+                _save.MarkTutorialStageConsumed(typeof(SelectCombatGladiatorTutorial));
+            }
+        }
+
         protected static GSData Json(string _json)
         {
             GSData data = new GSData();

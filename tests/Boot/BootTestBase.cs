@@ -92,6 +92,7 @@ namespace Game.Tests.Boot
             save.resources["WOOD"] = 800;
             BuildingData hq = new BuildingData(Vector3.zero, 1, "Headquarters");
             save.AddBuilding(hq.id, hq);
+            MarkFirstRunDone(save);
             return save;
         }
     }

@@ -8,7 +8,7 @@ namespace Game.Tests.Boot
     /// <summary>
     /// BOOT-11: a first run's first combat plays the scripted intro (Intro1): the camera cuts moved on by taps, the
     /// healing lesson, the spear's scripted attack, the stun-jump lesson, the victory orbit with the logo
-    /// (IntroEndsLogo), and a tap on the logo leaves for the city.
+    /// (IntroEndsLogo), and a tap on the logo leaves for the city, whose first run starts the Starting tutorial.
     /// </summary>
     public class IntroTests : BootTestBase
     {
@@ -35,6 +35,9 @@ namespace Game.Tests.Boot
             Assert.True(this.StepUntil(() => intro.introEndsLogo.HasEnded), "the logo did not show");
             Assert.True(alive[0].IsDead());
             Assert.True(this.TapUntil(() => this.State == this.Game.cityState), "a tap on the logo did not lead to the city");
+            // The new city starts the first run's Starting tutorial.
+            Assert.True(this.StepUntil(() => CityManager.Instance != null && CityManager.Instance.IsInitialized && Tutorial.Instance != null
+                && Tutorial.Instance.ActiveStage is StartingTutorial), "the city did not start the Starting tutorial: " + EngineLoop.lastException);
         }
 
         /// <summary>Taps the screen every 20 frames until the condition holds.</summary>

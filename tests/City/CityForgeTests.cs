@@ -14,6 +14,8 @@ namespace Game.Tests
             this.AddBuilding("Forge", 1, new Vector3(8f, 0f, 8f));
             this.save.resources["GOLD"] = 1000;
             this.save.resources["FORGESTONE"] = 100;
+            // The forge's tutorial (which keeps the sacrificed items) was done earlier.
+            this.save.MarkTutorialStageConsumed(typeof(ForgeTutorial));
             this.BootCity();
             EquipableItemData main = new EquipableItemData("Weapons/OneHand/Gladius");
             List<EquipableItemData> sacrificed = new List<EquipableItemData> { new EquipableItemData("Items/IronGladius"), new EquipableItemData("Items/IronGladius") };

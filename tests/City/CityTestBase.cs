@@ -25,6 +25,7 @@ namespace Game.Tests
             this.save.resources["GOLD"] = 800;
             this.save.resources["WOOD"] = 800;
             this.save.resources["HARD_COIN"] = 100;
+            MarkFirstRunDone(this.save);
             // The server time offset an earlier online session stored: the server clock runs offline.
             PlayerPrefs.SetString("TIME_OFFSET_SERVER", TimeSpan.Zero.ToString());
             PlayerPrefs.Save();

@@ -52,6 +52,8 @@ namespace Game.Tests.Combat
             // The plain arena: the mission's scripted intro (tests/Boot/IntroTests.cs) is left out of the loaded asset.
             Resources.Load<CampaignMatch>("Matches/CampaignMatches/FirstCombatMission/FirstCombatMission").intro = null;
             Host.Program.Start(_dataFolder);
+            StepUntil(() => GameFSM.gameData != null, 300);
+            MarkFirstRunDone(GameFSM.gameData, true);
             if (!StepUntil(() => IsIdle(CombatManager.Instance), 1500))
             {
                 throw new InvalidOperationException("the first combat never reached its idle state");

@@ -24,6 +24,7 @@ namespace Game.Tests
             this.save.AddBuilding(training.id, training);
             this.save.resources["GOLD"] = 5000;
             this.save.resources["HARD_COIN"] = 500;
+            MarkFirstRunDone(this.save);
             PlayerPrefs.SetString("TIME_OFFSET_SERVER", TimeSpan.Zero.ToString());
             PlayerPrefs.Save();
         }

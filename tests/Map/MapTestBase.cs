@@ -62,6 +62,7 @@ namespace Game.Tests
             this.Boot();
             Assert(this.StepUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.combatState
                 || GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.cityState), "boot did not end in the first combat or the city");
+            MarkFirstRunDone(GameFSM.gameData);
         }
 
         /// <summary>Goes to the world map and runs frames until its entry sequence has finished.</summary>

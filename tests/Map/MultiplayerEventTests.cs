@@ -29,7 +29,8 @@ namespace Game.Tests
 
             Assert.True(window.IsOpened);
             MultiplayerEventInfo entry = window.GetFirstEventObjectforTutorial().GetComponent<MultiplayerEventInfo>();
-            Assert.Equal(RebornLocalization.Get("ARENA_CUP_NAME"), entry.eventNameLabel.text);
+            // The league comes first (the local events sorted by their order index).
+            Assert.Equal(RebornLocalization.Get("LEAGUE_EVENT_NAME"), entry.eventNameLabel.text);
             // No defence is saved for the event yet: the entry offers its setup, not the fight.
             Assert.True(entry.configureButton.gameObject.activeSelf);
             Assert.False(entry.enterCombatButton.gameObject.activeSelf);
@@ -48,7 +49,8 @@ namespace Game.Tests
 
             MultiplayerEventsNotificationBadge badge = CityHud.Instance.GetComponentInChildren<MultiplayerEventsNotificationBadge>(true);
             Assert.True(badge.badget.activeSelf);
-            Assert.Equal("1", badge.quantityLabel.text);
+            // The league and the arena cup.
+            Assert.Equal("2", badge.quantityLabel.text);
         }
     }
 }

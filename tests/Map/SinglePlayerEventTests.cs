@@ -105,6 +105,7 @@ namespace Game.Tests
             GameData save = new GameData();
             BuildingData hq = new BuildingData(Vector3.zero, 1, "Headquarters");
             save.AddBuilding(hq.id, hq);
+            MarkFirstRunDone(save);
             LocalSaveGame<GameData>.Save(typeof(GameData).ToString(), save, ConversionMode.CompressedAndEncrypted);
             this.BootToPlay();
             Assert.True(this.StepUntil(() => CityHud.Instance != null && CityHud.Instance.yesNoWindow.IsOpened), "no notifications question");

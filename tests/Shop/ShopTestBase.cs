@@ -52,6 +52,7 @@ namespace Game.Tests
             {
                 GameFSM.Instance.LoadAll(GameFSM.Instance.writeMode, false);
             }
+            MarkFirstRunDone(GameFSM.gameData);
             if (ShopManager.Instance.GetShopInfoProductById("hard_coin_pack_0") == null)
             {
                 ShopManager.Instance.Init();

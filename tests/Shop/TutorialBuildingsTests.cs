@@ -38,7 +38,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_MerchantStartsWithAWoodTokenUnveilsTheMerchantAndLeadsIntoItsWindow()
+        public void TUTORIAL2_MerchantStartsWithAWoodTokenUnveilsTheMerchantAndLeadsToBuyingAChestWithTokens()
         {
             this.AddBuilding("Merchant", 1, new Vector3(8f, 0f, 8f));
             this.save.resources["TOKEN_MULTIPLAYER_WOOD"] = 1;
@@ -58,9 +58,19 @@ namespace Game.Tests
             EngineLoop.Step(2);
             Click(CityHud.Instance.buildingSelectedButtons.specialButton);
 
+            // The wood token picks the multiplayer column's chest; the tutorial tops the tokens up to its price, the
+            // player buys it in its preview and its prizes show.
             Assert.True(CityHud.Instance.merchantWindow.IsOpened);
-            // The chest step: the window's chest columns hold no data yet, so the walk stops here.
-            Assert.Equal(4, ((MerchantTutorial)Tutorial.Instance.ActiveStage).CurrentStage);
+            Tutorial.Instance.OnTutorialComplete += _stage => this.completed.Add(_stage);
+            Click(CityHud.Instance.merchantWindow.chestColumns[1].chestButtons[0].chestButton);
+            Assert.True(CityHud.Instance.merchantPreviewWindow.IsOpened);
+            Click(CityHud.Instance.merchantPreviewWindow.buyButton.buyButton);
+
+            // Topped up to the price (2), then paid.
+            Assert.Equal(0, Res(ResourceTypes.TOKEN_MULTIPLAYER_WOOD));
+            Assert.True(CityHud.Instance.merchantRewardsWindow.IsOpened);
+            Assert.Contains(typeof(MerchantTutorial), this.completed);
+            Assert.True(CityHud.Instance.merchantWindow.closeButton.interactable);
         }
     }
 }
