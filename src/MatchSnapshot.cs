@@ -90,7 +90,7 @@ public class MatchSnapshot
     public int stageIndex;
     public string revengeMatchId;
     public long endDateTicks;
-    public RewardsRegistry.SaveableRegistry fixedRewardsRegistry;
+    public RewardsRegistry.SaveableRegistry fixedRewardsRegistry = new RewardsRegistry.SaveableRegistry();
     public MatchPlayerInfo playerInfo = new MatchPlayerInfo();
     public MatchPlayerInfo enemyInfo = new MatchPlayerInfo();
 

@@ -125,10 +125,17 @@ namespace Game.Tests
             Click(CityHud.Instance.placeBuildingsButtons.okButton);
         }
 
-        /// <summary>A tap as the player's button makes it.</summary>
+        /// <summary>A tap as the player's button makes it: a UI button's click, or the tap on a 3D button's collider.</summary>
         protected static void Click(RebornButton _button)
         {
-            _button.Button.onClick.Invoke();
+            if (_button.Button != null)
+            {
+                _button.Button.onClick.Invoke();
+            }
+            else
+            {
+                _button.SendMessage("OnMouseUpAsButton");
+            }
             EngineLoop.Step();
         }
     }

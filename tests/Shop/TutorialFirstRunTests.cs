@@ -23,20 +23,6 @@ namespace Game.Tests
             return _condition();
         }
 
-        /// <summary>A tap on a button: a UI button's click, or the tap on a 3D button's collider.</summary>
-        private static void Press(RebornButton _button)
-        {
-            if (_button.Button != null)
-            {
-                _button.Button.onClick.Invoke();
-            }
-            else
-            {
-                _button.SendMessage("OnMouseUpAsButton");
-            }
-            EngineLoop.Step();
-        }
-
         /// <summary>The player looks at the building from above and taps it.</summary>
         private static void TapBuilding(Building _building)
         {
@@ -142,10 +128,10 @@ namespace Game.Tests
             this.Listen();
             Click(TutorialPanel.Instance.nextButton);
             Assert.Equal(2, Tutorial.Instance.ActiveStage.CurrentStage);
-            Press(MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn);
+            Click(MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn);
             Assert.True(StepUntil(() => MapHud.Instance.campaignMissionWindow.IsOpened, 300), Where());
             Assert.Equal(3, Tutorial.Instance.ActiveStage.CurrentStage);
-            Press(MapHud.Instance.campaignMissionWindow.costButton.buyButton);
+            Click(MapHud.Instance.campaignMissionWindow.costButton.buyButton);
 
             // SelectCombatGladiator: in the mission's combat, the gladiator's card, a cell of the arena, the fight button.
             Assert.True(StepUntil(() => CombatManager.Instance != null && Tutorial.Instance != null && Tutorial.Instance.ActiveStage is SelectCombatGladiatorTutorial
@@ -154,7 +140,7 @@ namespace Game.Tests
             NewCombatHud hud = CombatManager.Instance.GetCombatHud();
             // The card takes taps once its gladiator's model has loaded.
             EngineLoop.Step(30);
-            Press(hud.placeFightersState.fightersScroll[0].button);
+            Click(hud.placeFightersState.fightersScroll[0].button);
             Assert.Equal(2, Tutorial.Instance.ActiveStage.CurrentStage);
             Assert.Same(CombatManager.Instance.placeFighterState, CombatManager.Instance.Fsm.GetCurrentState());
             Input.mousePosition = ScreenResolutionChanger.RtCamera.WorldToScreenPoint(new Vector3(-3f, 0f, 0f));
@@ -162,7 +148,7 @@ namespace Game.Tests
             EngineLoop.Step();
             Input.SetMouseButton(0, false);
             Assert.True(StepUntil(() => Tutorial.Instance.ActiveStage.CurrentStage == 3, 300), "not placed " + Where());
-            Press(hud.placeFightersState.toCombatButton);
+            Click(hud.placeFightersState.toCombatButton);
             Assert.Equal(4, Tutorial.Instance.ActiveStage.CurrentStage);
             Assert.True(StepUntil(() => CombatManager.Instance.MatchResults != null, 8000), "no result " + Where());
             EngineLoop.Step(5);
