@@ -132,20 +132,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ABoosterOfAKindAlreadyRunningIsKeptUntilTheConflictIsAnswered()
+        public void ABoosterOfAKindAlreadyRunningIsKeptUntilTheConflictWindowUsesIt()
         {
             this.BootCityWithStorehouse();
             ConsumableItemData first = Give(TRAINING_BOOSTER);
             ConsumableItemData second = Give(TRAINING_BOOSTER);
-            ConsumableBoosterPrefab raised = null;
-            FENLAREXConsumableStorehouseSlotBase.OnBoosterConflictSelected += b => raised = b;
             Click(StorehouseSlot(first).useButton);
             CityHud.Instance.storehouseWindow.Close(false);
 
             Click(StorehouseSlot(second).useButton);
 
             Assert.True(Owned(second));
-            Assert.Equal(BoosterType.TRAINING, raised.consumableDef.boosterType);
+            FENLAREXStorehouseConflictWindow window = Object.FindObjectOfType<FENLAREXStorehouseConflictWindow>();
+            Assert.True(window.IsOpened);
+            Click(window.useButton);
+            Assert.False(Owned(second));
+            Assert.True(BoosterManager.Instance.CheckIfBoostersAreActive(BoosterType.TRAINING));
         }
     }
 }
