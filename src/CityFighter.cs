@@ -124,6 +124,21 @@ public class CityFighter : AbstractEntity
     #endregion
 
     #region Training loss
+    /// <summary>
+    /// A training loss whose date has passed takes one point of training away and schedules the next
+    /// loss (none once the training is gone).
+    /// </summary>
+    private void Update()
+    {
+        if (this.Data != null && this.Data.HasTrainingLost() && this.GetTrainingLostReaiminngSeconds() <= 0f)
+        {
+            this.Data.training--;
+            this.Data.SetTrainingLostDate(default(DateTime));
+            FighterManager.Instance.ResetTrainingLost(this.Data);
+            SaveGameManager.Instance.SaveGameSoftWithUpload("TrainingLoss");
+        }
+    }
+
     public float GetTrainingLostReaiminngSeconds()
     {
         double seconds = (this.Data.trainingLostDate - TimeManager.Instance.GetServerTime()).TotalSeconds;

@@ -80,6 +80,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void City11_ATrainingLossFallingDueTakesAPointAndSchedulesTheNext()
+        {
+            this.BootCity();
+            CityFighter fighter = City.AddGladiator(NewFighter(), true);
+            fighter.Data.training = 2;
+            FighterManager.Instance.ResetTrainingLost(fighter.Data);
+
+            PassServerTime(fighter.GetTrainingLostReaiminngSeconds() + 1);
+
+            Assert.Equal(1, fighter.Data.training);
+            Assert.True(fighter.GetTrainingLostReaiminngSeconds() > 0f);
+        }
+
+        [Fact]
         public void City12_LevelUpAGladiatorWithEnoughExperience()
         {
             this.AddBuilding("SwordShieldTraining", 1, new Vector3(8f, 0f, 8f));
