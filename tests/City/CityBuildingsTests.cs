@@ -38,11 +38,7 @@ namespace Game.Tests
             this.BootCity();
             Building mine = City.FindBuilding("GoldMine");
 
-            // The player looks at the mine from above.
-            Transform view = ScreenResolutionChanger.RtCamera.transform;
-            view.position = mine.transform.position + new Vector3(0f, 10f, -10f);
-            view.LookAt(mine.transform.position);
-            Tap(ScreenResolutionChanger.RtCamera.WorldToScreenPoint(mine.transform.position));
+            TapBuilding(mine);
 
             Assert.Same(City.selectBuildingState, City.Fsm.GetCurrentState());
             Assert.Same(mine, City.selectBuildingState.SelectedBuilding);

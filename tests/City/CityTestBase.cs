@@ -116,6 +116,28 @@ namespace Game.Tests
             EngineLoop.Step(2);
         }
 
+        /// <summary>The player looks at the building from above and taps it.</summary>
+        protected static void TapBuilding(Building _building)
+        {
+            Transform view = ScreenResolutionChanger.RtCamera.transform;
+            view.position = _building.transform.position + new Vector3(0f, 10f, -10f);
+            view.LookAt(_building.transform.position);
+            Tap(ScreenResolutionChanger.RtCamera.WorldToScreenPoint(_building.transform.position));
+            EngineLoop.Step(2);
+        }
+
+        /// <summary>The City entered again from the game (as on a return from another scene), stepped until it is initialised.</summary>
+        protected static void ReenterCity()
+        {
+            CityManager previous = CityManager.Instance;
+            GameFSM.Instance.GoToCityScene();
+            for (int i = 0; i < 40 && (CityManager.Instance == previous || CityManager.Instance == null || !CityManager.Instance.IsInitialized); i++)
+            {
+                EngineLoop.Step(15);
+            }
+            EngineLoop.Step(10);
+        }
+
         /// <summary>A new building from the catalogue, dropped where it stands and confirmed with the Ok button.</summary>
         protected static void PlaceAndConfirm(string _name)
         {

@@ -51,11 +51,7 @@ namespace Game.Tests
             Assert.False(merchant.objectsToEnableWhenLocked[0].activeSelf);
             Click(TutorialPanel.Instance.nextButton);
             EngineLoop.Step(60);
-            Transform view = ScreenResolutionChanger.RtCamera.transform;
-            view.position = merchant.transform.position + new Vector3(0f, 10f, -10f);
-            view.LookAt(merchant.transform.position);
-            Tap(ScreenResolutionChanger.RtCamera.WorldToScreenPoint(merchant.transform.position));
-            EngineLoop.Step(2);
+            TapBuilding(merchant);
             Click(CityHud.Instance.buildingSelectedButtons.specialButton);
 
             // The wood token picks the multiplayer column's chest; the tutorial tops the tokens up to its price, the

@@ -52,13 +52,7 @@ namespace Game.Tests
             CityFighter fighter = CityManager.Instance.AddGladiator(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 1, 1, true, 1f,
                 Resources.Load<FighterPresetSO>("DefaultFighterPreset"), false));
             _give(fighter);
-            CityManager previous = CityManager.Instance;
-            GameFSM.Instance.GoToCityScene();
-            for (int i = 0; i < 40 && (CityManager.Instance == previous || CityManager.Instance == null || !CityManager.Instance.IsInitialized); i++)
-            {
-                EngineLoop.Step(15);
-            }
-            EngineLoop.Step(10);
+            ReenterCity();
             Tutorial.Instance.OnTutorialComplete += _stage => this.completed.Add(_stage);
             return fighter;
         }
@@ -70,12 +64,7 @@ namespace Game.Tests
             Click(TutorialPanel.Instance.nextButton);
             // The camera's moves end, then the player looks at the building from above.
             EngineLoop.Step(60);
-            Building building = City.FindBuilding(_building);
-            Transform view = ScreenResolutionChanger.RtCamera.transform;
-            view.position = building.transform.position + new Vector3(0f, 10f, -10f);
-            view.LookAt(building.transform.position);
-            Tap(ScreenResolutionChanger.RtCamera.WorldToScreenPoint(building.transform.position));
-            EngineLoop.Step(2);
+            TapBuilding(City.FindBuilding(_building));
             Click(CityHud.Instance.buildingSelectedButtons.specialButton);
             EngineLoop.Step(10);
         }

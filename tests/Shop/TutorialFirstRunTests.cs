@@ -23,17 +23,6 @@ namespace Game.Tests
             return _condition();
         }
 
-        /// <summary>The player looks at the building from above and taps it.</summary>
-        private static void TapBuilding(Building _building)
-        {
-            EngineLoop.Step(60);
-            Transform view = ScreenResolutionChanger.RtCamera.transform;
-            view.position = _building.transform.position + new Vector3(0f, 10f, -10f);
-            view.LookAt(_building.transform.position);
-            Tap(ScreenResolutionChanger.RtCamera.WorldToScreenPoint(_building.transform.position));
-            EngineLoop.Step(2);
-        }
-
         private void Listen()
         {
             Tutorial.Instance.OnTutorialComplete += _stage => this.completed.Add(_stage);
@@ -90,6 +79,7 @@ namespace Game.Tests
             Assert.IsType<StatueTutorial>(Tutorial.Instance.ActiveStage);
             Assert.False(CityHud.Instance.mapButton.gameObject.activeSelf);
             Click(TutorialPanel.Instance.nextButton);
+            EngineLoop.Step(60);
             TapBuilding(residence);
             Click(CityHud.Instance.buildingSelectedButtons.hireGladiatorButton);
             EngineLoop.Step(2);

@@ -23,11 +23,7 @@ namespace Game.Tests
             // The dialog, then the arrow over the forge: a tap selects it and its special button opens the window.
             EngineLoop.Step(2);
             Click(TutorialPanel.Instance.nextButton);
-            Transform view = ScreenResolutionChanger.RtCamera.transform;
-            view.position = forge.transform.position + new Vector3(0f, 10f, -10f);
-            view.LookAt(forge.transform.position);
-            Tap(ScreenResolutionChanger.RtCamera.WorldToScreenPoint(forge.transform.position));
-            EngineLoop.Step(2);
+            TapBuilding(forge);
             Click(CityHud.Instance.buildingSelectedButtons.specialButton);
             Assert.True(window.IsOpened);
             Assert.False(CityHud.Instance.addHardCoinsButton.interactable);

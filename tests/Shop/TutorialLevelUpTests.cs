@@ -27,13 +27,7 @@ namespace Game.Tests
             fighter.Data.lvlData = FighterManager.Instance.GetLevelDataFromMetaLevel(0);
             FighterManager.Instance.AddExp(fighter.Data, fighter.Data.GetTotalExpToNextLevel() - fighter.Data.totalExperience);
             GameFSM.gameData.MarkTutorialStageConsumed(typeof(SelectCombatGladiatorTutorial));
-            CityManager previous = CityManager.Instance;
-            GameFSM.Instance.GoToCityScene();
-            for (int i = 0; i < 40 && (CityManager.Instance == previous || CityManager.Instance == null || !CityManager.Instance.IsInitialized); i++)
-            {
-                EngineLoop.Step(15);
-            }
-            EngineLoop.Step(10);
+            ReenterCity();
             Tutorial.Instance.OnTutorialComplete += _stage => this.completed.Add(_stage);
             return fighter;
         }
@@ -42,12 +36,7 @@ namespace Game.Tests
         private static void TapBuilding(UniqueBuildingTypes _building)
         {
             EngineLoop.Step(60);
-            Building building = City.FindBuilding(_building);
-            Transform view = ScreenResolutionChanger.RtCamera.transform;
-            view.position = building.transform.position + new Vector3(0f, 10f, -10f);
-            view.LookAt(building.transform.position);
-            Tap(ScreenResolutionChanger.RtCamera.WorldToScreenPoint(building.transform.position));
-            EngineLoop.Step(2);
+            TapBuilding(City.FindBuilding(_building));
         }
 
         [Fact]

@@ -21,13 +21,7 @@ namespace Game.Tests
                 Resources.Load<FighterPresetSO>("DefaultFighterPreset"), false));
             CampaignMatch mission = Resources.Load<CampaignMatch>("Matches/CampaignMatches/Map/Path0Mission0");
             GameFSM.gameData.progress.SetCampaignResultStars(mission.campaignId, mission.pathId, mission.GetName(), 1);
-            CityManager previous = CityManager.Instance;
-            GameFSM.Instance.GoToCityScene();
-            for (int i = 0; i < 40 && (CityManager.Instance == previous || CityManager.Instance == null || !CityManager.Instance.IsInitialized); i++)
-            {
-                EngineLoop.Step(15);
-            }
-            EngineLoop.Step(10);
+            ReenterCity();
             // The City entered again holds the gladiator anew.
             CityFighter fighter = Assert.Single(CityManager.Instance.GetAllFighters());
             TrainingTutorial tutorial = Assert.IsType<TrainingTutorial>(Tutorial.Instance.ActiveStage);
@@ -36,12 +30,7 @@ namespace Game.Tests
             Click(TutorialPanel.Instance.nextButton);
             // After the camera's move, the player looks at the building from above and taps it.
             EngineLoop.Step(60);
-            Building building = City.FindBuilding(UniqueBuildingTypes.SWORD_SHIELD_TRAINING);
-            Transform view = ScreenResolutionChanger.RtCamera.transform;
-            view.position = building.transform.position + new Vector3(0f, 10f, -10f);
-            view.LookAt(building.transform.position);
-            Tap(ScreenResolutionChanger.RtCamera.WorldToScreenPoint(building.transform.position));
-            EngineLoop.Step(2);
+            TapBuilding(City.FindBuilding(UniqueBuildingTypes.SWORD_SHIELD_TRAINING));
             Assert.Equal(2, tutorial.CurrentStage);
             Click(CityHud.Instance.buildingSelectedButtons.specialButton);
             EngineLoop.Step(5);
