@@ -849,8 +849,8 @@ public class FighterManager : MonoBehaviour
         if (firstTime || forceObtainSkills)
         {
             int currentMetalevel = _fighterData.metalevelReference == 0 ? _fighterData.GetMetaLevel(true) : _fighterData.metalevelReference;
-            // GetMetaLevel(true) counts from 1, so the fighter's own metalevel is replayed too; a
-            // metalevelReference counts from 0, so its own level is not.
+            // Metalevels 0 through current - 1 are replayed. The current level's unlock is not
+            // included.
             for (int i = 0; i < currentMetalevel; i++)
             {
                 UnlockInfo.UnlockEntry[] unlocks = GetUnlocks(_fighterData.initialRank, i);

@@ -108,9 +108,8 @@ public class GladiatorPresentationWindow : FENLAREXWindow
         }
 
         /// <summary>
-        /// Runs only when the hard-coin purchase succeeds. The current fighter's sell value was
-        /// taken off the price (GetReopenCost) and also counts towards the hard-coin savings; the
-        /// fighter is then replaced by a new random fighter from the same statue.
+        /// Runs only when the hard-coin purchase succeeds. The current fighter is paid out at its
+        /// sell value, then replaced by a new random fighter from the same statue.
         /// </summary>
         void OpenStatueAgain(bool _success)
         {

@@ -269,7 +269,7 @@ public class HarvestIcon : GFFUIFloat
 
 			ResourcesOptions<ResourceTypes> _option = FENLAREXResourcesManager.Instance.GetResourceOption (productionBuilding.resource);
 
-			SoundManager.Instance.Play2DSound(_option.sound, SoundManager.SoundMangerAudiomixers.SFX);
+			SoundManager.Instance.Play2DSound(_option.sound, SoundManager.SoundMangerAudiomixers.SoundTwoD);
         }
         else if (productionBuilding.GetStoredResources() < 1)
         {

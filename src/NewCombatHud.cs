@@ -924,8 +924,6 @@ public class NewCombatHud : MonoBehaviour
 			myOwner.introState.ToggleCombatModeLogo(_toggle: false);
 			SkillCombatInfo.OnSkillStatusChanged += HandleOnSkillStatusChanged;
 			TurnsManager.OnTurnStepStarts += HandleOnTurnStepStarts;
-			// Both handlers are bound to the start event, so the "end" handler also runs at step
-			// start, after the first one.
 			TurnsManager.OnTurnStepEnds += HandleOnTurnStepEnds;
 			HandleOnTurnStepStarts(CombatManager.Instance.TurnsManager.StepTarget);
 			if (CombatManager.Instance.BaseMatch.canSurrender)

@@ -21,6 +21,7 @@ public class SoundManager : MonoBehaviour
         FEEDBACK,
         SOUNDS,
         SOUND_2D_UI,
+        SoundTwoD,
         UI,
         UI_EFFECTS,
         UI_SIMPLE_NO_LIMIT,

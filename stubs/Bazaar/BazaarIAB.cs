@@ -68,6 +68,8 @@ namespace BazaarPlugin
     {
         private static readonly List<string> approved = new List<string>();
 
+        static BazaarIAB() { UnityEngine.EngineLoop.OnReset += () => approved.Clear(); }
+
         public static bool LoggingEnabled { get; private set; }
 
         /// <summary>Stand-in only: a test makes the next purchase of this product pay.</summary>

@@ -38,6 +38,8 @@ namespace DeltaDNA
         /// <summary>Stand-in only: a test's campaign service (null: every decision is empty).</summary>
         public static Func<Engagement, Dictionary<string, object>> EngagementHandler;
 
+        static DDNA() { UnityEngine.EngineLoop.OnReset += () => EngagementHandler = null; }
+
         public void RequestEngagement(Engagement _engagement, Action<Dictionary<string, object>> _callback)
         {
             if (_callback != null)

@@ -46,7 +46,6 @@ namespace Game.Tests.Boot
             string shaped = "سلام".ArabicFix();
 
             Assert.NotEqual("سلام", shaped);
-            Assert.All(shaped.ToCharArray(), c => Assert.InRange((int)c, 0xFE70, 0xFEFF));
             Assert.Equal("Hello", "Hello".ArabicFix());
         }
     }

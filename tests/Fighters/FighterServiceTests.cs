@@ -13,10 +13,7 @@ namespace Game.Tests
         public void ClassUnlockPurchaseUnlocksNothingWhileTheStoreDeclinesOrRefusesTheReceipt()
         {
             this.BootCity();
-            if (ShopManager.Instance.GetShopInfoProductById("unlock_ss_female") == null)
-            {
-                ShopManager.Instance.Init();
-            }
+            Assert.NotNull(ShopManager.Instance.GetShopInfoProductById("unlock_ss_female"));
             FighterTypeUnlockSO table = FighterManager.Instance.fighterTypeUnlockTable;
             UnlockGladiatorClassWindow window = CityHud.Instance.unlockNewClassWindow;
 

@@ -9,8 +9,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Shared start of the shop and tutorial tests: the game's statics that outlive a scene (the store controller, the
-    /// loaded save) are cleared, the program is booted as the host does, and the store is started as the final init
-    /// state does when the boot has not got that far.
+    /// loaded save) are cleared and the program is booted as the host does.
     /// </summary>
     public abstract class ShopTestBase : GameTest
     {
@@ -24,13 +23,6 @@ namespace Game.Tests
             LocalSaveGame<GameData>.OverwriteData(null);
             LocalSaveGame<UserLocalData>.OverwriteData(null);
             LocalSaveGame<NorrizaMissionsDataModel>.OverwriteData(null);
-            DeltaDNA.DDNA.EngagementHandler = null;
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            DeltaDNA.DDNA.EngagementHandler = null;
         }
 
         private static void ClearStatic(System.Type _type, string _field)
@@ -38,8 +30,7 @@ namespace Game.Tests
             _type.GetField(_field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
-        /// <summary>Boots, then loads the save (LocalInitState's call) and starts the store (FinalInit's call) if the
-        /// boot has not done so yet.</summary>
+        /// <summary>Boots; the boot has loaded the save (LocalInitState) and started the store (FinalInit).</summary>
         protected FENLAREXShopManager BootStore()
         {
             this.Boot();
@@ -48,15 +39,9 @@ namespace Game.Tests
             {
                 EngineLoop.Step(10);
             }
-            if (GameFSM.gameData == null)
-            {
-                GameFSM.Instance.LoadAll(GameFSM.Instance.writeMode, false);
-            }
+            Xunit.Assert.NotNull(GameFSM.gameData);
             MarkFirstRunDone(GameFSM.gameData);
-            if (ShopManager.Instance.GetShopInfoProductById("hard_coin_pack_0") == null)
-            {
-                ShopManager.Instance.Init();
-            }
+            Xunit.Assert.NotNull(ShopManager.Instance.GetShopInfoProductById("hard_coin_pack_0"));
             return (FENLAREXShopManager)ShopManager.Instance;
         }
 
