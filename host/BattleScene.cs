@@ -166,6 +166,7 @@ namespace Host
                 classes.Add(new FighterManager.GladiatorClass
                 {
                     gladiatorType = type,
+                    catchingType = type == FighterTypes.SWORD_SHIELD ? WeaponCatchingTypes.BOTH_HANDS : WeaponCatchingTypes.RIGHT_ONLY,
                     prefabsCollection = new[] { info },
                     defaultHelmet = string.Empty,
                     defaultLeftWeapon = type == FighterTypes.SWORD_SHIELD ? "Weapons/Shield/Scutum" : string.Empty,

@@ -107,7 +107,7 @@ public abstract class ActionBuilding : Building
             this.PayAndStart(_fighter, _type, _cost, _property);
             return;
         }
-        FENLAREXBuyHardWindow.Instance.Open(RebornLocalization.Get("BUY_RESOURCES_MESSAGE"), delegate (bool _paid)
+        FENLAREXBuyHardWindow.Instance.Open(RebornLocalization.GetAndReplace("BUY_RESOURCES_MESSAGE", "[VALUE]", RebornLocalization.Get(this.nameKey)), delegate (bool _paid)
         {
             if (_paid)
             {

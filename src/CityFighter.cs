@@ -52,14 +52,17 @@ public class CityFighter : AbstractEntity
         return this.Data.name;
     }
 
+    /// <summary>
+    /// The level within the rank as the player reads it (from 1), like the rank below.
+    /// </summary>
     public int GetLevel()
     {
-        return this.Data.GetRelativeLevel();
+        return this.Data.GetRelativeLevel(true);
     }
 
     public int GetRank()
     {
-        return this.Data.GetCurrentRank();
+        return this.Data.GetCurrentRank(true);
     }
 
     public int GetRank(bool _safe)

@@ -101,7 +101,9 @@ public class FENLAREXBuySellWindow : FENLAREXWindow
         }
         else if (this.price != null)
         {
+            // A sale: the player gets the price here (CityManager.SellGladiator only redraws the bar).
             hardCoins = this.price.quantity;
+            FENLAREXResourcesManager.Instance.TryAdd(this.price.type, this.price.quantity, this.acceptButton.transform);
         }
         base.Close(true);
         this.Answer(true, hardCoins);

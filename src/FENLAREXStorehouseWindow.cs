@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 
 /// <summary>
-/// Lists the consumables kept in the storehouse, with the used and total slots.
+/// Lists the consumables kept in the storehouse, with the used and total slots, and the sold ones that can be
+/// recovered.
 /// </summary>
 public class FENLAREXStorehouseWindow : FENLAREXWindow
 {
@@ -23,6 +24,13 @@ public class FENLAREXStorehouseWindow : FENLAREXWindow
         {
             FENLAREXConsumableStorehouseSlotBase slot = Instantiate(this.slotTemplate, this.slotTemplate.transform.parent, false);
             slot.Initialize(item, false);
+            this.slots.Add(slot);
+        }
+        // Sold consumables follow as recovery slots: their sell button buys them back.
+        foreach (ConsumableItemData item in GameFSM.gameData.removedConsumables.Values)
+        {
+            FENLAREXConsumableStorehouseSlotBase slot = Instantiate(this.slotTemplate, this.slotTemplate.transform.parent, false);
+            slot.Initialize(item, true);
             this.slots.Add(slot);
         }
         this.slotTemplate.gameObject.SetActive(false);

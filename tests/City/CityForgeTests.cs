@@ -17,8 +17,10 @@ namespace Game.Tests
             // The forge's tutorial (which keeps the sacrificed items) was done earlier.
             this.save.MarkTutorialStageConsumed(typeof(ForgeTutorial));
             this.BootCity();
-            EquipableItemData main = new EquipableItemData("Weapons/OneHand/Gladius");
+            EquipableItemData main = new EquipableItemData("Items/BronzeGladius");
             List<EquipableItemData> sacrificed = new List<EquipableItemData> { new EquipableItemData("Items/IronGladius"), new EquipableItemData("Items/IronGladius") };
+            // The main weapon is 90 experience into its first forge level (100).
+            main.xp = 90;
             GameFSM.gameData.AddArmoryItem(main, false);
             sacrificed.ForEach(i => GameFSM.gameData.AddArmoryItem(i, false));
             Forge forge = (Forge)City.FindBuilding(UniqueBuildingTypes.FORGE);
@@ -30,8 +32,10 @@ namespace Game.Tests
             // Gold above the storage cap is paid in forge stones instead.
             Assert.Equal(1000 - cost.First(c => c.type == ResourceTypes.GOLD).quantity, Res(ResourceTypes.GOLD));
             Assert.Equal(100 - cost.First(c => c.type == ResourceTypes.FORGESTONE).quantity, Res(ResourceTypes.FORGESTONE));
-            Assert.True(exp > 0);
-            Assert.True(main.GetForgeLevel(false) > 0 || main.GetXpCurrentLevel() == exp);
+            // 20 experience (10 an item) completes the level, below the item's last forge level; 10 are left over.
+            Assert.Equal(20, exp);
+            Assert.Equal(1, main.GetForgeLevel(false));
+            Assert.Equal(10, main.GetXpCurrentLevel());
             Assert.DoesNotContain(sacrificed[0], GameFSM.gameData.armory.GetAllItems());
             Assert.Contains(main, GameFSM.gameData.armory.GetAllItems());
         }

@@ -63,33 +63,26 @@ namespace Game.Tests
             Assert.Contains(Object.FindObjectsOfType<ErrorMessage>(), m => m.gameObject.activeInHierarchy);
         }
 
-        /// <summary>A storehouse slot (its window is not in the project: the slot prefab as the host fills it).</summary>
-        private static FENLAREXConsumableStorehouseSlotBase Slot(ConsumableItemData _item, bool _recovery)
-        {
-            GameObject prefab = Host.Scenes.Prefab("StorehouseSlot", "FENLAREXConsumableStorehouseSlotBase");
-            FENLAREXConsumableStorehouseSlotBase slot = Object.Instantiate(prefab).GetComponent<FENLAREXConsumableStorehouseSlotBase>();
-            slot.Initialize(_item, _recovery);
-            return slot;
-        }
-
         [Fact]
-        public void StorehouseSellsForItsPriceAndRecoversOnlyWhenPaid()
+        public void StorehouseSellsForItsPriceAndListsTheSoldItemToRecoverWhenPaid()
         {
-            this.BootCity();
+            this.BootCityWithStorehouse();
             ConsumableItemData potion = Give();
             int coins = HardCoins();
 
-            Click(Slot(potion, false).sellButton);
+            Click(StorehouseSlot(potion).sellButton);
             Assert.False(Owned(potion));
             Assert.Equal(coins + 10, HardCoins());
 
+            // Opened again, the storehouse lists the sold potion to recover; short of its price it stays sold.
+            CityHud.Instance.storehouseWindow.Close(false);
             FENLAREXResourcesManager.Instance.TrySubstract(new FENLAREXResourcesCollection(ResourceTypes.HARD_COIN, HardCoins() - 5));
-            Click(Slot(potion, true).sellButton);
+            Click(StorehouseSlot(potion).sellButton);
             Assert.False(Owned(potion));
             Assert.Equal(5, HardCoins());
 
             FENLAREXResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, 20);
-            Click(Slot(potion, true).sellButton);
+            Click(StorehouseSlot(potion).sellButton);
             Assert.True(Owned(potion));
             Assert.Equal(15, HardCoins());
         }

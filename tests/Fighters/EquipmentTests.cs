@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>FIGHTERS-2: equipping an item from the armory through the detail view's slot, its stats and save; taking it
-    /// off; an armory entry's rank and details; the stat totals with item modifiers.</summary>
+    /// off; the class's hand slots and a utility slot unlocked by level; an armory entry's rank and details; the stat totals with item modifiers.</summary>
     public class EquipmentTests : FighterTestBase
     {
         private const string IRON_GLADIUS = "Items/IronGladius";
@@ -63,6 +63,33 @@ namespace Game.Tests
             Assert.Null(fighter.Data.GetItem(SlotType.RightWeapon));
             Assert.Contains(sword, GameFSM.gameData.armory.GetAllItems(false));
             Assert.Equal(attack, fighter.GladiatorStats.GetStat(StatType.ATTACK).GetTotalIntValue());
+        }
+
+        [Fact]
+        public void TheHandSlotsShowAndAUtilityGoesOnAndOffOnceItsSlotIsUnlocked()
+        {
+            this.BootCity();
+            CityFighter fighter = this.Hire();
+            EquipableItemData amulet = new EquipableItemData("Items/LionAmulet");
+            GameFSM.gameData.AddArmoryItem(amulet, false);
+            // The next level unlocks the first utility slot.
+            FighterManager.Instance.ForceLevelUp(fighter.Data);
+            CityHud.Instance.FighterWindow.OpenWithOwnedFighter(fighter);
+            EngineLoop.Step(30);
+            FighterDetailView view = CityHud.Instance.FighterWindow.fighterView.fighterView;
+            Assert.True(view.rightItem.gameObject.activeInHierarchy);
+            Assert.True(view.leftItem.gameObject.activeInHierarchy);
+
+            Click(view.utility0Item.btn);
+            Click(view.itemsOverlay.itemsList.Single().btn);
+            EngineLoop.Step(10);
+            Assert.Same(amulet, fighter.Data.GetItem(SlotType.Utility1));
+
+            Click(view.utility0Item.btn);
+            Click(view.itemsOverlay.unequipButton);
+            EngineLoop.Step(10);
+            Assert.Null(fighter.Data.GetItem(SlotType.Utility1));
+            Assert.Contains(amulet, GameFSM.gameData.armory.GetAllItems(false));
         }
 
         [Fact]

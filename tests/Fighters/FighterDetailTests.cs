@@ -4,8 +4,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>FIGHTERS-1 (detail, browsing, evolution path, more info), FIGHTERS-5 (naming), FIGHTERS-6 (selling and
-    /// its refusals: the last gladiator, one in a playable event's lineup).</summary>
+    /// <summary>FIGHTERS-1 (detail, browsing, evolution path, more info), FIGHTERS-5 (naming), FIGHTERS-6 (selling for
+    /// its price and its refusals: the last gladiator, one in a playable event's lineup).</summary>
     public class FighterDetailTests : FighterTestBase
     {
         private FighterDetailView OpenDetail(CityFighter _fighter)
@@ -23,6 +23,9 @@ namespace Game.Tests
             FighterDetailView view = this.OpenDetail(fighter);
 
             Assert.Equal(fighter.Data.name, view.nameTxt.text);
+            // Metalevel 1, as the list reads it: Rk.1 Lv.2.
+            Assert.Equal("1", view.rankTxt.text);
+            Assert.Equal("LVL 2", view.levelTxt.text);
             Assert.Equal(fighter.GladiatorStats.GetStat(StatType.ATTACK).GetTotalIntValue().ToString(), view.attackTxt.text);
             Assert.Equal(fighter.GladiatorStats.GetStat(StatType.HEALTH).GetTotalIntValue().ToString(), view.healthTxt.text);
             Assert.Equal(Mathf.RoundToInt(fighter.GladiatorStats.GetPowerFloat()).ToString(), view.powerTxt.text);
@@ -74,8 +77,8 @@ namespace Game.Tests
             Assert.Same(window.evolutionState, window.Fsm.GetCurrentState());
             UIFighterUnlockItemComponent[] rows = window.evolutionState.evolutionView.GetComponentsInChildren<UIFighterUnlockItemComponent>()
                 .Where(r => r.name.EndsWith("(Clone)")).ToArray();
-            // Four common unlocks, two of the rank's table and a rank-up every ten levels (10, 20, 30, 40).
-            Assert.Equal(10, rows.Length);
+            // Seven common unlocks, two of the rank's table and a rank-up every ten levels (10, 20, 30, 40).
+            Assert.Equal(13, rows.Length);
         }
 
         [Fact]
@@ -120,18 +123,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SellingAfterConfirmationRemovesTheGladiator()
+        public void SellingAfterConfirmationRemovesTheGladiatorAndPaysItsPrice()
         {
             this.BootCity();
             this.Hire();
             CityFighter fighter = this.Hire();
             FighterDetailView view = this.OpenDetail(fighter);
+            int coins = HardCoins();
+            int price = FighterManager.Instance.GetFighterPrice(fighter.Data)[0].quantity;
 
             Click(view.sellBtn);
             Click(FENLAREXBuySellWindow.Instance.acceptButton);
 
             Assert.DoesNotContain(fighter.Data, GameFSM.gameData.fighters);
             Assert.DoesNotContain(fighter, CityManager.Instance.GetAllFighters());
+            Assert.Equal(coins + price, HardCoins());
         }
     }
 }

@@ -5,8 +5,9 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>FIGHTERS-3 (level up as a timed training task, finished with hard coins), FIGHTERS-4 (the skill a level-up
-    /// unlocks, picked in the promote view) and FIGHTERS-6's refusal of a busy gladiator.</summary>
+    /// <summary>FIGHTERS-3 (level up as a timed training task, finished with hard coins, or bought short of gold),
+    /// FIGHTERS-4 (the skill a level-up unlocks, picked in the promote view) and FIGHTERS-6's refusal of a busy
+    /// gladiator.</summary>
     public class TrainingTests : FighterTestBase
     {
         /// <summary>A gladiator with the experience for its next level, its detail open, its level-up bought from the
@@ -55,6 +56,17 @@ namespace Game.Tests
             Assert.Null(LevelingUp(fighter));
             Assert.Equal(3, fighter.Data.GetMetaLevel());
             Assert.True(HardCoins() < coins);
+        }
+
+        [Fact]
+        public void ALevelUpShortOfGoldOffersToBuyItNamingTheTrainingBuilding()
+        {
+            this.save.resources["GOLD"] = 0;
+            this.StartLevelUp();
+
+            Assert.True(FENLAREXBuyHardWindow.Instance.IsOpened);
+            string building = RebornLocalization.Get(Object.FindObjectOfType<TrainingBuilding>().nameKey);
+            Assert.Equal("You need more resources for " + building + ". Buy them with gems?", FENLAREXBuyHardWindow.Instance.messageText.text);
         }
 
         [Fact]
