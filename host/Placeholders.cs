@@ -20,7 +20,8 @@ namespace Host
     /// named like a prefab holder get prefab assets (no lifecycle until cloned). Inside a prefab everything made is part
     /// of the asset. What the scripts in src/ ask tells the rest: the components asked of a field's name or of a class's
     /// own object (GetComponent, GetComponentInChildren), a RectTransform for UI objects, the elements of an array they
-    /// index with a number; a field a class sets from a method parameter is a run-time reference and stays empty.
+    /// index with a number; a field a class sets from a method parameter is a run-time reference and stays empty; a list
+    /// template its class shows only while cloning it starts hidden.
     /// Each component made gets its values from Scenes.values first. Placeholders are filled the same way, down to a
     /// depth limit, never placing a script inside a placeholder of its own type.
     /// </summary>
@@ -68,6 +69,10 @@ namespace Host
                     if (made != null)
                     {
                         field.SetValue(_target, made);
+                        if (HiddenTemplate(field))
+                        {
+                            (made is GameObject ? (GameObject)made : ((Component)made).gameObject).SetActive(false);
+                        }
                     }
                 }
                 else if (value != null && IsPlainSerializable(type))
@@ -337,6 +342,17 @@ namespace Host
             HashSet<string> names;
             return s_fromParameter.TryGetValue(owner.Name, out names) && names.Contains(_field.Name);
         }
+
+        /// <summary>Class name -> the list templates its file shows only while cloning them beside themselves
+        /// (SetActive(true), Instantiate, transform.parent): a scene or prefab holds those hidden.</summary>
+        private static Dictionary<string, HashSet<string>> s_hiddenTemplates = new Dictionary<string, HashSet<string>>();
+
+        /// <summary>The field's own class (its file) shows it only while cloning it: a hidden list template.</summary>
+        private static bool HiddenTemplate(FieldInfo _field)
+        {
+            HashSet<string> names;
+            return s_hiddenTemplates.TryGetValue(_field.DeclaringType.Name, out names) && names.Contains(_field.Name);
+        }
         /// <summary>Names the scripts index with a number literal, with the highest index used.</summary>
         private static Dictionary<string, int> s_indexed = new Dictionary<string, int>();
 
@@ -391,6 +407,7 @@ namespace Host
             Regex assigned = new Regex(@"(?<![\w.])(?:this\s*\.\s*)?(\w+)\s*=\s*_\w+\s*;");
             Regex indexed = new Regex(@"\b(\w+)\s*\[\s*(\d+)\s*\]");
             Regex parent = new Regex(@"\b(\w+)\s*\.\s*(?:gameObject\s*\.\s*)?transform\s*\.\s*parent\b");
+            Regex shown = new Regex(@"\b(\w+)\s*\.\s*(?:gameObject\s*\.\s*)?SetActive\s*\(\s*true\s*\)");
             foreach (string file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
             {
                 string text = File.ReadAllText(file);
@@ -426,6 +443,12 @@ namespace Host
                     foreach (Match m in own.Matches(text))
                     {
                         Add(m.Groups[1].Value.Length > 0 ? s_childWanted : s_selfWanted, owner.Groups[1].Value, m.Groups[2].Value);
+                    }
+                    HashSet<string> cloned = new HashSet<string>(call.Matches(text).Select(c => c.Groups[1].Value.Substring(c.Groups[1].Value.LastIndexOf('.') + 1)));
+                    HashSet<string> parented = new HashSet<string>(parent.Matches(text).Select(c => c.Groups[1].Value));
+                    foreach (Match m in shown.Matches(text).Where(c => cloned.Contains(c.Groups[1].Value) && parented.Contains(c.Groups[1].Value)))
+                    {
+                        Add(s_hiddenTemplates, owner.Groups[1].Value, m.Groups[1].Value);
                     }
                 }
             }

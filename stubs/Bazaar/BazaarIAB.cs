@@ -1,6 +1,6 @@
 // Stand-in for the Cafe Bazaar billing plug-in (BazaarPlugin: BazaarIAB, IABEventManager,
-// BazaarSkuInfo, BazaarPurchase). Billing is supported and the asked products are listed (with no
-// price known, there being no store to ask); every purchase fails as unpaid, unless a test has called
+// BazaarSkuInfo, BazaarPurchase). Billing is supported and the asked products are listed a frame later, as
+// the store answers (with no price known, there being no store to ask); every purchase fails as unpaid, unless a test has called
 // the stand-in-only BazaarIAB.ApproveNextPurchase(productId) for that product.
 using System;
 using System.Collections.Generic;
@@ -86,7 +86,7 @@ namespace BazaarPlugin
             LoggingEnabled = _enable;
         }
 
-        /// <summary>Lists the asked products; the player owns none.</summary>
+        /// <summary>Lists the asked products on the next frame; the player owns none.</summary>
         public static void queryInventory(string[] _skus)
         {
             List<BazaarSkuInfo> skus = new List<BazaarSkuInfo>();
@@ -94,7 +94,13 @@ namespace BazaarPlugin
             {
                 skus.Add(new BazaarSkuInfo { ProductId = sku, Title = sku, Price = string.Empty, Description = string.Empty });
             }
-            IABEventManager.RaiseQueryInventorySucceeded(new List<BazaarPurchase>(), skus);
+            Action answer = null;
+            answer = () =>
+            {
+                UnityEngine.EngineLoop.OnUpdate -= answer;
+                IABEventManager.RaiseQueryInventorySucceeded(new List<BazaarPurchase>(), skus);
+            };
+            UnityEngine.EngineLoop.OnUpdate += answer;
         }
 
         public static void purchaseProduct(string _productId)

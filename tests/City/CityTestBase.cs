@@ -107,7 +107,7 @@ namespace Game.Tests
         }
 
         /// <summary>A press and release of the mouse (a tap) at a screen point.</summary>
-        protected static void Tap(Vector3 _screen)
+        internal static void Tap(Vector3 _screen)
         {
             Input.mousePosition = _screen;
             Input.SetMouseButton(0, true);
@@ -117,7 +117,7 @@ namespace Game.Tests
         }
 
         /// <summary>The player looks at the building from above and taps it.</summary>
-        protected static void TapBuilding(Building _building)
+        internal static void TapBuilding(Building _building)
         {
             Transform view = ScreenResolutionChanger.RtCamera.transform;
             view.position = _building.transform.position + new Vector3(0f, 10f, -10f);

@@ -109,8 +109,11 @@ namespace Game.Tests
             this.BootWithSeason();
             this.GoToCity();
             SetResource(ResourceTypes.HALLOWEEN_REGULAR_KEY, 1);
-            // The season's city prefab placed the merchant's building in the city; selecting it opens its window.
-            CityHud.Instance.OpenSpecialBuildingWindow(UnityEngine.Object.FindObjectOfType<SeasonEventMerchant>());
+            // The season's city prefab placed the merchant's building in the city; a tap on it shows its special
+            // button, which opens its window.
+            CityTestBase.TapBuilding(UnityEngine.Object.FindObjectOfType<SeasonEventMerchant>());
+            Assert.True(CityHud.Instance.buildingSelectedButtons.specialButton.gameObject.activeInHierarchy);
+            Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
             SeasonEventMerchantWindow window = CityHud.Instance.seasonEventMerchantWindow;
             Assert.True(window.IsOpened);
             SeasonEventMerchantWindowChest regular = window.chests.Single(c => c.type == SeasonEventMerchantWindowChest.ChestType.REGULAR);

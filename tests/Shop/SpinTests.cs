@@ -44,7 +44,10 @@ namespace Game.Tests
             this.BootWithSeasonInCity();
             ResourceTypes ticket = SeasonEventsManager.Instance.GetResourceTypeForSeasonResource(SeasonResourcesType.Ticket);
             SetResource(ticket, 3);
-            CityHud.Instance.OpenSpecialBuildingWindow(UnityEngine.Object.FindObjectOfType<SeasonEventSpin>());
+            // A tap on the spin's building shows its special button, which opens the wheel.
+            CityTestBase.TapBuilding(UnityEngine.Object.FindObjectOfType<SeasonEventSpin>());
+            Assert.True(CityHud.Instance.buildingSelectedButtons.specialButton.gameObject.activeInHierarchy);
+            Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
             SeasonEventSpinWindow window = CityHud.Instance.seasonEventSpinWindow;
             Assert.True(window.IsOpened);
 

@@ -128,6 +128,9 @@ namespace Game.Tests
             {
                 int coins = HardCoins();
                 bazaar.Init(shop.ShopItems);
+                // The store answers the product query a frame later, to the bridge Init subscribed.
+                EngineLoop.Step();
+                Assert.NotNull(bazaar.GetSkuInfo("hard_coin_pack_1"));
 
                 bazaar.Buy("hard_coin_pack_1");
                 BazaarIAB.ApproveNextPurchase("hard_coin_pack_1");

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>TUTORIAL-2: the tutorials of buildings the city does not start with (Resources/Buildings/Armory, /Merchant), started
-    /// on their condition when the City opens and run to their end.</summary>
+    /// <summary>TUTORIAL-2: the tutorials of the Armory, which the city does not start with, and of the Merchant, which the
+    /// City places on every load, started on their condition when the City opens and run to their end.</summary>
     public class TutorialBuildingsTests : CityTestBase
     {
         private readonly List<Type> completed = new List<Type>();
@@ -40,7 +40,6 @@ namespace Game.Tests
         [Fact]
         public void TUTORIAL2_MerchantStartsWithAWoodTokenUnveilsTheMerchantAndLeadsToBuyingAChestWithTokens()
         {
-            this.AddBuilding("Merchant", 1, new Vector3(8f, 0f, 8f));
             this.save.resources["TOKEN_MULTIPLAYER_WOOD"] = 1;
             this.BootCity();
             Assert.IsType<MerchantTutorial>(Tutorial.Instance.ActiveStage);

@@ -69,12 +69,14 @@ namespace Game.Tests
             EngineLoop.Step(10);
         }
 
-        /// <summary>The walk to the residence's gladiators, then the arrow on the gladiator in the list; the gladiator's
-        /// detail view is then open.</summary>
+        /// <summary>The walk to the residence's gladiators, then the arrow on the gladiator in the list (a row the player
+        /// can tap); the gladiator's detail view is then open.</summary>
         private FighterDetailView WalkToGladiator(CityFighter _fighter)
         {
             WalkToBuildingWindow(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
-            Click(CityHud.Instance.userFightersWindow.gladiatorsInfoArray.Find(g => g.fighter.Data == _fighter.Data).btn);
+            RebornButton row = CityHud.Instance.userFightersWindow.gladiatorsInfoArray.Find(g => g.fighter.Data == _fighter.Data).btn;
+            Assert.True(row.interactable);
+            Click(row);
             EngineLoop.Step(30);
             return CityHud.Instance.FighterWindow.fighterView.fighterView;
         }
