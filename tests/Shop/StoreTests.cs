@@ -88,12 +88,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP11_BazaarUnpaidAndPaidPurchasesGrantNothing()
+        public void SHOP11_BazaarKnowsItsProductsAfterInitAndUnpaidOrPaidPurchasesGrantNothing()
         {
             FENLAREXShopManager shop = this.StartStore();
             BazaarManager.BazaarIABManager bazaar = UnityEngine.Object.FindObjectOfType<BazaarManager.BazaarIABManager>();
             int coins = HardCoins();
             bazaar.Init(shop.ShopItems);
+            // The store answers the product query a frame later, to the bridge Init subscribed.
+            EngineLoop.Step();
+            Assert.NotNull(bazaar.GetSkuInfo("hard_coin_pack_1"));
 
             bazaar.Buy("hard_coin_pack_1");
             BazaarIAB.ApproveNextPurchase("hard_coin_pack_1");
