@@ -88,7 +88,7 @@ namespace Host
         }
 
         /// <summary>After a battle scene is built: the camera looks down on the arena from the players' side, and the floor
-        /// under the grid takes the taps the grid turns into cells (FENLAREXGrid.clickLayer).</summary>
+        /// under the grid takes the taps the grid turns into cells (FENLAREXGrid.clickLayer) and the skill drops.</summary>
         private static void SetUpArena()
         {
             Camera.main.transform.position = new Vector3(0f, 14f, -10f);
@@ -99,6 +99,15 @@ namespace Host
             foreach (FENLAREXGrid grid in UnityEngine.Object.FindObjectsOfType<FENLAREXGrid>())
             {
                 grid.clickLayer = 1 << floor.layer;
+            }
+            // A dragged skill is aimed by the floor hit under the finger, its drop tested on the fighters' layers
+            // (CombatManager moves each side's fighters to its layer).
+            CombatManager combat = UnityEngine.Object.FindObjectOfType<CombatManager>();
+            foreach (SkillsManager skills in UnityEngine.Object.FindObjectsOfType<SkillsManager>())
+            {
+                skills.floorMask = 1 << floor.layer;
+                skills.playerGladiatorsMask = 1 << LayerMask.NameToLayer(combat.playerLayer);
+                skills.enemyGladiatorsMask = 1 << LayerMask.NameToLayer(combat.enemyLayer);
             }
         }
 

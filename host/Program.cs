@@ -21,11 +21,16 @@ namespace Host
         {
             string data = Path.Combine(Path.GetTempPath(), "game-host-data");
             int bootFrames = BOOT_FRAMES;
+            string scene = null;
             for (int i = 0; i < _args.Length; i++)
             {
                 if (_args[i] == "--frames" && i + 1 < _args.Length)
                 {
                     int.TryParse(_args[++i], out bootFrames);
+                }
+                else if (_args[i] == "--scene" && i + 1 < _args.Length)
+                {
+                    scene = _args[++i];
                 }
                 else
                 {
@@ -35,6 +40,13 @@ namespace Host
             PrintCombats(Console.Out);
             Start(data);
             EngineLoop.Step(bootFrames);
+            if (scene != null)
+            {
+                // A scene no game code opens (the support tools, the developer scene): opened once the boot is done, so
+                // that the game's managers it uses (online manager, events, quality settings) are up.
+                SceneManager.LoadScene(scene);
+                EngineLoop.Step();
+            }
             Console.Out.WriteLine("[Host] scene " + SceneManager.GetActiveScene().name + " after " + bootFrames + " frames");
             string line;
             while ((line = Console.In.ReadLine()) != null)
@@ -90,7 +102,8 @@ namespace Host
         public static bool Command(string _line, TextWriter _out)
         {
             string[] parts = _line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
-            if (parts.Length == 0)
+            // A line starting with # is a comment (command files).
+            if (parts.Length == 0 || _line.StartsWith("#", StringComparison.Ordinal))
             {
                 return true;
             }
@@ -102,16 +115,14 @@ namespace Host
                     EngineLoop.Step(int.TryParse(arg, out n) ? n : 1);
                     break;
                 case "click":
-                    Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == arg && b.isActiveAndEnabled);
-                    if (button == null)
-                    {
-                        _out.WriteLine("[Host] no active button " + arg);
-                    }
-                    else
-                    {
-                        button.onClick.Invoke();
-                        EngineLoop.Step();
-                    }
+                    Click(arg, _out);
+                    break;
+                case "type":
+                    Type(arg, _out);
+                    break;
+                case "wait":
+                    float seconds;
+                    Wait(float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds) ? seconds : 1f);
                     break;
                 case "tree":
                     _out.Write(Tree());
@@ -143,10 +154,104 @@ namespace Host
                 case "quit":
                     return false;
                 default:
-                    _out.WriteLine("[Host] commands: frames N, click NAME, touch X Y, key NAME, pause, resume, scene, tree, quit");
+                    _out.WriteLine("[Host] commands: frames N, wait SECONDS, click NAME[#N], type TEXT, touch X Y, key NAME, pause, resume, scene, tree, quit");
                     break;
             }
             return true;
+        }
+
+        /// <summary>Presses a button as a player would: only an active, interactable one. NAME is an object's name or the
+        /// end of its path (parent/child); several such buttons are told apart by #N (from 1, in the order tree prints
+        /// them), else the command names them and presses none.</summary>
+        private static void Click(string _arg, TextWriter _out)
+        {
+            int index;
+            string name = SplitIndex(_arg, out index);
+            List<Button> named = InTreeOrder<Button>().Where(b => Matches(b.transform, name)).ToList();
+            List<Button> pressable = named.Where(b => b.isActiveAndEnabled && b.IsInteractable()).ToList();
+            if (pressable.Count == 0)
+            {
+                _out.WriteLine("[Host] no button to press: " + _arg + string.Concat(named.Select(b => "; " + PathOf(b.transform)
+                    + (b.isActiveAndEnabled ? " not interactable" : " not active"))));
+            }
+            else if (index > pressable.Count || (index == 0 && pressable.Count > 1))
+            {
+                _out.WriteLine("[Host] " + pressable.Count + " buttons " + name + ", name one: "
+                    + string.Join(", ", pressable.Select((b, i) => name + "#" + (i + 1) + " (" + PathOf(b.transform) + ")")));
+            }
+            else
+            {
+                pressable[Math.Max(index, 1) - 1].OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                EngineLoop.Step();
+            }
+        }
+
+        /// <summary>Types into the input field being edited (or the only active one) as a player would: the text replaces
+        /// what the field holds, then the keyboard's done ends the edit.</summary>
+        private static void Type(string _text, TextWriter _out)
+        {
+            List<InputField> fields = InTreeOrder<InputField>().Where(f => f.isActiveAndEnabled && f.IsInteractable() && !f.readOnly).ToList();
+            List<InputField> focused = fields.Where(f => f.isFocused).ToList();
+            if (focused.Count == 1 || fields.Count == 1)
+            {
+                InputField field = focused.Count == 1 ? focused[0] : fields[0];
+                field.ActivateInputField();
+                field.text = _text;
+                field.DeactivateInputField();
+                EngineLoop.Step();
+            }
+            else
+            {
+                _out.WriteLine("[Host] " + (fields.Count == 0 ? "no input field to type into" : fields.Count + " input fields, none being edited: "
+                    + string.Join(", ", fields.Select(f => PathOf(f.transform)))));
+            }
+        }
+
+        /// <summary>Lets seconds pass on the clock (the UnbiasedTime stand-in's) while the frames of those seconds run, so timed
+        /// tasks fall due.</summary>
+        private static void Wait(float _seconds)
+        {
+            int frames = Mathf.CeilToInt(_seconds / EngineLoop.deltaTime);
+            for (int i = 0; i < frames; i++)
+            {
+                UnbiasedTime.offset += TimeSpan.FromSeconds(EngineLoop.deltaTime);
+                EngineLoop.Step();
+            }
+        }
+
+        private static string SplitIndex(string _arg, out int _index)
+        {
+            int hash = _arg.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(_arg.Substring(hash + 1), out _index))
+            {
+                return _arg.Substring(0, hash);
+            }
+            _index = 0;
+            return _arg;
+        }
+
+        /// <summary>True when the object's name, or the end of its path, is the typed name.</summary>
+        private static bool Matches(Transform _t, string _name)
+        {
+            string path = PathOf(_t);
+            return path == _name || path.EndsWith("/" + _name, StringComparison.Ordinal);
+        }
+
+        private static string PathOf(Transform _t)
+        {
+            return _t.parent == null ? _t.name : PathOf(_t.parent) + "/" + _t.name;
+        }
+
+        /// <summary>The components of that type on the active objects, in the order tree prints them.</summary>
+        private static IEnumerable<T> InTreeOrder<T>() where T : Component
+        {
+            foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
+            {
+                foreach (T component in root.GetComponentsInChildren<T>(true))
+                {
+                    yield return component;
+                }
+            }
         }
 
         /// <summary>A tap at a screen point: the finger (and mouse button 0) goes down for one frame, then up.</summary>
@@ -169,7 +274,8 @@ namespace Host
             Input.SetTouches();
         }
 
-        /// <summary>The active objects of every loaded scene, indented, with Text contents.</summary>
+        /// <summary>The active objects of every loaded scene, indented, with Text contents and, for what takes taps in the
+        /// world (buildings, obstacles, fighters, grid cells, the map's mission buttons), its screen point.</summary>
         public static string Tree()
         {
             StringBuilder sb = new StringBuilder();
@@ -178,6 +284,13 @@ namespace Host
                 Append(sb, root.transform, 0);
             }
             return sb.ToString();
+        }
+
+        private static bool TakesTaps(Transform _t)
+        {
+            return _t.GetComponent<AbstractFighter>() != null || _t.GetComponent<FENLAREXGridCell>() != null || _t.GetComponent<Building>() != null
+                || _t.GetComponent<AbstractMissionButton>() != null
+                || (_t.GetComponent<Collider>() != null && _t.GetComponentInParent<AbstractFighter>() == null && _t.name != "Floor");
         }
 
         private static void Append(StringBuilder _sb, Transform _t, int _depth)
@@ -191,6 +304,14 @@ namespace Host
             if (text != null)
             {
                 _sb.Append(" \"").Append(text.text).Append('"');
+            }
+            Camera view = ScreenResolutionChanger.RtCamera != null ? ScreenResolutionChanger.RtCamera : Camera.main;
+            if (view != null && TakesTaps(_t))
+            {
+                // Where a tap (touch X Y) lands on it: its position as the world camera shows it.
+                Vector3 point = view.WorldToScreenPoint(_t.position);
+                bool seen = point.z > 0f && point.x >= 0f && point.y >= 0f && point.x < Screen.width && point.y < Screen.height;
+                _sb.Append(seen ? " @ " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y) : " @ off screen");
             }
             _sb.AppendLine();
             for (int i = 0; i < _t.childCount; i++)

@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.Boot
@@ -8,7 +10,8 @@ namespace Game.Tests.Boot
     /// <summary>
     /// BOOT-11: a first run's first combat plays the scripted intro (Intro1): the camera cuts moved on by taps, the
     /// healing lesson, the spear's scripted attack, the stun-jump lesson, the victory orbit with the logo
-    /// (IntroEndsLogo), and a tap on the logo leaves for the city, whose first run starts the Starting tutorial.
+    /// (IntroEndsLogo), and a tap on the logo leaves for the city, whose first run starts the Starting tutorial; the host's
+    /// first-run command file plays it all by typed commands.
     /// </summary>
     public class IntroTests : BootTestBase
     {
@@ -38,6 +41,40 @@ namespace Game.Tests.Boot
             // The new city starts the first run's Starting tutorial.
             Assert.True(this.StepUntil(() => CityManager.Instance != null && CityManager.Instance.IsInitialized && Tutorial.Instance != null
                 && Tutorial.Instance.ActiveStage is StartingTutorial), "the city did not start the Starting tutorial: " + EngineLoop.lastException);
+        }
+
+        /// <summary>The host's command file (host/first-run.txt) plays a first run by typed commands alone: the intro's lessons
+        /// by taps on the fighters, the City's first-run tutorials (the city's name typed, the residence built, the first hire
+        /// named, the first mission fought), back to the City. Every click and type finds what a player could press.</summary>
+        [Fact]
+        public void FirstRun_TheHostsCommandFilePlaysFromTheIntroToTheCity()
+        {
+            string folder = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(folder, "host", "first-run.txt")))
+            {
+                folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
+            }
+            this.Boot();
+            StringWriter output = new StringWriter();
+            try
+            {
+                foreach (string line in File.ReadLines(Path.Combine(folder, "host", "first-run.txt")))
+                {
+                    if (!Host.Program.Command(line.Trim(), output))
+                    {
+                        break;
+                    }
+                }
+            }
+            finally
+            {
+                UnbiasedTime.offset = TimeSpan.Zero;
+            }
+            Assert.Equal("[Host] scene City", output.ToString().Trim());
+            Assert.Equal("City", SceneManager.GetActiveScene().name);
+            Assert.True(Tutorial.Instance.isTutorialDone<SelectCombatGladiatorTutorial>());
+            Assert.Equal("Capua", GameFSM.userSaveGame.GetUserInfo().GetUserName());
+            Assert.Equal("Spartacus", GameFSM.gameData.fighters.Single().name);
         }
 
         /// <summary>Taps the screen every 20 frames until the condition holds.</summary>
