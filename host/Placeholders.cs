@@ -113,6 +113,10 @@ namespace Host
                     return _inAsset ? null : Object.FindObjectOfType(concrete);
                 }
                 GameObject go = _prefab ? EngineLoop.CreatePrefab(_name) : Child(_host, _name, _inAsset);
+                if (IsClosedWindow(concrete))
+                {
+                    go.SetActive(false);
+                }
                 AddComponents(go, new[] { concrete }.Concat(Wanted(_name)), _depth, _prefab || _inAsset, _seen);
                 return go.GetComponent(concrete);
             }
@@ -240,6 +244,15 @@ namespace Host
             GameObject child = _inAsset ? EngineLoop.CreatePrefab(_name) : new GameObject(_name);
             child.transform.SetParent(_host.transform, false);
             return child;
+        }
+
+        /// <summary>A window a scene or prefab holds closed (inactive) until the game opens it: a component named *Window(s) or
+        /// *Layout (the shop's offer layouts) with no Awake (a FENLAREXWindow, or a window with an Awake of its own, closes
+        /// itself when it wakes).</summary>
+        public static bool IsClosedWindow(Type _type)
+        {
+            return (_type.Name.EndsWith("Window") || _type.Name.EndsWith("Windows") || _type.Name.EndsWith("Layout"))
+                && _type.GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null;
         }
 
         /// <summary>A manager or HUD: the type (or a base) declares a static Instance of its own kind.</summary>

@@ -1258,6 +1258,21 @@ public partial class CityManager : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
+        //Pending rewards stored in the save (chests left unopened, offers, savings, event rewards)...
+        foreach (RewardsRegistry pendingReward in new List<RewardsRegistry>(GameFSM.gameData.pendingRewards))
+        {
+            PendingRewardsWindow rewardsWindow = pendingReward.isAGift ? CityHud.Instance.pendingGiftRewardsWindow : CityHud.Instance.pendingRewardsWindow;
+            rewardsWindow.Open(pendingReward);
+            while (rewardsWindow.IsOpened)
+            {
+                yield return new WaitForEndOfFrame();
+                if (GameFSM.Instance.IsExitting)
+                {
+                    yield break;
+                }
+            }
+        }
+
         if (GameFSM.Instance.IsExitting)
         {
             yield break;

@@ -22,6 +22,8 @@ public class FENLAREXWindow : MonoBehaviour
 
     protected GameObject instancedBackground;
 
+    private bool opening;
+
     public event Action OnClose;
 
     public bool IsOpened { get; private set; }
@@ -33,6 +35,12 @@ public class FENLAREXWindow : MonoBehaviour
             this.closeButton.OnClickEvent += this.HandleCloseButton;
         }
         this.CreateBackground();
+        // A window is closed until it is opened: one that wakes closed hides itself (one woken by
+        // its first Open stays open).
+        if (!this.opening)
+        {
+            this.gameObject.SetActive(false);
+        }
     }
 
     protected virtual void OnEnable()
@@ -54,7 +62,9 @@ public class FENLAREXWindow : MonoBehaviour
 
     public virtual void Open()
     {
+        this.opening = true;
         this.gameObject.SetActive(true);
+        this.opening = false;
         this.transform.SetAsLastSibling();
         this.ShowBackground();
         if (!this.IsOpened)

@@ -186,9 +186,10 @@ public class GladiatorShopWindows : MonoBehaviour
 		// The Google body text is used for every store, and the call needs store product info for
 		// the item, or it throws.
 		msg = RebornLocalization.Get("CONFIRM_SUBSCRIPTION_BODY_GOOGLE", shopInfoProductById.metadata.localizedPriceString);
-		CustomLocalization componentInChildren = subscriptionInfoWindow.yesButton.GetComponentInChildren<CustomLocalization>();
+		// The window is still closed (inactive) here, so its labels are looked up among inactive children.
+		CustomLocalization componentInChildren = subscriptionInfoWindow.yesButton.GetComponentInChildren<CustomLocalization>(true);
 		componentInChildren.SetKey("_SUBSCRIBE");
-		CustomLocalization componentInChildren2 = subscriptionInfoWindow.noButton.GetComponentInChildren<CustomLocalization>();
+		CustomLocalization componentInChildren2 = subscriptionInfoWindow.noButton.GetComponentInChildren<CustomLocalization>(true);
 		componentInChildren2.SetKey("_CANCEL");
 		subscriptionInfoWindow.Open(delegate(bool _subscribe)
 		{

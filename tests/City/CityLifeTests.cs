@@ -148,6 +148,40 @@ namespace Game.Tests
             Assert.True(CityHud.Instance.gladiatorPresentationWindow.IsOpened);
         }
 
+        /// <summary>A window is closed until it is opened: none stands on the City's screen on entry, and the shop (from the
+        /// HUD's hard-coin button) opens on its grid, its offer window closed.</summary>
+        [Fact]
+        public void WindowsStayClosedUntilOpened()
+        {
+            this.BootCity();
+            Assert.Empty(Object.FindObjectsOfType<FENLAREXWindow>().Select(w => w.name));
+            Assert.Empty(Object.FindObjectsOfType<ChestRewardsWindow>());
+
+            Click(CityHud.Instance.addHardCoinsButton);
+
+            Assert.True(GladiatorShopWindows.Instance.shopGrp.gameObject.activeInHierarchy);
+            Assert.Empty(Object.FindObjectsOfType<GameOfferWindow>());
+        }
+
+        /// <summary>SHOP-7: a chest stored pending in the save (left unopened) is offered on entering the City and claimed there.</summary>
+        [Fact]
+        public void EnteringTheCityOffersARewardStoredPendingToClaim()
+        {
+            RewardsRegistry chest = new RewardsRegistry();
+            chest.chestPath = "Gift_Chest";
+            chest.RegisterReward(new RewardCollection(Resources.Load<RewardSO>("Hard Reward")) { quantity = 40, rarity = Rarity.R5 });
+            this.save.StorePendingReward(chest);
+            this.BootCity();
+            PendingRewardsWindow window = CityHud.Instance.pendingRewardsWindow;
+            Assert.True(window.IsOpened);
+            EngineLoop.Step(10);
+
+            RewardTests.TapUntilClaimed(window.areaToClickAndOpenChest, window.GetComponentInChildren<ChestRewardsWindow>(true));
+
+            Assert.Equal(100 + 40, Res(ResourceTypes.HARD_COIN));
+            Assert.Empty(GameFSM.gameData.pendingRewards);
+        }
+
         [Fact]
         public void City18_MapButtonOpensTheWorldMap()
         {

@@ -136,7 +136,7 @@ namespace Game.Tests
         }
 
         /// <summary>Taps the chest area until the rewards window offers its close button, then closes it (the claim).</summary>
-        private static void TapUntilClaimed(RebornButton _chestArea, ChestRewardsWindow _rewards)
+        internal static void TapUntilClaimed(RebornButton _chestArea, ChestRewardsWindow _rewards)
         {
             for (int tap = 0; tap < 20 && !_rewards.closeButton.gameObject.activeInHierarchy; tap++)
             {

@@ -57,12 +57,22 @@ namespace Game.Tests
             RewardCollection prize = window.spinMinigameFsm.rewardsCollected.Single();
             Assert.Contains(prize.quantity, new[] { 5, 10 });
 
+            int coins = (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
             Tap(window.collectButton);
 
             Assert.False(window.IsOpened);
-            // The collected prize is kept as a pending reward for the rewards window.
-            Assert.Contains(GameFSM.gameData.pendingRewards, r => r.GetAllRewardsInOrder()
-                .Any(x => x.rewardType == prize.rewardType && x.quantity == prize.quantity));
+            // The collected prize is revealed in the merchant rewards window and claimed there.
+            MerchantRewardsWindow rewards = CityHud.Instance.merchantRewardsWindow;
+            Assert.True(rewards.IsOpened);
+            EngineLoop.Step(10);
+            Tap(rewards.areaToClickAndOpenChest);
+            Assert.True(this.StepUntil(() => rewards.GetComponentsInChildren<ChestRewardInfo>().Length == 1 && !rewards.GetComponentInChildren<ChestRewardInfo>().backImage.gameObject.activeSelf));
+            ChestRewardInfo card = rewards.GetComponentInChildren<ChestRewardInfo>();
+            Assert.NotEmpty(card.nameTxt.text);
+            Assert.Equal("+" + prize.quantity, card.value.text);
+            RewardTests.TapUntilClaimed(rewards.areaToClickAndOpenChest, rewards.GetComponentInChildren<ChestRewardsWindow>(true));
+            Assert.Equal(coins + prize.quantity, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+            Assert.Empty(GameFSM.gameData.pendingRewards);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BazaarPlugin;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -34,14 +35,24 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>The shop window's button of an item.</summary>
+        private static NorrizaShopItemButton ShopButton(string _inGameName)
+        {
+            return GladiatorShopWindows.Instance.shopItemsBtn.Single(b => b.shopItem.inGameItemName == _inGameName);
+        }
+
         [Fact]
         public void SHOP2_UnpaidHardCoinPackGrantsNothingAndTheNextPurchaseStillReachesTheStore()
         {
             FENLAREXShopManager shop = this.StartStore();
             int coins = HardCoins();
+            GladiatorShopWindows.Instance.Open("Test");
+            Assert.Equal(new[] { "hardCoinPack0", "hardCoinPack1", "hardCoinPack2", "hardCoinPack3", "hardCoinPack4", "vipSubscription" },
+                GladiatorShopWindows.Instance.shopItemsBtn.Where(b => b.gameObject.activeInHierarchy).Select(b => b.shopItem.inGameItemName));
+            Assert.Equal("+ 2500", ShopButton("hardCoinPack2").rewardText.text);
 
-            Item("hardCoinPack2").Buy();
-            Item("hardCoinPack0").Buy();
+            Click(ShopButton("hardCoinPack2").buyButton);
+            Click(ShopButton("hardCoinPack0").buyButton);
 
             Assert.Equal(new[] { "hard_coin_pack_2: Payment Declined", "hard_coin_pack_0: Payment Declined" }, this.failures);
             Assert.False(shop.PendingTransactions);
@@ -80,8 +91,11 @@ namespace Game.Tests
         public void SHOP2_VipSubscriptionReachesTheStoreUnpaid()
         {
             FENLAREXShopManager shop = this.StartStore();
+            GladiatorShopWindows.Instance.Open("Test");
 
-            Item("vipSubscription").Buy();
+            Click(ShopButton("vipSubscription").buyButton);
+            Assert.Empty(this.failures);
+            Click(GladiatorShopWindows.Instance.subscriptionInfoWindow.yesButton);
 
             Assert.Equal(new[] { "vip_subscription: Payment Declined" }, this.failures);
             Assert.False(GameFSM.gameData.GetImVIP(false));
