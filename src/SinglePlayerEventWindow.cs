@@ -162,9 +162,8 @@ public class SinglePlayerEventWindow : FENLAREXWindow
         this.eventSeasonDailyTimerComplete.SetActive(false);
         this.textToShowTimer = this.eventLiveDateValue;
         this.combatButton.gameObject.SetActive(true);
-        FENLAREXResourcesCollection[] costs = null;
-        // The button gets null costs here; the real stage cost is looked up again in the paid and
-        // unpaid callbacks.
+        // The button checks the next stage's cost; the paid and unpaid callbacks look it up again.
+        FENLAREXResourcesCollection[] costs = this.GetStageCost();
         this.combatButton.Initialize(costs, 0, this.OnAttackPaidCallback, "WORLD_MAP_ATTACK");
         InvokeRepeating("SetTimer", 0, 1);
 

@@ -96,6 +96,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StageThePlayerCantPay_StartsOnlyOnceTheShortfallIsBoughtWithHardCoins()
+        {
+            this.BootWithEvent();
+            SetResource(ResourceTypes.GOLD, 10);
+            SetResource(ResourceTypes.HARD_COIN, 1000);
+            Tap(Building().btn);
+            EngineLoop.Step();
+            Tap(MapHud.Instance.singlePlayerEventWindow.combatButton.buyButton);
+            Assert.True(FENLAREXBuyHardWindow.Instance.IsOpened);
+            Assert.NotSame(GameFSM.Instance.combatState, GameFSM.Instance.loadingState.nextState);
+
+            int price = FENLAREXBuyHardWindow.Instance.hardButton.TotalHardCost;
+            Assert.True(price > 0);
+            Tap(FENLAREXBuyHardWindow.Instance.hardButton.buyHardButton);
+            Assert.Equal(1000 - price, HardCoins());
+            Assert.Equal(0, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+            Assert.Same(GameFSM.Instance.combatState, GameFSM.Instance.loadingState.nextState);
+        }
+
+        [Fact]
         public void NewEvent_IsAnnouncedInTheCity_AndNextShowsItOnTheMap()
         {
             this.ServeTheEvent();
