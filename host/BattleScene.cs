@@ -75,6 +75,8 @@ namespace Host
             // own, not the HUD's root.
             foreach (NewCombatHud hud in UnityEngine.Object.FindObjectsOfType<NewCombatHud>())
             {
+                // The explore mode's pay button shows the match's cost.
+                MapScene.FillCostButton(hud.exploringState.toCombatButtonWithCosts);
                 foreach (NewCombatHud.BasePlaceFightersState state in new NewCombatHud.BasePlaceFightersState[] { hud.placeFightersState, hud.multiplayerEventConfigState })
                 {
                     if (state != null && state.referenceFighterCounter != null && state.referenceFighterCounter.transform.parent == hud.transform)

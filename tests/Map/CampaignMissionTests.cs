@@ -77,6 +77,16 @@ namespace Game.Tests
             Assert.Equal("Path0Mission1", SnapshotSentToCombat().LoadBaseMatch<CampaignMatch>().GetName());
             Assert.Equal(true, GameFSM.Instance.loadingState._newStateParameters["exploreMode"]);
             Assert.False(FENLAREXBuyHardWindow.Instance.IsOpened);
+
+            // The arena opens to be explored; its pay button leads to the placement only once the cost can be paid.
+            Assert.True(this.StepUntil(() => CombatManager.Instance != null && CombatManager.Instance.GetCombatHud() != null
+                && CombatManager.Instance.GetCombatHud().Fsm.GetCurrentState() == CombatManager.Instance.GetCombatHud().exploringState));
+            NewCombatHud hud = CombatManager.Instance.GetCombatHud();
+            Tap(hud.exploringState.toCombatButtonWithCosts.buyButton);
+            Assert.Same(hud.exploringState, hud.Fsm.GetCurrentState());
+            SetResource(ResourceTypes.GOLD, 100);
+            Tap(hud.exploringState.toCombatButtonWithCosts.buyButton);
+            Assert.Same(hud.placeFightersState, hud.Fsm.GetCurrentState());
         }
 
         [Fact]
