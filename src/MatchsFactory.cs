@@ -407,6 +407,24 @@ public class MatchsFactory : MonoBehaviour
             FighterManager.Instance.AddExp(data, experience);
             _result.experience[data.id] = experience;
         }
+
+        // Fighters who fell in an earlier round are no longer in the arena: the last round they played holds their health.
+        for (int i = _result.rounds.Count - 1; i >= 0; i--)
+        {
+            MatchResult.RoundResult round = _result.rounds[i];
+            Dictionary<string, MatchResult.FighterResult> results = round.IAmTheWinner(_result.matchSnapshot.playerInfo.id) ? round.winnerFightersResults : round.loserFighterResults;
+            foreach (KeyValuePair<string, MatchResult.FighterResult> fighterResult in results)
+            {
+                FighterData data = GameFSM.gameData.fighters.Find(f => f.id == fighterResult.Key);
+                if (data == null || _result.experience.ContainsKey(data.id))
+                {
+                    continue;
+                }
+                FighterManager.Instance.ModifyHealth(data, fighterResult.Value.normalizedHealth);
+                FighterManager.Instance.AddExp(data, experience);
+                _result.experience[data.id] = experience;
+            }
+        }
     }
 
     private float GetRoundStartHealth(CombatManager _combat, AbstractFighter _fighter)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Combat
 {
-    /// <summary>COMBAT-10: a match of two rounds, with the power-up selection between them.</summary>
+    /// <summary>COMBAT-10/12: a match of two rounds, with the power-up selection between them, and its result.</summary>
     public class RoundsTests : CombatTestBase
     {
         [Fact]
@@ -17,9 +17,10 @@ namespace Game.Tests.Combat
             MatchSnapshot snapshot = MatchsFactory.Instance.GenerateMatchSnapshot(match, MatchDifficulties.NORMAL, true);
             Assert.Equal(2, snapshot.maxRounds);
             FighterTypes[] types = { FighterTypes.SWORD_SHIELD, FighterTypes.SPEAR, FighterTypes.SWORD_SHIELD };
+            FighterData[] lineup = new FighterData[types.Length];
             for (int k = 0; k < types.Length; k++)
             {
-                FighterData d = FighterManager.Instance.GenerateAIFighterData(types[k], 0, 5, false, 1f, null, false);
+                FighterData d = lineup[k] = FighterManager.Instance.GenerateAIFighterData(types[k], 0, 5, false, 1f, null, false);
                 GameFSM.gameData.AddFighter(d);
                 snapshot.AddFighter(d, new Vector3(-3f, 0f, k * 2f - 2f), Quaternion.LookRotation(Vector3.right), 1f, 0, true);
             }
@@ -48,8 +49,14 @@ namespace Game.Tests.Combat
             // The first power-up of the round is free: its entry's button buys it, then the window's to-combat button
             // closes it and starts round 2.
             PowerUpInfo entry = Object.FindObjectsOfType<PowerUpInfo>().Single();
+            AbstractFighter boosted = cm.GetFighters(true).First();
+            float health = boosted.MyStats.GetStat(StatType.HEALTH).GetTotalValue();
+            float damage = boosted.MyStats.GetStat(StatType.DAMAGE).GetTotalValue();
             entry.freeButton.Button.onClick.Invoke();
             Assert.False(powerUps.CanApplyPowerUp(offered, out error));
+            // The health power-up raises health by its share, and nothing else.
+            Assert.Equal(health * 1.1f, boosted.MyStats.GetStat(StatType.HEALTH).GetTotalValue(), 3);
+            Assert.Equal(damage, boosted.MyStats.GetStat(StatType.DAMAGE).GetTotalValue());
             Assert.True(window.toCombatButton.gameObject.activeSelf);
             cm.ToggleAutoMode(true);
             window.toCombatButton.Button.onClick.Invoke();
@@ -64,6 +71,10 @@ namespace Game.Tests.Combat
             Assert.True(PlayToResult(cm, 12000));
             Assert.Equal(new[] { 0, 1 }, cm.MatchResults.rounds.Select(_r => _r.roundIndex));
             Assert.Equal(cm.MatchResults.rounds[1].winnerId, cm.MatchResults.winner.id);
+            // Every fighter of the lineup wins experience, also the one who fell in round 1, who keeps his health of 0.
+            Assert.All(lineup, _d => Assert.True(cm.MatchResults.experience.ContainsKey(_d.id)));
+            FighterData fallen = lineup.Single(_d => cm.MatchResults.rounds[0].winnerFightersResults[_d.id].normalizedHealth == 0f);
+            Assert.Equal(0f, fallen.normalizedHealth);
         }
     }
 }
