@@ -90,12 +90,17 @@ namespace Game.Tests
             CombatManager cm = WaitForCombat();
             Assert.Equal(MatchTypes.MULTIPLAYER_EVENT_CONFIG, cm.MatchSnapshot.type);
             Assert.IsType<MultiplayerCombatTutorial>(Tutorial.Instance.ActiveStage);
+            // Its text stays over the setup (its Next leaves it there), whose gladiator cards take taps; once the gladiator is
+            // placed, its arrow points at the save button, which saves the defence.
             Click(TutorialPanel.Instance.nextButton);
+            NewCombatHud hud = cm.GetCombatHud();
+            Assert.True(hud.multiplayerEventConfigState.fightersScroll[0].button.interactable);
             Place(cm, fighter);
-            RebornButton save = UnityEngine.Object.FindObjectOfType<NewCombatHud>().multiplayerEventConfigState.saveConfigButton;
+            RebornButton save = hud.multiplayerEventConfigState.saveConfigButton;
             Assert.True(Combat.CombatTestBase.StepUntil(() => save.interactable, 300));
-            Assert.True(Done<MultiplayerCombatTutorial>());
+            Assert.Equal(1, Tutorial.Instance.ActiveStage.CurrentStage);
             Click(save);
+            Assert.True(Done<MultiplayerCombatTutorial>());
 
             WaitForCity();
             Assert.NotNull(GameFSM.gameData.SearchMultiplayerEvent(League.GetName()));
