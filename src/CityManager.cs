@@ -1261,6 +1261,19 @@ public partial class CityManager : MonoBehaviour
         //Pending rewards stored in the save (chests left unopened, offers, savings, event rewards)...
         foreach (RewardsRegistry pendingReward in new List<RewardsRegistry>(GameFSM.gameData.pendingRewards))
         {
+            // A reward window already showing (a chest, a spin's prize) may claim it first.
+            while (FENLAREXWindow.GetOpenedWindows() > 0)
+            {
+                yield return new WaitForEndOfFrame();
+                if (GameFSM.Instance.IsExitting)
+                {
+                    yield break;
+                }
+            }
+            if (!GameFSM.gameData.pendingRewards.Contains(pendingReward))
+            {
+                continue;
+            }
             PendingRewardsWindow rewardsWindow = pendingReward.isAGift ? CityHud.Instance.pendingGiftRewardsWindow : CityHud.Instance.pendingRewardsWindow;
             rewardsWindow.Open(pendingReward);
             while (rewardsWindow.IsOpened)
