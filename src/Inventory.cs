@@ -68,12 +68,20 @@ public class Inventory<T> where T : class
         }
     }
 
+    /// <summary>
+    /// A slot freed by the removal takes the first item waiting in the overflow list.
+    /// </summary>
     public bool RemoveItem(T _item)
     {
         int index = this.standardInventory.IndexOf(_item);
         if (index >= 0)
         {
             this.standardInventory[index] = null;
+            if (this.overflowInventory.Count > 0)
+            {
+                this.standardInventory[index] = this.overflowInventory[0];
+                this.overflowInventory.RemoveAt(0);
+            }
             return true;
         }
         return this.overflowInventory.Remove(_item);

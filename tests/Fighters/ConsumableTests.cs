@@ -48,6 +48,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PotionsBeyondTheStoresSlotsComeUpAsSlotsFree()
+        {
+            this.BootCity();
+            CityFighter fighter = this.Hire(FighterTypes.SWORD_SHIELD, 2);
+            int given = GameFSM.INITIAL_CONSUMABLES_CAPACITY + 2;
+            for (int i = 0; i < given; i++)
+            {
+                Give();
+            }
+            int xp = fighter.Data.totalExperience;
+
+            // Each opening of the overlay lists what stands in the slots; used ones make room for the rest.
+            CityHud.Instance.FighterWindow.OpenWithOwnedFighter(fighter);
+            EngineLoop.Step(30);
+            FighterDetailView view = CityHud.Instance.FighterWindow.fighterView.fighterView;
+            for (int round = 0; round < 2; round++)
+            {
+                Click(view.consumablesBtn);
+                foreach (FighterDetailConsumableSelect entry in view.consumableOverlay.itemsList.ToList())
+                {
+                    Click(entry.btn);
+                }
+            }
+
+            Assert.Equal(xp + 100 * given, fighter.Data.totalExperience);
+            Assert.Empty(GameFSM.gameData.inventoryConsumable.GetAllItems(true));
+        }
+
+        [Fact]
         public void AtTheLastLevelThePotionIsRefusedAndKept()
         {
             this.BootCity();
