@@ -2750,13 +2750,13 @@ public class FighterManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks distinct random skills the fighter lacks. The tutorial always returns firstTwoSkills,
-    /// whatever the quantity. Passive skills fall back to the whole table when the info lists none.
+    /// Picks distinct random skills the fighter lacks. The tutorial returns firstTwoSkills for a slot
+    /// of their type, whatever the quantity. Passive skills fall back to the whole table when the info lists none.
     /// </summary>
     public SkillScriptableObject[] GetRandomSkills(int _level, bool _passive, FighterData _fighter, int _quantityOfSkills, bool _reduceChance = true)
     {
         bool isTutorial = Tutorial.Instance != null && Tutorial.Instance.IsActive() && !Tutorial.Instance.isTutorialDone<LevelUpTutorial>();
-        if (isTutorial)
+        if (isTutorial && (firstTwoSkills[0] is PassiveSkillSO) == _passive)
             return firstTwoSkills;
 
         SkillScriptableObject[] chosedSkills = new SkillScriptableObject[_quantityOfSkills];

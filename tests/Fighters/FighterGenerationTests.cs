@@ -100,7 +100,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASkillUnlockOffersSkillsTheFighterLacksAndKeepsThemPending()
+        public void ASkillUnlockOffersSkillsOfItsSlotTypeTheFighterLacksAndKeepsThemPending()
         {
             this.BootCity();
             FighterData data = this.Hire(FighterTypes.SWORD_SHIELD, 0).Data;
@@ -119,6 +119,14 @@ namespace Game.Tests
             SkillScriptableObject[] again;
             FighterManager.Instance.GenerateRandomSetOfSkillsToSelect(data, true, out again, out level, out active);
             Assert.Equal(offer.Select(s => s.ID()), again.Select(s => s.ID()));
+
+            // Before the level-up tutorial is done, a passive slot (meta level 3) is offered passive skills too.
+            Assert.False(Tutorial.Instance.isTutorialDone<LevelUpTutorial>());
+            FighterData third = this.Hire(FighterTypes.SWORD_SHIELD, 3).Data;
+            third.passiveSkills.Clear();
+            Assert.True(FighterManager.Instance.GenerateRandomSetOfSkillsToSelect(third, false, out offer, out level, out active));
+            Assert.False(active);
+            Assert.All(offer, s => Assert.IsType<PassiveSkillSO>(s));
         }
     }
 }
