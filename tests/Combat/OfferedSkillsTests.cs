@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Combat
+{
+    /// <summary>COMBAT-7 and COMBAT-8: the skills the loot tables offer a fighter, each run in the first combat as the
+    /// game runs it (cast as the skills AI casts, passives through their combat events).</summary>
+    public class OfferedSkillsTests : CombatTestBase
+    {
+        private static string[] Offered(string _table)
+        {
+            return Resources.Load<AutoStaticLootTable>("LootTables/" + _table).GetComponentsInChildren<StaticLootItem>(true).Select(i => i.ID).ToArray();
+        }
+
+        /// <summary>The player's fighter of the first combat, holding the given skills, placed as the intro places it.</summary>
+        private static AbstractFighter PlaceWithSkills(CombatManager _cm, IEnumerable<string> _active, IEnumerable<string> _passive)
+        {
+            FighterData data = FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 0, 1, false, 1f, null, false);
+            data.activeSkills.Clear();
+            data.passiveSkills.Clear();
+            foreach (string id in _active)
+            {
+                data.AddNewSkill(id, false, 0);
+            }
+            foreach (string id in _passive)
+            {
+                data.AddNewSkill(id, true, 0);
+            }
+            _cm.AddPlayerFighterManually(data, new Vector3(-3f, 0f, 0f), Quaternion.LookRotation(Vector3.right), true, null, true);
+            StepUntil(() => _cm.CanStartCombat(), 300);
+            return _cm.GetFighters(true).Single();
+        }
+
+        [Fact]
+        public void EveryOfferedActiveSkill_IsCastInAFight_AndRunsWithoutAnError()
+        {
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            string[] offered = Offered("AutoLootTableActiveSkills");
+            AbstractFighter mine = PlaceWithSkills(cm, offered, new string[0]);
+            Assert.Equal(offered, mine.activeSkills.Select(s => s.ID()));
+            // The turns are handed by hand, so the fighters stand still between the casts.
+            cm.TurnsManager.autoStepsIncrease = false;
+            cm.TurnsManager.Initialize(cm.GetFighters());
+            HashSet<DamageTypes> conditions = new HashSet<DamageTypes>();
+            foreach (AbstractFighter fighter in cm.GetFighters())
+            {
+                fighter.OnConditionAdded += (_condition, _quantity) => conditions.Add(_condition.GetDamageType());
+            }
+
+            List<string> failed = new List<string>();
+            ActionController created = null;
+            cm.SkillsManager.OnActiveSkillActionCreated += _a => created = _a;
+            foreach (ActiveSkillSO skill in mine.activeSkills)
+            {
+                StepUntil(() => !mine.IsExecutingASkill(), 600);
+                AbstractFighter enemy = cm.GetFighters(false).OrderBy(f => Vector3.Distance(f.transform.position, mine.transform.position)).First();
+                AbstractFighter target = skill.skillTarget == SkillTarget.ENEMY ? enemy : mine;
+                Vector3 position = skill.skillTarget == SkillTarget.FLOOR ? mine.GetPoint().Neighbors()
+                    .First(c => cm.Grid.IsInsideGrid(c) && cm.Grid.GetCell(c).IsAccessible(null) && cm.Grid.GetCell(c).CanStay).Position3D() : target.transform.position;
+                int errors = EngineLoop.exceptionCount;
+                created = null;
+                cm.skillPointsManagerPlayer.AddSkillPoints(100, true);
+                foreach (AbstractFighter fighter in cm.GetFighters())
+                {
+                    fighter.MyLifeModule.SetLifeProgress(fighter == mine ? 0.5f : 1f);
+                }
+                bool cast;
+                try
+                {
+                    cast = cm.SkillsManager.ApplyActiveSkill(skill, mine, target, position, true);
+                }
+                catch (System.Exception e)
+                {
+                    failed.Add(skill.ID() + " " + e);
+                    continue;
+                }
+                StepUntil(() => created == null || created.HasFinished() || EngineLoop.exceptionCount != errors, 600);
+                if (!cast || (object)created == null || EngineLoop.exceptionCount != errors)
+                {
+                    failed.Add(skill.ID() + (cast ? "" : " (not cast)") + (EngineLoop.exceptionCount != errors ? " " + EngineLoop.lastException : ""));
+                }
+            }
+            Assert.Empty(failed);
+            // The conditions their hits bring: armour break (ShieldBash), bleed (Whirlwind), a heal (DashWithAttack), stun.
+            Assert.Superset(new HashSet<DamageTypes> { DamageTypes.ARMOR_BREAK, DamageTypes.BLEED, DamageTypes.LIFE_ON_HIT, DamageTypes.STUN }, conditions);
+        }
+
+        [Fact]
+        public void SkillsAI_CastsHealAndStunJump_OnAStepStart()
+        {
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            AbstractFighter mine = PlaceWithSkills(cm, new[] { "Heal", "StunJump" }, new string[0]);
+            cm.TurnsManager.autoStepsIncrease = false;
+            cm.TurnsManager.Initialize(cm.GetFighters());
+            SkillsAIEvaluator ai = cm.skillsAIDirector.attackerEvaluator;
+            ai.Initialize(1f, true);
+            HashSet<string> cast = new HashSet<string>();
+            cm.SkillsManager.OnSkillApplied += (_skill, _action, _duplicated, _interrupted, _inmediate) => cast.Add(_skill.ID());
+
+            for (int i = 0; i < 6 && cast.Count < 2; i++)
+            {
+                cm.skillPointsManagerPlayer.AddSkillPoints(100, true);
+                mine.MyLifeModule.SetLifeProgress(0.3f);
+                ai.SkillsEvaluation(SkillAIEvaluationTrigger.OnStepStart, mine);
+                StepUntil(() => !mine.IsExecutingASkill(), 600);
+            }
+            Assert.Equal(new HashSet<string> { "Heal", "StunJump" }, cast);
+        }
+
+        [Fact]
+        public void EveryOfferedPassiveSkill_ReactsToItsCombatEvent_InAFightPlayedToItsResult()
+        {
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            HashSet<string> applied = new HashSet<string>();
+            cm.SkillsManager.OnPassiveSkillApplied += (_skill, _action, _executer, _target, _positive, _text) => applied.Add(_skill.ID());
+            string[] offered = Offered("AutoLootTablePassiveSkills");
+            AbstractFighter mine = PlaceWithSkills(cm, new string[0], offered);
+            Assert.Equal(offered, mine.passiveSkills.Select(s => s.ID()));
+            int errors = EngineLoop.exceptionCount;
+
+            cm.StartCombat();
+            cm.ToggleAutoMode(true);
+            Assert.True(PlayToResult(cm));
+
+            Assert.Equal(errors, EngineLoop.exceptionCount);
+            Assert.Equal(offered.OrderBy(i => i), applied.OrderBy(i => i));
+        }
+    }
+}
