@@ -81,14 +81,18 @@ namespace Game.Tests.Combat
                 {
                     failed.Add(skill.ID() + (cast ? "" : " (not cast)") + (EngineLoop.exceptionCount != errors ? " " + EngineLoop.lastException : ""));
                 }
+                else if (skill.skillTarget == SkillTarget.FLOOR && mine.GetPoint() != Settworks.Hexagons.HexCoord.AtPosition(position))
+                {
+                    failed.Add(skill.ID() + " (did not land on its cell)");
+                }
             }
             Assert.Empty(failed);
-            // The conditions their hits bring: armour break (ShieldBash), bleed (Whirlwind), a heal (DashWithAttack), stun.
+            // The conditions their hits bring: armour break (ShieldBash), bleed (Throw), a heal (DashWithAttack), stun (StunJump).
             Assert.Superset(new HashSet<DamageTypes> { DamageTypes.ARMOR_BREAK, DamageTypes.BLEED, DamageTypes.LIFE_ON_HIT, DamageTypes.STUN }, conditions);
         }
 
         [Fact]
-        public void SkillsAI_CastsHealAndStunJump_OnAStepStart()
+        public void SkillsAI_CastsHealAndStunJump_OnTheirTriggers()
         {
             CombatManager cm = BootToFirstCombat(this.dataFolder);
             AbstractFighter mine = PlaceWithSkills(cm, new[] { "Heal", "StunJump" }, new string[0]);
@@ -96,17 +100,15 @@ namespace Game.Tests.Combat
             cm.TurnsManager.Initialize(cm.GetFighters());
             SkillsAIEvaluator ai = cm.skillsAIDirector.attackerEvaluator;
             ai.Initialize(1f, true);
-            HashSet<string> cast = new HashSet<string>();
+            List<string> cast = new List<string>();
             cm.SkillsManager.OnSkillApplied += (_skill, _action, _duplicated, _interrupted, _inmediate) => cast.Add(_skill.ID());
+            cm.skillPointsManagerPlayer.AddSkillPoints(100, true);
+            mine.MyLifeModule.SetLifeProgress(0.3f);
 
-            for (int i = 0; i < 6 && cast.Count < 2; i++)
-            {
-                cm.skillPointsManagerPlayer.AddSkillPoints(100, true);
-                mine.MyLifeModule.SetLifeProgress(0.3f);
-                ai.SkillsEvaluation(SkillAIEvaluationTrigger.OnStepStart, mine);
-                StepUntil(() => !mine.IsExecutingASkill(), 600);
-            }
-            Assert.Equal(new HashSet<string> { "Heal", "StunJump" }, cast);
+            Assert.True(ai.SkillsEvaluation(SkillAIEvaluationTrigger.OnAllyAttacked, mine));
+            StepUntil(() => !mine.IsExecutingASkill(), 600);
+            Assert.True(ai.SkillsEvaluation(SkillAIEvaluationTrigger.Timer, mine));
+            Assert.Equal(new[] { "Heal", "StunJump" }, cast);
         }
 
         [Fact]

@@ -4,7 +4,9 @@
 // transitions with conditions on the parameters), so a controller is written as data; Animator plays it. As Resources
 // .asset files:
 //   {"$type": "UnityEngine.AnimationClip", "m_Length": 0.8, "m_Loop": false, "averageSpeed": {"x":0,"y":0,"z":1.2},
-//    "m_Events": [{"functionName": "OnHit", "time": 0.35, "floatParameter": 0, "intParameter": 0, "stringParameter": ""}]}
+//    "m_Events": [{"functionName": "OnHit", "time": 0.35, "floatParameter": 0, "intParameter": 0, "stringParameter": ""}],
+//    "parameterCurves": [{"parameter": "speedCurve", "curve": {"m_Curve": [{"time": 0, "value": 1}]}}]}
+//   (a clip's curve on an Animator float parameter drives that parameter while the clip plays, by the clip's time)
 //   {"$type": "UnityEngine.RuntimeAnimatorController", "clips": ["Anims/Idle", "Anims/Attack"],
 //    "states": [{"name": "Idle", "tag": "IdleAnimationStateTag", "clip": "Idle"}, {"name": "Attack", "clip": "Attack",
 //               "speed": 1, "behaviours": ["Anims/AttackNotification"]}],
@@ -45,6 +47,15 @@ namespace UnityEngine
         /// <summary>Root-motion speed of the clip (local space, units a second); the Animator reports it as velocity.</summary>
         public Vector3 averageSpeed;
         [SerializeField] private bool m_Loop;
+        /// <summary>Curves of the clip on Animator float parameters (Unity's animated parameters).</summary>
+        public List<ParameterCurve> parameterCurves = new List<ParameterCurve>();
+
+        [Serializable]
+        public class ParameterCurve
+        {
+            public string parameter;
+            public AnimationCurve curve;
+        }
 
         public float length { get { return this.m_Length; } set { this.m_Length = value; } }
         public bool isLooping { get { return this.m_Loop || this.wrapMode == WrapMode.Loop; } set { this.m_Loop = value; } }

@@ -495,6 +495,10 @@ namespace UnityEngine
             // As in Unity, the normalized time goes on past 1 when a non-looping clip has ended (its pose holds).
             float after = before + _dt * _playing.state.speed;
             _playing.time = after;
+            if (_playing.clip != null)
+            {
+                foreach (AnimationClip.ParameterCurve c in _playing.clip.parameterCurves) { this.floats[StringToHash(c.parameter)] = c.curve.Evaluate(after); }
+            }
             if (after > before) this.FireEvents(_playing, before, after);
         }
 
