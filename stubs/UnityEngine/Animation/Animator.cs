@@ -1,7 +1,8 @@
 // Stand-in for Unity's Animator (+ AnimatorStateInfo, AnimatorTransitionInfo, MatchTargetWeightMask, HumanBodyBones):
 // plays the state machine of its RuntimeAnimatorController (see AnimationClips.cs) as the player loop advances:
 // parameters and triggers drive the transitions, the current state reports its name/tag/normalized time, the clip of a
-// playing state raises its animation events through SendMessage on the GameObject, and state behaviours are called.
+// playing state raises its animation events through SendMessage on the GameObject and sets the float parameters it
+// animates, and state behaviours are called.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
