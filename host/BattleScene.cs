@@ -39,7 +39,8 @@ namespace Host
             {
                 { "damageArmorRelation", () => AnimationCurve.Linear(0f, 1f, 100f, 0.2f) },
                 { "healthStat", () => Resources.Load<FighterStatSO>(FighterStatSO.RESOURCES_FOLDER + "HEALTH") },
-                { "moduleTypesAndPrefabs", () => new CombatManager.ModuleTypeAndPrefab[0] },
+                { "moduleTypesAndPrefabs", () => new[] { new CombatManager.ModuleTypeAndPrefab { type = MatchTypes.MULTIPLAYER,
+                    modulePrefab = Scenes.Prefab("MultiplayerCombatModule", "MultiplayerCombatModule").GetComponent<CombatModule>() } } },
                 { "defaultModule", () => Scenes.Prefab("CombatModule", "CombatModule") },
             });
             Add("SkillsAIDirector", new Dictionary<string, Func<object>>
@@ -75,7 +76,7 @@ namespace Host
             // own, not the HUD's root.
             foreach (NewCombatHud hud in UnityEngine.Object.FindObjectsOfType<NewCombatHud>())
             {
-                foreach (NewCombatHud.BasePlaceFightersState state in new NewCombatHud.BasePlaceFightersState[] { hud.placeFightersState, hud.multiplayerEventConfigState })
+                foreach (NewCombatHud.BasePlaceFightersState state in new NewCombatHud.BasePlaceFightersState[] { hud.placeFightersState, hud.multiplayerEventConfigState, hud.multiplayerState })
                 {
                     if (state != null && state.referenceFighterCounter != null && state.referenceFighterCounter.transform.parent == hud.transform)
                     {

@@ -9,6 +9,11 @@ public class ClanWarsCapturePoint : MonoBehaviour
     [SerializeField]
     private int arenaIndex;
 
+    public int ArenaIndex
+    {
+        get { return this.arenaIndex; }
+    }
+
     public int Score
     {
         get

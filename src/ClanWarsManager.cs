@@ -40,6 +40,11 @@ public class ClanWarsManager : MonoBehaviour
     public ClanWarDetails Details { get; private set; }
 
     /// <summary>
+    /// The arena of the attack being fought (the capture point the player tapped).
+    /// </summary>
+    public int AttackedArenaIndex { get; set; }
+
+    /// <summary>
     /// War state of the player's clan (None without clan).
     /// </summary>
     public ClanWarState ClanWarState
@@ -146,6 +151,29 @@ public class ClanWarsManager : MonoBehaviour
                     _details.extraData = this.Details.extraData;
                 }
                 this.Details = _details;
+            }
+        });
+    }
+
+    /// <summary>
+    /// Posts the points of an attack on the arena the player tapped; the server's answer (the
+    /// arena's score, when it may be attacked again) updates the arena in the war details.
+    /// </summary>
+    public void PostAttackResult(int _points)
+    {
+        int arenaIndex = this.AttackedArenaIndex;
+        FENLAREXOnlineManager.Instance.ClanWarsPostAttackResult(Clan.Current.teamId, _points, arenaIndex, (int _score, DateTime _nextAttack, bool _clamped, bool _success) =>
+        {
+            if (!_success || this.Details == null || this.Details.extraData == null || arenaIndex < 0 || arenaIndex >= this.Details.extraData.arenas.Count)
+            {
+                return;
+            }
+            ClanWarDetails.WarArenaData arena = this.Details.extraData.arenas[arenaIndex];
+            arena.score = _score;
+            arena.nextAttack = _nextAttack;
+            if (_clamped)
+            {
+                Debug.Log("[ClanWarsManager] the points of the attack on arena " + arenaIndex + " were clamped");
             }
         });
     }

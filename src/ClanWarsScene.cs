@@ -47,6 +47,7 @@ public class ClanWarsScene : MonoBehaviour
         ClanWarsCapturePoint point = _source.GetComponent<ClanWarsCapturePoint>();
         if (point != null && this.matchmaking != null)
         {
+            ClanWarsManager.Instance.AttackedArenaIndex = point.ArenaIndex;
             this.matchmaking.LaunchClanWarMatchmaking(point);
         }
     }

@@ -163,6 +163,8 @@ public class MatchsFactory : MonoBehaviour
     {
         MatchSnapshot snapshot = this.NewSnapshot(_event, _difficulty);
         snapshot.type = MatchTypes.MULTIPLAYER;
+        // The handshake has charged the event's cost already.
+        snapshot.costs = new FENLAREXResourcesCollection[0];
         snapshot.revengeMatchId = _revengeMatchId;
         snapshot.totalPower = _event.GetTotalPower(_difficulty);
         snapshot.lootMetaLevel = this.GetCombatLootMetalevelBasedOnUserFighters(0f);
@@ -193,7 +195,67 @@ public class MatchsFactory : MonoBehaviour
     {
         MatchSnapshot snapshot = this.GenerateMatchSnapshot(_event, _difficulty, true);
         snapshot.type = MatchTypes.MULTIPLAYER;
+        // The handshake has charged the event's cost already.
+        snapshot.costs = new FENLAREXResourcesCollection[0];
         return snapshot;
+    }
+
+    /// <summary>
+    /// Hands the end of an online match to the game server: a clan war attack posts its points to
+    /// the attacked arena; a match against another player uploads its summary (the server keeps it
+    /// for the defender and answers with the season's state).
+    /// </summary>
+    private void SendOnlineResult(CombatManager _combat, MatchResult _result, bool _win)
+    {
+        MatchSnapshot snapshot = _result.matchSnapshot;
+        float playerLife = _combat.GetTeamNormalizeLife(true);
+        float enemyLife = _combat.GetTeamNormalizeLife(false);
+        playerLife = float.IsNaN(playerLife) ? 0f : playerLife;
+        enemyLife = float.IsNaN(enemyLife) ? 0f : enemyLife;
+        if (_combat.BaseMatch is ClanWarMultiplayerEvent)
+        {
+            // A won attack scores the life its attackers kept, a lost one the life the defenders kept for the enemy.
+            ClanWarsManager.Instance.PostAttackResult(_win ? Mathf.RoundToInt(playerLife * 100f) : -Mathf.RoundToInt(enemyLife * 100f));
+            return;
+        }
+        if (!snapshot.enemyInfo.isHuman || FENLAREXOnlineManager.Instance == null)
+        {
+            return;
+        }
+
+        MatchResultSummary summary = new MatchResultSummary();
+        summary.attacker = this.NewPlayerSummary(snapshot.playerInfo, snapshot, playerLife, _combat, true);
+        summary.defender = this.NewPlayerSummary(snapshot.enemyInfo, snapshot, enemyLife, _combat, false);
+        summary.winnerId = _result.winner.id;
+        summary.eventId = _combat.BaseMatch.GetName();
+        summary.difficulty = snapshot.difficulty;
+        summary.revengeTaken = snapshot.IsRevenge() ? 1 : 0;
+        string uploadId = OnGoingMatchController.Instance.CurrentUploadId ?? string.Empty;
+        summary.uploadId = uploadId;
+        summary.matchSnapshotId = uploadId;
+        summary.gameVersion = GameFSM.Instance.gameVersion;
+        summary.compatibilityVersion = GameFSM.Instance.compatibilityVersion;
+        FENLAREXOnlineManager.Instance.GetComponent<GameSparksManager>().UploadMatchResult(uploadId, summary, _result, null);
+    }
+
+    private MatchResultSummary.PlayerSummary NewPlayerSummary(MatchSnapshot.MatchPlayerInfo _player, MatchSnapshot _snapshot, float _life, CombatManager _combat, bool _isPlayer)
+    {
+        MatchResultSummary.PlayerSummary summary = new MatchResultSummary.PlayerSummary();
+        summary.playerId = _player.id;
+        summary.name = _player.name;
+        summary.cityLevel = _player.cityLevel;
+        summary.fame = _player.fame;
+        summary.metalevel = _snapshot.lootMetaLevel;
+        summary.remainingLifePercentage = _life;
+        summary.totalPower = _snapshot.totalPower;
+        foreach (AbstractFighter fighter in _combat.fighters)
+        {
+            if (fighter != null && fighter.IsPlayer == _isPlayer)
+            {
+                summary.playerPower += fighter.InitialPower;
+            }
+        }
+        return summary;
     }
 
     private MatchSnapshot NewSnapshot(BaseMatch _match, MatchDifficulties _difficulty)
@@ -370,6 +432,11 @@ public class MatchsFactory : MonoBehaviour
         }
         result.randomRewardsRegistry = new RewardsRegistry.SaveableRegistry(rewards);
         result.multiChests = iWin && match != null && match.multiChests;
+
+        if (iPlayed && _snapshot.type == MatchTypes.MULTIPLAYER)
+        {
+            this.SendOnlineResult(_combat, result, iWin);
+        }
 
         this.LastMatchResult = result;
         if (_onCreated != null)

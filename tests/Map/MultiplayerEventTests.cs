@@ -1,11 +1,14 @@
+using System.Collections.Generic;
 using System.Linq;
+using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>MAP-8: the multiplayer events window lists the events (Resources/Matches/MultiplayerEvents and the
-    /// server's board), an event without a defence goes to its defence setup, and the City HUD badge counts such events.</summary>
+    /// server's board), an event without a defence goes to its defence setup, and the City HUD badge counts such events.
+    /// ONLINE-2: a league match from the window is paid once, placed, fought, and its result reaches the server.</summary>
     public class MultiplayerEventTests : MapTestBase
     {
         private void BootToCity()
@@ -40,6 +43,75 @@ namespace Game.Tests
             MatchSnapshot config = SnapshotSentToCombat();
             Assert.Equal(MatchTypes.MULTIPLAYER_EVENT_CONFIG, config.type);
             Assert.False(window.IsOpened);
+        }
+
+        [Fact]
+        public void LeagueMatch_IsPaidOnce_Placed_Fought_AndItsResultReachesTheServer()
+        {
+            Random.InitState(3);
+            this.BootToCity();
+            List<GSRequestData> sent = new List<GSRequestData>();
+            System.Func<GSRequestData, GSData> server = GS.RequestHandler;
+            GS.RequestHandler = _r => { sent.Add(_r); return server(_r); };
+            LeagueEvent league = Resources.Load<LeagueEvent>("Matches/MultiplayerEvents/LeagueEvent");
+            FighterData mine = FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 0, 1, false, 1f, null, false);
+            GameFSM.gameData.AddFighter(mine);
+            MultiplayerEventData defence = MultiplayerEventData.NewFromMultiplayerEvent(league);
+            defence.fightersConfig.Add(new MultiplayerEventData.FighterEventConfig { fighterId = mine.id, position = new Vector3(-3, 0, 0) });
+            defence.RefreshDate(TimeManager.Instance.GetServerTime());
+            defence.RefreshSeasonIndex(league.GetCurrentSeasonConfigIndex(GameFSM.userSaveGame.GetUserInfo(), TimeManager.Instance.GetServerTime()));
+            GameFSM.gameData.UpdateOrCreateMultiplayerEvent(defence);
+            this.ServeEnemy(league);
+            SetResource(ResourceTypes.GOLD, 600);
+
+            CityHud.Instance.multiplayerEventsWindow.Open();
+            Tap(CityHud.Instance.multiplayerEventsWindow.GetFirstEventObjectforTutorial().GetComponent<MultiplayerEventInfo>().enterCombatButton.buyButton);
+            CombatManager cm = null;
+            NewCombatHud hud = null;
+            Assert.True(this.StepUntil(() => (cm = CombatManager.Instance) != null && Combat.CombatTestBase.IsIdle(cm)
+                && (hud = Object.FindObjectOfType<NewCombatHud>()) != null && hud.Fsm.GetCurrentState() == hud.multiplayerState, 3000));
+            Assert.Equal("UpdateLeagueScores", sent.First(r => r.GetString("eventKey") == "AROUND_DIFFICULTY_LEADERBOARD_REQUEST").GetString("lbShortCode"));
+            Assert.Equal(550, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+
+            // The player's card, then a cell of the arena: placing does not loop (combat Idle -> Idle).
+            EngineLoop.Step(30);
+            Tap(hud.multiplayerState.fightersScroll[0].button);
+            Combat.ArenaTests.Tap(new Vector3(-3f, 0f, 0f));
+            Assert.True(this.StepUntil(() => cm.CanStartCombat(), 300));
+            Tap(hud.multiplayerState.toCombatButton);
+            Assert.True(this.StepUntil(() => cm.MatchResults != null, 8000));
+            EngineLoop.Step(5);
+
+            Assert.Equal(550, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+            Assert.Same(hud.gameOverState, hud.Fsm.GetCurrentState());
+            GSRequestData upload = Assert.Single(sent, r => r.GetString("eventKey") == "SAVE_MATCH_RESULT");
+            Assert.Equal(GameFSM.userSaveGame.GetUserInfo().GetUserId(), upload.GetString("attackerId"));
+            Assert.Equal("E1", upload.GetString("defenderId"));
+            Assert.Equal(cm.MatchResults.winner.id, upload.GetString("winnerId"));
+            Assert.Equal("LeagueEvent", upload.GetString("eventId"));
+            // The server's answer ends the season.
+            Assert.Equal(4, GameFSM.liveData.seasonIndex);
+        }
+
+        /// <summary>The league's board holds player E1, whose uploaded save defends the league with a gladiator; the
+        /// match's result is answered with the end of season 4.</summary>
+        private void ServeEnemy(MultiplayerEvent _league)
+        {
+            GameData enemySave = new GameData();
+            enemySave.fighters.Add(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 1, 1, true, 1f,
+                Resources.Load<FighterPresetSO>("DefaultFighterPreset"), false));
+            MultiplayerEventData defence = MultiplayerEventData.NewFromMultiplayerEvent(_league);
+            defence.fightersConfig.Add(new MultiplayerEventData.FighterEventConfig { fighterId = enemySave.fighters[0].id, position = new Vector3(2, 0, 3) });
+            enemySave.UpdateOrCreateMultiplayerEvent(defence);
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(this.dataFolder, "UP1"), FENLAREXSerializator<GameData>.SerializeToBytes(enemySave, ConversionMode.None));
+            string joined = Newtonsoft.Json.JsonConvert.SerializeObject(UserInfo.MultiplayerEvent.ToJSON(new UserInfo.MultiplayerEvent { eventId = _league.name })).Replace('"', '\'');
+            this.answers["AROUND_DIFFICULTY_LEADERBOARD_REQUEST"] = _r => Json("{'scriptData': {'" + _r.GetString("lbShortCode") + "': [{'userId': 'E1', 'userName': 'One'}]}}");
+            this.answers["LOAD_USER_INFO"] = _r => _r.GetString("playerIdTarget") == null ? Json("{'scriptData': {}}") : Json("{'scriptData': {'player': {"
+                + "'playerID': 'E1', 'customUserName': 'One', 'fame': 321, 'gameDataUploadId': 'UP1', "
+                + "'compatibilityVersion': " + GameFSM.userSaveGame.user.compatibilityVersion + ", 'multiplayerEvents': {'" + _league.name + "': " + joined + "}}}}");
+            this.answers[".GetUploadedRequest"] = _r => Json("{'url': 'file://" + this.dataFolder + "/" + _r.GetString("uploadId") + "'}");
+            this.answers["GET_SERVER_TIME"] = _r => Json("{'scriptData': {'serverTime': 1700000000000}}");
+            this.answers["SAVE_MATCH_RESULT"] = _r => Json("{'scriptData': {'SEASON_ENDED': 4, 'SEASON_END_DATE': 1700000000000}}");
         }
 
         [Fact]
