@@ -167,6 +167,14 @@ public class MultiplayerEventsController : MonoBehaviour
         });
     }
 
+    /// <summary>
+    /// The results of the last check (matches played against the player).
+    /// </summary>
+    public List<MatchResultSummary> GetMatchResults()
+    {
+        return this.newMatchResults;
+    }
+
     public bool ThereAreNewMatchResults()
     {
         return this.newMatchResults.Count > 0;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GameSparks.Core;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -112,6 +113,30 @@ namespace Game.Tests
             this.answers[".GetUploadedRequest"] = _r => Json("{'url': 'file://" + this.dataFolder + "/" + _r.GetString("uploadId") + "'}");
             this.answers["GET_SERVER_TIME"] = _r => Json("{'scriptData': {'serverTime': 1700000000000}}");
             this.answers["SAVE_MATCH_RESULT"] = _r => Json("{'scriptData': {'SEASON_ENDED': 4, 'SEASON_END_DATE': 1700000000000}}");
+        }
+
+        [Fact]
+        public void ResultsWindow_ListsTheResults_AndOffersRevengeOnALostDefence()
+        {
+            this.answers["RETRIEVE_MATCH_RESULTS"] = _r => Json("{'scriptData': {'matchResults': ["
+                + "{'id': 'R1', 'attackerId': 'E1', 'attackerName': 'One', 'winnerId': 'E1', 'eventId': 'LeagueEvent', 'matchDifficulty': 'NORMAL'},"
+                + "{'id': 'R2', 'attackerId': 'E2', 'attackerName': 'Two', 'winnerId': '" + GameFSM.userSaveGame.GetUserInfo().GetUserId() + "', 'eventId': 'LeagueEvent', 'matchDifficulty': 'NORMAL'}]}}");
+            this.BootToCity();
+            MultiplayerResultsWindow window = CityHud.Instance.multiplayerResultsWindow;
+            // The City's start asks about notifications first, then for the results of the matches played against the player.
+            Assert.True(this.StepUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 300));
+            Tap(CityHud.Instance.yesNoWindow.noButton);
+            Assert.True(this.StepUntil(() => window.IsOpened, 600));
+
+            Assert.Equal(new[] { "One", "Two" }, window.resultsContent.GetComponentsInChildren<Text>().Where(t => t.gameObject.activeSelf)
+                .Select(t => t.text.Split(':')[0]));
+            RebornButton revenge = Assert.Single(window.resultsContent.GetComponentsInChildren<RebornButton>().Where(b => b.gameObject.activeSelf));
+            Tap(revenge);
+
+            Assert.False(window.IsOpened);
+            Assert.Same(GameFSM.Instance.multiplayerCombatHandshakeState, GameFSM.Instance.loadingState.nextState);
+            Assert.Equal("E1", GameFSM.Instance.loadingState._newStateParameters["enemyUserId"]);
+            Assert.Equal("R1", GameFSM.Instance.loadingState._newStateParameters["idOfMatchResultSummaryIfRevenge"]);
         }
 
         [Fact]
