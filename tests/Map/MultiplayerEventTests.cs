@@ -9,7 +9,8 @@ namespace Game.Tests
 {
     /// <summary>MAP-8: the multiplayer events window lists the events (Resources/Matches/MultiplayerEvents and the
     /// server's board), an event without a defence goes to its defence setup, and the City HUD badge counts such events.
-    /// ONLINE-2: a league match from the window is paid once, placed, fought, and its result reaches the server.</summary>
+    /// ONLINE-2: a league match from the window is paid once, placed, fought, and its result reaches the server; the results
+    /// window offers revenge. ONLINE-4: a clan-war attack from the clan wars map is fought and posts its points.</summary>
     public class MultiplayerEventTests : MapTestBase
     {
         private void BootToCity()
@@ -92,6 +93,55 @@ namespace Game.Tests
             Assert.Equal("LeagueEvent", upload.GetString("eventId"));
             // The server's answer ends the season.
             Assert.Equal(4, GameFSM.liveData.seasonIndex);
+        }
+
+        [Fact]
+        public void ClanWarAttack_FromTheMap_IsFought_AndItsPointsReachTheServer()
+        {
+            Random.InitState(3);
+            this.answers["GET_MY_TEAM"] = _r => Json("{'scriptData': {'teams': [{'teamType': 'CLAN', 'teamId': 'T1', 'teamName': 'Wolves', "
+                + "'owner': {'id': 'P2', 'displayName': 'Two'}, 'members': [{'id': 'P2', 'displayName': 'Two', 'online': false}]}], "
+                + "'extra': {'minRank': 5, 'isOpen': true, 'totalRank': 300, 'totalPower': 900, 'time': 864000000, 'lastEvent': 42, 'clanWarState': " + (int)ClanWarState.InWar
+                + ", 'roles': [], 'playerLevel': [3], 'playerFame': [1], 'playerPower': [1], 'playerIcon': [1], 'playerActivity': [0]}}}");
+            // The war's teams carry their orders (an object keyed by order), the arenas are three: the enemy leads the first.
+            this.answers["CLAN_WARS_GET_DETAILS"] = _r => Json("{'scriptData': {'IsDetailed': true, 'IsParticipant': true, 'Details': {'ownerTeamID': 'T1', "
+                + "'teams': [{'id': 'T1', 'teamName': 'Wolves', 'orders': {'o1': {'playerId': 'P2', 'orderType': 1, 'targetIndex': 0}}}, {'id': 'T9', 'teamName': 'Bears'}], "
+                + "'arenas': [{'score': -3}, {'score': 0}, {'score': 2}]}}}");
+            this.answers["CLAN_WARS_FIND_PLAYERS"] = _r => Json("{'scriptData': {'players': [{'id': 'E1', 'power': 100}]}}");
+            this.answers["CLAN_WARS_POST_ATTACK_RESULT"] = _r => Json("{'scriptData': {'ArenaScore': 7, 'NextAttack': 1700000600000}}");
+            this.BootToCity();
+            List<GSRequestData> sent = new List<GSRequestData>();
+            System.Func<GSRequestData, GSData> server = GS.RequestHandler;
+            GS.RequestHandler = _r => { sent.Add(_r); return server(_r); };
+            this.ServeEnemy(Resources.Load<LeagueEvent>("Matches/MultiplayerEvents/LeagueEvent"));
+            GameFSM.gameData.AddFighter(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 0, 1, false, 1f, null, false));
+
+            Assert.True(this.StepUntil(() => CityHud.Instance.clanWarsButton.gameObject.activeSelf, 300));
+            Tap(CityHud.Instance.clanWarsButton);
+            Assert.True(this.StepUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.clanWarsState && ClanWarsScene.Instance != null
+                && ClanWarsManager.Instance.Details != null && !ClanWarsManager.Instance.IsRequestingDetails(), 1500));
+            Assert.Equal("P2", ClanWarsManager.Instance.MyTeam.orders.Single().playerId);
+            Tap(ClanWarsScene.Instance.capturePoints[0].GetComponent<RebornButton>());
+            CombatManager cm = null;
+            NewCombatHud hud = null;
+            Assert.True(this.StepUntil(() => (cm = CombatManager.Instance) != null && Combat.CombatTestBase.IsIdle(cm)
+                && (hud = Object.FindObjectOfType<NewCombatHud>()) != null && hud.Fsm.GetCurrentState() == hud.multiplayerState, 3000));
+            Assert.IsType<ClanWarMultiplayerEvent>(cm.BaseMatch);
+
+            EngineLoop.Step(30);
+            Tap(hud.multiplayerState.fightersScroll[0].button);
+            Combat.ArenaTests.Tap(new Vector3(-3f, 0f, 0f));
+            Assert.True(this.StepUntil(() => cm.CanStartCombat(), 300));
+            Tap(hud.multiplayerState.toCombatButton);
+            Assert.True(this.StepUntil(() => cm.MatchResults != null, 8000));
+            EngineLoop.Step(5);
+
+            GSRequestData post = Assert.Single(sent, r => r.GetString("eventKey") == "CLAN_WARS_POST_ATTACK_RESULT");
+            Assert.Equal("T1", post.GetString("teamId"));
+            Assert.Equal(0L, post.GetLong("arenaIndex"));
+            Assert.Equal(cm.MatchResults.IAmTheWinner(), post.GetLong("points") > 0);
+            // The server's answer is the arena's new score.
+            Assert.Equal(7, ClanWarsScene.Instance == null ? ClanWarsManager.Instance.Details.extraData.arenas[0].score : ClanWarsScene.Instance.capturePoints[0].Score);
         }
 
         /// <summary>The league's board holds player E1, whose uploaded save defends the league with a gladiator; the

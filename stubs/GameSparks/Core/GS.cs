@@ -109,7 +109,7 @@ namespace GameSparks.Core
                 answer = requestHandler(sent) ?? ErrorData("timeout");
             }
             string requestClass = _request.data.GetString("@class") ?? string.Empty;
-            Dictionary<string, object> responseData = new Dictionary<string, object>(answer.BaseData);
+            Dictionary<string, object> responseData = GSJson.Nest(answer.BaseData);
             if (!responseData.ContainsKey("@class"))
             {
                 responseData["@class"] = requestClass.EndsWith("Request") ? requestClass.Substring(0, requestClass.Length - "Request".Length) + "Response" : requestClass;

@@ -88,6 +88,37 @@ namespace GameSparks.Core
             return _value;
         }
 
+        /// <summary>An object's values as the SDK hands them to the game: nested objects as GSData, also inside lists.</summary>
+        internal static Dictionary<string, object> Nest(IDictionary<string, object> _data)
+        {
+            Dictionary<string, object> result = new Dictionary<string, object>();
+            foreach (KeyValuePair<string, object> pair in _data)
+            {
+                result[pair.Key] = NestValue(pair.Value);
+            }
+            return result;
+        }
+
+        private static object NestValue(object _value)
+        {
+            GSData gsData = _value as GSData;
+            IDictionary<string, object> dictionary = gsData != null ? gsData.BaseData : _value as IDictionary<string, object>;
+            if (dictionary != null)
+            {
+                return new GSData(Nest(dictionary));
+            }
+            if (_value is IList && !(_value is string))
+            {
+                List<object> list = new List<object>();
+                foreach (object item in (IList)_value)
+                {
+                    list.Add(NestValue(item));
+                }
+                return list;
+            }
+            return _value;
+        }
+
         /// <summary>A deep copy of a value as plain JSON values (what the server would receive).</summary>
         internal static object Copy(object _value)
         {
