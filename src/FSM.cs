@@ -7,7 +7,7 @@ using UnityEngine;
 /// Generic state machine living as a component on its owner's GameObject. States get Init once when
 /// added, Enter/Exit on every change (with an optional Hashtable of parameters) and Update/LateUpdate
 /// every frame while current. A change requested while another change is running (e.g. from inside
-/// Enter) is queued and applied right after it; a change to the current state is ignored.
+/// Enter) is queued and applied right after it.
 /// </summary>
 public class FSM : MonoBehaviour
 {
@@ -129,12 +129,6 @@ public class FSM : MonoBehaviour
 
     private void DoChangeState(FSMState _newState, Hashtable _parameters)
     {
-        // A change to the state already current is no change: it is not re-entered.
-        if (_newState != null && _newState == this.currentState)
-        {
-            return;
-        }
-
         // A state not added yet is adopted, so it always has its owner and machine.
         if (_newState != null && _newState.fsm != this)
         {

@@ -2124,10 +2124,10 @@ public class NewCombatHud : MonoBehaviour
 			Fsm.ChangeState(selectpowerUpState);
 			return;
 		}
-		// Idle is ignored while already placing fighters, so a repeated idle notification does not
-		// re-enter the placement state and rebuild it. Among the idle destinations, explore mode
-		// takes priority, then replay, then the match type.
-		if (Fsm.GetCurrentState() != placeFightersState && _newState == CombatManager.Instance.idleState)
+		// Idle is ignored while already placing fighters (in any placement state), so a repeated idle
+		// notification does not re-enter the placement state and rebuild it. Among the idle
+		// destinations, explore mode takes priority, then replay, then the match type.
+		if (!(Fsm.GetCurrentState() is BasePlaceFightersState) && _newState == CombatManager.Instance.idleState)
 		{
 			if (CombatManager.Instance.ExploreMode)
 			{
