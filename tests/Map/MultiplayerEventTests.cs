@@ -1,11 +1,16 @@
+using System.Collections.Generic;
 using System.Linq;
+using GameSparks.Core;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>MAP-8: the multiplayer events window lists the events (Resources/Matches/MultiplayerEvents and the
-    /// server's board), an event without a defence goes to its defence setup, and the City HUD badge counts such events.</summary>
+    /// server's board), an event without a defence goes to its defence setup, and the City HUD badge counts such events.
+    /// ONLINE-2: a league match from the window is paid once, placed, fought, and its result reaches the server; the results
+    /// window offers revenge. ONLINE-4: a clan-war attack from the clan wars map is fought and posts its points.</summary>
     public class MultiplayerEventTests : MapTestBase
     {
         private void BootToCity()
@@ -40,6 +45,148 @@ namespace Game.Tests
             MatchSnapshot config = SnapshotSentToCombat();
             Assert.Equal(MatchTypes.MULTIPLAYER_EVENT_CONFIG, config.type);
             Assert.False(window.IsOpened);
+        }
+
+        [Fact]
+        public void LeagueMatch_IsPaidOnce_Placed_Fought_AndItsResultReachesTheServer()
+        {
+            Random.InitState(3);
+            this.BootToCity();
+            List<GSRequestData> sent = new List<GSRequestData>();
+            System.Func<GSRequestData, GSData> server = GS.RequestHandler;
+            GS.RequestHandler = _r => { sent.Add(_r); return server(_r); };
+            LeagueEvent league = Resources.Load<LeagueEvent>("Matches/MultiplayerEvents/LeagueEvent");
+            FighterData mine = FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 0, 1, false, 1f, null, false);
+            GameFSM.gameData.AddFighter(mine);
+            MultiplayerEventData defence = MultiplayerEventData.NewFromMultiplayerEvent(league);
+            defence.fightersConfig.Add(new MultiplayerEventData.FighterEventConfig { fighterId = mine.id, position = new Vector3(-3, 0, 0) });
+            defence.RefreshDate(TimeManager.Instance.GetServerTime());
+            defence.RefreshSeasonIndex(league.GetCurrentSeasonConfigIndex(GameFSM.userSaveGame.GetUserInfo(), TimeManager.Instance.GetServerTime()));
+            GameFSM.gameData.UpdateOrCreateMultiplayerEvent(defence);
+            this.ServeEnemy(league);
+            SetResource(ResourceTypes.GOLD, 600);
+
+            CityHud.Instance.multiplayerEventsWindow.Open();
+            Tap(CityHud.Instance.multiplayerEventsWindow.GetFirstEventObjectforTutorial().GetComponent<MultiplayerEventInfo>().enterCombatButton.buyButton);
+            CombatManager cm = null;
+            NewCombatHud hud = null;
+            Assert.True(this.StepUntil(() => (cm = CombatManager.Instance) != null && Combat.CombatTestBase.IsIdle(cm)
+                && (hud = Object.FindObjectOfType<NewCombatHud>()) != null && hud.Fsm.GetCurrentState() == hud.multiplayerState, 3000));
+            Assert.Equal("UpdateLeagueScores", sent.First(r => r.GetString("eventKey") == "AROUND_DIFFICULTY_LEADERBOARD_REQUEST").GetString("lbShortCode"));
+            Assert.Equal(550, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+
+            // The player's card, then a cell of the arena: placing does not loop (combat Idle -> Idle).
+            EngineLoop.Step(30);
+            Tap(hud.multiplayerState.fightersScroll[0].button);
+            Combat.ArenaTests.Tap(new Vector3(-3f, 0f, 0f));
+            Assert.True(this.StepUntil(() => cm.CanStartCombat(), 300));
+            Tap(hud.multiplayerState.toCombatButton);
+            Assert.True(this.StepUntil(() => cm.MatchResults != null, 8000));
+            EngineLoop.Step(5);
+
+            Assert.Equal(550, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+            Assert.Same(hud.gameOverState, hud.Fsm.GetCurrentState());
+            GSRequestData upload = Assert.Single(sent, r => r.GetString("eventKey") == "SAVE_MATCH_RESULT");
+            Assert.Equal(GameFSM.userSaveGame.GetUserInfo().GetUserId(), upload.GetString("attackerId"));
+            Assert.Equal("E1", upload.GetString("defenderId"));
+            Assert.Equal(cm.MatchResults.winner.id, upload.GetString("winnerId"));
+            Assert.Equal("LeagueEvent", upload.GetString("eventId"));
+            // The server's answer ends the season.
+            Assert.Equal(4, GameFSM.liveData.seasonIndex);
+        }
+
+        [Fact]
+        public void ClanWarAttack_FromTheMap_IsFought_AndItsPointsReachTheServer()
+        {
+            Random.InitState(3);
+            this.answers["GET_MY_TEAM"] = _r => Json("{'scriptData': {'teams': [{'teamType': 'CLAN', 'teamId': 'T1', 'teamName': 'Wolves', "
+                + "'owner': {'id': 'P2', 'displayName': 'Two'}, 'members': [{'id': 'P2', 'displayName': 'Two', 'online': false}]}], "
+                + "'extra': {'minRank': 5, 'isOpen': true, 'totalRank': 300, 'totalPower': 900, 'time': 864000000, 'lastEvent': 42, 'clanWarState': " + (int)ClanWarState.InWar
+                + ", 'roles': [], 'playerLevel': [3], 'playerFame': [1], 'playerPower': [1], 'playerIcon': [1], 'playerActivity': [0]}}}");
+            // The war's teams carry their orders (an object keyed by order), the arenas are three: the enemy leads the first.
+            this.answers["CLAN_WARS_GET_DETAILS"] = _r => Json("{'scriptData': {'IsDetailed': true, 'IsParticipant': true, 'Details': {'ownerTeamID': 'T1', "
+                + "'teams': [{'id': 'T1', 'teamName': 'Wolves', 'orders': {'o1': {'playerId': 'P2', 'orderType': 1, 'targetIndex': 0}}}, {'id': 'T9', 'teamName': 'Bears'}], "
+                + "'arenas': [{'score': -3}, {'score': 0}, {'score': 2}]}}}");
+            this.answers["CLAN_WARS_FIND_PLAYERS"] = _r => Json("{'scriptData': {'players': [{'id': 'E1', 'power': 100}]}}");
+            this.answers["CLAN_WARS_POST_ATTACK_RESULT"] = _r => Json("{'scriptData': {'ArenaScore': 7, 'NextAttack': 1700000600000}}");
+            this.BootToCity();
+            List<GSRequestData> sent = new List<GSRequestData>();
+            System.Func<GSRequestData, GSData> server = GS.RequestHandler;
+            GS.RequestHandler = _r => { sent.Add(_r); return server(_r); };
+            this.ServeEnemy(Resources.Load<LeagueEvent>("Matches/MultiplayerEvents/LeagueEvent"));
+            GameFSM.gameData.AddFighter(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 0, 1, false, 1f, null, false));
+
+            Assert.True(this.StepUntil(() => CityHud.Instance.clanWarsButton.gameObject.activeSelf, 300));
+            Tap(CityHud.Instance.clanWarsButton);
+            Assert.True(this.StepUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.clanWarsState && ClanWarsScene.Instance != null
+                && ClanWarsManager.Instance.Details != null && !ClanWarsManager.Instance.IsRequestingDetails(), 1500));
+            Assert.Equal("P2", ClanWarsManager.Instance.MyTeam.orders.Single().playerId);
+            Tap(ClanWarsScene.Instance.capturePoints[0].GetComponent<RebornButton>());
+            CombatManager cm = null;
+            NewCombatHud hud = null;
+            Assert.True(this.StepUntil(() => (cm = CombatManager.Instance) != null && Combat.CombatTestBase.IsIdle(cm)
+                && (hud = Object.FindObjectOfType<NewCombatHud>()) != null && hud.Fsm.GetCurrentState() == hud.multiplayerState, 3000));
+            Assert.IsType<ClanWarMultiplayerEvent>(cm.BaseMatch);
+
+            EngineLoop.Step(30);
+            Tap(hud.multiplayerState.fightersScroll[0].button);
+            Combat.ArenaTests.Tap(new Vector3(-3f, 0f, 0f));
+            Assert.True(this.StepUntil(() => cm.CanStartCombat(), 300));
+            Tap(hud.multiplayerState.toCombatButton);
+            Assert.True(this.StepUntil(() => cm.MatchResults != null, 8000));
+            EngineLoop.Step(5);
+
+            GSRequestData post = Assert.Single(sent, r => r.GetString("eventKey") == "CLAN_WARS_POST_ATTACK_RESULT");
+            Assert.Equal("T1", post.GetString("teamId"));
+            Assert.Equal(0L, post.GetLong("arenaIndex"));
+            Assert.Equal(cm.MatchResults.IAmTheWinner(), post.GetLong("points") > 0);
+            // The server's answer is the arena's new score.
+            Assert.Equal(7, ClanWarsScene.Instance == null ? ClanWarsManager.Instance.Details.extraData.arenas[0].score : ClanWarsScene.Instance.capturePoints[0].Score);
+        }
+
+        /// <summary>The league's board holds player E1, whose uploaded save defends the league with a gladiator; the
+        /// match's result is answered with the end of season 4.</summary>
+        private void ServeEnemy(MultiplayerEvent _league)
+        {
+            GameData enemySave = new GameData();
+            enemySave.fighters.Add(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 1, 1, true, 1f,
+                Resources.Load<FighterPresetSO>("DefaultFighterPreset"), false));
+            MultiplayerEventData defence = MultiplayerEventData.NewFromMultiplayerEvent(_league);
+            defence.fightersConfig.Add(new MultiplayerEventData.FighterEventConfig { fighterId = enemySave.fighters[0].id, position = new Vector3(2, 0, 3) });
+            enemySave.UpdateOrCreateMultiplayerEvent(defence);
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(this.dataFolder, "UP1"), FENLAREXSerializator<GameData>.SerializeToBytes(enemySave, ConversionMode.None));
+            string joined = Newtonsoft.Json.JsonConvert.SerializeObject(UserInfo.MultiplayerEvent.ToJSON(new UserInfo.MultiplayerEvent { eventId = _league.name })).Replace('"', '\'');
+            this.answers["AROUND_DIFFICULTY_LEADERBOARD_REQUEST"] = _r => Json("{'scriptData': {'" + _r.GetString("lbShortCode") + "': [{'userId': 'E1', 'userName': 'One'}]}}");
+            this.answers["LOAD_USER_INFO"] = _r => _r.GetString("playerIdTarget") == null ? Json("{'scriptData': {}}") : Json("{'scriptData': {'player': {"
+                + "'playerID': 'E1', 'customUserName': 'One', 'fame': 321, 'gameDataUploadId': 'UP1', "
+                + "'compatibilityVersion': " + GameFSM.userSaveGame.user.compatibilityVersion + ", 'multiplayerEvents': {'" + _league.name + "': " + joined + "}}}}");
+            this.answers[".GetUploadedRequest"] = _r => Json("{'url': 'file://" + this.dataFolder + "/" + _r.GetString("uploadId") + "'}");
+            this.answers["GET_SERVER_TIME"] = _r => Json("{'scriptData': {'serverTime': 1700000000000}}");
+            this.answers["SAVE_MATCH_RESULT"] = _r => Json("{'scriptData': {'SEASON_ENDED': 4, 'SEASON_END_DATE': 1700000000000}}");
+        }
+
+        [Fact]
+        public void ResultsWindow_ListsTheResults_AndOffersRevengeOnALostDefence()
+        {
+            this.answers["RETRIEVE_MATCH_RESULTS"] = _r => Json("{'scriptData': {'matchResults': ["
+                + "{'id': 'R1', 'attackerId': 'E1', 'attackerName': 'One', 'winnerId': 'E1', 'eventId': 'LeagueEvent', 'matchDifficulty': 'NORMAL'},"
+                + "{'id': 'R2', 'attackerId': 'E2', 'attackerName': 'Two', 'winnerId': '" + GameFSM.userSaveGame.GetUserInfo().GetUserId() + "', 'eventId': 'LeagueEvent', 'matchDifficulty': 'NORMAL'}]}}");
+            this.BootToCity();
+            MultiplayerResultsWindow window = CityHud.Instance.multiplayerResultsWindow;
+            // The City's start asks about notifications first, then for the results of the matches played against the player.
+            Assert.True(this.StepUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 300));
+            Tap(CityHud.Instance.yesNoWindow.noButton);
+            Assert.True(this.StepUntil(() => window.IsOpened, 600));
+
+            Assert.Equal(new[] { "One", "Two" }, window.resultsContent.GetComponentsInChildren<Text>().Where(t => t.gameObject.activeSelf)
+                .Select(t => t.text.Split(':')[0]));
+            RebornButton revenge = Assert.Single(window.resultsContent.GetComponentsInChildren<RebornButton>().Where(b => b.gameObject.activeSelf));
+            Tap(revenge);
+
+            Assert.False(window.IsOpened);
+            Assert.Same(GameFSM.Instance.multiplayerCombatHandshakeState, GameFSM.Instance.loadingState.nextState);
+            Assert.Equal("E1", GameFSM.Instance.loadingState._newStateParameters["enemyUserId"]);
+            Assert.Equal("R1", GameFSM.Instance.loadingState._newStateParameters["idOfMatchResultSummaryIfRevenge"]);
         }
 
         [Fact]
