@@ -3172,7 +3172,7 @@ public class GameFSM : MonoBehaviour
         private MatchSnapshot matchSnapshot;
         private MatchResult matchResultReplay;
         private SerializableSinglePlayerEvent singlePlayerEvent;
-        private bool exploreMode;
+        public bool ExploreMode { get; private set; }
 
         public override void Enter(Hashtable _parameters)
         {
@@ -3194,7 +3194,7 @@ public class GameFSM : MonoBehaviour
             matchResultReplay = null;
             matchSnapshot = null;
             this.singlePlayerEvent = null;
-            this.exploreMode = _parameters != null && _parameters.Contains("exploreMode") && (bool)_parameters["exploreMode"];
+            this.ExploreMode = _parameters != null && _parameters.Contains("exploreMode") && (bool)_parameters["exploreMode"];
             if (Reborn.TaskManaging.TaskManager<TaskTypes>.Instance != null)
             {
                 GameObject.Destroy(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.gameObject);
@@ -3271,7 +3271,7 @@ public class GameFSM : MonoBehaviour
 
         public void InitializeNormalCombat(MatchSnapshot _matchSnapshot)
         {
-            CombatManager.Instance.Initialize(this.matchSnapshot, this.exploreMode);
+            CombatManager.Instance.Initialize(this.matchSnapshot, this.ExploreMode);
         }
 
         public void InitializedSinglePlayerEventCombat(SerializableSinglePlayerEvent _event, int _stageIndex)

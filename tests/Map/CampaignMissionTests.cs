@@ -58,6 +58,13 @@ namespace Game.Tests
 
             Assert.Equal("Path0Mission1", SnapshotSentToCombat().LoadBaseMatch<CampaignMatch>().GetName());
             Assert.Equal(_goldAfter, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+
+            // The fight started from the paid window is not charged again.
+            CombatManager cm = null;
+            Assert.True(this.StepUntil(() => (cm = CombatManager.Instance) != null && Combat.CombatTestBase.IsIdle(cm), 3000));
+            Tap(cm.GetCombatHud().placeFightersState.toCombatButton);
+            Assert.True(this.StepUntil(() => cm.Fsm.GetCurrentState() == cm.combatState));
+            Assert.Equal(_goldAfter, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
         }
 
         [Fact]
@@ -87,6 +94,11 @@ namespace Game.Tests
             SetResource(ResourceTypes.GOLD, 100);
             Tap(hud.exploringState.toCombatButtonWithCosts.buyButton);
             Assert.Same(hud.placeFightersState, hud.Fsm.GetCurrentState());
+
+            // The fight pays the cost once, in the combat.
+            Tap(hud.placeFightersState.toCombatButton);
+            Assert.True(this.StepUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.combatState));
+            Assert.Equal(0, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
         }
 
         [Fact]
