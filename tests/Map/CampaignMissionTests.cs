@@ -48,12 +48,7 @@ namespace Game.Tests
             Tap(window.costButton.buyButton);
             if (_buysShortfall)
             {
-                Assert.True(FENLAREXBuyHardWindow.Instance.IsOpened);
-                Assert.NotSame(GameFSM.Instance.combatState, GameFSM.Instance.loadingState.nextState);
-                int price = FENLAREXBuyHardWindow.Instance.hardButton.TotalHardCost;
-                Assert.True(price > 0);
-                Tap(FENLAREXBuyHardWindow.Instance.hardButton.buyHardButton);
-                Assert.Equal(1000 - price, HardCoins());
+                BuyTheShortfall();
             }
 
             Assert.Equal("Path0Mission1", SnapshotSentToCombat().LoadBaseMatch<CampaignMatch>().GetName());

@@ -106,6 +106,18 @@ namespace Game.Tests
             EngineLoop.Step();
         }
 
+        /// <summary>The buy-hard window stands in for a cost the player can't pay, and no combat starts until the shortfall is
+        /// bought with its hard coins (the player holds 1000).</summary>
+        protected static void BuyTheShortfall()
+        {
+            Xunit.Assert.True(FENLAREXBuyHardWindow.Instance.IsOpened);
+            Xunit.Assert.NotSame(GameFSM.Instance.combatState, GameFSM.Instance.loadingState.nextState);
+            int price = FENLAREXBuyHardWindow.Instance.hardButton.TotalHardCost;
+            Xunit.Assert.True(price > 0);
+            Tap(FENLAREXBuyHardWindow.Instance.hardButton.buyHardButton);
+            Xunit.Assert.Equal(1000 - price, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+        }
+
         /// <summary>The snapshot the game handed to GameFSM.GoToCombatScene (the loading state holds it for the combat).</summary>
         protected static MatchSnapshot SnapshotSentToCombat()
         {

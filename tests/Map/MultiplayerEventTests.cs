@@ -24,6 +24,29 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Waits for the multiplayer match's placement state in the combat HUD.</summary>
+        private NewCombatHud WaitForMultiplayerPlacement()
+        {
+            NewCombatHud hud = null;
+            Assert.True(this.StepUntil(() => CombatManager.Instance != null && Combat.CombatTestBase.IsIdle(CombatManager.Instance)
+                && (hud = Object.FindObjectOfType<NewCombatHud>()) != null && hud.Fsm.GetCurrentState() == hud.multiplayerState, 3000));
+            return hud;
+        }
+
+        /// <summary>The player's card, then a cell of the arena (placing does not loop: combat Idle -> Idle), then the fight
+        /// to its result.</summary>
+        private void PlaceOneAndFight(NewCombatHud _hud)
+        {
+            CombatManager cm = CombatManager.Instance;
+            EngineLoop.Step(30);
+            Tap(_hud.multiplayerState.fightersScroll[0].button);
+            Combat.ArenaTests.Tap(new Vector3(-3f, 0f, 0f));
+            Assert.True(this.StepUntil(() => cm.CanStartCombat(), 300));
+            Tap(_hud.multiplayerState.toCombatButton);
+            Assert.True(this.StepUntil(() => cm.MatchResults != null, 8000));
+            EngineLoop.Step(5);
+        }
+
         [Fact]
         public void EventsWindow_ListsTheEvent_AndEntersItsDefenceSetup()
         {
@@ -68,21 +91,12 @@ namespace Game.Tests
 
             CityHud.Instance.multiplayerEventsWindow.Open();
             Tap(CityHud.Instance.multiplayerEventsWindow.GetFirstEventObjectforTutorial().GetComponent<MultiplayerEventInfo>().enterCombatButton.buyButton);
-            CombatManager cm = null;
-            NewCombatHud hud = null;
-            Assert.True(this.StepUntil(() => (cm = CombatManager.Instance) != null && Combat.CombatTestBase.IsIdle(cm)
-                && (hud = Object.FindObjectOfType<NewCombatHud>()) != null && hud.Fsm.GetCurrentState() == hud.multiplayerState, 3000));
+            NewCombatHud hud = this.WaitForMultiplayerPlacement();
+            CombatManager cm = CombatManager.Instance;
             Assert.Equal("UpdateLeagueScores", sent.First(r => r.GetString("eventKey") == "AROUND_DIFFICULTY_LEADERBOARD_REQUEST").GetString("lbShortCode"));
             Assert.Equal(550, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
 
-            // The player's card, then a cell of the arena: placing does not loop (combat Idle -> Idle).
-            EngineLoop.Step(30);
-            Tap(hud.multiplayerState.fightersScroll[0].button);
-            Combat.ArenaTests.Tap(new Vector3(-3f, 0f, 0f));
-            Assert.True(this.StepUntil(() => cm.CanStartCombat(), 300));
-            Tap(hud.multiplayerState.toCombatButton);
-            Assert.True(this.StepUntil(() => cm.MatchResults != null, 8000));
-            EngineLoop.Step(5);
+            this.PlaceOneAndFight(hud);
 
             Assert.Equal(550, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
             Assert.Same(hud.gameOverState, hud.Fsm.GetCurrentState());
@@ -122,19 +136,11 @@ namespace Game.Tests
                 && ClanWarsManager.Instance.Details != null && !ClanWarsManager.Instance.IsRequestingDetails(), 1500));
             Assert.Equal("P2", ClanWarsManager.Instance.MyTeam.orders.Single().playerId);
             Tap(ClanWarsScene.Instance.capturePoints[0].GetComponent<RebornButton>());
-            CombatManager cm = null;
-            NewCombatHud hud = null;
-            Assert.True(this.StepUntil(() => (cm = CombatManager.Instance) != null && Combat.CombatTestBase.IsIdle(cm)
-                && (hud = Object.FindObjectOfType<NewCombatHud>()) != null && hud.Fsm.GetCurrentState() == hud.multiplayerState, 3000));
+            NewCombatHud hud = this.WaitForMultiplayerPlacement();
+            CombatManager cm = CombatManager.Instance;
             Assert.IsType<ClanWarMultiplayerEvent>(cm.BaseMatch);
 
-            EngineLoop.Step(30);
-            Tap(hud.multiplayerState.fightersScroll[0].button);
-            Combat.ArenaTests.Tap(new Vector3(-3f, 0f, 0f));
-            Assert.True(this.StepUntil(() => cm.CanStartCombat(), 300));
-            Tap(hud.multiplayerState.toCombatButton);
-            Assert.True(this.StepUntil(() => cm.MatchResults != null, 8000));
-            EngineLoop.Step(5);
+            this.PlaceOneAndFight(hud);
 
             GSRequestData post = Assert.Single(sent, r => r.GetString("eventKey") == "CLAN_WARS_POST_ATTACK_RESULT");
             Assert.Equal("T1", post.GetString("teamId"));

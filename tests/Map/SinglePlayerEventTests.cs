@@ -104,13 +104,7 @@ namespace Game.Tests
             Tap(Building().btn);
             EngineLoop.Step();
             Tap(MapHud.Instance.singlePlayerEventWindow.combatButton.buyButton);
-            Assert.True(FENLAREXBuyHardWindow.Instance.IsOpened);
-            Assert.NotSame(GameFSM.Instance.combatState, GameFSM.Instance.loadingState.nextState);
-
-            int price = FENLAREXBuyHardWindow.Instance.hardButton.TotalHardCost;
-            Assert.True(price > 0);
-            Tap(FENLAREXBuyHardWindow.Instance.hardButton.buyHardButton);
-            Assert.Equal(1000 - price, HardCoins());
+            BuyTheShortfall();
             Assert.Equal(0, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
             Assert.Same(GameFSM.Instance.combatState, GameFSM.Instance.loadingState.nextState);
         }
