@@ -2083,10 +2083,10 @@ public class CombatManager : MonoBehaviour
 		Fsm.ChangeState (combatState);
 
 		// The start is tracked only on round 0 of a live match. Only a match opened in explore mode or a
-		// chained event's stage is charged here (its first cost entry); a window charged any other start.
+		// chained event's stage its window did not pay is charged here (its first cost entry); a window charged any other start.
 		if (!IsReplayAvailable && this.RoundIndex == 0)
 		{
-            if ((GameFSM.Instance.combatState.ExploreMode || this.IsChainedMatch) && Instance.MatchSnapshot.costs != null && Instance.MatchSnapshot.costs.Length > 0)
+            if ((GameFSM.Instance.combatState.ExploreMode || (this.IsChainedMatch && !GameFSM.Instance.combatState.StagePaid)) && Instance.MatchSnapshot.costs != null && Instance.MatchSnapshot.costs.Length > 0)
             {
                 FENLAREXResourcesCollection resourceCost = Instance.MatchSnapshot.costs[0];
                 FENLAREXResourcesManager.Instance.TrySubstract(resourceCost);

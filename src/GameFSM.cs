@@ -1232,7 +1232,7 @@ public class GameFSM : MonoBehaviour
         SceneLoader.LoadScene(_matchSnapshot.scene);
     }
 
-    public void GoToSinglePlayerEventCombat(SerializableSinglePlayerEvent _singlePlayerEvent, int _stageIndex, MatchsFactory.GenerationDataForSnapshots _generationData = null)
+    public void GoToSinglePlayerEventCombat(SerializableSinglePlayerEvent _singlePlayerEvent, int _stageIndex, MatchsFactory.GenerationDataForSnapshots _generationData = null, bool _stagePaid = false)
     {
         this.fsm.ChangeState(
             this.loadingState,
@@ -1240,7 +1240,8 @@ public class GameFSM : MonoBehaviour
             {
                 { "nextState", this.combatState },
                 { CombatState.SP_EVENT_PARAMETER, _singlePlayerEvent },
-                { CombatState.SP_EVENT_STAGEINDEX_PARAMETER, _stageIndex }
+                { CombatState.SP_EVENT_STAGEINDEX_PARAMETER, _stageIndex },
+                { "stagePaid", _stagePaid }
             }
         );
         SerializableChainedMatch.Stage stage = _singlePlayerEvent.GetStage(_stageIndex);
@@ -3173,6 +3174,7 @@ public class GameFSM : MonoBehaviour
         private MatchResult matchResultReplay;
         private SerializableSinglePlayerEvent singlePlayerEvent;
         public bool ExploreMode { get; private set; }
+        public bool StagePaid { get; private set; }
 
         public override void Enter(Hashtable _parameters)
         {
@@ -3195,6 +3197,7 @@ public class GameFSM : MonoBehaviour
             matchSnapshot = null;
             this.singlePlayerEvent = null;
             this.ExploreMode = _parameters != null && _parameters.Contains("exploreMode") && (bool)_parameters["exploreMode"];
+            this.StagePaid = _parameters != null && _parameters.Contains("stagePaid") && (bool)_parameters["stagePaid"];
             if (Reborn.TaskManaging.TaskManager<TaskTypes>.Instance != null)
             {
                 GameObject.Destroy(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.gameObject);

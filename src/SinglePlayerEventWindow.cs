@@ -382,7 +382,7 @@ public class SinglePlayerEventWindow : FENLAREXWindow
                 data = snapshotInfo.generationDataForSnapshots;
             }
 
-            GameFSM.Instance.GoToSinglePlayerEventCombat(singlePlayerEvent,nextStageNumber, data);
+            GameFSM.Instance.GoToSinglePlayerEventCombat(singlePlayerEvent,nextStageNumber, data, true);
         }
 
         Close();

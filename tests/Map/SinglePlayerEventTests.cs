@@ -84,6 +84,12 @@ namespace Game.Tests
 
             Assert.Equal(0, AttackFromTheWindow());
             Assert.Equal(70, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+            // The fight of the stage the window paid is not charged again.
+            CombatManager cm = null;
+            Assert.True(this.StepUntil(() => (cm = CombatManager.Instance) != null && Combat.CombatTestBase.IsIdle(cm), 3000));
+            Tap(cm.GetCombatHud().placeFightersState.toCombatButton);
+            Assert.True(this.StepUntil(() => cm.Fsm.GetCurrentState() == cm.combatState));
+            Assert.Equal(70, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
             this.WinStage(0);
             SinglePlayerEventData data = GameFSM.gameData.GetSinglePlayerEventData(EVENT);
             Assert.True(data.hasRewardToBeClaimed);
