@@ -109,8 +109,12 @@ namespace Game.Tests
             Assert.Equal(4, GameFSM.liveData.seasonIndex);
         }
 
-        [Fact]
-        public void ClanWarAttack_FromTheMap_IsFought_AndItsPointsReachTheServer()
+        /// <summary>The enemy leads arena 0 (one of its players defends it); arena 1 it does not lead, so its attack is
+        /// fought against the AI raid.</summary>
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void ClanWarAttack_FromTheMap_IsFought_AndItsPointsReachTheServer(int _arena)
         {
             Random.InitState(3);
             this.answers["GET_MY_TEAM"] = _r => Json("{'scriptData': {'teams': [{'teamType': 'CLAN', 'teamId': 'T1', 'teamName': 'Wolves', "
@@ -128,6 +132,8 @@ namespace Game.Tests
             System.Func<GSRequestData, GSData> server = GS.RequestHandler;
             GS.RequestHandler = _r => { sent.Add(_r); return server(_r); };
             this.ServeEnemy(Resources.Load<LeagueEvent>("Matches/MultiplayerEvents/LeagueEvent"));
+            // The clan war's event has no board of its own: a search on it finds no one.
+            this.answers["AROUND_DIFFICULTY_LEADERBOARD_REQUEST"] = _r => Json("{'scriptData': {}}");
             GameFSM.gameData.AddFighter(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 0, 1, false, 1f, null, false));
 
             Assert.True(this.StepUntil(() => CityHud.Instance.clanWarsButton.gameObject.activeSelf, 300));
@@ -135,19 +141,20 @@ namespace Game.Tests
             Assert.True(this.StepUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.clanWarsState && ClanWarsScene.Instance != null
                 && ClanWarsManager.Instance.Details != null && !ClanWarsManager.Instance.IsRequestingDetails(), 1500));
             Assert.Equal("P2", ClanWarsManager.Instance.MyTeam.orders.Single().playerId);
-            Tap(ClanWarsScene.Instance.capturePoints[0].GetComponent<RebornButton>());
+            Tap(ClanWarsScene.Instance.capturePoints[_arena].GetComponent<RebornButton>());
             NewCombatHud hud = this.WaitForMultiplayerPlacement();
             CombatManager cm = CombatManager.Instance;
             Assert.IsType<ClanWarMultiplayerEvent>(cm.BaseMatch);
+            Assert.Equal(_arena == 0, cm.MatchSnapshot.enemyInfo.isHuman);
 
             this.PlaceOneAndFight(hud);
 
             GSRequestData post = Assert.Single(sent, r => r.GetString("eventKey") == "CLAN_WARS_POST_ATTACK_RESULT");
             Assert.Equal("T1", post.GetString("teamId"));
-            Assert.Equal(0L, post.GetLong("arenaIndex"));
+            Assert.Equal((long)_arena, post.GetLong("arenaIndex"));
             Assert.Equal(cm.MatchResults.IAmTheWinner(), post.GetLong("points") > 0);
             // The server's answer is the arena's new score.
-            Assert.Equal(7, ClanWarsScene.Instance == null ? ClanWarsManager.Instance.Details.extraData.arenas[0].score : ClanWarsScene.Instance.capturePoints[0].Score);
+            Assert.Equal(7, ClanWarsScene.Instance == null ? ClanWarsManager.Instance.Details.extraData.arenas[_arena].score : ClanWarsScene.Instance.capturePoints[_arena].Score);
         }
 
         /// <summary>The league's board holds player E1, whose uploaded save defends the league with a gladiator; the

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GameSparks.Core;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -10,7 +9,7 @@ namespace Game.Tests
     public class OnlinePvpTests : OnlineTestBase
     {
         [Fact]
-        public void Matchmaking_AsksTheEventBoard_TriesItsOfflineEnemy_AndWithoutOneGoesBackToTheCity()
+        public void Matchmaking_AsksTheEventBoard_TriesItsOfflineEnemy_AndWithoutOneFightsGeneratedFighters()
         {
             this.answers["AROUND_DIFFICULTY_LEADERBOARD_REQUEST"] = _r => Json("{'scriptData': {'" + _r.GetString("lbShortCode") + "': ["
                 + "{'userId': 'E1', 'userName': 'One', 'online': false}, {'userId': 'E2', 'userName': 'Two', 'online': true}]}}");
@@ -20,6 +19,8 @@ namespace Game.Tests
             league.name = "ArenaLeague";
             league.matchmakingLeaderboard.leaderboardName = "LB_ARENA";
             league.ignoreOnlinePlayersForMatchmaking = true;
+            league.scene = "Battle_Arena_1";
+            league.enemiesPreset = Resources.Load<CombatLevelPreset>("Matches/CampaignMatches/FirstCombatMission/FirstCombatEnemies");
 
             GameFSM.Instance.GoToMultiplayerCombat(league, MatchDifficulties.NORMAL, null, null, true);
             EngineLoop.Step(300);
@@ -29,7 +30,7 @@ namespace Game.Tests
             Assert.Equal(18L, board.GetLong("numResults"));
             Assert.Equal(1L, board.GetLong("useShield"));
             Assert.Equal(new[] { "E1" }, this.Sent("LOAD_USER_INFO").ConvertAll(r => r.GetString("playerIdTarget")).FindAll(id => id != null));
-            Assert.Equal("City", SceneManager.GetActiveScene().name);
+            Assert.False(CombatManager.Instance.MatchSnapshot.enemyInfo.isHuman);
         }
 
         [Fact]
