@@ -135,13 +135,17 @@ namespace Host
             _module.fighterCounterForAll.transform.SetParent(group, false);
         }
 
-        /// <summary>The calendar's lists: the months, and the years last, this and next.</summary>
+        /// <summary>The calendar's lists: the months, and the years last, this and next; its buttons, as the scene's inspector
+        /// binds them: the logins and the date change.</summary>
         private static void FillCalendar()
         {
             EventsCalendar calendar = UnityEngine.Object.FindObjectOfType<EventsCalendar>();
             int year = DateTime.UtcNow.Year;
             calendar.YearDropDown.AddOptions(new List<string> { (year - 1).ToString(), year.ToString(), (year + 1).ToString() });
             calendar.MonthDropDown.AddOptions(Enumerable.Range(1, 12).Select(m => m.ToString()).ToList());
+            calendar.transform.Find("LoginPreviewButton").GetComponent<Button>().onClick.AddListener(calendar.LoginPreview);
+            calendar.transform.Find("LoginLiveButton").GetComponent<Button>().onClick.AddListener(calendar.LoginLive);
+            calendar.ChangeDateButton.onClick.AddListener(calendar.ChangeMonth);
         }
 
         /// <summary>The City HUD's badge counting the multiplayer events whose defence is missing or outdated.</summary>

@@ -120,6 +120,11 @@ namespace Host
                 case "type":
                     Type(arg, _out);
                     break;
+                case "field":
+                case "pick":
+                case "toggle":
+                    FormCommand(parts[0], arg, _out);
+                    break;
                 case "wait":
                     float seconds;
                     Wait(float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds) ? seconds : 1f);
@@ -154,7 +159,7 @@ namespace Host
                 case "quit":
                     return false;
                 default:
-                    _out.WriteLine("[Host] commands: frames N, wait SECONDS, click NAME[#N], type TEXT, touch X Y, key NAME, pause, resume, scene, tree, quit");
+                    _out.WriteLine("[Host] commands: frames N, wait SECONDS, click NAME[#N], type TEXT, field NAME TEXT, pick NAME OPTION|#N, toggle NAME on|off, touch X Y, key NAME, pause, resume, scene, tree, quit");
                     break;
             }
             return true;
@@ -205,6 +210,74 @@ namespace Host
                 _out.WriteLine("[Host] " + (fields.Count == 0 ? "no input field to type into" : fields.Count + " input fields, none being edited: "
                     + string.Join(", ", fields.Select(f => PathOf(f.transform)))));
             }
+        }
+
+        /// <summary>Fills a form's control as a player would (an active, interactable one, named as click names a button):
+        /// `field NAME TEXT` types into that input field and ends the edit, `pick NAME OPTION` picks a dropdown's option by its
+        /// text or as #N (the Nth, from 1), `toggle NAME on|off` taps a toggle that is not already so.</summary>
+        private static void FormCommand(string _command, string _arg, TextWriter _out)
+        {
+            string[] nameAndValue = _arg.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            string name = nameAndValue.Length > 0 ? nameAndValue[0] : "";
+            string value = nameAndValue.Length > 1 ? nameAndValue[1].Trim() : "";
+            if (_command == "field")
+            {
+                InputField field = Control<InputField>(name, _out, f => !f.readOnly);
+                if (field != null)
+                {
+                    field.ActivateInputField();
+                    field.text = value;
+                    field.DeactivateInputField();
+                }
+            }
+            else if (_command == "pick")
+            {
+                Dropdown dropdown = Control<Dropdown>(name, _out, d => true);
+                if (dropdown == null)
+                {
+                    return;
+                }
+                int option = dropdown.options.FindIndex(o => o.text == value);
+                int nth;
+                if (option < 0 && value.StartsWith("#", StringComparison.Ordinal) && int.TryParse(value.Substring(1), out nth))
+                {
+                    option = nth - 1;
+                }
+                if (option < 0 || option >= dropdown.options.Count)
+                {
+                    _out.WriteLine("[Host] no option " + value + " in " + PathOf(dropdown.transform) + ": "
+                        + string.Join(", ", dropdown.options.Select((o, i) => "#" + (i + 1) + " " + o.text)));
+                    return;
+                }
+                dropdown.value = option;
+            }
+            else
+            {
+                Toggle toggle = Control<Toggle>(name, _out, t => true);
+                if (toggle != null && toggle.isOn != (value == "on"))
+                {
+                    toggle.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                }
+            }
+            EngineLoop.Step();
+        }
+
+        /// <summary>The active, interactable control of that type named NAME[#N]; else null, and the command names the
+        /// controls it could mean.</summary>
+        private static T Control<T>(string _arg, TextWriter _out, Func<T, bool> _usable) where T : Selectable
+        {
+            int index;
+            string name = SplitIndex(_arg, out index);
+            List<T> usable = InTreeOrder<T>().Where(c => Matches(c.transform, name) && c.isActiveAndEnabled && c.IsInteractable() && _usable(c)).ToList();
+            if ((usable.Count == 1 && index <= 1) || (index > 0 && index <= usable.Count))
+            {
+                return usable[Math.Max(index, 1) - 1];
+            }
+            _out.WriteLine("[Host] " + (usable.Count == 0 ? "no " + typeof(T).Name + " " + name + " to use; active: "
+                + string.Join(", ", InTreeOrder<T>().Where(c => c.isActiveAndEnabled).Select(c => PathOf(c.transform)))
+                : usable.Count + " " + typeof(T).Name + "s " + name + ", name one: "
+                + string.Join(", ", usable.Select((c, i) => name + "#" + (i + 1) + " (" + PathOf(c.transform) + ")"))));
+            return null;
         }
 
         /// <summary>Lets seconds pass on the clock (the UnbiasedTime stand-in's) while the frames of those seconds run, so timed
@@ -274,8 +347,8 @@ namespace Host
             Input.SetTouches();
         }
 
-        /// <summary>The active objects of every loaded scene, indented, with Text contents and, for what takes taps in the
-        /// world (buildings, obstacles, fighters, grid cells, the map's mission buttons), its screen point.</summary>
+        /// <summary>The active objects of every loaded scene, indented, with Text contents, toggles' states and, for what takes
+        /// taps in the world (buildings, obstacles, fighters, grid cells, the map's mission buttons), its screen point.</summary>
         public static string Tree()
         {
             StringBuilder sb = new StringBuilder();
@@ -304,6 +377,11 @@ namespace Host
             if (text != null)
             {
                 _sb.Append(" \"").Append(text.text).Append('"');
+            }
+            Toggle toggle = _t.GetComponent<Toggle>();
+            if (toggle != null)
+            {
+                _sb.Append(toggle.isOn ? " [on]" : " [off]");
             }
             Camera view = ScreenResolutionChanger.RtCamera != null ? ScreenResolutionChanger.RtCamera : Camera.main;
             if (view != null && TakesTaps(_t))

@@ -101,6 +101,17 @@ namespace Game.Tests
             return data;
         }
 
+        /// <summary>Runs the host's typed commands; returns what the host printed (a command that found nothing to do).</summary>
+        protected static string Commands(params string[] _lines)
+        {
+            StringWriter output = new StringWriter();
+            foreach (string line in _lines)
+            {
+                Host.Program.Command(line, output);
+            }
+            return output.ToString();
+        }
+
         public virtual void Dispose()
         {
             EngineLoop.Reset();

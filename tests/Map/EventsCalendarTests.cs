@@ -8,7 +8,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>MAP-10: the events calendar tool signs in, downloads the single-player events, the season events and the
-    /// event offers of every tier, then draws the month with each event on the days it runs; a tapped day lists its offers.</summary>
+    /// event offers of every tier, then draws the month with each event on the days it runs; a tapped day lists its offers; the
+    /// picked date draws its month. Its buttons are pressed by the host's typed commands.</summary>
     public class EventsCalendarTests : MapTestBase
     {
         private static string Date(int _days)
@@ -35,7 +36,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LoginLive_DrawsTheEventsAndOffersOnTheirDays_AndATappedDayListsItsOffers()
+        public void LoginLive_DrawsTheEventsAndOffersOnTheirDays_AndATappedDayListsItsOffers_AndTheDateChangesTheMonth()
         {
             this.ServeCalendar();
             this.BootToPlay();
@@ -44,7 +45,7 @@ namespace Game.Tests
             EventsCalendar calendar = UnityEngine.Object.FindObjectOfType<EventsCalendar>();
             Assert.False(calendar.ChangeDateButton.gameObject.activeSelf);
 
-            calendar.LoginLive();
+            Assert.Empty(Commands("click LoginLiveButton"));
             Assert.True(this.StepUntil(() => calendar.ChangeDateButton.gameObject.activeSelf), "the calendar was not drawn");
 
             EventCalendarEventComponent[] eventDays = Cells(calendar.EventContent);
@@ -56,6 +57,11 @@ namespace Game.Tests
             Tap(offerDay.button);
             EventCalendarEventInfoComponent info = Assert.Single(calendar.EventInfoContent.GetComponentsInChildren<EventCalendarEventInfoComponent>());
             Assert.Contains("offer1", info.titleLabel.text);
+
+            // A year on, the month has its own days and no event.
+            Assert.Empty(Commands("pick YearDropDown " + (DateTime.UtcNow.Year + 1), "click ChangeDateButton"));
+            Assert.Empty(Cells(calendar.EventContent));
+            Assert.Equal(11 + DateTime.DaysInMonth(DateTime.UtcNow.Year + 1, DateTime.UtcNow.Month), calendar.MonthContent.transform.childCount);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using GameSparks.Core;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -57,6 +58,27 @@ namespace Game.Tests
             GSRequestData direct = Assert.Single(this.Sent("DELIVER_DIRECT_MESSAGE"));
             Assert.Equal("P5", direct.GetString("playerIDs"));
             Assert.Equal("WELCOME_TITLE", Message(direct).titleKey);
+        }
+
+        /// <summary>The new-message window filled by the host's typed commands: the gift picked and typed goes out with the message.</summary>
+        [Fact]
+        public void AdminMenu_SendsANewGiftMessageFilledByTypedCommands()
+        {
+            this.BootOnline();
+            SceneManager.LoadScene("OnlineMessagesAdmin");
+            EngineLoop.Step(2);
+
+            Assert.Empty(Commands("click messagesBtn", "click loginPreview", "frames 3", "click newMessage", "field titleKey GIFT_TITLE",
+                "pick type GIFT", "pick target BROADCAST", "toggle pushNotification on", "field hardCoins 25", "field itemsR2 2", "field gold 500",
+                "click createMessageButton", "field messageName Gift", "click acceptButton", "pick allMessages #4", "click sendMessage", "frames 2"));
+
+            OnlineMessage gift = Message(Assert.Single(this.Sent("BROADCAST_MESSAGE")));
+            Assert.Equal(OnlineMessageType.TYPE_GIFT, gift.messageType);
+            Assert.True(gift.hasToPushNotifications);
+            ChestReward.ChestRewardInfo reward = JObject.Parse(gift.body)["chestReward"].ToObject<ChestReward.ChestRewardInfo>();
+            Assert.Equal(25, reward.hardCoinsContent);
+            Assert.Equal(Rarity.R2, Assert.Single(reward.guaranteeEquipable).rarity);
+            Assert.Equal(500, Assert.Single(reward.guaranteeResources).quantity);
         }
 
         [Fact]
