@@ -106,6 +106,9 @@ namespace Host
         private static void Build()
         {
             MapManager manager = UnityEngine.Object.FindObjectOfType<MapManager>();
+            // The camera looks down on the first route from the south, as over the city (a drag moves it over the floor).
+            Camera.main.transform.position = new Vector3(0f, 16f, -16f);
+            Camera.main.transform.LookAt(Vector3.zero);
             GameObject root = new GameObject("Paths");
             List<MissionPath> paths = new List<MissionPath>();
             for (int p = 0; p < PATHS; p++)

@@ -130,6 +130,9 @@ namespace Host
                 case "touch":
                     Touch(arg);
                     break;
+                case "drag":
+                    Drag(arg);
+                    break;
                 case "key":
                     KeyCode key;
                     if (Enum.TryParse(arg, true, out key))
@@ -154,7 +157,7 @@ namespace Host
                 case "quit":
                     return false;
                 default:
-                    _out.WriteLine("[Host] commands: frames N, wait SECONDS, click NAME[#N], type TEXT, touch X Y, key NAME, pause, resume, scene, tree, quit");
+                    _out.WriteLine("[Host] commands: frames N, wait SECONDS, click NAME[#N], type TEXT, touch X Y, drag X1 Y1 X2 Y2 [FRAMES], key NAME, pause, resume, scene, tree, quit");
                     break;
             }
             return true;
@@ -271,6 +274,31 @@ namespace Host
             Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = point, phase = TouchPhase.Ended, tapCount = 1 });
             Input.SetMouseButton(0, false);
             EngineLoop.Step();
+            Input.SetTouches();
+        }
+
+        /// <summary>A drag: the finger (and mouse button 0) goes down at the first point, moves to the second over the
+        /// frames (default 10), then lifts there.</summary>
+        private static void Drag(string _arg)
+        {
+            float[] v = _arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(s => { float f; return float.TryParse(s, out f) ? f : float.NaN; }).ToArray();
+            if (v.Length < 4 || v.Take(4).Any(float.IsNaN))
+            {
+                return;
+            }
+            int frames = v.Length > 4 && v[4] >= 1f ? (int)v[4] : 10;
+            Vector2 from = new Vector2(v[0], v[1]), to = new Vector2(v[2], v[3]), last = from;
+            for (int i = 0; i <= frames + 1; i++)
+            {
+                Vector2 point = Vector2.Lerp(from, to, Mathf.Min(i, frames) / (float)frames);
+                TouchPhase phase = i == 0 ? TouchPhase.Began : i > frames ? TouchPhase.Ended : TouchPhase.Moved;
+                Input.mousePosition = new Vector3(point.x, point.y, 0f);
+                Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = point, deltaPosition = point - last, phase = phase, tapCount = 1 });
+                Input.SetMouseButton(0, phase != TouchPhase.Ended);
+                EngineLoop.Step();
+                last = point;
+            }
             Input.SetTouches();
         }
 

@@ -122,10 +122,6 @@ public class CameraBehaviour : MonoBehaviour
     public void ToggleCamera(bool on)
     {
         this.cameraEnabled = on;
-        if (this.myCamera != null)
-        {
-            this.myCamera.enabled = on;
-        }
     }
 
     public void ToggleDrag(bool _enable)
@@ -142,6 +138,12 @@ public class CameraBehaviour : MonoBehaviour
 
     private void Update()
     {
+        // The border scroll goes on while the camera's own control is off (a building being placed follows the finger).
+        if (this.FollowOnBorders && Input.GetMouseButton(0))
+        {
+            this.ScrollOnBorders();
+        }
+
         if (!this.cameraEnabled)
         {
             return;
@@ -170,11 +172,6 @@ public class CameraBehaviour : MonoBehaviour
         else if (Input.GetMouseButtonUp(0))
         {
             this.dragging = false;
-        }
-
-        if (this.FollowOnBorders && Input.GetMouseButton(0))
-        {
-            this.ScrollOnBorders();
         }
     }
 

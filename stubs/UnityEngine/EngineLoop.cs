@@ -2,8 +2,9 @@
 //
 //   EngineLoop.deltaTime          seconds one frame lasts (fixed; default 1/30); Time.* follows it
 //   EngineLoop.Step() / Step(n)   runs one frame (n frames): pending Destroy and scene loads, Time advances, Start for
-//                                 new scripts, FixedUpdate, Update, Invoke timers, coroutines, LateUpdate,
-//                                 WaitForEndOfFrame coroutines, Destroy, scene loads; Input's per-frame states clear
+//                                 new scripts, FixedUpdate, mouse messages to colliders (SendMouseEvents), Update, Invoke
+//                                 timers, coroutines, LateUpdate, WaitForEndOfFrame coroutines, Destroy, scene loads;
+//                                 Input's per-frame states clear
 //   EngineLoop.Reset()            destroys every object (as quitting does: OnDisable/OnDestroy run, PlayerPrefs are saved),
 //                                 clears time, coroutines, invokes, scenes, the Resources cache, the in-memory PlayerPrefs
 //                                 (read again from the file), Input and the time scale (the scene table stays)
@@ -72,6 +73,7 @@ namespace UnityEngine
             {
                 RunStarts();
                 ForEachLive("FixedUpdate");
+                SendMouseEvents.DoSendMouseEvents();
                 ForEachLive("Update");
                 Hook(OnUpdate);
                 RunInvokes();

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.IO;
 using System.Linq;
 using Reborn.TaskManaging;
 using UnityEngine;
@@ -195,6 +196,26 @@ namespace Game.Tests
             GameObject other = new GameObject("Other");
             other.transform.position = new Vector3(6f, 0f, -4f);
             Assert.False(City.GridManager.CheckIntersection(other.transform, new Vector2(1f, 1f)));
+        }
+
+        /// <summary>The host's finger drags the selected building to the screen's edge: the camera scrolls on with it, and
+        /// the building stays (and is saved) where it is dropped.</summary>
+        [Fact]
+        public void City4_DraggedByFingerToTheEdge_TheCameraFollows()
+        {
+            BuildingData data = this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
+            this.BootCity();
+            Building mine = City.FindBuilding("GoldMine");
+            EngineLoop.Step(30);
+            Click(CityHud.Instance.updateNewsWindow.closeButton);
+            TapBuilding(mine);
+            Transform view = ScreenResolutionChanger.RtCamera.transform;
+            Vector3 from = ScreenResolutionChanger.RtCamera.WorldToScreenPoint(mine.transform.position), camera = view.position;
+            Host.Program.Command("drag " + from.x + " " + from.y + " " + (Screen.width - 5) + " " + from.y + " 30", TextWriter.Null);
+
+            Assert.True(view.position.x > camera.x);
+            Assert.True(mine.transform.position.x > 6f);
+            Assert.Equal(mine.transform.position, GameFSM.gameData.buildings[data.id].GetPosition());
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using GameSparks.Core;
 using UnityEngine;
@@ -93,6 +94,20 @@ namespace Game.Tests
             Assert.Equal(1, AttackFromTheWindow());
             this.WinStage(1);
             Assert.True(GameFSM.gameData.GetSinglePlayerEventData(EVENT).isCompleted);
+        }
+
+        /// <summary>The host's finger: a drag moves the map's camera with it, a tap on the event's building opens its window.</summary>
+        [Fact]
+        public void MapDraggedByFinger_ThenTheEventsBuildingTappedOpensItsWindow()
+        {
+            this.BootWithEvent();
+            Func<Vector3> seen = () => ScreenResolutionChanger.RtCamera.WorldToScreenPoint(Building().btn.transform.position);
+            Vector3 before = seen();
+            Host.Program.Command("drag " + before.x + " " + before.y + " " + (before.x - 400f) + " " + before.y + " 20", TextWriter.Null);
+            Vector3 after = seen();
+            Assert.InRange(after.x, before.x - 402f, before.x - 398f);
+            Host.Program.Command("touch " + after.x + " " + after.y, TextWriter.Null);
+            Assert.True(MapHud.Instance.singlePlayerEventWindow.IsOpened);
         }
 
         [Fact]
