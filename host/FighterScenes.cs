@@ -2,7 +2,7 @@
 // hold a number (its detail view reads the last shown value back from them); the FighterManager prefab's hiring cost
 // of a gladiator by rarity (hard coins), its class unlocks, level unlocks and the skills each class may learn (data in
 // Resources/Fighters and Resources/LootTables); the hiring window's statues; the consumables' hard-coin prices by rarity;
-// the developer scene's gladiator editor pickers.
+// the developer scene's gladiator editor pickers, the event whose players it lists and its button to the City.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,6 +44,10 @@ namespace Host
                 { "pricesByRarity", () => new[] { 5, 10, 20, 40, 80 } },
             };
             Scenes.afterBuild["DeveloperScene"] = DeveloperScene;
+            Scenes.values["DeveloperMenu"] = new Dictionary<string, Func<object>>
+            {
+                { "multiplayerEvent", () => Resources.Load<MultiplayerEvent>("Matches/MultiplayerEvents/LeagueEvent") },
+            };
             manager["trainingLossTimes"] = () => Resources.Load<TrainingLossTimes>("Fighters/TrainingLossTimes");
             manager["firstTwoSkills"] = () => new SkillScriptableObject[] { Resources.Load<ActiveSkillSO>("Skills/Active/PowerStrike"), Resources.Load<ActiveSkillSO>("Skills/Active/ShieldBash") };
             manager["fighterCostsByRarity"] = () => new Scenes.Json(
@@ -60,7 +64,8 @@ namespace Host
             };
         }
 
-        /// <summary>The gladiator editor's pickers list the ranks, levels, initial ranks and rarities.</summary>
+        /// <summary>The gladiator editor's pickers list the ranks, levels, initial ranks and rarities; the menu's button to
+        /// the City is bound as its inspector would bind it.</summary>
         private static void DeveloperScene()
         {
             FighterDeveloperWindow editor = UnityEngine.Object.FindObjectOfType<FighterDeveloperWindow>();
@@ -68,6 +73,8 @@ namespace Host
             {
                 return;
             }
+            DeveloperMenu menu = UnityEngine.Object.FindObjectOfType<DeveloperMenu>();
+            Child<Button>(menu.transform, "cityButton").onClick.AddListener(menu.GoToCity);
             editor.rankDropdown.AddOptions(Enumerable.Range(1, FighterManager.MAX_RANKS_PLAYER).Select(i => "Rank " + i).ToList());
             editor.levelDropdown.AddOptions(Enumerable.Range(1, FighterManager.LEVELS_PER_RANK).Select(i => "Level " + i).ToList());
             editor.initialRankDropDown.AddOptions(Enumerable.Range(1, FighterManager.MAX_RANKS_PLAYER).Select(i => "Rank " + i).ToList());

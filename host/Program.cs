@@ -44,8 +44,7 @@ namespace Host
             {
                 // A scene no game code opens (the support tools, the developer scene): opened once the boot is done, so
                 // that the game's managers it uses (online manager, events, quality settings) are up.
-                SceneManager.LoadScene(scene);
-                EngineLoop.Step();
+                OpenScene(scene);
             }
             Console.Out.WriteLine("[Host] scene " + SceneManager.GetActiveScene().name + " after " + bootFrames + " frames");
             string line;
@@ -58,6 +57,23 @@ namespace Host
             }
             EngineLoop.Quit();
             return 0;
+        }
+
+        /// <summary>Opens a scene no game code opens; the developer scene as the game goes there (GameFSM.GoToDeveloperScene:
+        /// the scene left is exited, the loading state remembers it), until its loading is done.</summary>
+        private static void OpenScene(string _scene)
+        {
+            if (_scene != "DeveloperScene")
+            {
+                SceneManager.LoadScene(_scene);
+                EngineLoop.Step();
+                return;
+            }
+            GameFSM.Instance.GoToDeveloperScene();
+            for (int i = 0; i < 600 && GameFSM.Instance.fsm.GetCurrentState() != GameFSM.Instance.developerSceneState; i++)
+            {
+                EngineLoop.Step();
+            }
         }
 
         /// <summary>Sets the data folder, fills the scene table and opens Splash (its objects are built on the next frame).</summary>

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The developer scene's menu: its presence turns the developer mode on; its toggles choose
-/// whether saving and tutorials run, and it lists the save's gladiators for editing.
+/// whether saving and tutorials run, and it lists the save's gladiators for editing and the players
+/// of a multiplayer event's leaderboard to attack.
 /// </summary>
 public class DeveloperMenu : MonoBehaviour
 {
@@ -19,6 +21,14 @@ public class DeveloperMenu : MonoBehaviour
     public FighterDeveloperWindow fighterDeveloperWindow;
     public FighterDeveloperInfo fighterInfoPrefab;
     public Transform fightersContainer;
+    public MultiplayerEvent multiplayerEvent;
+    public PlayerMatchmakingDeveloperRow playerRowPrefab;
+    public Transform playersContainer;
+
+    /// <summary>
+    /// How many players of the leaderboard are listed.
+    /// </summary>
+    private const int PLAYERS_TO_LIST = 18;
 
     private void Awake()
     {
@@ -36,6 +46,12 @@ public class DeveloperMenu : MonoBehaviour
         {
             this.videoModeToggle.isOn = VideoMode;
         }
+    }
+
+    private void Start()
+    {
+        this.RefreshFightersInfos();
+        this.RefreshPlayers();
     }
 
     private void OnDestroy()
@@ -58,6 +74,37 @@ public class DeveloperMenu : MonoBehaviour
         GameFSM.Instance.EnableSaveGame = SaveGameEnabled;
         GameFSM.Instance.enableTutorial = TutorialEnabled;
         GameFSM.Instance.enableDebugPanel = true;
+    }
+
+    /// <summary>
+    /// Leaves the developer scene for the City, with the menu's choices.
+    /// </summary>
+    public void GoToCity()
+    {
+        this.ConfigureGameFSMBeforeExitting();
+        GameFSM.Instance.GoToCityScene();
+    }
+
+    /// <summary>
+    /// Asks the event's matchmaking leaderboard for the players around the player's power and
+    /// lists one row per player, each with its attack (none offline).
+    /// </summary>
+    public void RefreshPlayers()
+    {
+        MultiplayerEvent multiplayerEvent = this.multiplayerEvent;
+        FENLAREXOnlineManager.Instance.MatchmakingRetrievePlayerByDifficulty(multiplayerEvent.matchmakingLeaderboard.leaderboardName,
+            multiplayerEvent.GetTotalPower(MatchDifficulties.NORMAL), GameFSM.userSaveGame.GetUserInfo().GetFame(false), PLAYERS_TO_LIST, false, false,
+            (List<LeaderboardPlayerInfo> _players) =>
+            {
+                if (_players == null || this == null)
+                {
+                    return;
+                }
+                foreach (LeaderboardPlayerInfo player in _players)
+                {
+                    Instantiate(this.playerRowPrefab, this.playersContainer).Initialize(player, multiplayerEvent);
+                }
+            });
     }
 
     /// <summary>

@@ -5,7 +5,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>FIGHTERS-14: the developer scene's gladiator editor.</summary>
+    /// <summary>FIGHTERS-14: the developer scene's gladiator editor; the scene lists the gladiators when it opens and its
+    /// button goes on to the City.</summary>
     public class DeveloperToolTests : FighterTestBase
     {
         [Fact]
@@ -13,11 +14,10 @@ namespace Game.Tests
         {
             this.BootCity();
             FighterData data = this.Hire().Data;
-            SceneManager.LoadScene("DeveloperScene");
-            EngineLoop.Step(5);
+            GameFSM.Instance.GoToDeveloperScene();
+            EngineLoop.Step(60);
             DeveloperMenu menu = DeveloperMenu.instance;
 
-            menu.RefreshFightersInfos();
             FighterDeveloperInfo info = menu.fightersContainer.GetComponentsInChildren<FighterDeveloperInfo>().Single();
             info.openFighterDeveloperWindow.onClick.Invoke();
             FighterDeveloperWindow editor = menu.fighterDeveloperWindow;
@@ -31,6 +31,10 @@ namespace Game.Tests
             Assert.True(data.HasUnlock(UnlockTypes.ArmorPart));
             Assert.True(data.HasUnlock(UnlockTypes.PassiveSkill2));
             Assert.False(data.HasUnlock(UnlockTypes.RankUp));
+            menu.transform.Find("cityButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineLoop.Step(120);
+            Assert.Equal("City", SceneManager.GetActiveScene().name);
+            Assert.Same(GameFSM.Instance.cityState, GameFSM.Instance.fsm.GetCurrentState());
         }
     }
 }
