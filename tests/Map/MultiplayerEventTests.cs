@@ -10,7 +10,8 @@ namespace Game.Tests
     /// <summary>MAP-8: the multiplayer events window lists the events (Resources/Matches/MultiplayerEvents and the
     /// server's board), an event without a defence goes to its defence setup, and the City HUD badge counts such events.
     /// ONLINE-2: a league match from the window is paid once, placed, fought, and its result reaches the server; the results
-    /// window offers revenge. ONLINE-4: a clan-war attack from the clan wars map is fought and posts its points.</summary>
+    /// window offers revenge. ONLINE-4: a clan-war attack from the clan wars map is fought and posts its points. The developer
+    /// scene lists the league leaderboard's players and attacks one.</summary>
     public class MultiplayerEventTests : MapTestBase
     {
         private void BootToCity()
@@ -152,6 +153,27 @@ namespace Game.Tests
 
         /// <summary>The league's board holds player E1, whose uploaded save defends the league with a gladiator; the
         /// match's result is answered with the end of season 4.</summary>
+        [Fact]
+        public void DeveloperScene_ListsTheLeaguePlayers_AndAttacksOne_ThenComesBack()
+        {
+            Random.InitState(3);
+            this.BootToCity();
+            this.ServeEnemy(Resources.Load<LeagueEvent>("Matches/MultiplayerEvents/LeagueEvent"));
+            GameFSM.gameData.AddFighter(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 0, 1, false, 1f, null, false));
+
+            GameFSM.Instance.GoToDeveloperScene();
+            Assert.True(this.StepUntil(() => DeveloperMenu.instance != null && DeveloperMenu.instance.playersContainer.childCount > 0, 300));
+            PlayerMatchmakingDeveloperRow row = Assert.Single(DeveloperMenu.instance.playersContainer.GetComponentsInChildren<PlayerMatchmakingDeveloperRow>());
+            Assert.Equal("One", row.userLabel.text);
+            row.attackButton.onClick.Invoke();
+            NewCombatHud hud = this.WaitForMultiplayerPlacement();
+            Assert.Equal("E1", CombatManager.Instance.MatchSnapshot.enemyInfo.id);
+            this.PlaceOneAndFight(hud);
+            CombatManager.Instance.Exit(CombatManager.EXIT_REASON.MATCH_ENDED);
+
+            Assert.True(this.StepUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.developerSceneState, 600));
+        }
+
         private void ServeEnemy(MultiplayerEvent _league)
         {
             GameData enemySave = new GameData();
