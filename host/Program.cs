@@ -60,13 +60,24 @@ namespace Host
         }
 
         /// <summary>Opens a scene no game code opens; the developer scene as the game goes there (GameFSM.GoToDeveloperScene:
-        /// the scene left is exited, the loading state remembers it), until its loading is done.</summary>
+        /// the scene left is exited, the loading state remembers it), until its loading is done. A tester scene is an
+        /// editor's start scene: the game's init runs in it and ends initializing that scene (as a scene GameFSM does not
+        /// name), which starts its HUD and city.</summary>
         private static void OpenScene(string _scene)
         {
             if (_scene != "DeveloperScene")
             {
                 SceneManager.LoadScene(_scene);
                 EngineLoop.Step();
+                if (TesterScenes.NAMES.Contains(_scene))
+                {
+                    GameFSM.Instance.PartialInitBoostrap("Start scene " + _scene);
+                    for (int i = 0; i < 900 && GameFSM.Instance.InitBoostrapRunning; i++)
+                    {
+                        EngineLoop.Step();
+                    }
+                    EngineLoop.Step(2);
+                }
                 return;
             }
             GameFSM.Instance.GoToDeveloperScene();
@@ -164,13 +175,16 @@ namespace Host
                     EngineLoop.ApplicationPause(false);
                     EngineLoop.Step();
                     break;
+                case "gui":
+                    Gui(arg, _out);
+                    break;
                 case "scene":
                     _out.WriteLine("[Host] scene " + SceneManager.GetActiveScene().name);
                     break;
                 case "quit":
                     return false;
                 default:
-                    _out.WriteLine("[Host] commands: frames N, wait SECONDS, click NAME[#N], type TEXT, touch X Y, key NAME, pause, resume, scene, tree, quit");
+                    _out.WriteLine("[Host] commands: frames N, wait SECONDS, click NAME[#N], gui LABEL, type TEXT, touch X Y, key NAME, pause, resume, scene, tree, quit");
                     break;
             }
             return true;
@@ -200,6 +214,32 @@ namespace Host
                 pressable[Math.Max(index, 1) - 1].OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
                 EngineLoop.Step();
             }
+        }
+
+        /// <summary>Presses a button of an OnGUI panel (the engine stand-in runs no OnGUI): the active behaviours' OnGUI runs
+        /// once with a click on the button of that label; a label no OnGUI drew is reported.</summary>
+        private static void Gui(string _label, TextWriter _out)
+        {
+            GUI.QueueClick(_label);
+            foreach (MonoBehaviour behaviour in InTreeOrder<MonoBehaviour>().Where(b => b.isActiveAndEnabled).ToList())
+            {
+                System.Reflection.MethodInfo onGui = behaviour.GetType().GetMethod("OnGUI", System.Reflection.BindingFlags.Instance
+                    | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                try
+                {
+                    onGui?.Invoke(behaviour, null);
+                }
+                catch (System.Reflection.TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException);
+                }
+            }
+            // A click no button took is taken back.
+            if (GUI.Button(new Rect(), _label))
+            {
+                _out.WriteLine("[Host] no GUI button " + _label);
+            }
+            EngineLoop.Step();
         }
 
         /// <summary>Types into the input field being edited (or the only active one) as a player would: the text replaces

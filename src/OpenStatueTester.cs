@@ -38,6 +38,7 @@ public class OpenStatueTester : MonoBehaviour
 
             foreach (KeyValuePair<FighterTypes, int> occurence in occurences)
             {
+                Debug.Log(occurence.Key + ": " + occurence.Value);
             }
         }
     }
