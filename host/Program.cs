@@ -63,7 +63,7 @@ namespace Host
         /// the scene left is exited, the loading state remembers it), until its loading is done. A tester scene is an
         /// editor's start scene: the game's init runs in it and ends initializing that scene (as a scene GameFSM does not
         /// name), which starts its HUD and city.</summary>
-        private static void OpenScene(string _scene)
+        public static void OpenScene(string _scene)
         {
             if (_scene != "DeveloperScene")
             {

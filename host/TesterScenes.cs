@@ -79,6 +79,7 @@ namespace Host
             GameObject fighter = FighterManager.Instance.InstantiateFighter(data, true, null, FIGHTER_PREFABS.VISUAL, FIGHTER_PREFABS.STATS, FIGHTER_PREFABS.COMBAT);
             fighter.tag = "Player";
             fighter.transform.position = Vector3.zero;
+            fighter.AddComponent<TesterGladiator>();
             return fighter;
         }
     }
