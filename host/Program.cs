@@ -85,6 +85,7 @@ namespace Host
             {
                 EngineLoop.Step();
             }
+            EngineLoop.Step();
         }
 
         /// <summary>Sets the data folder, fills the scene table and opens Splash (its objects are built on the next frame).</summary>

@@ -20,8 +20,8 @@ namespace Host
         public static void Register()
         {
             Add("OpenStatueTester", () => Scenes.table["City"]().Concat(new[] { Tester("OpenStatueTester") }).ToArray(), () => Scenes.afterBuild["City"]());
-            Add("FightersGeneratorTester", () => new[] { new Scenes.Root("Main Camera", "MainCamera", "Camera"), Tester("FightersGeneratorTester") }, null);
-            Add("SkinTester", () => new[] { new Scenes.Root("Main Camera", "MainCamera", "Camera"), Tester("SkinTester") }, null);
+            Add("FightersGeneratorTester", () => new[] { new Scenes.Root("Main Camera", "MainCamera", "Camera"), Tester("FightersGeneratorTester") }, FrontView);
+            Add("SkinTester", () => new[] { new Scenes.Root("Main Camera", "MainCamera", "Camera"), Tester("SkinTester") }, FrontView);
             Add("AITester", () => Scenes.Battle().Concat(new[] { Tester("AITester") }).ToArray(), Scenes.afterBuild[Scenes.BATTLE_SCENES[0]]);
             Add("RectLineTester", () => Scenes.Battle().Concat(new[] { Tester("RectLineTester") }).ToArray(), Scenes.afterBuild[Scenes.BATTLE_SCENES[0]]);
             Add("GladiatorPresentationWindowTester", () => Scenes.table["City"]().Concat(new[] { Tester("GladiatorPresentationWindowTester") }).ToArray(),
@@ -64,6 +64,13 @@ namespace Host
             {
                 Scenes.afterBuild[_scene] = _afterBuild;
             }
+        }
+
+        /// <summary>The camera looks at the gladiators from the front.</summary>
+        private static void FrontView()
+        {
+            Camera.main.transform.position = new Vector3(0f, 2f, -10f);
+            Camera.main.transform.LookAt(new Vector3(0f, 1f, 0f));
         }
 
         private static Scenes.Root Tester(string _type)

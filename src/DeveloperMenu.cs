@@ -34,6 +34,8 @@ public class DeveloperMenu : MonoBehaviour
     {
         instance = this;
         DeveloperMenuEnabled = true;
+        // The scene lists its gladiators and players once the game has initialized it (DeveloperSceneState).
+        GameFSM.SceneInitialized += this.HandleSceneInitialized;
         if (this.saveGameToggle != null)
         {
             this.saveGameToggle.isOn = SaveGameEnabled;
@@ -48,7 +50,7 @@ public class DeveloperMenu : MonoBehaviour
         }
     }
 
-    private void Start()
+    private void HandleSceneInitialized(UserInfo _user)
     {
         this.RefreshFightersInfos();
         this.RefreshPlayers();
@@ -56,6 +58,7 @@ public class DeveloperMenu : MonoBehaviour
 
     private void OnDestroy()
     {
+        GameFSM.SceneInitialized -= this.HandleSceneInitialized;
         if (instance == this)
         {
             instance = null;
