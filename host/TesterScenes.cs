@@ -1,7 +1,8 @@
 // The start: the test harness scenes (the *Tester classes), the editor's start scenes like the tool scenes, opened
 // with --scene NAME. Each holds its tester with the plainest data its fields need, beside what its code finds: the
 // arena testers a battle scene's grid and managers and one gladiator of the player on the grid's centre, the statue
-// testers the City (its gladiators set a statue's rank, its HUD shows the presentation window). ChallangeAndChestWorlmapTester only holds references: it has no scene.
+// testers the City (its gladiators set a statue's rank, its HUD shows the presentation window).
+// ChallangeAndChestWorlmapTester only holds references: it has no scene.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,8 +23,8 @@ namespace Host
             Add("OpenStatueTester", () => Scenes.table["City"]().Concat(new[] { Tester("OpenStatueTester") }).ToArray(), () => Scenes.afterBuild["City"]());
             Add("FightersGeneratorTester", () => new[] { new Scenes.Root("Main Camera", "MainCamera", "Camera"), Tester("FightersGeneratorTester") }, FrontView);
             Add("SkinTester", () => new[] { new Scenes.Root("Main Camera", "MainCamera", "Camera"), Tester("SkinTester") }, FrontView);
-            Add("AITester", () => Scenes.Battle().Concat(new[] { Tester("AITester") }).ToArray(), Scenes.afterBuild[Scenes.BATTLE_SCENES[0]]);
-            Add("RectLineTester", () => Scenes.Battle().Concat(new[] { Tester("RectLineTester") }).ToArray(), Scenes.afterBuild[Scenes.BATTLE_SCENES[0]]);
+            Add("AITester", () => Scenes.Battle().Concat(new[] { Tester("AITester") }).ToArray(), Arena);
+            Add("RectLineTester", () => Scenes.Battle().Concat(new[] { Tester("RectLineTester") }).ToArray(), Arena);
             Add("GladiatorPresentationWindowTester", () => Scenes.table["City"]().Concat(new[] { Tester("GladiatorPresentationWindowTester") }).ToArray(),
                 () => Scenes.afterBuild["City"]());
             Scenes.values["OpenStatueTester"] = new Dictionary<string, Func<object>>
@@ -64,6 +65,12 @@ namespace Host
             {
                 Scenes.afterBuild[_scene] = _afterBuild;
             }
+        }
+
+        /// <summary>What an arena holds besides its objects (the first arena's is the intro's).</summary>
+        private static void Arena()
+        {
+            Scenes.afterBuild[Scenes.BATTLE_SCENES[1]]();
         }
 
         /// <summary>The camera looks at the gladiators from the front.</summary>
