@@ -281,6 +281,19 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 
     private FENLAREXGrid MyGrid { get; set; }
 
+    /// <summary>
+    /// The maximum and the current life follow a change of HEALTH by its ratio, so the share of life left stays.
+    /// </summary>
+    private void MyStats_OnStatChanged(FighterStats.StatEntry _entry, float _oldValue)
+    {
+        if (_entry.Stat.statType == StatType.HEALTH && _oldValue > 0f)
+        {
+            float ratio = _entry.GetTotalValue() / _oldValue;
+            MyLifeModule.maxLife *= ratio;
+            MyLifeModule.SetLife(MyLifeModule.GetCurrentLife() * ratio);
+        }
+    }
+
     private void HandleOnKill(GameObject _who)
     {
         AbstractFighter who = null;
@@ -548,6 +561,9 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
         // Apply life progress
         float maxLife = MyStats.GetStat(StatType.HEALTH).GetTotalValue();
         MyLifeModule.SetMaxLife(maxLife);
+        // HEALTH changed from here on (skills at combat start or on cast) moves the life with it.
+        MyStats.OnStatChanged -= MyStats_OnStatChanged;
+        MyStats.OnStatChanged += MyStats_OnStatChanged;
         if (Data != null)
         {
             if (_clampMaxHealth)

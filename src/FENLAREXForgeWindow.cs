@@ -165,5 +165,7 @@ public class FENLAREXForgeWindow : FENLAREXWindow
         CityHud.Instance.forgeSecondaryItemWindow.selectedItemsForged.Clear();
         this.mainItemSlot.Initialize(this.mainItemData);
         this.SetSecondaryItems(new List<EquipableItemData>());
+        // The forged weapon is shown in the item detail window (the forge tutorial ends its forge mode when it closes).
+        CityHud.Instance.itemDetailInfoWindow.Open(this.mainItemData);
     }
 }
