@@ -25,6 +25,8 @@ namespace Game.Tests
             sacrificed.ForEach(i => GameFSM.gameData.AddArmoryItem(i, false));
             Forge forge = (Forge)City.FindBuilding(UniqueBuildingTypes.FORGE);
 
+            // A weapon's main stat (its value in the forge's lists) is its DAMAGE.
+            Assert.Equal(10, forge.GetMainStatFromWeapon(sacrificed[0]));
             int exp = forge.forgeWeaponsScriptable.GetExpToSumFromWeapon(sacrificed);
             FENLAREXResourcesCollection[] cost = forge.GetCostToForgeWeapon(main, sacrificed);
             forge.ForgeWeapon(main, sacrificed);

@@ -44,9 +44,12 @@ namespace Game.Tests.Combat
             cm.TurnsManager.autoStepsIncrease = false;
             cm.TurnsManager.Initialize(cm.GetFighters());
             HashSet<DamageTypes> conditions = new HashSet<DamageTypes>();
+            HashSet<string> hitting = new HashSet<string>();
+            string casting = null;
             foreach (AbstractFighter fighter in cm.GetFighters())
             {
                 fighter.OnConditionAdded += (_condition, _quantity) => conditions.Add(_condition.GetDamageType());
+                fighter.OnAttackReceived += (_other, _type, _damage) => hitting.Add(_other == mine && _damage > 0f ? casting : "");
             }
 
             List<string> failed = new List<string>();
@@ -67,6 +70,7 @@ namespace Game.Tests.Combat
                     fighter.MyLifeModule.SetLifeProgress(fighter == mine ? 0.5f : 1f);
                 }
                 bool cast;
+                casting = skill.ID();
                 try
                 {
                     cast = cm.SkillsManager.ApplyActiveSkill(skill, mine, target, position, true);
@@ -89,6 +93,9 @@ namespace Game.Tests.Combat
             Assert.Empty(failed);
             // The conditions their hits bring: armour break (ShieldBash), bleed (Throw), a heal (DashWithAttack), stun (StunJump).
             Assert.Superset(new HashSet<DamageTypes> { DamageTypes.ARMOR_BREAK, DamageTypes.BLEED, DamageTypes.LIFE_ON_HIT, DamageTypes.STUN }, conditions);
+            // Whirlwind hits the enemies around its landing cell; StatsBoost's HEALTH (still running) moved the life with it.
+            Assert.Contains("Whirlwind", hitting);
+            Assert.Equal(mine.MyStats.GetStat(StatType.HEALTH).GetTotalValue(), mine.MyLifeModule.maxLife, 3);
         }
 
         [Fact]
@@ -128,6 +135,38 @@ namespace Game.Tests.Combat
 
             Assert.Equal(errors, EngineLoop.exceptionCount);
             Assert.Equal(offered.OrderBy(i => i), applied.OrderBy(i => i));
+        }
+
+        [Fact]
+        public void HealthAndCurvePassives_ChangeWhatTheFightReads()
+        {
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            AbstractFighter mine = PlaceWithSkills(cm, new string[0], new[] { "Vigor", "StatModifyWithHealth" });
+            // Vigor's HEALTH, raised when the fighter joins, is the life it fights with.
+            Assert.Equal(mine.MyStats.GetStat(StatType.HEALTH).GetTotalValue(), mine.MyLifeModule.maxLife, 3);
+            Assert.Equal(1f, mine.MyLifeModule.GetPercentage(), 3);
+            // StatModifyWithHealth: at half life DAMAGE is x(1 + 0.5 x its curve at half the life lost, 0.5).
+            float damage = mine.MyStats.GetStat(StatType.DAMAGE).GetTotalValue();
+            mine.MyLifeModule.SetLifeProgress(0.5f);
+            Assert.Equal(damage * 1.25f, mine.MyStats.GetStat(StatType.DAMAGE).GetTotalValue(), 3);
+
+            // The enemies, holding CantLose (applied as at their combat start), hit with their full damage.
+            List<float> hits = new List<float>();
+            mine.OnAttackReceived += (_other, _type, _damage) =>
+            {
+                if (_type == AttackTypes.NORMAL || _type == AttackTypes.BACK)
+                {
+                    hits.Add(_damage);
+                }
+            };
+            foreach (AbstractFighter enemy in cm.GetFighters(false))
+            {
+                cm.SkillsManager.ApplyPassiveSkill((PassiveSkillSO)FighterManager.Instance.LoadSkill("CantLose", true), enemy);
+            }
+            cm.StartCombat();
+            cm.ToggleAutoMode(true);
+            Assert.True(StepUntil(() => hits.Count > 0, 3000));
+            Assert.True(hits[0] > 0f);
         }
     }
 }

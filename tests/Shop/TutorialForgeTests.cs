@@ -48,7 +48,11 @@ namespace Game.Tests
             Click(TutorialPanel.Instance.nextButton);
             Assert.Equal(17, tutorial.CurrentStage);
             Click(window.forgeButton.buyButton);
-            Click(window.closeButton);
+            // The forged weapon is shown; closing it leaves the forge's tutorial mode.
+            Assert.True(CityHud.Instance.itemDetailInfoWindow.IsOpened);
+            Click(CityHud.Instance.itemDetailInfoWindow.closeButton);
+            Assert.False(window.isTutorial);
+            Assert.False(forge.isTutorial);
 
             Assert.True(tutorial.mainItem.GetXpCurrentLevel() > 0 || tutorial.mainItem.GetForgeLevel(false) > 0);
             Assert.Contains(typeof(ForgeTutorial), this.completed);
