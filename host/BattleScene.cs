@@ -106,6 +106,8 @@ namespace Host
             // A dragged skill is aimed by the floor hit under the finger, its drop tested on the fighters' layers
             // (CombatManager moves each side's fighters to its layer).
             CombatManager combat = UnityEngine.Object.FindObjectOfType<CombatManager>();
+            // A battle scene names no test skill for developer mode: the fighters keep their own skills.
+            combat.testTargetSkillForAllFighters = null;
             foreach (SkillsManager skills in UnityEngine.Object.FindObjectsOfType<SkillsManager>())
             {
                 skills.floorMask = 1 << floor.layer;
@@ -152,7 +154,8 @@ namespace Host
             return table;
         }
 
-        /// <summary>One class per fighter type: its stats template (every stat asset) and the shared fighter prefabs.</summary>
+        /// <summary>One class per fighter type: its stats template (every stat asset), a character info for each visual of its
+        /// unlock groups and the shared city and combat prefabs.</summary>
         private static FighterManager.GladiatorClass[] Classes()
         {
             List<FighterManager.GladiatorClass> classes = new List<FighterManager.GladiatorClass>();
@@ -168,18 +171,20 @@ namespace Host
                 {
                     baseStats = Stats().Select(s => new FighterStatSO.SerializableFighterStat { stat = s, modiferByClass = 1f }).ToArray(),
                 };
-                FighterManager.CharacterInfo info = new FighterManager.CharacterInfo
-                {
-                    visualPrefab = VISUAL_PREFAB,
-                    cityPrefab = CITY_PREFAB,
-                    combatPrefab = COMBAT_PREFAB,
-                    raritySkinConfigs = new FighterManager.CharacterInfo.RarityVisualConfigs[0],
-                };
+                // A character info for each visual of the class's unlock groups.
+                FighterManager.CharacterInfo[] infos = Resources.Load<FighterTypeUnlockSO>("Fighters/FighterTypeUnlockTable").unlockContent
+                    .Where(c => c.fighterType == type).Select(c => new FighterManager.CharacterInfo
+                    {
+                        visualPrefab = c.visualPrefab,
+                        cityPrefab = CITY_PREFAB,
+                        combatPrefab = COMBAT_PREFAB,
+                        raritySkinConfigs = new FighterManager.CharacterInfo.RarityVisualConfigs[0],
+                    }).ToArray();
                 classes.Add(new FighterManager.GladiatorClass
                 {
                     gladiatorType = type,
                     catchingType = type == FighterTypes.SWORD_SHIELD ? WeaponCatchingTypes.BOTH_HANDS : WeaponCatchingTypes.RIGHT_ONLY,
-                    prefabsCollection = new[] { info },
+                    prefabsCollection = infos,
                     defaultHelmet = string.Empty,
                     defaultLeftWeapon = type == FighterTypes.SWORD_SHIELD ? "Weapons/Shield/Scutum" : string.Empty,
                     defaultRightWeapon = DEFAULT_WEAPONS[(int)type],

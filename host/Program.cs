@@ -151,6 +151,7 @@ namespace Host
                 case "field":
                 case "pick":
                 case "toggle":
+                case "slide":
                     FormCommand(parts[0], arg, _out);
                     break;
                 case "wait":
@@ -193,7 +194,7 @@ namespace Host
                 case "quit":
                     return false;
                 default:
-                    _out.WriteLine("[Host] commands: frames N, wait SECONDS, click NAME[#N], gui LABEL, type TEXT, field NAME TEXT, pick NAME OPTION|#N, toggle NAME on|off, touch X Y, drag X1 Y1 X2 Y2 [FRAMES], key NAME, pause, resume, scene, tree, quit");
+                    _out.WriteLine("[Host] commands: frames N, wait SECONDS, click NAME[#N], gui LABEL, type TEXT, field NAME TEXT, pick NAME OPTION|#N, toggle NAME on|off, slide NAME VALUE, touch X Y, drag X1 Y1 X2 Y2 [FRAMES], key NAME, pause, resume, scene, tree, quit");
                     break;
             }
             return true;
@@ -274,7 +275,8 @@ namespace Host
 
         /// <summary>Fills a form's control as a player would (an active, interactable one, named as click names a button):
         /// `field NAME TEXT` types into that input field and ends the edit, `pick NAME OPTION` picks a dropdown's option by its
-        /// text or as #N (the Nth, from 1), `toggle NAME on|off` taps a toggle that is not already so.</summary>
+        /// text or as #N (the Nth, from 1), `toggle NAME on|off` taps a toggle that is not already so, `slide NAME VALUE`
+        /// drags a slider's handle to that value.</summary>
         private static void FormCommand(string _command, string _arg, TextWriter _out)
         {
             string[] nameAndValue = _arg.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -310,6 +312,15 @@ namespace Host
                     return;
                 }
                 dropdown.value = option;
+            }
+            else if (_command == "slide")
+            {
+                Slider slider = Control<Slider>(name, _out, t => true);
+                float number;
+                if (slider != null && float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))
+                {
+                    slider.value = number;
+                }
             }
             else
             {
@@ -432,8 +443,9 @@ namespace Host
             Input.SetTouches();
         }
 
-        /// <summary>The active objects of every loaded scene, indented, with Text contents, toggles' states and, for what takes
-        /// taps in the world (buildings, obstacles, fighters, grid cells, the map's mission buttons), its screen point.</summary>
+        /// <summary>The active objects of every loaded scene, indented, with Text contents, toggles' states, sliders' values
+        /// and, for what takes taps in the world (buildings, obstacles, fighters, grid cells, the map's mission buttons), its
+        /// screen point.</summary>
         public static string Tree()
         {
             StringBuilder sb = new StringBuilder();
@@ -467,6 +479,11 @@ namespace Host
             if (toggle != null)
             {
                 _sb.Append(toggle.isOn ? " [on]" : " [off]");
+            }
+            Slider slider = _t.GetComponent<Slider>();
+            if (slider != null)
+            {
+                _sb.Append(" [").Append(slider.value.ToString(System.Globalization.CultureInfo.InvariantCulture)).Append(']');
             }
             Camera view = ScreenResolutionChanger.RtCamera != null ? ScreenResolutionChanger.RtCamera : Camera.main;
             if (view != null && TakesTaps(_t))

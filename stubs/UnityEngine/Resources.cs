@@ -13,7 +13,8 @@
 //             Component field values use Unity's field rules; a value for an engine-object field is a string: "/" (the
 //             prefab root) or "/Child/Grandchild" (an object inside the prefab; the field's type picks the component), or
 //             any other string = a Resources path loaded as the field's type. Listed components get Unity's serializer
-//             defaults first; fields not listed keep them.
+//             defaults first; fields not listed keep them. A prefab variant names its base prefab instead of its content,
+//             {"name": "ChestGold", "variantOf": "Chests/Chest"}: it is that prefab under its own name.
 //   any other extension (.png, .wav, .anim, .mat, ...) -> a blank asset of the requested type (Sprite, Texture2D,
 //             AudioClip, ...), named after the file: art is blank in this project.
 // Load<T> for a Component type loads the prefab and returns that component of its root. LoadAll searches a folder and its
@@ -268,6 +269,13 @@ namespace UnityEngine
         private static Object LoadPrefab(string _file)
         {
             JObject json = JObject.Parse(File.ReadAllText(_file));
+            string baseOf = (string)json["variantOf"];
+            if (baseOf != null)
+            {
+                JToken name = json["name"];
+                json = JObject.Parse(File.ReadAllText(FilesFor(baseOf).First(f => f.EndsWith(".prefab"))));
+                json["name"] = name ?? Path.GetFileNameWithoutExtension(_file);
+            }
             List<KeyValuePair<Component, JObject>> fields = new List<KeyValuePair<Component, JObject>>();
             GameObject root = EngineLoop.AsAsset(() => BuildNode(json, Path.GetFileNameWithoutExtension(_file), null, fields));
             JsonSerializer s = Serializer(root);

@@ -15,6 +15,7 @@ namespace Game.Tests
         [Fact]
         public void EachTesterScene_AnswersItsInput()
         {
+            Random.InitState(5);
             this.BootCity();
             List<string> log = new List<string>();
             Application.logMessageReceived += (_text, _trace, _type) => log.Add(_text);
@@ -26,6 +27,15 @@ namespace Game.Tests
             Host.Program.OpenScene("GladiatorPresentationWindowTester");
             Host.Program.Command("gui Show off", host);
             Assert.True(CityHud.Instance.gladiatorPresentationWindow.IsOpened);
+            // Each shown gladiator's class is the unlock group of its own visual (not the first group's).
+            HashSet<string> groups = new HashSet<string>();
+            for (int i = 0; i < 4; i++)
+            {
+                Host.Program.Command("gui Complete", host);
+                EngineLoop.Step(400);
+                groups.Add(CityHud.Instance.gladiatorPresentationWindow.classNameLabel.text);
+            }
+            Assert.True(groups.Count > 1, string.Join(", ", groups));
 
             Host.Program.OpenScene("FightersGeneratorTester");
             Host.Program.Command("key Space", host);

@@ -168,6 +168,9 @@ namespace Game.Tests
             this.ServeEnemy(Resources.Load<LeagueEvent>("Matches/MultiplayerEvents/LeagueEvent"));
             GameFSM.gameData.AddFighter(FighterManager.Instance.GenerateAIFighterData(FighterTypes.SWORD_SHIELD, 0, 1, false, 1f, null, false));
 
+            List<string> exceptions = new List<string>();
+            Application.LogCallback onLog = (_text, _trace, _type) => { if (_type == LogType.Exception) exceptions.Add(_text); };
+            Application.logMessageReceived += onLog;
             GameFSM.Instance.GoToDeveloperScene();
             Assert.True(this.StepUntil(() => DeveloperMenu.instance != null && DeveloperMenu.instance.playersContainer.childCount > 0, 300));
             PlayerMatchmakingDeveloperRow row = Assert.Single(DeveloperMenu.instance.playersContainer.GetComponentsInChildren<PlayerMatchmakingDeveloperRow>());
@@ -179,6 +182,9 @@ namespace Game.Tests
             CombatManager.Instance.Exit(CombatManager.EXIT_REASON.MATCH_ENDED);
 
             Assert.True(this.StepUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.developerSceneState, 600));
+            Application.logMessageReceived -= onLog;
+            // A developer-mode fight starts with the fighters' own skills.
+            Assert.Empty(exceptions);
         }
 
         private void ServeEnemy(MultiplayerEvent _league)
