@@ -3,7 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// Turns the fighter's animation, life and attack events into sounds, particles, camera shake and
-/// skin tints. Handlers are attached in Start and detached in OnDisable.
+/// skin tints. Handlers are attached in Start, attached again in OnEnable after a disable, and
+/// detached in OnDisable.
 /// </summary>
 [RequireComponent(typeof(AudioSource))]
 public class AbstractFighterFXAndSound : MonoBehaviour {
@@ -127,6 +128,30 @@ public class AbstractFighterFXAndSound : MonoBehaviour {
     void HandleOnSkillFx(Object _audioClip) {
         AudioClip clip = _audioClip as AudioClip;
         SoundManager.Instance.Play3DSound(clip, transform.position, defaultPitchMultiplier);
+    }
+
+    void OnEnable() {
+        // fighter is null before Start runs; Start attaches the handlers the first time.
+        if (fighter != null) {
+            AnimationNotifier noti = fighter.GetComponent<AnimationNotifier>();
+            noti.OnHitGround += HandleOnHitGround;
+            noti.OnDummyBlock += HandleOnDummyBlock;
+            noti.OnAttackStart += HandleOnAttackStart;
+            noti.OnHeavyHitFloor += HandleOnHeavyHitFloor;
+            noti.OnShout += HandleOnShout;
+            noti.OnDodge += HandleOnDodge;
+            noti.OnTaunt += HandleOnTaunt;
+            noti.OnJump += HandleOnJump;
+            noti.OnSkillScream += HandleOnSkillScream;
+            noti.OnSkillFx += HandleOnSkillFx;
+
+            LifeModule life = fighter.GetComponent<LifeModule>();
+            life.OnLifeChange += HandleOnLifeChange;
+            life.OnKill += HandleOnKill;
+            fighter.OnConditionMiss += HandleOnConditionMiss;
+
+            fighter.OnAttack += HandleOnAttack;
+        }
     }
 
     void OnDisable() {
