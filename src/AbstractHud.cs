@@ -84,8 +84,11 @@ public abstract class AbstractHud : MonoBehaviour
         UserInfo _user = GameFSM.userSaveGame.GetUserInfo();
         int _currentFame = _user.GetFame(false);
         fame.text = _currentFame.ToString();
-        // Unlike Init, this does not check divisionIcon for null.
-        divisionIcon.Initialize(leagueEvent, _user.GetDivision(false));
+        // Like Init, this checks divisionIcon for null.
+        if (divisionIcon != null)
+        {
+            divisionIcon.Initialize(leagueEvent, _user.GetDivision(false));
+        }
     }
 
     private bool PrestigeShouldBeEnabled(UserInfo _user)
