@@ -58,7 +58,7 @@ public class BuildInfirmaryTutorial : CityTutorial
 				// loop never removes.
 				for (int i = 0; i < activeTasks.Count; ++i)
 				{
-					if (i > 0 && activeTasks.Count > 0 && ((Building)activeTasks[i].GetTarget()) == null)
+					if (i > 0 && activeTasks.Count > 0 && (activeTasks[i].GetTarget() as Building) == null)
 					{
 						activeTasks.RemoveAt(i);
 						i--;
@@ -66,7 +66,7 @@ public class BuildInfirmaryTutorial : CityTutorial
 				}
 				// Waits if some other building is upgrading and is not waiting for manual
 				// completion. Any upgrade that completes then resumes the tutorial.
-				bool anyBuildingUpgradingButInfirmary = activeTasks.Exists((Task<TaskTypes> x) => ((Building)x.GetTarget()).GetOriginalPrefabName() != buildingToBuild.GetOriginalPrefabName() && x.status != Reborn.TaskManaging.Status.WAITING_MANUAL_COMPLETE);
+				bool anyBuildingUpgradingButInfirmary = activeTasks.Exists((Task<TaskTypes> x) => x.GetTarget() is Building && ((Building)x.GetTarget()).GetOriginalPrefabName() != buildingToBuild.GetOriginalPrefabName() && x.status != Reborn.TaskManaging.Status.WAITING_MANUAL_COMPLETE);
 
 				if (anyBuildingUpgradingButInfirmary)
 				{
