@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
@@ -289,9 +290,9 @@ public class BuildingConfigurator : MonoBehaviour
         if (!string.IsNullOrEmpty(str))
         {
             // Commas become dots so that a decimal comma in the table still parses. Parsing uses
-            // the current culture.
+            // the invariant culture.
             str = str.Replace(',','.');
-            if (!float.TryParse(str, out num) && _showError)
+            if (!float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out num) && _showError)
             {
             }
         }
