@@ -111,8 +111,10 @@ public class ChestRewardInfo : MonoBehaviour {
             specialAnimation.Play();
         }
 
-        // specialParticles is not checked for null, unlike the normal particles in AppearEndsFxs.
-        PrepareAndPlayParticles(selectedFxsOptions.specialParticles, false);
+        // specialParticles is checked for null, like the normal particles in AppearEndsFxs.
+        if (selectedFxsOptions.specialParticles != null) {
+            PrepareAndPlayParticles(selectedFxsOptions.specialParticles, false);
+        }
         SoundManager.Instance.Play2DSound(specialAppearSound);
 
     }
