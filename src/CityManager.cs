@@ -891,6 +891,11 @@ public partial class CityManager : MonoBehaviour
         {
             FENLAREXOnlineManager.Instance.RemoveOnlineMessageCallback(OnOnlineMessageReceive);
         }
+        if (TaskManager<TaskTypes>.Instance != null)
+        {
+            TaskManager<TaskTypes>.Instance.OnTaskComplete -= HandleOnTaskComplete;
+            TaskManager<TaskTypes>.Instance.OnTaskAdded -= HandleOnTaskAdded;
+        }
 
         Instance = null;
     }
@@ -913,6 +918,8 @@ public partial class CityManager : MonoBehaviour
             cityData = _cityData;
         }
 
+        TaskManager<TaskTypes>.Instance.OnTaskComplete -= HandleOnTaskComplete;
+        TaskManager<TaskTypes>.Instance.OnTaskAdded -= HandleOnTaskAdded;
         TaskManager<TaskTypes>.Instance.OnTaskComplete += HandleOnTaskComplete;
         TaskManager<TaskTypes>.Instance.OnTaskAdded += HandleOnTaskAdded;
 
