@@ -210,7 +210,7 @@ public class CombatFighterInfo : MonoBehaviour
 
 		// A class allowed 0 fighters shows the lock icon; the click handler uses it to pick the
 		// error text.
-		if(quantityRestriction.quantity == 0)
+		if(quantityRestriction != null && quantityRestriction.quantity == 0)
 		{
 			SetAsLocked(true);
 		}
@@ -372,7 +372,7 @@ public class CombatFighterInfo : MonoBehaviour
 
 	void HandleOnFighterAdded(AbstractFighter _fighter, bool _isPlayer)
 	{
-		if(_fighter.HasData() && _fighter.Data.id == fighterData.id)
+		if(fighterData != null && _fighter.HasData() && _fighter.Data.id == fighterData.id)
 		{
 			if(_isPlayer)
 			{
@@ -411,7 +411,7 @@ public class CombatFighterInfo : MonoBehaviour
 		}
 
 		// Both the class limit and the limit for all fighters must allow one more.
-		bool _restrictionMet = quantityRestriction.IsMeetingRestriction() && generalQuantityRestriction.IsMeetingRestriction();
+		bool _restrictionMet = quantityRestriction.IsMeetingRestriction() && (generalQuantityRestriction == null || generalQuantityRestriction.IsMeetingRestriction());
 
 		if(!_restrictionMet)
 		{
@@ -500,6 +500,7 @@ public class CombatFighterInfo : MonoBehaviour
 		state = STATE.ALREADY_PLACED;
 		CurrentSelected = null;
 		alreadyAddedFighter = _fighter;
+		alreadyAddedFighter.OnClickedUp -= PlacedFighterClicked;
 		alreadyAddedFighter.OnClickedUp += PlacedFighterClicked;
 		SetAsPlaced(true);
 	}
