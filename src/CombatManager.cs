@@ -1875,12 +1875,16 @@ public class CombatManager : MonoBehaviour
             {
                 SinglePlayerEventData playerEventData = GameFSM.gameData.GetSinglePlayerEventData(singlePlayerEvent.GetId());
                 MatchsFactory.GenerationDataForSnapshots generationData = null;
+                // Without the player's event data the stage is picked with the current HQ level, as
+                // the snapshot generation does.
+                int hqLevel = GameFSM.gameData.GetHqLevel();
                 if (playerEventData != null)
                 {
                     generationData = playerEventData.generationDataForSnapshots;
+                    hqLevel = playerEventData.playerHqLevelWhenJoined;
                 }
 
-                int newStageIndex = singlePlayerEvent.chainedMatches.GetNextStageIndex(this.MatchSnapshot.stageIndex, playerEventData.playerHqLevelWhenJoined);
+                int newStageIndex = singlePlayerEvent.chainedMatches.GetNextStageIndex(this.MatchSnapshot.stageIndex, hqLevel);
                 GameFSM.Instance.GoToSinglePlayerEventCombat(singlePlayerEvent, newStageIndex, generationData);
             }
             else if (_toLastScene )
