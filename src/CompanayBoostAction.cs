@@ -36,10 +36,12 @@ public class CompanayBoostAction : PassiveActionController
 
         CombatManager.Instance.OnFighterAdded -= HandleOnFighterAdded;
         CombatManager.Instance.OnFighterRemoved -= HandleOnFighterRemoved;
+        AbstractFighter.OnKilled -= HandleOnKilled;
 
         // Dividing by the applied multiplier takes the boost back off the stat.
         if (finalValue != 0)
             Executer.MyStats.ModifyStat(stat.statType, 1/finalValue, false);
+        finalValue = 0;
     }
 
     void OnDisable()
