@@ -85,6 +85,7 @@ public class ConsumablesTutorial : CityTutorial
 				GameFSM.tutorialHelper.ShowArrowUI(CityHud.Instance.buildingSelectedButtons.specialButton, this);
 				// The stage advances only once the fighters window finishes initializing, because
 				// its button list is built then.
+				CityHud.Instance.userFightersWindow.OnInitialize -= Resume;
 				CityHud.Instance.userFightersWindow.OnInitialize += Resume;
 				break;
 			case 3:	// Unselect Residence
@@ -138,18 +139,21 @@ public class ConsumablesTutorial : CityTutorial
 		}
 	}
 
-	// To be executed when the storehouse is finished building...
+	// To be executed when the residence is finished building...
 	private void OnBuildingCompleted(Task<TaskTypes> _task)
 	{
 		if(TaskTypes.BUILDING_UPGRADE == _task.type)
 		{
 			Building _b = _task.GetTarget() as Building;
 
-			// Matches by prefab name, so the tutorial starts only when a completed building
-			// upgrade targets a prefab named "Storehouse".
-			if(null != _b && "Storehouse" == _b.GetOriginalPrefabName())
+			// Matches the cached residence, so the tutorial starts only when a completed building
+			// upgrade targets that residence.
+			if(null != _b && _b == cachedResidence)
 			{
-				StartTutorial();
+				if(true == CheckIfAnyConsumableAvailable() && true == CheckIfFighterCanUseCachedConsumable())
+				{
+					StartTutorial();
+				}
 			}
 		}
 	}
