@@ -357,7 +357,7 @@ public class DashAction : ActionController
                 }
             }
 
-            hexCordsInLine.RemoveRange(blockedIndex, hexCordsInLine.Count - blockedIndex);
+            hexCordsInLine.RemoveRange(blockedIndex + 1, hexCordsInLine.Count - blockedIndex - 1);
         }
 
         //--------------move--------------------
