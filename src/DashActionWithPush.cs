@@ -47,6 +47,8 @@ public class DashActionWithPush : DashAction {
             } else {
                 pushEnded = true;
             }
+        } else {
+            pushEnded = true;
         }
 
         ReturnToPosition();
