@@ -111,11 +111,11 @@ public class ErrorMessageManager : MonoBehaviour {
 
 		em.Show(_message, GetCanvas().rect.height * windowHeightPercentPosY, animTime, lifeTime);
 
-		// Each older visible message moves up by its rect width, making room for the new one.
+		// Each older visible message moves up by its rect height, making room for the new one.
 		foreach(ErrorMessage f in errorList) {
 			if(f != em && f.gameObject.activeSelf) {
 				var rt = f.transform as RectTransform;
-				rt.DOLocalMoveY(rt.localPosition.y + rt.rect.width, animTime)
+				rt.DOLocalMoveY(rt.localPosition.y + rt.rect.height, animTime)
 					.SetId(rt)
 					.SetEase(Ease.OutCubic);
 			}
