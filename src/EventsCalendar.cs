@@ -130,6 +130,8 @@ public class EventsCalendar : MonoBehaviour
             ChangeDateButton.gameObject.SetActive(true);
             // The element lists are created here, not in Start, so GenerateContent and the info
             // builders must not run before this point.
+            CleanMonth();
+            CleanEventInfo();
             elements = new List<GameObject>();
             eventInfoElements = new List<GameObject>();
             GenerateMonth(System.DateTime.UtcNow.Year, System.DateTime.UtcNow.Month);
