@@ -96,7 +96,7 @@ public class FENLAREXForgeExperienceBar : MonoBehaviour
 			int mainItemExpNow = _mainItem.GetXpCurrentLevel() - _forgeWeaponsScriptable.GetExpToSumFromWeapon(_secondaryItems);
 
 			exp.value = _forgeWeaponsScriptable.GetExpBarRatio(_mainItem,mainItemExpNow);
-			expToGain.value =  _forgeWeaponsScriptable.GetExpBarRatio(_mainItem,expToSumInt - GetExpConsumed(_mainItem,_oldLevel,_forgeWeaponsScriptable));
+			expToGain.value =  _forgeWeaponsScriptable.GetExpBarRatio(_mainItem,_mainItem.GetXpCurrentLevel());
 		}
 		else
 		{
