@@ -897,9 +897,9 @@ public class FENLAREXGrid : MonoBehaviour {
         int angleSize = 60;
         float angle = _YEulerAngles + _angleOffset;
 
-        // One wrap only works for angles between -360 and 720; an angle of exactly 360 is not
-        // wrapped, finds no sextant, leaves a at 6 and gives a zero vector.
-        if (angle > 360)
+        // One wrap only works for angles from -360 up to, but not including, 720; an angle of
+        // exactly 360 wraps to 0.
+        if (angle >= 360)
         {
             angle -= 360;
         }
