@@ -144,8 +144,10 @@ public class FENLAREXItemSlotBase : FENLAREXSlotUI
 		{
 			this.ShowIcon();
 		}
-		// Initialize adds these handlers on every call and only OnDestroy removes them, so a slot
-		// initialised several times gets repeated ShowIcon and RemoveCoroutine callbacks.
+		// Initialize removes these handlers before adding them, so a slot initialised several times
+		// keeps one ShowIcon and one RemoveCoroutine callback; OnDestroy removes them.
+		this.icon.onShow -= this.ShowIcon;
+		this.icon.onHide -= this.RemoveCoroutine;
 		this.icon.onShow += this.ShowIcon;
 		this.icon.onHide += this.RemoveCoroutine;
 	}
