@@ -103,7 +103,7 @@ public class FENLAREXMultiResourceButton : MonoBehaviour
     /// </summary>
     public void TryToBuy(GameObject _source)
     {
-        if (Costs != null)
+        if (Costs != null && !isFree)
         {
             ResourcesCollection<ResourceTypes>[] possibleBuys = FENLAREXResourcesManager.Instance.GetResourcesDiff(Costs);
             var paid = ResourcesCollection<ResourceTypes>.AllPositives(possibleBuys);
