@@ -335,6 +335,11 @@ public class FENLAREXProgressBar : GFFUIFloat
 				InitBar(source, primaryTasks);
 			}
 		}
+		else if (_task == selectedTask && primaryTasks.Count != 0)
+		{
+			SetActiveTask(activeTasks);
+			ConfigureTaskIcon((activeTasks == primaryTasks) ? secondaryTasks : primaryTasks, _primary: false);
+		}
 	}
 
 	public void Reset()
