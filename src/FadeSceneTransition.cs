@@ -50,6 +50,6 @@ public class FadeSceneTransition : SceneTransition
 	/// </summary>
 	public override void EndLoadingScreen()
 	{
-		canvasGr.alpha = 1;
+		canvasGr.alpha = 0;
 	}
 }
