@@ -149,6 +149,8 @@ public class FighterDetailView : MonoBehaviour
     public void Open(CityFighter _fighter)
     {
         // Subscribe to task events.
+        TaskManager<TaskTypes>.Instance.OnTaskComplete -= FENLAREXTaskManager_Instance_OnTaskComplete;
+        TaskManager<TaskTypes>.Instance.OnTaskCancel -= FENLAREXTaskManager_Instance_OnTaskCancel;
         TaskManager<TaskTypes>.Instance.OnTaskComplete += FENLAREXTaskManager_Instance_OnTaskComplete;
         TaskManager<TaskTypes>.Instance.OnTaskCancel += FENLAREXTaskManager_Instance_OnTaskCancel;
         gameObject.SetActive(true);
