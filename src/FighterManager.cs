@@ -1059,9 +1059,9 @@ public class FighterManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts a skill into an empty slot when the fighter has the unlock. Only a newly assigned skill
-    /// is levelled to the unlock level. A slot that is already filled leaves skill null and nothing
-    /// changes.
+    /// Puts a skill into an empty slot when the fighter has the unlock. A newly assigned skill, or
+    /// the given skill already in the slot, is levelled to the unlock level. A slot that holds a
+    /// different skill leaves skill null and nothing changes.
     /// </summary>
     private void FillSkillUsingUnlocksHelper(SkillScriptableObject _skill, bool _setSkilLevelBasedOnUnlockLevel, UnlockTypes _unlock, int _skillIndex, bool _passive, bool _assignRandomSkillIfEmpty, FighterData _fighter)
     {
@@ -1087,6 +1087,10 @@ public class FighterManager : MonoBehaviour
                 {
                     _fighter.AddNewSkill(skill.ID(), _passive, 0);
                 }
+            }
+            else if (_skill != null && skillId == _skill.ID())
+            {
+                skill = _skill;
             }
             if (skill != null)
             {
