@@ -240,11 +240,12 @@ public class FighterWorldMarker : MonoBehaviour
         currentVars.area.gameObject.SetActive(true);
         ChangeScale(_meters);
 
-        Color newColor = GetVarsForScheme(_color).color;
-        currentVars.area.color = newColor;
-        // SetOpacity sets the area back to the current side's color at half alpha, replacing the
-        // color just set.
+        // SetOpacity sets all sprites to the current side's color at half alpha; the area then
+        // takes the requested side's color at the same alpha.
         SetOpacity(0.5f);
+        Color newColor = GetVarsForScheme(_color).color;
+        newColor.a = 0.5f;
+        currentVars.area.color = newColor;
     }
 
     static readonly float[] AREA_SIZES_TABLE = new float[]
