@@ -41,6 +41,7 @@ public class FlagBehaviour : MonoBehaviour
         }
 
         shown = false;
+        checkSpectator = false;
 
         xBtn.OnClickEvent += OnFlagToggleTouch;
         // The closed size is read from the current layout on every enable. Opening adds the button
@@ -52,16 +53,31 @@ public class FlagBehaviour : MonoBehaviour
     private void OnDisable()
     {
         xBtn.OnClickEvent -= OnFlagToggleTouch;
+        settingsBtn.OnClickEvent -= OnClickSetting;
+        logBtn.OnClickEvent -= OnClickLog;
+        rankingBtn.OnClickEvent -= OnClickRanking;
+        onlineResultsBtn.OnClickEvent -= OnOnlineResultsClick;
+        messagesAndSocailBtn.OnClickEvent -= OnClickMessages;
+        if (!checkSpectator)
+        {
+            flagTr.DOKill();
+            xButtonImage.transform.DOKill();
+            flagTr.sizeDelta = closedSize;
+            xButtonImage.transform.localRotation = Quaternion.identity;
+        }
     }
 
     private void Update()
     {
-        // The group is shown again here, but OnEnable returned early, so the X button stays
-        // unsubscribed until the next enable.
+        // The group is shown again here and the X button is subscribed once spectating ends.
         if (checkSpectator && !GameFSM.Instance.isSpectator)
         {
             groupObj.gameObject.SetActive(true);
             checkSpectator = false;
+            shown = false;
+            xBtn.OnClickEvent += OnFlagToggleTouch;
+            closedSize = flagTr.sizeDelta;
+            openedSize = closedSize + new Vector2(0, buttonsGrpTr.sizeDelta.y);
         }
     }
 
