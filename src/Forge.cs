@@ -55,8 +55,8 @@ public class Forge : Building
 
     public int GetMaxWeaponLevel()
     {
-        // This overload indexes by GetLevel() with no minus 1, while GetForgeMaxLevel subtracts 1.
-        return maxWeaponForgeMetalevel[GetLevel()];
+        // This overload indexes by GetLevel() minus 1, like GetForgeMaxLevel.
+        return maxWeaponForgeMetalevel[GetLevel() - 1];
     }
 
     public List<EquipableItemData> GetItemListForForgeItems(bool _isMainItem)
@@ -318,8 +318,8 @@ public class Forge : Building
 
         if (levelDifference > 0)
         {
-            // Transmutation stones are counted per level gained, but the array returned holds only
-            // the gold and forge stone entries.
+            // Transmutation stones are counted per level gained and returned with the gold and
+            // forge stone entries.
             FENLAREXResourcesCollection forgeTransmutationStones = new FENLAREXResourcesCollection(ResourceTypes.FORGE_TRANSMUTATION_STONE_R1, 0);
             EquipableItemPrefab mainWeaponPrefab = FENLAREXEquipableItemManager.Instance.GetItemPrefabObjectData(_mainItem.objPath);
             Rarity mainWeaponRarity = mainWeaponPrefab.equipmentInfo.rarity;
@@ -340,10 +340,11 @@ public class Forge : Building
                     break;
             }
 
-            FENLAREXResourcesCollection[] result = new FENLAREXResourcesCollection[2]
+            FENLAREXResourcesCollection[] result = new FENLAREXResourcesCollection[3]
             {
                 _cost[0],
                 _cost[1],
+                forgeTransmutationStones,
             };
 
             return result;
