@@ -180,7 +180,6 @@ public class ForgeTutorial : CityTutorial
 				((Forge)forge.GetComponent<Forge>()).isTutorial = true;
 				GameFSM.tutorialHelper.ShowArrowUI(CityHud.Instance.forgeWindow.forgeButton.buyButton, this, 0f);
 				CityHud.Instance.itemDetailInfoWindow.OnCloseItemWindow += OnItemClose;
-				CityHud.Instance.forgeWindow.OnClose += OnCloseForgeWindowWhenFinish;
 				break;
 			case 19: // leave forge tutorial mode and wait for the forge window to close
 				CityHud.Instance.forgeWindow.isTutorial = false;
@@ -209,6 +208,15 @@ public class ForgeTutorial : CityTutorial
 	// To be executed when the forge is finished building...
 	private void OnBuildingComplete(Task<TaskTypes> _task)
 	{
+		if(true == levelUpWindowOpened)
+		{	// Already waiting for the level-up window; keep the forge task if it arrives
+			if(true == IsForgeTask(_task))
+			{
+				task = _task;
+			}
+			return;
+		}
+
 		task = _task;
 
 		// A forge completion that arrives while the level-up window is open is held back until
@@ -231,6 +239,7 @@ public class ForgeTutorial : CityTutorial
 		if(true == levelUpWindowOpened)
 		{	// Anyhow, this need to be clean up!
 			CityHud.Instance.levelUpWindow.OnClose -= HandleLevelUpOnClosed;
+			levelUpWindowOpened = false;
 		}
 		
 		if(TaskTypes.BUILDING_UPGRADE == task.type)
@@ -245,6 +254,16 @@ public class ForgeTutorial : CityTutorial
 				StartTutorial();
 			}
 		}
+	}
+
+	private bool IsForgeTask(Task<TaskTypes> _task)
+	{
+		if(TaskTypes.BUILDING_UPGRADE != _task.type)
+		{
+			return false;
+		}
+		Building _b = _task.GetTarget() as Building;
+		return null != _b && "Forge" == _b.GetOriginalPrefabName();
 	}
 
 	private void FENLAREXForgeSecondaryItemsWindow_OnMaxWeaponLevelReached()
@@ -344,9 +363,10 @@ public class ForgeTutorial : CityTutorial
 	public void OnItemClose(GameObject _source)
 	{
 		CityHud.Instance.itemDetailInfoWindow.OnCloseItemWindow -= OnItemClose;
-		FENLAREXWindow.CloseAll();
 		((Forge)forge.GetComponent<Forge>()).isTutorial = false;
+		// Stage 19 listens for the forge window first, so closing it here finishes the tutorial.
 		GoToStage(19);
+		FENLAREXWindow.CloseAll();
 	}
 
 	//	Restore buttons after finish tutorial!
