@@ -67,14 +67,13 @@ public class GFFUIFloat : MonoBehaviour
 	public virtual void Open(Transform _target)
 	{
 		initialized = true;
-		// Non-floating widgets may open without a target, but GetComponent on a null target will
-		// then throw.
+		// Non-floating widgets may open without a target; the building lookup is then skipped.
 		if (_target == null && floating)
 		{
 			return;
 		}
 		base.gameObject.SetActive(value: true);
-		Building component = _target.GetComponent<Building>();
+		Building component = (_target != null) ? _target.GetComponent<Building>() : null;
 		if (component != null && autoOffsetBuilding)
 		{
 			if (isTop)
