@@ -2132,10 +2132,7 @@ public class GameFSM : MonoBehaviour
                                     authenticatingInGPS = true;
                                     Social.localUser.Authenticate(delegate(bool success)
                                     {
-                                        if (success)
-                                        {
-                                            userNeedsToLoginInGPS = false;
-                                        }
+                                        userNeedsToLoginInGPS = false;
                                         authenticatingInGPS = false;
                                     });
                                 }
