@@ -57,9 +57,10 @@ public class GameOfferWindowItemsScrollLayout : GameOfferWindowLayoutBase
         }
         else
         {
-            highlightedBooster.gameObject.SetActive(true);
+            highlightedBooster.gameObject.SetActive(offerContent.guaranteeBoosters.Count > 0);
             guaranteeContent.SetActive(false);
-            SetHighlightedBooster();
+            if (offerContent.guaranteeBoosters.Count > 0)
+                SetHighlightedBooster();
             if (offerContent.hardCoinsContent > 0 || GetContentNumOfItems(offerContent, itemsShown)> 0)
             {
                 contenWithGems.gameObject.SetActive(true);
