@@ -157,6 +157,8 @@ public partial class GameSparksManager : MonoBehaviour
 						if (_onComplete != null)
 						{
                             List<GSData> ongoingMatches =  response.ScriptData.GetGSDataList("ongoingMatches");
+                            int finishedDownloads = 0;
+                            bool downloadFailed = false;
 
 							for (int i = 0; i < ongoingMatches.Count; i++)
                             {
@@ -166,9 +168,10 @@ public partial class GameSparksManager : MonoBehaviour
 								FENLAREXOnlineManager.Instance.DownloadFile<MatchSnapshot>(currentOngoing.matchSnapshotUploadId, 
                                     (_downloadResponse, _matchSnapshot) =>
 									{
+										finishedDownloads++;
 										if (_downloadResponse.HasErrors)
 										{
-											_onComplete.Invoke(logEventErrorResponse, ongoingMatchesList);
+											downloadFailed = true;
 										}
 										else
 										{
@@ -176,14 +179,14 @@ public partial class GameSparksManager : MonoBehaviour
 											// Matches are added in the order their downloads
 											// finish, not the server's order.
 											ongoingMatchesList.Add(currentOngoing);
-											// Completion is counted rather than tied to the loop
-											// index because the downloads finish asynchronously.
-											// With 3 matches, the callback fires on the third
-											// successful download, whichever one that is.
-											if (ongoingMatchesList.Count == ongoingMatches.Count)
-											{
-												_onComplete.Invoke(response, ongoingMatchesList);
-											}
+										}
+										// Completion is counted rather than tied to the loop
+										// index because the downloads finish asynchronously.
+										// With 3 matches, the callback fires once the third
+										// download finishes, whichever one that is.
+										if (finishedDownloads == ongoingMatches.Count)
+										{
+											_onComplete.Invoke(downloadFailed ? logEventErrorResponse : response, ongoingMatchesList);
 										}
                                     }, 
                                     _conversionMode);
@@ -312,11 +315,11 @@ public partial class GameSparksManager : MonoBehaviour
     {
         if ( onlineActivated && GS.Available)
         {
+            // Assigned null first so the lambda can refer to itself and unsubscribe after it
+            // runs.
+            Action<UploadCompleteMessage> wrapper = null;
             if (_OnUploadComplete != null)
             {
-                // Assigned null first so the lambda can refer to itself and unsubscribe after it
-                // runs.
-                Action<UploadCompleteMessage> wrapper = null;
                 // Listener is a static event, so this wrapper handles the first
                 // UploadCompleteMessage raised after it is added and then removes itself.
                 wrapper = (_uploadCompleteMessage) =>
@@ -462,6 +465,7 @@ public partial class GameSparksManager : MonoBehaviour
             {
                 if (response.HasErrors)
                 {
+                    GameSparks.Api.Messages.UploadCompleteMessage.Listener -= wrapper;
                     if (_OnUploadComplete != null)
                     {
                         // A URL request that fails is reported through the error message without
@@ -471,7 +475,14 @@ public partial class GameSparksManager : MonoBehaviour
                 }
                 else
                 {
-                    StartCoroutine(DoUploadTextFile(fileData, fileType, response.Url, filename));
+                    StartCoroutine(DoUploadTextFile(fileData, fileType, response.Url, filename, () =>
+                    {
+                        GameSparks.Api.Messages.UploadCompleteMessage.Listener -= wrapper;
+                        if (_OnUploadComplete != null)
+                        {
+                            _OnUploadComplete(uploadCompleteErrorMessage);
+                        }
+                    }));
                 }
             });
         }
@@ -528,6 +539,11 @@ public partial class GameSparksManager : MonoBehaviour
     /// </summary>
     protected IEnumerator DoUploadTextFile(byte[] fileData, string fileType, string uploadUrl, string filename)
     {
+        return DoUploadTextFile(fileData, fileType, uploadUrl, filename, null);
+    }
+
+    private IEnumerator DoUploadTextFile(byte[] fileData, string fileType, string uploadUrl, string filename, Action _onFailed)
+    {
         WWWForm form = new WWWForm();
         form.AddField("somefield", "somedata");
         form.AddBinaryData("file", fileData, filename, fileType);
@@ -537,6 +553,10 @@ public partial class GameSparksManager : MonoBehaviour
 
         if (w.error != null)
         {
+            if (_onFailed != null)
+            {
+                _onFailed();
+            }
         }
 
     }
@@ -603,6 +623,10 @@ public partial class GameSparksManager : MonoBehaviour
 
             if (www.error != null)
             {
+                if (_OnFinishedDownload != null)
+                {
+                    _OnFinishedDownload(getUploadErrorResponse, null);
+                }
             }
             else
             {
@@ -611,7 +635,7 @@ public partial class GameSparksManager : MonoBehaviour
                 }
             }
 
-            if (www.isDone)
+            if (www.isDone && www.error == null)
             {
                 if(_OnFinishedDownload != null)
                 {
