@@ -470,6 +470,13 @@ public partial class GameSparksManager : MonoBehaviour
 					}
 				});
 		}
+		else
+		{
+			if (_OnComplete != null)
+			{
+				_OnComplete.Invoke(logEventErrorResponse);
+			}
+		}
 	}
 
 	//**************************************************************************
