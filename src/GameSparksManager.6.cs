@@ -429,7 +429,7 @@ public partial class GameSparksManager : MonoBehaviour
             if (seasonHasEnded || !gameManager.IsUserLoggedIn() || gameManager.GetCurrentClanWarDetails() == null || string.IsNullOrEmpty(gameManager.GetCurrentClanWarDetails().ownerTeamId) || gameManager.GetCurrentClanWarDetails().ownerTeamId != teamId)
             {
                 if (callback != null)
-                    callback(0, new DateTime(0), false, true);
+                    callback(0, new DateTime(0), false, false);
                 return;
             }
 
