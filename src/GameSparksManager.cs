@@ -396,9 +396,9 @@ public partial class GameSparksManager : MonoBehaviour
             GSRequest request = new GSRequest(eventData);
             request.SetCallback((response) =>
             {
-                // Success is judged only by the absence of an "Errors" object in the raw response,
+                // Success is judged only by the absence of an "error" object in the raw response,
                 // so the callback gets true exactly when none is present.
-                GSData responseGsData = ((GSData)response).GetGSData("Errors");
+                GSData responseGsData = ((GSData)response).GetGSData("error");
                 if (responseGsData != null)
                 {
                     //There were errors in the request
@@ -430,7 +430,7 @@ public partial class GameSparksManager : MonoBehaviour
             GSRequest request = new GSRequest(eventData);
             request.SetCallback((response) =>
             {
-                GSData responseGsData = ((GSData)response).GetGSData("Errors");
+                GSData responseGsData = ((GSData)response).GetGSData("error");
                 if (responseGsData != null)
                 {
                     //There were errors in the request
