@@ -135,6 +135,10 @@ public class GladiatorUnlockedUI : MonoBehaviour {
     private void UnlockGladiatorType() {
         lockedImage.gameObject.SetActive(false);
 
+        if (fighterImage != null) {
+            fighterImage.material = null;
+        }
+
         if (isFullBody) {
             // White restores the normal colour after an earlier lock or coming-soon tint.
             fighterImage.color = Color.white;
