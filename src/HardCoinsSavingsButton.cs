@@ -77,7 +77,7 @@ public class HardCoinsSavingsButton : MonoBehaviour
 			}
 			if (labelAlphaTweener != null)
 			{
-				labelAlphaTweener.Complete(withCallbacks: false);
+				labelAlphaTweener.Complete(withCallbacks: true);
 			}
 			// The position and colour are stored so that the label can go back to its start for
 			// the next popup after it drops 0.2 units and fades.
