@@ -170,11 +170,12 @@ public class HealGladiatorTutorial : CityTutorial {
 	}
 
 	/// <summary>
-	/// Rewinds to stage 2, whose handling shows the arrow on the special button again.
+	/// Rewinds to stage 1, whose handling shows the arrow on the infirmary again.
 	/// </summary>
 	private void ResetToSafeState() {
 		infirmaryBuilding.onSelectBuilding -= SelectedBuildingHandler;
-		GoToStage(2);
+		CityHud.Instance.infirmaryWindow.OnInitialize -= Resume;
+		GoToStage(1);
 	}
 
 	// The user could close the levelupwindow before the tutorialHelper affects it
