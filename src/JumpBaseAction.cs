@@ -74,6 +74,7 @@ public class JumpBaseAction : ActionController
 			// Lerp finishes in step with the clip.
 			float movementTime = animationNotifier.MeasureTimeBetweenTwoEventsInCurrentState("MovementStartEvent", "MovementEndEvent");
 			this.movementTime = movementTime;
+			timeCounter = 0f;
 			// Movement starts only at the animation's movement-start event, and only if the cell
 			// is at least minDistanceForDisplacement away.
 			goToCord = HexCoord.Distance(Executer.GetPoint(), validTargetPoint) >= minDistanceForDisplacement;
