@@ -144,7 +144,7 @@ public partial class MapManager
 
         public bool IsPathUnlocked(MissionPath _path)
         {
-            bool isUnlocked = false;
+            bool isUnlocked = _path.isUnlocked;
 
             if (!_path.isUnlocked)
             {
@@ -238,8 +238,8 @@ public partial class MapManager
             // This is true when no unplayed mission comes after the last played one. Unplayed
             // missions before it, which were skipped, then get an empty result so they count as
             // reached.
-            bool shouldLookForMissinWithoutResult = lastMissionPathIndex <= lastPlayedPathIndex &&
-                                                    !(lastMissionIndex > lastPlayedMissionIndex);
+            bool shouldLookForMissinWithoutResult = lastMissionPathIndex < lastPlayedPathIndex ||
+                                                    (lastMissionPathIndex == lastPlayedPathIndex && !(lastMissionIndex > lastPlayedMissionIndex));
 
             if (shouldLookForMissinWithoutResult)
             {
@@ -266,7 +266,7 @@ public partial class MapManager
 
                         if (!missionPlayed)
                         {
-                            if (lastPlayedPathIndex >= pathIndex && lastPlayedMissionIndex >= missionIndex)
+                            if (pathIndex < lastPlayedPathIndex || (pathIndex == lastPlayedPathIndex && missionIndex <= lastPlayedMissionIndex))
                             {
                                 GameFSM.gameData.progress.CreateOrGetCampaignResult(DEFAULT_CAMPAIGN_ID, path.id, missionName);
                             }
