@@ -113,6 +113,7 @@ public partial class MapManager
                     }
 
                     SinglePlayerEventData singlePlayerEventData = GameFSM.gameData.GetSinglePlayerEventData(eventList[i].GetId());
+                    if (singlePlayerEventData == null) { continue; }
                     RandomMapMission freeMapMissionPoint = GetNewFreePosition();
 
                     if (singlePlayerEventData.isNew)
