@@ -114,7 +114,7 @@ public class MarkPositionOrEnemyActionController : ActionController
 		// Only fighters with a countdown are affected; others, including non-fighter targets, pass
 		// through.
 		AbstractFighter fighter = _target as AbstractFighter;
-		if (targetsSteps.ContainsKey(fighter))
+		if (fighter != null && targetsSteps.ContainsKey(fighter))
 		{
 			targetsSteps[fighter]--;
 
