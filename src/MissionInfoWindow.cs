@@ -188,15 +188,16 @@ public abstract class MissionInfoWindow : FENLAREXWindow
     }
 
     /// <summary>
-    /// Charges the first cost entry if there is one, then starts combat. When _paid is false it
-    /// only closes.
+    /// Charges the first cost entry if there is one and the difficulty is not already played, then
+    /// starts combat. When _paid is false it only closes.
     /// </summary>
     protected void GoToCombat(bool _paid, bool _hard)
     {
         EventTracker.Instance.UIInteraction("GoTo", MatchSnapshot.scene, "Scene");
         if (_paid)
         {
-            if (MatchSnapshot.costs != null && MatchSnapshot.costs.Length > 0)
+            if (MatchSnapshot.costs != null && MatchSnapshot.costs.Length > 0
+                && !MatchSnapshot.LoadBaseMatch<BaseMatch>().IsAlreadyPlayed(selectedDifficulty))
             {
                 FENLAREXResourcesCollection resourceCollection = MatchSnapshot.costs[0];
                 FENLAREXResourcesManager.Instance.TrySubstract(resourceCollection);
