@@ -227,7 +227,7 @@ public class ModifyNextAttackReceivedAction : ActionController
 
 		if (!modifyIfStuned && Executer.IsConditionActive(DamageTypes.STUN))
 		{
-			return false;
+			isValidAttackType = false;
 		}
 		
 		if (isValidAttackType)
