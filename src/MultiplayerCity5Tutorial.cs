@@ -11,7 +11,7 @@ public class MultiplayerCity5Tutorial : CityTutorial
 		bool isOutDated = false;
 
 		LeagueEvent league = MultiplayerEvent.LoadEvent<LeagueEvent>("LeagueEvent");
-		MultiplayerEventData leagueEventData = GameFSM.gameData.SearchMultiplayerEvent(league.name);
+		MultiplayerEventData leagueEventData = league != null ? GameFSM.gameData.SearchMultiplayerEvent(league.name) : null;
 		// With no saved league data, isOutDated stays false and the tutorial does not start.
 		if(leagueEventData != null)
 		   isOutDated = leagueEventData.IsOutdated(GameFSM.userSaveGame.GetUserInfo(),league);
