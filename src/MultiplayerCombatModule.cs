@@ -48,7 +48,11 @@ public class MultiplayerCombatModule : CombatModule
         {
             offlineTimeCounter += Time.deltaTime;
             if (offlineTimeCounter >= MAX_TIME_OFFLINE)
+            {
+                isOffline = false;
+                offlineTimeCounter = 0;
                 combatManager.Exit(CombatManager.EXIT_REASON.CONNECTION_LOST);
+            }
         }
     }
 
