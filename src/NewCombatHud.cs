@@ -793,7 +793,7 @@ public class NewCombatHud : MonoBehaviour
 		{
 			int fighterCount = CombatManager.Instance.GetFighters(true).Length;
 			MultiplayerEvent multiplayerEvent = CombatManager.Instance.BaseMatch as MultiplayerEvent;
-			if (fighterCount == 0 && multiplayerEvent.canChangeEnemy)
+			if (fighterCount == 0 && multiplayerEvent.canChangeEnemy && !matchSnapshot.IsRevenge() && !IsLastCandidate())
 			{
 				nextButton.gameObject.SetActive(value: true);
 			}
@@ -1837,6 +1837,13 @@ public class NewCombatHud : MonoBehaviour
 			myOwner.ToggleSpeedButton(_toggle: false);
 			myOwner.ToggleAutoButton(_toggle: false);
 			replayPanel.gameObject.SetActive(value: false);
+			TurnsManager.OnTurnStepStarts -= HandleOnTurnStepStarts;
+			TurnsManager.OnTurnStepEnds -= HandleOnTurnStepEnds;
+			AbstractFighter[] fighters = CombatManager.Instance.GetFighters();
+			foreach (AbstractFighter abstractFighter in fighters)
+			{
+				abstractFighter.OnConditionAdded -= Fighter_OnConditionAdded;
+			}
 		}
 	}
 
