@@ -186,6 +186,7 @@ public class NorrizaMission : ScriptableObject
             hadUnlockedMission = true;
 
             LockMission(_previousDifficulty);
+            _quantity = Mathf.Max(currentQuantity, 0);
         }
 
         // Non-persistent missions are saved only on the update that completes a tier.
@@ -278,6 +279,8 @@ public class NorrizaMission : ScriptableObject
         // Lock mission until items are claimed
         if (!isAchievement && GetRewardAt(_difficulty) != null)
         {
+            if (!NorrizaMissionManager.Instance.SavedData.missions.ContainsKey(missionUniqueId))
+                NorrizaMissionManager.Instance.SavedData.missions.Add(missionUniqueId, new NorrizaMissionsDataModel.MissionData());
             NorrizaMissionManager.Instance.SavedData.missions[missionUniqueId].lockedLevel = _difficulty;
 
             if (!NorrizaMissionManager.Instance.SavedData.pendingRewards.ContainsKey(missionUniqueId))
@@ -285,10 +288,10 @@ public class NorrizaMission : ScriptableObject
                 NorrizaMissionManager.Instance.SavedData.pendingRewards[missionUniqueId] = _difficulty;
             }
 
-            // Runs while lockedDifficulty is still -1 and the capped value still meets the target,
-            // so this call fires the unlock event a second time and saves the capped value.
-            SetCurrentQuantity(GetTargetQuantity(_difficulty));
+            // Runs after lockedDifficulty is set, so this call does not lock again and only stores
+            // the capped value.
             lockedDifficulty = _difficulty;
+            SetCurrentQuantity(accumulable ? GetTargetQuantity(_difficulty) : GetAccumulatedQuantity(_difficulty) + GetTargetQuantity(_difficulty));
 
         }
         else if (isAchievement && GetRewardAt(_difficulty) != null)
