@@ -217,9 +217,9 @@ public class NorrizaMissionManager : MonoBehaviour
             {
                 foreach (string aMissionName in SavedData.assignedMissions)
                 {
-                    // An empty or unknown id in a slot makes Get return null, and this line
-                    // throws.
-                    Get(aMissionName).enabled = true;
+                    // An empty or unknown id in a slot makes Get return null, so it is skipped.
+                    NorrizaMission assigned = Get(aMissionName);
+                    if (assigned != null) assigned.enabled = true;
                 }
             }
     }
@@ -237,6 +237,10 @@ public class NorrizaMissionManager : MonoBehaviour
         foreach (string aMissionName in SavedData.assignedMissions)
         {
             NorrizaMission mission = Get(aMissionName);
+            if (mission == null)
+            {
+                continue;
+            }
             if (!mission.persistent)
             {
                 Reset(aMissionName);
@@ -441,9 +445,9 @@ public class NorrizaMissionManager : MonoBehaviour
             return;
         }
 
-        // Indexes the shuffled list up to the slot count; throws if fewer BASIC missions exist
-        // than slots.
-        for (int i = 0; i < this.missions; i++)
+        // Indexes the shuffled list up to the slot count, or up to the number of BASIC missions
+        // if there are fewer.
+        for (int i = 0; i < this.missions && i < missions.Count; i++)
         {
             AssignMission(missions[i], i);
         }
@@ -531,6 +535,10 @@ public class NorrizaMissionManager : MonoBehaviour
                 notAssignableMissions.Add(entry.Key);
             }
             else if (!entry.Value.AreDependenciesCompleted(0))
+            {
+                notAssignableMissions.Add(entry.Key);
+            }
+            else if (SavedData.assignedMissions != null && System.Array.IndexOf(SavedData.assignedMissions, entry.Key) >= 0)
             {
                 notAssignableMissions.Add(entry.Key);
             }
