@@ -293,6 +293,8 @@ public class OnlineMessageSceneNewMessageWindow : MonoBehaviour
         AddResource(ref _temp.guaranteeResources, CHALLENGETOKENWOODPATH, GetQuantity(tokenWoodChallenge), Rarity.R3);
         AddResource(ref _temp.guaranteeResources, CHALLENGETOKENSILVERPATH, GetQuantity(tokenSilverChallenge), Rarity.R3);
         AddResource(ref _temp.guaranteeResources, CHALLENGETOKENGOLDPATH, GetQuantity(tokenGoldChallenge), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, MULTIPLAYERTICKETSILVERPATH, GetQuantity(ticketSilver), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, MULTIPLAYERTICKETGOLDPATH, GetQuantity(ticketGold), Rarity.R3);
         AddResource(ref _temp.guaranteeResources, HALLOWEENREGULARKEYPATH, GetQuantity(halloweenRegularKey), Rarity.R3);
         AddResource(ref _temp.guaranteeResources, HALLOWEENSPECIALKEYPATH, GetQuantity(halloweenSpecialKey), Rarity.R3);
         AddResource(ref _temp.guaranteeResources, HALLOWEENTICKETPATH, GetQuantity(halloweenTicket), Rarity.R3);
