@@ -148,6 +148,12 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
                     _callback?.Invoke(_);
                 });
             }
+            else
+            {
+                connectingWindow.SetActive(false);
+                error.SetActive(true);
+                error.GetComponent<Text>().text = "Server initialization failed.";
+            }
         });
     }
 
@@ -168,6 +174,12 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
                     connectingWindow.SetActive(false);
                     _callback?.Invoke(_);
                 });
+            }
+            else
+            {
+                connectingWindow.SetActive(false);
+                error.SetActive(true);
+                error.GetComponent<Text>().text = "Server initialization failed.";
             }
         });
     }
