@@ -38,11 +38,12 @@ public class OnlineMessagesSceneMessageNameWindow : MonoBehaviour {
         gameObject.SetActive(false);
         caller.CreateAndSaveMessage(messageName.text);
         messageName.text = string.Empty;
+        OnNameChange(messageName.text);
     }
 
     /// <summary>
     /// Accept shows only while the name is non-empty. Clearing the text hides it again through this
-    /// listener.
+    /// handler.
     /// </summary>
     void OnNameChange(string _s)
     {
