@@ -81,7 +81,9 @@ public class PendingRewardsWindow : FENLAREXWindow {
 		CityHud.Instance.GetHudLayerGroup(ResourceHud.CanvasLayer.FLOATING_BACK).alpha = 1;
 		CityHud.Instance.GetHudLayerGroup(ResourceHud.CanvasLayer.FLOATING_FRONT).alpha = 1;
 
-		Destroy(chestControllerInstance.gameObject);
+		if(chestControllerInstance != null) {
+			Destroy(chestControllerInstance.gameObject);
+		}
 		chestRewardsWindowInstance.Close();
 		chestLoaderHelper.Close();
 	}
