@@ -129,9 +129,8 @@ public class QualitySettingsConfigurator : MonoBehaviour
         resolutionMultiplier = 1f;
         instance = this;
         instance = Instance;
-        // Does nothing unless the player has changed graphics options, so resolutionMultiplier
-        // stays 1 until then.
-        ApplySavedConfig();
+        // Applies the saved options if the player has changed them, otherwise the default preset.
+        DetectQuality();
         initialized = true;
     }
 
@@ -217,10 +216,9 @@ public class QualitySettingsConfigurator : MonoBehaviour
                         MaxNumberOfFightersInCity = 2;
                         UseDOF = false;
                         UseUnlitForScenario = true;
-                        // Only Quality0, Quality1 and the unsupported path leave
-                        // masterTextureLimit untouched or set it; the other presets keep the
-                        // previous value, and that value is what SaveGraphicSettings saves as
-                        // hdTextures.
+                        // Quality2 to Quality4, QualityAndroidBase and the unsupported path
+                        // leave masterTextureLimit untouched and keep the previous value, and that
+                        // value is what SaveGraphicSettings saves as hdTextures.
                         QualitySettings.masterTextureLimit = 1;
                         break;
                     }
@@ -321,6 +319,7 @@ public class QualitySettingsConfigurator : MonoBehaviour
                         UseMSAA = false;
                         UseBeautify = true;
                         UseFXAA = true;
+                        QualitySettings.masterTextureLimit = 0;
                         UseHDR = true;
                         MaxNumberOfSlavesInCity = 10;
                         MaxNumberOfFightersInCity = 12;
