@@ -27,7 +27,9 @@ public class RebornLocalization
 		LocalizationManager localizationManager = LocalizationManager.getInstance();
 		string text = localizationManager.GetText (_key);
 		// Unlike GetRaw, a missing key is not replaced by the key here.
-		text = text.Replace (_tag, _replacement);
+		if (text != null) {
+			text = text.Replace (_tag, _replacement);
+		}
 		return text;
 	}
 
