@@ -30,7 +30,10 @@ public class SeasonEventMerchantWindow : FENLAREXWindow {
         eventBackground.gameObject.SetActive(false);
         EventTracker.Instance.EventSeasonMerchant();
         seasonEvent = SeasonEventsManager.Instance.GetActiveSeasonEvent();
-        weapons = seasonEvent.GetThemeWeaponsPaths();
+        if (seasonEvent != null)
+        {
+            weapons = seasonEvent.GetThemeWeaponsPaths();
+        }
         ResourceTypes normalChestResourceType = SeasonEventsManager.Instance.GetResourceTypeForSeasonResource(SeasonResourcesType.NormalKey);
         ResourceTypes specialChestResourceType = SeasonEventsManager.Instance.GetResourceTypeForSeasonResource(SeasonResourcesType.SpecialKey);
         CityHud.Instance.EnableSpecificResources(new ResourceTypes[] { normalChestResourceType, specialChestResourceType });
@@ -38,9 +41,12 @@ public class SeasonEventMerchantWindow : FENLAREXWindow {
         {
             ImageDownloader.Instance.GetImage(seasonEvent.imgUrl, ImageDonwloaded, true);
         }
-        Initialize();
-        // Updates the countdown every second, starting right away.
-        InvokeRepeating("UpdateTimer", 0, 1);
+        if (seasonEvent != null)
+        {
+            Initialize();
+            // Updates the countdown every second, starting right away.
+            InvokeRepeating("UpdateTimer", 0, 1);
+        }
     }
     public override void Close(bool _withAnimation = true)
     {
