@@ -22,6 +22,13 @@ public class SeasonEventMerchantWindowWeapons : MonoBehaviour
                 return;
             }
 
+            // If the window was destroyed during loading, the model is destroyed as well.
+            if (this == null)
+            {
+                Destroy(item.gameObject);
+                return;
+            }
+
             // If the slot was hidden during loading, the model is destroyed instead of captured.
             if (!gameObject.activeSelf)
             {
