@@ -109,6 +109,7 @@ public class SinglePlayerEventInfoWindow : FENLAREXWindow {
 
     public override void Close(bool _withAnimation = true)
     {
+        CancelInvoke("SetTimer");
         base.Close(_withAnimation);
         EnabledHud();
         nextButton.OnClickEvent -= OnNextButtonClickedHandler;
