@@ -190,12 +190,14 @@ public class SinglePlayerEventMissionButton : AbstractMissionButton
 
     public void EventDisappear()
     {
+        MapHud.Instance.worldMapRewardsWindow.OnClose -= EventDisappear;
         StartCoroutine("RemoveAnimation");
     }
 
     public void OnEventClaimRewards()
     {
         // Removal waits until the rewards window closes after a claim.
+        MapHud.Instance.worldMapRewardsWindow.OnClose -= EventDisappear;
         MapHud.Instance.worldMapRewardsWindow.OnClose += EventDisappear;
     }
 
