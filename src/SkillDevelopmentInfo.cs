@@ -22,10 +22,10 @@ public class SkillDevelopmentInfo : MonoBehaviour
     {
         bool passive = false;
         string skillId = null;
-        // The key arrays are sized before the null checks below, so a null activeSkills or
-        // passiveSkills dictionary throws here before those checks are reached.
-        string[] activeSkillKeys = new string[_fighter.activeSkills.Keys.Count];
-        string[] passiveSkillKeys = new string[_fighter.passiveSkills.Keys.Count];
+        // The key arrays are sized before the null checks below; a null activeSkills or
+        // passiveSkills dictionary gives an empty array.
+        string[] activeSkillKeys = new string[_fighter.activeSkills != null ? _fighter.activeSkills.Keys.Count : 0];
+        string[] passiveSkillKeys = new string[_fighter.passiveSkills != null ? _fighter.passiveSkills.Keys.Count : 0];
         if (_fighter.activeSkills != null)
         {
             _fighter.activeSkills.Keys.CopyTo(activeSkillKeys, 0);
@@ -46,7 +46,7 @@ public class SkillDevelopmentInfo : MonoBehaviour
                 skillId = activeSkillKeys[0];
             }
         }
-        else if (unlockType == UnlockTypes.ActiveSkill2 && _fighter.activeSkills.Count > 1)
+        else if (unlockType == UnlockTypes.ActiveSkill2)
         {
             if (_fighter.activeSkills != null && _fighter.activeSkills.Count > 1)
             {
