@@ -61,6 +61,7 @@ public class SkillSelectionDevelopmentWindow : MonoBehaviour
     public void Open(FighterData _myFighter, SkillScriptableObject _currentSkill, int _currentSkillLevel, bool _passive)
     {
         gameObject.SetActive(true);
+        selectedSkill = null;
         List<SkillScriptableObject> skills = new List<SkillScriptableObject>();
 
         if(_passive == true)
@@ -113,14 +114,16 @@ public class SkillSelectionDevelopmentWindow : MonoBehaviour
         skillRowTemplate.gameObject.SetActive(false);
 
         selectButton.onClick.AddListener(() => {
+            if (selectedSkill == null)
+                return;
+
             if (_currentSkill != null)
             {
                 if (_myFighter.SkillExist(_currentSkill.ID(), _passive))
                     _myFighter.RemoveSkill(_currentSkill.ID(), _passive); 
             }
 
-            // Pressing select before clicking a row leaves selectedSkill null or holding the last
-            // pick from an earlier open. An existing copy of the new skill is removed first so
+            // An existing copy of the new skill is removed first so
             // AddNewSkill never adds it twice.
             if (_myFighter.SkillExist(selectedSkill.ID(), _passive))
                 _myFighter.RemoveSkill(selectedSkill.ID(), _passive);
