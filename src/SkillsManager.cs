@@ -660,8 +660,8 @@ public class SkillsManager : MonoBehaviour
 		bool allies = _skill.skillTarget == SkillTarget.MYSELF || _skill.skillTarget == SkillTarget.SOME_ALLY ? _executer.IsPlayer : !_executer.IsPlayer;
 		AbstractFighter[] fighterInArea = null;
 
-		// An area of -1 means every fighter on the chosen side, and 0 means a single fighter. A
-		// value between 0 and 1 matches none of these branches, which leaves fighterInArea null.
+		// An area of -1 means every fighter on the chosen side, and 0 means a single fighter. Any
+		// other positive value is treated as a range around the executer.
 		if (area == -1)
 		{
 			//target all
@@ -678,7 +678,7 @@ public class SkillsManager : MonoBehaviour
 				fighterInArea = new AbstractFighter[] { _target };
 			}
 		}
-		else if (area >= 1)
+		else if (area > 0)
 		{
 			if (_skill.applySkillToAllTargetsInsideArea == false) {
 				fighterInArea = new AbstractFighter[] { _target };
@@ -788,7 +788,7 @@ public class SkillsManager : MonoBehaviour
 			{
 				// Stat modifiers are registered only for new, unmerged actions, and they are
 				// unregistered when that action finishes, so a merge never applies them twice.
-				RegisterOrUnregisterSkillStats(_skill, _executer, _target, true, false);
+				RegisterOrUnregisterSkillStats(_skill, _executer, action.Target, true, false);
 
 				//record for animation purposes. This way we can control wich animation to send to server
 				int activeIndex = _executer.GetActiveSkillIndex(_skill);
@@ -799,7 +799,7 @@ public class SkillsManager : MonoBehaviour
 				}
 
 				action.OnActionFinishes += delegate {
-					RegisterOrUnregisterSkillStats(_skill, _executer, _target, false, false);
+					RegisterOrUnregisterSkillStats(_skill, _executer, action.Target, false, false);
 				};
 			}
 
@@ -876,7 +876,7 @@ public class SkillsManager : MonoBehaviour
 			//target all
 			fightersAffected = CombatManager.Instance.GetFighters(allies, _executer);
 		}
-		else if (area == 0 || area == 1)
+		else if (area >= 0 && area <= 1)
 		{
 			if (_skill.skillTarget == SkillTarget.MYSELF)
 			{
