@@ -50,6 +50,7 @@ public class StageInfoWindow : FENLAREXWindow {
 
         match = _match;
         hqLevel = _hqLevel;
+        isStage = false;
 
         title.text = RebornLocalization.Get(_titleKey);
         title.ArabicFix();
@@ -84,7 +85,7 @@ public class StageInfoWindow : FENLAREXWindow {
     }
 
     /// <summary>
-    /// Opens one stage of the match. isStage stays true from here on, so Close will not re-enable
+    /// Opens one stage of the match. isStage is set to true, so Close will not re-enable
     /// the map HUD for this window.
     /// </summary>
     public void Open(SerializableChainedMatch _match, int _stageNumber, int _hqLevel)
