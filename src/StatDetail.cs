@@ -29,7 +29,7 @@ public class StatDetail : MonoBehaviour
 		if (_showPercentage)
 		{
 			//Set the value to show a porcentage
-			int valueAsPercentage =  (int)((value-1) * 100f);
+			int valueAsPercentage =  Mathf.RoundToInt((value-1) * 100f);
 			valueTxt.text =  string.Format("{0} %", valueAsPercentage);
 		}
 		else
