@@ -230,10 +230,11 @@ public class Thumbnail : MonoBehaviour
     public void TakeSnapshot(string _id, GameObject _go, string _thumbnailType = "DEFAULT", bool _waitEndOfFrame = false,
                              Vector2 _frameSize = new Vector2(), bool _useShared = false)
     {
-        // An inactive object cannot start coroutines, so it returns at once. Here _go is neither
-        // destroyed nor tracked.
+        // An inactive object cannot start coroutines, so it returns at once. The object to render
+        // is dropped so it is not left in the scene.
         if (!gameObject.activeSelf)
         {
+            Destroy(_go);
             return;
         }
 
