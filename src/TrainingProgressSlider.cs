@@ -10,8 +10,7 @@ public class TrainingProgressSlider : MonoBehaviour
 	
 	void Awake()
 	{
-		// One sequence is made here and kept, so each loss-near call appends to it instead of
-		// starting a new one.
+		// A first sequence is made here; each loss-near call starts a new one before appending.
 		trainingBars = DG.Tweening.DOTween.Sequence ();
 	}
 
@@ -27,6 +26,7 @@ public class TrainingProgressSlider : MonoBehaviour
 	{
 		if(traininglossNear)
 		{
+			trainingBars = DG.Tweening.DOTween.Sequence ();
 			if(trainingBars != null)
 			{
 				// The back bar moves to the current training and the front bar to one less, e.g.
