@@ -73,6 +73,7 @@ public class TutorialHelper
         TutorialPanel _panel = LoadPanel(TutorialPanel.PanelTypes.CHARACTER_GENERAL);
         _panel.gameObject.SetActive(true);
         _panel.Init(null, _sprite);
+        stageCaller = _stage;
 
         if (MapHud.Instance != null)
         {
@@ -138,9 +139,16 @@ public class TutorialHelper
 
     public void CleanTutorialDialog()
     {
+        if (panels == null)
+        {
+            return;
+        }
         foreach (TutorialPanel _panel in panels)
         {
-            UnityEngine.Object.Destroy(_panel.gameObject);
+            if (_panel != null)
+            {
+                UnityEngine.Object.Destroy(_panel.gameObject);
+            }
         }
 
     }
