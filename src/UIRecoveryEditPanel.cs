@@ -91,7 +91,7 @@ public class UIRecoveryEditPanel : MonoBehaviour, IRefreshContent {
     #region PUBLIC METHODS
     
     public void RefreshContent(object payload) {
-        this.changeLog.Clear();
+        this.changeLog = new List<string>();
         this.data = payload as OnlineMessageRecoveryData;
         
 		// Any decode or manager init failure is swallowed, so the panel still opens, showing what
@@ -184,6 +184,14 @@ public class UIRecoveryEditPanel : MonoBehaviour, IRefreshContent {
                 this.data.WasSent = false;
                 
 				this.RefreshRows();
+
+				try{
+                    gameData.Deserialize(result);
+					FENLAREXResourcesManager.Instance.Initialize(gameData);
+                    OrbManager.Instance.Initialize(gameData);
+				}
+				
+				catch(Exception e){}
             }
             this.anyChanges = false;
             this.saveButton.interactable = false;
@@ -246,6 +254,14 @@ public class UIRecoveryEditPanel : MonoBehaviour, IRefreshContent {
                     this.sentObj.gameObject.SetActive(true);
                 }
                 this.RefreshRows();
+
+				try{
+                    gameData.Deserialize(this.data.Base64);
+					FENLAREXResourcesManager.Instance.Initialize(gameData);
+                    OrbManager.Instance.Initialize(gameData);
+				}
+				
+				catch(Exception e){}
             });
         }
     }
