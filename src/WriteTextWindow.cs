@@ -32,8 +32,8 @@ public class WriteTextWindow : FENLAREXWindow
 	public event WriteNameEndHandler OnWriteNameEnd;
 
 	/// <summary>
-	/// _textsToModify get the input field's raw text when editing ends; the validator's result is
-	/// computed but not written to them.
+	/// _textsToModify get the validator's result (or the raw text when no validator is given) when
+	/// editing ends.
 	/// </summary>
 	public void Open(string _initialTex, string _titleKey, int _charactersLimit, TextValidator _textValidator, params Text[] _textsToModify)
 	{
@@ -67,11 +67,13 @@ public class WriteTextWindow : FENLAREXWindow
 			if (_textValidator != null)
 			{
 					validatedText = _textValidator(newText);
+					// The field keeps the validated text, so OnWriteNameEnd hands on what the labels show.
+					inputText.text = validatedText;
 			}
 
 			foreach (Text textToModify in textsToModify)
 			{
-					textToModify.text = inputText.text;
+					textToModify.text = validatedText;
 					textToModify.ArabicFix();
 			}
 		});
