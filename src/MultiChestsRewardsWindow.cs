@@ -252,7 +252,8 @@ public class MultiChestsRewardsWindow : FENLAREXWindow {
 			MatchSnapshot snapshot = CombatManager.Instance.MatchSnapshot;
 			int nextStageIndex = snapshot.stageIndex;
 			SinglePlayerEventData spDef = GameFSM.gameData.GetSinglePlayerEventData(snapshot.singlePlayerEventId);
-			bool thereIsAnotherStage = CombatManager.Instance.ChainedMatch.ThereIsAnotherStage(nextStageIndex, spDef.playerHqLevelWhenJoined);
+			int hqLevel = spDef != null ? spDef.playerHqLevelWhenJoined : GameFSM.gameData.GetHqLevel();
+			bool thereIsAnotherStage = CombatManager.Instance.ChainedMatch.ThereIsAnotherStage(nextStageIndex, hqLevel);
 
 			if (thereIsAnotherStage) {
 				if (snapshot.IsPartOfSinglePlayerEvent()) {
@@ -489,13 +490,14 @@ public class MultiChestsRewardsWindow : FENLAREXWindow {
 			if (CombatManager.Instance.IsChainedMatch) {
 				int nextStageIndex = CombatManager.Instance.MatchSnapshot.stageIndex;
 				SinglePlayerEventData spDef = GameFSM.gameData.GetSinglePlayerEventData(CombatManager.Instance.MatchSnapshot.singlePlayerEventId);
-				SerializableChainedMatch.Stage stage = CombatManager.Instance.ChainedMatch.GetStage(nextStageIndex, spDef.playerHqLevelWhenJoined);
+				int hqLevel = spDef != null ? spDef.playerHqLevelWhenJoined : GameFSM.gameData.GetHqLevel();
+				SerializableChainedMatch.Stage stage = CombatManager.Instance.ChainedMatch.GetStage(nextStageIndex, hqLevel);
 
 
 				// A checkpoint stage offers "next" always, and the checkpoint exit only when a
 				// further stage exists.
 				if (stage.isCheckpoint) {
-					bool thereIsAnotherStage = CombatManager.Instance.ChainedMatch.ThereIsAnotherStage(nextStageIndex, spDef.playerHqLevelWhenJoined);
+					bool thereIsAnotherStage = CombatManager.Instance.ChainedMatch.ThereIsAnotherStage(nextStageIndex, hqLevel);
 
 
 					if (thereIsAnotherStage) {
@@ -507,7 +509,7 @@ public class MultiChestsRewardsWindow : FENLAREXWindow {
 					nextButtonText.ArabicFix();
 
 				} else {
-					int stageCounts = CombatManager.Instance.ChainedMatch.GetStagesCount(true, spDef.playerHqLevelWhenJoined);
+					int stageCounts = CombatManager.Instance.ChainedMatch.GetStagesCount(true, hqLevel);
 
 					// After the final stage the give-up button is hidden. On any earlier
 					// non-checkpoint stage it is shown.
