@@ -117,6 +117,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TUTORIAL2_ConsumablesWaitsForTheResidenceUpgradeAndStartsWhenItEnds()
+        {
+            this.EnterWithGladiator("GladiatorResidence", _f =>
+            {
+                GameFSM.gameData.AddConsumableItem(new ConsumableItemData("Consumables/XPPotion"));
+                City.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE).UpgradeBuilding(1, false);
+            });
+            Building residence = City.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
+            // The potion's advice comes first; the walk waits for the residence.
+            this.RunDialog<ConsumibleCollectedAdviceTutorial>(Tutorial.Instance);
+            Assert.Null(Tutorial.Instance.ActiveStage);
+
+            PassServerTime(residence.buildTaskProperty.levels[1].time + 1);
+            Click(ManualTaskIcon.GetManualTaskIcon(residence).button_Upgrade);
+            EngineLoop.Step(2);
+            Assert.Equal(2, residence.GetLevel());
+            Assert.IsType<ConsumablesTutorial>(Tutorial.Instance.ActiveStage);
+        }
+
+        [Fact]
         public void TUTORIAL2_HealGladiatorLeadsAWoundedGladiatorIntoTheInfirmary()
         {
             this.EnterWithGladiator("Infirmary", _f => _f.Data.normalizedHealth = 0.25f);
