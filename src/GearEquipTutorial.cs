@@ -74,6 +74,7 @@ public class GearEquipTutorial : CityTutorial
 				RaiseEvent(2);
 				GameFSM.tutorialHelper.exception = null;
 				GameFSM.tutorialHelper.ShowArrowUI(CityHud.Instance.buildingSelectedButtons.specialButton, this);
+				CityHud.Instance.userFightersWindow.OnInitialize -= Resume;
 				CityHud.Instance.userFightersWindow.OnInitialize += Resume;
 				break;
 			case 3:	// Unselect Residence
