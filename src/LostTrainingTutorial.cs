@@ -46,6 +46,7 @@ public class LostTrainingTutorial : CityTutorial {
 					RaiseEvent(2);
 					GameFSM.tutorialHelper.exception = null;
 					GameFSM.tutorialHelper.ShowArrowUI(CityHud.Instance.buildingSelectedButtons.specialButton, this, 75f);
+					CityHud.Instance.userFightersWindow.OnInitialize -= Resume;
 					CityHud.Instance.userFightersWindow.OnInitialize += Resume;
 				}
 				break;
