@@ -160,6 +160,8 @@ public class FENLAREXConsumableStorehouseSlotBase : FENLAREXSlotUI
             icon.GetComponent<ScrollAutoHideElement>().ForceRefresh();
         }
 
+        icon.onShow -= ShowIcon;
+        icon.onHide -= RemoveCoroutine;
         icon.onShow += ShowIcon;
         icon.onHide += RemoveCoroutine;
 
