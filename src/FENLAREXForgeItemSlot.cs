@@ -58,6 +58,8 @@ public class FENLAREXForgeItemSlot : MonoBehaviour {
 
         // Icon loading follows the thumbnail's visibility: shown loads it, hidden cancels a
         // pending load.
+        icon.onShow -= ShowIcon;
+        icon.onHide -= RemoveCoroutine;
         icon.onShow += ShowIcon;
         icon.onHide += RemoveCoroutine;
     }
