@@ -83,6 +83,8 @@ public class FENLAREXConsumableSlotBase : FENLAREXSlotUI
             ShowIcon();
         }        
         
+        icon.onShow -= ShowIcon;
+        icon.onHide -= RemoveCoroutine;
         icon.onShow += ShowIcon;
         icon.onHide += RemoveCoroutine;      
     }
