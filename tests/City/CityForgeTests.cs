@@ -41,5 +41,28 @@ namespace Game.Tests
             Assert.DoesNotContain(sacrificed[0], GameFSM.gameData.armory.GetAllItems());
             Assert.Contains(main, GameFSM.gameData.armory.GetAllItems());
         }
+
+        [Fact]
+        public void City14_ForgingARareWeaponUpALevelPaysATransmutationStone()
+        {
+            this.AddBuilding("Forge", 1, new Vector3(8f, 0f, 8f));
+            this.save.resources["GOLD"] = 1000;
+            this.save.resources["FORGESTONE"] = 100;
+            this.save.resources["FORGE_TRANSMUTATION_STONE_R2"] = 5;
+            this.save.MarkTutorialStageConsumed(typeof(ForgeTutorial));
+            this.BootCity();
+            // An R2 weapon 90 experience into its first forge level gains one level from two sacrificed items.
+            EquipableItemData main = new EquipableItemData("Items/IronGladius");
+            main.xp = 90;
+            List<EquipableItemData> sacrificed = new List<EquipableItemData> { new EquipableItemData("Items/IronGladius"), new EquipableItemData("Items/IronGladius") };
+            GameFSM.gameData.AddArmoryItem(main, false);
+            sacrificed.ForEach(i => GameFSM.gameData.AddArmoryItem(i, false));
+            Forge forge = (Forge)City.FindBuilding(UniqueBuildingTypes.FORGE);
+
+            forge.ForgeWeapon(main, sacrificed);
+
+            Assert.Equal(1, main.GetForgeLevel(false));
+            Assert.Equal(4, Res(ResourceTypes.FORGE_TRANSMUTATION_STONE_R2));
+        }
     }
 }
