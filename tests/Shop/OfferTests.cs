@@ -108,5 +108,20 @@ namespace Game.Tests
             Assert.DoesNotContain("campaign_1", GameFSM.gameData.specialOffersCampaingsIdConsumed);
             Assert.Equal(coins, HardCoins());
         }
+
+        [Fact]
+        public void SHOP3_SpecialOfferWithoutStatueOrBoosterOpensItsWindow()
+        {
+            this.BootStore();
+            LoadArena();
+            GameOffer offer = Offer(GameOfferContent.GameOffersWindowLayout.ITEMSSCROOL, false);
+            offer.content.offer1.guaranteeStatues.Clear();
+
+            GladiatorShopWindows.Instance.OpenOffersWindowFromOutside("Test", offer, "SPECIAL_OFFER_TITLE");
+
+            GameOfferWindowItemsScrollLayout layout = GladiatorShopWindows.Instance.offerWindow.specialOffer;
+            Assert.True(layout.gameObject.activeSelf);
+            Assert.Equal("offer_pack_1", layout.GetComponentInChildren<GladiatorHeroesShopItemButton>(true).shopItem.premiumAndroidProductId);
+        }
     }
 }
