@@ -63,6 +63,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PlayedMission_ReplayOfItsPlayedDifficulty_IsFree()
+        {
+            this.BootAndEnterMap(d =>
+            {
+                AddGladiator(d);
+                d.progress.SetCampaignResultStars(CAMPAIGN, "Path 0", "Path0Mission0", 1);
+                d.progress.SetCampaignResultStars(CAMPAIGN, "Path 0", "Path0Mission1", 1);
+            });
+            SetResource(ResourceTypes.GOLD, 500);
+            CampaignMissionWindow window = this.OpenMission(0, 1);
+            Tap(window.difficultyButtons.First(b => b.difficulty == MatchDifficulties.NORMAL).rebornButton);
+
+            Tap(window.costButton.buyButton);
+
+            Assert.Equal(MatchDifficulties.NORMAL, SnapshotSentToCombat().difficulty);
+            Assert.Equal(500, (int)FENLAREXResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+        }
+
+        [Fact]
         public void Explore_IsFreeInExploreMode_AndNeedsAnAvailableGladiator()
         {
             this.BootAndEnterMap(d => d.progress.SetCampaignResultStars(CAMPAIGN, "Path 0", "Path0Mission0", 1));
