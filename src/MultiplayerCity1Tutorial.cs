@@ -72,7 +72,7 @@ public class MultiplayerCity1Tutorial : CityTutorial
 				LeagueEvent league = MultiplayerEvent.LoadEvent<LeagueEvent>("LeagueEvent");
 				// Existing league data skips the video. Outdated data goes to the post-video
 				// dialog, and current data ends the tutorial at stage 5.
-				MultiplayerEventData leagueEventData = GameFSM.gameData.SearchMultiplayerEvent(league.GetName());
+				MultiplayerEventData leagueEventData = league != null ? GameFSM.gameData.SearchMultiplayerEvent(league.GetName()) : null;
 				if(leagueEventData!=null)
 				{
 					isOutDated = leagueEventData.IsOutdated(GameFSM.userSaveGame.GetUserInfo(), league);
