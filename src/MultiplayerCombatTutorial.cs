@@ -12,7 +12,7 @@ public class MultiplayerCombatTutorial : TutorialConsumableStage {
         base.Init(_savedData, _t);
 
         LeagueEvent leagueEvent = MultiplayerEvent.LoadEvent<LeagueEvent>("LeagueEvent");
-        MultiplayerEventData eventData = GameFSM.gameData.SearchMultiplayerEvent(leagueEvent.GetName());
+        MultiplayerEventData eventData = leagueEvent != null ? GameFSM.gameData.SearchMultiplayerEvent(leagueEvent.GetName()) : null;
         // Consumed is forced false, so only the missing league event data decides whether the
         // tutorial runs.
         consumed = false;
