@@ -124,7 +124,10 @@ public class MerchantRewardsWindow : FENLAREXWindow
         CityHud.Instance.GetHudLayerGroup(ResourceHud.CanvasLayer.FLOATING_BACK).alpha = 1f;
         CityHud.Instance.GetHudLayerGroup(ResourceHud.CanvasLayer.FLOATING_FRONT).alpha = 1f;
 
-        Destroy(chestControllerInstance.gameObject);
+        if (chestControllerInstance != null)
+        {
+            Destroy(chestControllerInstance.gameObject);
+        }
         chestRewardsWindowInstance.Close();
         chestLoaderHelper.Close();
     }
