@@ -265,7 +265,7 @@ public class FENLAREXItemSlotBase : FENLAREXSlotUI
 		string text = string.Empty;
 		if (_showPercentage)
 		{
-			int num = (int)((value - 1f) * 100f);
+			int num = Mathf.RoundToInt((value - 1f) * 100f);
 			text = string.Format("{0} %", num);
 		}
 		else
