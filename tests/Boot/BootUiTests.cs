@@ -136,6 +136,19 @@ namespace Game.Tests.Boot
         }
 
         [Fact]
+        public void WrittenTextIsShownAsTheValidatorReturnsIt()
+        {
+            this.BootCity();
+            Text label = CityHud.Instance.userName3d;
+
+            WriteTextWindow window = CityHud.Instance.OpenWriteTextWindow("Rome", "CITY_NAME", 20, _text => _text.Trim(), label);
+            window.inputText.text = "  Capua  ";
+            window.inputText.DeactivateInputField();
+
+            Assert.Equal("Capua", label.text);
+        }
+
+        [Fact]
         public void TermsButtonOpensTheTermsFaqSection()
         {
             this.BootCity();
