@@ -13,7 +13,6 @@ using Newtonsoft.Json;
 public partial class GameSparksManager : MonoBehaviour
 {
     #region Season Logic
-    #region Season Logic
 
     private void ProcessSeasonResponse(LogEventResponse response)
 	{
@@ -39,9 +38,7 @@ public partial class GameSparksManager : MonoBehaviour
 	}
 
 	#endregion
-	#endregion
 
-	#region Match Result Logic
 	#region Match Result Logic
 
 	/// <summary>
@@ -91,9 +88,7 @@ public partial class GameSparksManager : MonoBehaviour
 	}
 
 	#endregion
-	#endregion
 
-	#region Ongoing Matches
 	#region Ongoing Matches
 
 	/// <summary>
@@ -249,7 +244,6 @@ public partial class GameSparksManager : MonoBehaviour
 	}
 
 	#endregion
-	#endregion
 
 	#region Leaderboard Data
 	/// <summary>
@@ -288,7 +282,6 @@ public partial class GameSparksManager : MonoBehaviour
 	#endregion
 
 	#region Binary File Upload Logic
-	#region Binary File Upload Logic
 
 	/// <summary>
 	/// Generic Binary File Uploader
@@ -303,9 +296,7 @@ public partial class GameSparksManager : MonoBehaviour
 	}
 
 #endregion
-#endregion
 
-#region File Upload Logic
 #region File Upload Logic
 
     /// <summary>
@@ -562,9 +553,7 @@ public partial class GameSparksManager : MonoBehaviour
     }
 
     #endregion
-    #endregion
 
-    #region File Download Logic
     #region File Download Logic
 
     /// <summary>
@@ -645,9 +634,7 @@ public partial class GameSparksManager : MonoBehaviour
         }
     }
     #endregion
-    #endregion
 
-    #region Player Files ID
     #region Player Files ID
 
     public void GetPlayerFilesId(string playerId, Action<string, string> _OnComplete)
@@ -690,9 +677,7 @@ public partial class GameSparksManager : MonoBehaviour
 	}
 
 	#endregion
-	#endregion
 
-	#region Delete Orphan Files
 	#region Delete Orphan Files
 
 	public void DeleteOrphanFiles(Action<LogEventResponse> _OnCompleted)
@@ -722,10 +707,8 @@ public partial class GameSparksManager : MonoBehaviour
     }
 
     #endregion
-    #endregion
 
     #region Replace Batch Upload
-    #region BatchReplace Upload
 
     public void ReplaceBatchUpload(string batchId, Action<LogEventResponse> _OnCompleted)
     {
@@ -755,9 +738,7 @@ public partial class GameSparksManager : MonoBehaviour
     }
 
     #endregion
-    #endregion
 
-    #region User Info Logic
     #region User Info Logic
 
     public void UploadUserInfo(UserInfo userInfo, Action<LogEventResponse> _OnRequestCompleted, string maintenancePlayerId = null)
@@ -1005,9 +986,7 @@ public partial class GameSparksManager : MonoBehaviour
     }
 
     #endregion
-    #endregion
 
-    #region Misc
     #region Misc
 
     public void GetPlayerCountry(Action<string, LogEventResponse> _onComplete)
@@ -1039,6 +1018,5 @@ public partial class GameSparksManager : MonoBehaviour
 		}
     }
 
-    #endregion
     #endregion
 }
