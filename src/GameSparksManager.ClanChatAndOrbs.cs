@@ -311,7 +311,7 @@ public partial class GameSparksManager : MonoBehaviour {
                             // UTC
                             DateTime sentOnDate = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                             // Example: when = 86400000 gives 1970-01-02 00:00 UTC.
-                            sentOnDate = sentOnDate.AddMilliseconds((double)when);
+                            sentOnDate = sentOnDate.AddMilliseconds(when);
 
                             chatMessages.Add(new ClanMessage(sender, messageText, senderID, messageID, sentOnDate));
                         }

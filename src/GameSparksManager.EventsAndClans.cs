@@ -35,7 +35,7 @@ public partial class GameSparksManager : MonoBehaviour
             });
     }
 
-    public void SetPushSuscriptionState(
+    public void SetPushSubscriptionState(
         string pushKey,
         bool subscribe,
         Action<bool> callback)
