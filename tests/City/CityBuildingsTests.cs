@@ -12,7 +12,7 @@ namespace Game.Tests
     public class CityBuildingsTests : CityTestBase
     {
         [Fact]
-        public void City1_ShowsTheSavedCity()
+        public void ShowsTheSavedCity()
         {
             this.AddBuilding("GoldMine", 2, new Vector3(6f, 0f, -4f));
             this.save.RemoveObstacle("Obstacle_Rock");
@@ -33,7 +33,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City2_TapSelectsABuilding()
+        public void TapSelectsABuilding()
         {
             this.AddBuilding("GoldMine", 1, new Vector3(2f, 0f, 12f));
             this.BootCity();
@@ -46,7 +46,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City3_PlaceAndBuyANewBuilding()
+        public void PlaceAndBuyANewBuilding()
         {
             this.BootCity();
             PlaceAndConfirm("Sawmill");
@@ -59,7 +59,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City3_BuildButtonListsTheCatalogueAndStartsPlacing()
+        public void BuildButtonListsTheCatalogueAndStartsPlacing()
         {
             this.BootCity();
             Click(CityHud.Instance.buildButton);
@@ -77,7 +77,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City3_RefusedWhenShortOrWithoutAFreeSlot()
+        public void RefusedWhenShortOrWithoutAFreeSlot()
         {
             this.save.resources["GOLD"] = 20;
             this.BootCity();
@@ -97,7 +97,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City5_UpgradeCompletesWhenServerTimePassesAndIsCollected()
+        public void UpgradeCompletesWhenServerTimePassesAndIsCollected()
         {
             BuildingData data = this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
             this.BootCity();
@@ -125,7 +125,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City5_SpeedUpWithHardCoinsAndCancelRefunds()
+        public void SpeedUpWithHardCoinsAndCancelRefunds()
         {
             this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
             this.BootCity();
@@ -159,7 +159,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City5_AnUpgradeRunningWhenThePlayerLeavesGoesOnOnReturn()
+        public void AnUpgradeRunningWhenThePlayerLeavesGoesOnOnReturn()
         {
             BuildingData data = this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
             this.BootCity();
@@ -181,7 +181,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City4_MoveAPlacedBuilding()
+        public void MoveAPlacedBuilding()
         {
             BuildingData data = this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
             this.BootCity();
@@ -201,7 +201,7 @@ namespace Game.Tests
         /// <summary>The host's finger drags the selected building to the screen's edge: the camera scrolls on with it, and
         /// the building stays (and is saved) where it is dropped.</summary>
         [Fact]
-        public void City4_DraggedByFingerToTheEdge_TheCameraFollows()
+        public void DraggedByFingerToTheEdge_TheCameraFollows()
         {
             BuildingData data = this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
             this.BootCity();
@@ -219,7 +219,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City4_DroppedOnATakenSpotGoesBack()
+        public void DroppedOnATakenSpotGoesBack()
         {
             BuildingData data = this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
             this.BootCity();
@@ -235,7 +235,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City6_HarvestIconCollectsWhatTheMineMade_UpToTheWalletCap()
+        public void HarvestIconCollectsWhatTheMineMade_UpToTheWalletCap()
         {
             this.save.resources["GOLD"] = 950;
             this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
@@ -255,7 +255,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City6_HarvestIconHidesWhileTheMineIsUpgraded()
+        public void HarvestIconHidesWhileTheMineIsUpgraded()
         {
             this.AddBuilding("GoldMine", 1, new Vector3(6f, 0f, -4f));
             this.BootCity();
@@ -273,7 +273,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City7_WalletCapsRefusesWhenShortAndPricesInHardCoins()
+        public void WalletCapsRefusesWhenShortAndPricesInHardCoins()
         {
             this.BootCity();
             FENLAREXResourcesManager wallet = FENLAREXResourcesManager.Instance;
@@ -292,7 +292,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City8_RemoveAnObstacle_PaysAndRewards()
+        public void RemoveAnObstacle_PaysAndRewards()
         {
             this.BootCity();
             CityObstacle rock = GameObject.Find("Obstacle_Rock").GetComponent<CityObstacle>();

@@ -9,7 +9,7 @@ namespace Game.Tests
     public class CityForgeTests : CityTestBase
     {
         [Fact]
-        public void City14_ForgeAWeaponBySacrificingItems()
+        public void ForgeAWeaponBySacrificingItems()
         {
             this.AddBuilding("Forge", 1, new Vector3(8f, 0f, 8f));
             this.save.resources["GOLD"] = 1000;
@@ -43,7 +43,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City14_ForgingARareWeaponUpALevelPaysATransmutationStone()
+        public void ForgingARareWeaponUpALevelPaysATransmutationStone()
         {
             this.AddBuilding("Forge", 1, new Vector3(8f, 0f, 8f));
             this.save.resources["GOLD"] = 1000;

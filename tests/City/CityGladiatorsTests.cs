@@ -14,7 +14,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City9_HireAndSellAGladiator()
+        public void HireAndSellAGladiator()
         {
             this.AddBuilding("GladiatorResidence", 1, new Vector3(8f, 0f, 8f));
             this.BootCity();
@@ -32,14 +32,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City9_HiringRefusedWithoutAResidence()
+        public void HiringRefusedWithoutAResidence()
         {
             this.BootCity();
             Assert.Equal("NEED_GLADIATOR_RESIDENCE_ERROR", City.CanHireFighter());
         }
 
         [Fact]
-        public void City10_HealInTheInfirmaryUntilServerTimePasses()
+        public void HealInTheInfirmaryUntilServerTimePasses()
         {
             this.AddBuilding("Infirmary", 1, new Vector3(8f, 0f, 8f));
             this.BootCity();
@@ -59,7 +59,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City11_TrainAGladiator_CollectedByHand()
+        public void TrainAGladiator_CollectedByHand()
         {
             this.AddBuilding("SwordShieldTraining", 1, new Vector3(8f, 0f, 8f));
             this.BootCity();
@@ -80,7 +80,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City11_ATrainingLossFallingDueTakesAPointAndSchedulesTheNext()
+        public void ATrainingLossFallingDueTakesAPointAndSchedulesTheNext()
         {
             this.BootCity();
             CityFighter fighter = City.AddGladiator(NewFighter(), true);
@@ -94,7 +94,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City12_LevelUpAGladiatorWithEnoughExperience()
+        public void LevelUpAGladiatorWithEnoughExperience()
         {
             this.AddBuilding("SwordShieldTraining", 1, new Vector3(8f, 0f, 8f));
             this.BootCity();

@@ -34,7 +34,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City13_SculptorStatuePaidWithOrbsGivesItsBonus()
+        public void SculptorStatuePaidWithOrbsGivesItsBonus()
         {
             SculptorStatue statue = this.BootAndPlaceStatue();
             Assert.Equal(1, BlueSmallOrbs());
@@ -67,7 +67,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City13_CancellingAStatueUnderConstructionRefundsItsOrbsAndCost()
+        public void CancellingAStatueUnderConstructionRefundsItsOrbsAndCost()
         {
             SculptorStatue statue = this.BootAndPlaceStatue();
             City.Fsm.ChangeState(City.selectBuildingState, new Hashtable { { "building", statue }, { "new", false } });
@@ -85,7 +85,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City15_ClanDonationGivesATimedBonus()
+        public void ClanDonationGivesATimedBonus()
         {
             this.AddBuilding("ClanBuilding", 1, new Vector3(-8f, 0f, 8f));
             // The server's clock runs three hours behind the device's.
@@ -109,7 +109,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City16_XpRaisesTheCityLevel_FameCountsBuildings()
+        public void XpRaisesTheCityLevel_FameCountsBuildings()
         {
             this.AddBuilding("GoldMine", 2, new Vector3(8f, 0f, 8f));
             this.BootCity();
@@ -134,7 +134,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City17_EnteringTheCityAsksForNotifications()
+        public void EnteringTheCityAsksForNotifications()
         {
             this.BootCity(true);
             Assert.True(CityHud.Instance.yesNoWindow.IsOpened);
@@ -183,7 +183,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City18_MapButtonOpensTheWorldMap()
+        public void MapButtonOpensTheWorldMap()
         {
             this.BootCity();
             Click(CityHud.Instance.mapButton);
@@ -192,7 +192,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City18_FlagMenuFoldsOutToTheSettings()
+        public void FlagMenuFoldsOutToTheSettings()
         {
             this.BootCity();
             FlagBehaviour flag = Object.FindObjectOfType<FlagBehaviour>();
@@ -209,7 +209,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City19_VisitACityAsSpectatorAndLeave()
+        public void VisitACityAsSpectatorAndLeave()
         {
             this.AddBuilding("GoldMine", 2, new Vector3(8f, 0f, 8f));
             this.BootCity();
@@ -234,7 +234,7 @@ namespace Game.Tests
         private const string BANNER_PNG = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
 
         [Fact]
-        public void City20_WinterThemeDressesTheCityInTheSnowSkin()
+        public void WinterThemeDressesTheCityInTheSnowSkin()
         {
             this.BootCity();
             Renderer ground = City.snowSwapGroups[0].renderers[0];
@@ -255,7 +255,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City20_GiftsBecomeRewardsToClaim()
+        public void GiftsBecomeRewardsToClaim()
         {
             this.BootCity();
             RewardsRegistry gift = GiftManager.Instance.CreateGiftRegistry("GIFT_MSG", new FENLAREXResourcesCollection(ResourceTypes.HARD_COIN, 5));
@@ -268,7 +268,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City20_CsvTablesFillABuildingsLevels()
+        public void CsvTablesFillABuildingsLevels()
         {
             this.BootCity();
             ProductionBuilding mine = (ProductionBuilding)Object.Instantiate(Catalogue("GoldMine"));
@@ -298,7 +298,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void City20_DeveloperOverlayOnlyForDevelopers()
+        public void DeveloperOverlayOnlyForDevelopers()
         {
             this.BootCity();
             Assert.Null(Object.FindObjectOfType<CityDebugHud>());

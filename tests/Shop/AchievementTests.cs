@@ -9,7 +9,7 @@ namespace Game.Tests
     public class AchievementTests : ShopTestBase
     {
         [Fact]
-        public void SHOP10_AchievementsAreListedProgressAndTheirRewardIsClaimedOnce()
+        public void AchievementsAreListedProgressAndTheirRewardIsClaimedOnce()
         {
             this.BootStore();
             FENLAREXAchievementWindow window = Object.Instantiate(Host.Scenes.Prefab("AchievementWindow", "FENLAREXAchievementWindow")).GetComponent<FENLAREXAchievementWindow>();

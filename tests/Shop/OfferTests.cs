@@ -37,7 +37,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP3_DownloadedStarterPackShowsItsCityButtonWhichOpensItsWindow()
+        public void DownloadedStarterPackShowsItsCityButtonWhichOpensItsWindow()
         {
             this.ServeOffers("StarterPack");
             this.BootStore();
@@ -58,7 +58,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP3_StarterPackWhoseContentTheServerLacksIsNotShown()
+        public void StarterPackWhoseContentTheServerLacksIsNotShown()
         {
             this.ServeOffers("StarterPack");
             this.answers["GET_COLLECTION_ENTRY"] = _r => Json("{'scriptData': {'result': {}}}");
@@ -71,7 +71,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP3_AttributionGiftBecomesAPendingGiftChestOnlyOnce()
+        public void AttributionGiftBecomesAPendingGiftChestOnlyOnce()
         {
             this.ServeOffers("Trophit");
             this.BootStore();
@@ -87,7 +87,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP3_SpecialOfferOpensItsWindowAndAnUnpaidPurchaseLeavesItOffered()
+        public void SpecialOfferOpensItsWindowAndAnUnpaidPurchaseLeavesItOffered()
         {
             FENLAREXShopManager shop = this.BootStore();
             LoadArena();
@@ -110,7 +110,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP3_SpecialOfferWithoutStatueOrBoosterOpensItsWindow()
+        public void SpecialOfferWithoutStatueOrBoosterOpensItsWindow()
         {
             this.BootStore();
             LoadArena();

@@ -26,7 +26,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP6_ChestGetsItsHardCoinsAndItsRollsFromTheLootTableAndIsStoredPending()
+        public void ChestGetsItsHardCoinsAndItsRollsFromTheLootTableAndIsStoredPending()
         {
             this.BootStore();
             ChestRewardGenerator generator = Object.FindObjectOfType<ChestRewardGenerator>();
@@ -45,7 +45,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP6_ChestWhoseTableGivesNothingIsToppedUpFromTheStartTable()
+        public void ChestWhoseTableGivesNothingIsToppedUpFromTheStartTable()
         {
             this.BootStore();
             ChestRewardGenerator generator = Object.FindObjectOfType<ChestRewardGenerator>();
@@ -69,7 +69,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP4_SavingsFillOnceSwitchedOnAndPayOutAsAGiftOfHardCoins()
+        public void SavingsFillOnceSwitchedOnAndPayOutAsAGiftOfHardCoins()
         {
             this.BootStore();
             HardCoinsSavingsController savings = HardCoinsSavingsController.Instance;
@@ -102,7 +102,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP5_HardCoinPriceIsSpentWhenHeld()
+        public void HardCoinPriceIsSpentWhenHeld()
         {
             this.BootStore();
             LoadArena();
@@ -118,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP5_PaymentIsRefusedWhenShortAndTheShopOpens()
+        public void PaymentIsRefusedWhenShortAndTheShopOpens()
         {
             this.BootStore();
             LoadArena();
@@ -150,7 +150,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP7_PurchasedCoinsComeAsAPendingGiftChestOpenedAndClaimedInTheCity()
+        public void PurchasedCoinsComeAsAPendingGiftChestOpenedAndClaimedInTheCity()
         {
             FENLAREXShopManager shop = this.BootStore();
             GoToCityScene();
@@ -171,7 +171,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP7_MerchantPrizesAreRevealedOneByOneThenClaimed()
+        public void MerchantPrizesAreRevealedOneByOneThenClaimed()
         {
             this.BootStore();
             GoToCityScene();

@@ -23,7 +23,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP1_StoreStartsAndPricesEveryProduct()
+        public void StoreStartsAndPricesEveryProduct()
         {
             FENLAREXShopManager shop = this.StartStore();
 
@@ -41,7 +41,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP2_UnpaidHardCoinPackGrantsNothingAndTheNextPurchaseStillReachesTheStore()
+        public void UnpaidHardCoinPackGrantsNothingAndTheNextPurchaseStillReachesTheStore()
         {
             FENLAREXShopManager shop = this.StartStore();
             int coins = HardCoins();
@@ -60,7 +60,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP2_PaidPurchaseWhoseReceiptIsRefusedGrantsNothingAndStaysPending()
+        public void PaidPurchaseWhoseReceiptIsRefusedGrantsNothingAndStaysPending()
         {
             FENLAREXShopManager shop = this.StartStore();
             int coins = HardCoins();
@@ -75,7 +75,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP2_ValidatedPackGrantsExactlyItsCoins()
+        public void ValidatedPackGrantsExactlyItsCoins()
         {
             FENLAREXShopManager shop = this.StartStore();
             LoadArena();
@@ -87,7 +87,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP2_VipButtonAsksForConfirmationThenReachesTheStoreUnpaid()
+        public void VipButtonAsksForConfirmationThenReachesTheStoreUnpaid()
         {
             FENLAREXShopManager shop = this.StartStore();
             GladiatorShopWindows.Instance.Open("Test");
@@ -102,7 +102,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP2_ValidatedSubscriptionMakesThePlayerVipUntilItsExpiry()
+        public void ValidatedSubscriptionMakesThePlayerVipUntilItsExpiry()
         {
             FENLAREXShopManager shop = this.StartStore();
 
@@ -114,7 +114,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SHOP11_BazaarKnowsItsProductsAfterInitAndUnpaidOrPaidPurchasesGrantNothing()
+        public void BazaarKnowsItsProductsAfterInitAndUnpaidOrPaidPurchasesGrantNothing()
         {
             FENLAREXShopManager shop = this.StartStore();
             BazaarManager.BazaarIABManager bazaar = UnityEngine.Object.FindObjectOfType<BazaarManager.BazaarIABManager>();

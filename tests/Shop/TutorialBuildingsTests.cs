@@ -12,7 +12,7 @@ namespace Game.Tests
         private readonly List<Type> completed = new List<Type>();
 
         [Fact]
-        public void TUTORIAL2_ArmoryStartsOneItemShortOfTheQuotaAndLeadsFromTheBuildButtonToPlacingTheArmory()
+        public void ArmoryStartsOneItemShortOfTheQuotaAndLeadsFromTheBuildButtonToPlacingTheArmory()
         {
             this.hq.level = 2;
             this.save.InitArmory(GameFSM.INITIAL_ARMORY_CAPACITY, false);
@@ -38,7 +38,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_MerchantStartsWithAWoodTokenUnveilsTheMerchantAndLeadsToBuyingAChestWithTokens()
+        public void MerchantStartsWithAWoodTokenUnveilsTheMerchantAndLeadsToBuyingAChestWithTokens()
         {
             this.save.resources["TOKEN_MULTIPLAYER_WOOD"] = 1;
             this.BootCity();

@@ -31,7 +31,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_OrbsAndConsumableAdviceStartWhenHeldWithoutTheirBuildingAndEndOnTheirDialog()
+        public void OrbsAndConsumableAdviceStartWhenHeldWithoutTheirBuildingAndEndOnTheirDialog()
         {
             this.save.orbs["BLUE_SMALL"] = 1;
             this.save.AddConsumableItem(new ConsumableItemData("Consumables/XPPotion"));
@@ -82,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_GearEquipLeadsFromTheResidenceToEquippingTheWeaponInTheArmory()
+        public void GearEquipLeadsFromTheResidenceToEquippingTheWeaponInTheArmory()
         {
             EquipableItemData sword = new EquipableItemData("Items/IronGladius");
             CityFighter fighter = this.EnterWithGladiator("GladiatorResidence", _f => GameFSM.gameData.AddArmoryItem(sword, false));
@@ -100,7 +100,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_ConsumablesLeadsFromTheResidenceToUsingAConsumableOnTheGladiator()
+        public void ConsumablesLeadsFromTheResidenceToUsingAConsumableOnTheGladiator()
         {
             CityFighter fighter = this.EnterWithGladiator("GladiatorResidence", _f => GameFSM.gameData.AddConsumableItem(new ConsumableItemData("Consumables/XPPotion")));
             Assert.IsType<ConsumablesTutorial>(Tutorial.Instance.ActiveStage);
@@ -117,7 +117,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_ConsumablesWaitsForTheResidenceUpgradeAndStartsWhenItEnds()
+        public void ConsumablesWaitsForTheResidenceUpgradeAndStartsWhenItEnds()
         {
             this.EnterWithGladiator("GladiatorResidence", _f =>
             {
@@ -137,7 +137,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_HealGladiatorLeadsAWoundedGladiatorIntoTheInfirmary()
+        public void HealGladiatorLeadsAWoundedGladiatorIntoTheInfirmary()
         {
             this.EnterWithGladiator("Infirmary", _f => _f.Data.normalizedHealth = 0.25f);
             Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
@@ -152,7 +152,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_BuildInfirmaryLeadsFromTheBuildButtonToTheInfirmaryBuiltAndSkipsTheQuickComplete()
+        public void BuildInfirmaryLeadsFromTheBuildButtonToTheInfirmaryBuiltAndSkipsTheQuickComplete()
         {
             this.EnterWithGladiator("GladiatorResidence", _f =>
             {
@@ -180,7 +180,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_SculptorAndItsStatueTutorialsStartOnceBuiltAndEndOnTheirDialog()
+        public void SculptorAndItsStatueTutorialsStartOnceBuiltAndEndOnTheirDialog()
         {
             this.AddBuilding("Sculptor", 1, new Vector3(-8f, 0f, 8f));
             this.AddBuilding("StatueProductionBlueSmall", 1, new Vector3(8f, 0f, 10f));
@@ -195,7 +195,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_StoreHouseGivesABoosterAndLeadsFromTheStorehouseToUsingIt()
+        public void StoreHouseGivesABoosterAndLeadsFromTheStorehouseToUsingIt()
         {
             this.AddBuilding("Storehouse", 1, new Vector3(8f, 0f, 8f));
             Tutorial tutorial = this.Enter();

@@ -35,7 +35,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_FirstRunLeadsFromTheNewCityThroughTheFirstHireAndMissionToTheFirstCombat()
+        public void FirstRunLeadsFromTheNewCityThroughTheFirstHireAndMissionToTheFirstCombat()
         {
             UnityEngine.Random.InitState(5);
             // A fresh save: the boot plays the first combat, whose end opens the City.
@@ -148,7 +148,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_StatueIsSkippedOnASaveWhoseFirstMissionIsDone()
+        public void StatueIsSkippedOnASaveWhoseFirstMissionIsDone()
         {
             this.AddBuilding("GladiatorResidence", 1, new Vector3(8f, 0f, 8f));
             this.save.tutorialStages[typeof(StatueTutorial)].consumed = false;

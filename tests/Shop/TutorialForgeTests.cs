@@ -11,7 +11,7 @@ namespace Game.Tests
         private readonly List<Type> completed = new List<Type>();
 
         [Fact]
-        public void TUTORIAL2_ForgeStartsOnABuiltForgeAndLeadsThroughForgingAWeapon()
+        public void ForgeStartsOnABuiltForgeAndLeadsThroughForgingAWeapon()
         {
             this.AddBuilding("Forge", 1, new Vector3(8f, 0f, 8f));
             this.BootCity();
@@ -61,7 +61,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_ForgeWaitsForANewForgeToBeBuiltThenStarts()
+        public void ForgeWaitsForANewForgeToBeBuiltThenStarts()
         {
             this.BootCity();
             PlaceAndConfirm("Forge");

@@ -40,7 +40,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_LevelUpLeadsFromTheTrainingBuildingAndResidenceToThePromotionAndTheMapButton()
+        public void LevelUpLeadsFromTheTrainingBuildingAndResidenceToThePromotionAndTheMapButton()
         {
             CityFighter fighter = this.EnterWithGladiatorToLevelUp();
             LevelUpTutorial tutorial = Assert.IsType<LevelUpTutorial>(Tutorial.Instance.ActiveStage);

@@ -8,7 +8,7 @@ namespace Game.Tests
     public class TutorialMapTests : MapTestBase
     {
         [Fact]
-        public void TUTORIAL2_CaravanTutorialStartsWhenTheFirstPathIsDoneAndEndsOnItsDialog()
+        public void CaravanTutorialStartsWhenTheFirstPathIsDoneAndEndsOnItsDialog()
         {
             this.BootAndEnterMap(_d =>
             {
@@ -29,7 +29,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_FirstChallengeTutorialWaitsForTheNewChallengesThenPointsAtOneAndEndsOnItsClick()
+        public void FirstChallengeTutorialWaitsForTheNewChallengesThenPointsAtOneAndEndsOnItsClick()
         {
             Random.InitState(1);
             this.BootAndEnterMap(_d => _d.MarkTutorialStageConsumed(typeof(SelectCombatGladiatorTutorial)));
@@ -48,7 +48,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_FirstEpicAndHardWaitForTheirChallengesToBeMadeOrFindThemMadeAndEndOnTheirDialog()
+        public void FirstEpicAndHardWaitForTheirChallengesToBeMadeOrFindThemMadeAndEndOnTheirDialog()
         {
             Random.InitState(1);
             this.BootAndEnterMap(_d =>

@@ -67,7 +67,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_City1StartsAtItsCityLevel_ThenMultiplayerCombatAtTheLeagueDefence_ThenCity2LeadsToTheLeagueMatch()
+        public void City1StartsAtItsCityLevel_ThenMultiplayerCombatAtTheLeagueDefence_ThenCity2LeadsToTheLeagueMatch()
         {
             this.BootOnlineCity();
             CityFighter fighter = Hire();
@@ -114,7 +114,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_AfterALeagueMatchThePlayerPlayed_City2IsSkippedAndCity3ShowsTheDialogOfItsLoss()
+        public void AfterALeagueMatchThePlayerPlayed_City2IsSkippedAndCity3ShowsTheDialogOfItsLoss()
         {
             this.save.MarkTutorialStageConsumed(typeof(MultiplayerCity1Tutorial));
             this.BootOnlineCity();
@@ -167,7 +167,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_City4StartsWhenTheServerHasNewResultsOfMatchesAgainstThePlayer()
+        public void City4StartsWhenTheServerHasNewResultsOfMatchesAgainstThePlayer()
         {
             string me = null;
             this.BootOnlineCity(() =>
@@ -184,7 +184,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_City5StartsOnAnOutdatedLeagueDefence()
+        public void City5StartsOnAnOutdatedLeagueDefence()
         {
             this.save.UpdateOrCreateMultiplayerEvent(MultiplayerEventData.NewFromMultiplayerEvent(League));
             this.BootCity();

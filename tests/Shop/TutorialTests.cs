@@ -53,7 +53,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL1_QueuedTutorialsRunOneAfterTheOtherAdvanceOnTheNextButtonAndAreSavedDone()
+        public void QueuedTutorialsRunOneAfterTheOtherAdvanceOnTheNextButtonAndAreSavedDone()
         {
             Tutorial tutorial = this.GoToCity(typeof(LevelUpTutorial));
 
@@ -73,7 +73,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL1_ArrowBlocksEveryOtherButtonAndItsTargetsClickAdvancesTheTutorial()
+        public void ArrowBlocksEveryOtherButtonAndItsTargetsClickAdvancesTheTutorial()
         {
             Tutorial tutorial = this.GoToCity(typeof(LevelUpTutorial));
             TutorialConsumableStage dialog = tutorial.ActiveStage;
@@ -93,7 +93,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_HireMoreGladiatorsStartsAfterALostCombatAndEndsOnItsDialog()
+        public void HireMoreGladiatorsStartsAfterALostCombatAndEndsOnItsDialog()
         {
             Tutorial tutorial = this.GoToCity(() => GameFSM.Instance.combatState.lastCombatResult = new MatchResult());
 
@@ -106,7 +106,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TUTORIAL2_TutorialWhoseConditionIsNotMetDoesNotStart()
+        public void TutorialWhoseConditionIsNotMetDoesNotStart()
         {
             Tutorial tutorial = this.GoToCity();
 

@@ -12,7 +12,7 @@ namespace Game.Tests
     public class TutorialTrainingTests : CityTestBase
     {
         [Fact]
-        public void TUTORIAL2_TrainingLeadsFromTheTrainingBuildingToTheGladiatorsTraining()
+        public void TrainingLeadsFromTheTrainingBuildingToTheGladiatorsTraining()
         {
             this.AddBuilding("SwordShieldTraining", 1, new Vector3(-8f, 0f, 8f));
             this.BootCity();
