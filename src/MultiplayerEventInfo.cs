@@ -81,32 +81,32 @@ public class MultiplayerEventInfo : MonoBehaviour
 			// HasEnded returns a number; zero or less means the event is still running.
 			if (_multiplayerEvent.HasEnded(_serverDateTime) <= 0.0)
 			{
-				bool flag = false;
+				bool isLocked = false;
 				if (_multiplayerEvent.HasPassword())
 				{
-					string text = null;
+					string savedPassword = null;
 					if (multiplayerEventData != null)
 					{
-						text = multiplayerEventData.GetSavedPassword();
+						savedPassword = multiplayerEventData.GetSavedPassword();
 					}
 					// A null password is passed on when there is no saved record, so the event's
 					// own check decides whether that unlocks it.
-					flag = !_multiplayerEvent.IsPasswordValid(text);
+					isLocked = !_multiplayerEvent.IsPasswordValid(savedPassword);
 				}
-				if (flag)
+				if (isLocked)
 				{
 					PasswordProtected();
 				}
 				else
 				{
-					string text = _multiplayerEvent.CanBePlayed(_serverDateTime);
-					if (string.IsNullOrEmpty(text))
+					string errorKey = _multiplayerEvent.CanBePlayed(_serverDateTime);
+					if (string.IsNullOrEmpty(errorKey))
 					{
 						PlayableAndConfigurable();
 					}
 					else
 					{
-						HasError(text);
+						HasError(errorKey);
 					}
 				}
 			}
@@ -138,9 +138,9 @@ public class MultiplayerEventInfo : MonoBehaviour
 	public void PlayableAndConfigurable()
 	{
 		// Read before the countdown starts so both branches show the time left.
-		bool flag = multiplayerEventData?.IsOutdated(GameFSM.userSaveGame.GetUserInfo(), multiplayerEvent) ?? true;
+		bool isOutdated = multiplayerEventData?.IsOutdated(GameFSM.userSaveGame.GetUserInfo(), multiplayerEvent) ?? true;
 		ConfigureTimeLeftToEnd();
-		if (flag)
+		if (isOutdated)
 		{
 			ConfigureDefense();
 		}
@@ -224,7 +224,7 @@ public class MultiplayerEventInfo : MonoBehaviour
 	{
 		if (multiplayerEvent.HasEnded(_serverTime) <= 0.0)
 		{
-			bool flag = false;
+			bool isLocked = false;
 			if (multiplayerEvent.HasPassword())
 			{
 				string password = null;
@@ -232,22 +232,22 @@ public class MultiplayerEventInfo : MonoBehaviour
 				{
 					password = multiplayerEventData.GetSavedPassword();
 				}
-				flag = !multiplayerEvent.IsPasswordValid(password);
+				isLocked = !multiplayerEvent.IsPasswordValid(password);
 			}
-			if (flag)
+			if (isLocked)
 			{
 				PasswordProtected();
 			}
 			else
 			{
-				string text = multiplayerEvent.CanBePlayed(_serverTime);
-				if (string.IsNullOrEmpty(text))
+				string errorKey = multiplayerEvent.CanBePlayed(_serverTime);
+				if (string.IsNullOrEmpty(errorKey))
 				{
 					PlayableAndConfigurable();
 				}
 				else
 				{
-					HasError(text);
+					HasError(errorKey);
 				}
 			}
 		}

@@ -107,15 +107,15 @@ public class MultiplayerEventsWindow : FENLAREXWindow
 		{
 			MultiplayerEvent[] multiplayerEvents = MultiplayerEvent.LoadAllEvents();
 			CreateMultiplayerEvents(multiplayerEvents);
-			bool flag = true;
+			bool tutorialsAllowRequest = true;
 			if (Tutorial.Instance != null && Tutorial.Instance.IsActive())
 			{
 				// The online request waits until both multiplayer city tutorials are done.
-				flag = Tutorial.Instance.isTutorialDone<MultiplayerCity1Tutorial>() && Tutorial.Instance.isTutorialDone<MultiplayerCity2Tutorial>();
+				tutorialsAllowRequest = Tutorial.Instance.isTutorialDone<MultiplayerCity1Tutorial>() && Tutorial.Instance.isTutorialDone<MultiplayerCity2Tutorial>();
 			}
 			// The flag prevents a second request while one is pending; it is cleared when the
 			// reply arrives.
-			if (flag && !waitingForRequestResponse)
+			if (tutorialsAllowRequest && !waitingForRequestResponse)
 			{
 				waitingForRequestResponse = true;
 				syncronizingParent.gameObject.SetActive(value: true);
@@ -153,8 +153,8 @@ public class MultiplayerEventsWindow : FENLAREXWindow
 			return;
 		}
 		DateTime? serverTime = TimeManager.Instance.GetServerTime();
-		MultiplayerEvent[] array = OrderMultiplayerEvents(_multiplayerEvents);
-		foreach (MultiplayerEvent multiplayerEvent in array)
+		MultiplayerEvent[] orderedEvents = OrderMultiplayerEvents(_multiplayerEvents);
+		foreach (MultiplayerEvent multiplayerEvent in orderedEvents)
 		{
 			if (multiplayerEvent.isAvailable && !multiplayerEvent.HasExpired(serverTime))
 			{
@@ -282,13 +282,13 @@ public class MultiplayerEventsWindow : FENLAREXWindow
 	{
 		// gpsCoordinates is expected as "x,y" with invariant-culture numbers; any other shape
 		// throws.
-		string[] array = _multiplayerEvent.gpsCoordinates.Split(',');
-		string s = array[0];
-		string s2 = array[1];
+		string[] coordinates = _multiplayerEvent.gpsCoordinates.Split(',');
+		string x = coordinates[0];
+		string y = coordinates[1];
 		int gpsRadius = _multiplayerEvent.gpsRadius;
-		Vector2 vector = new Vector2(float.Parse(s, CultureInfo.InvariantCulture), float.Parse(s2, CultureInfo.InvariantCulture));
-		bool flag = GameFSM.Instance.CheckIfPositionInsideARadius(vector, _userPosition, gpsRadius);
-		if (!flag)
+		Vector2 eventPosition = new Vector2(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture));
+		bool isInRange = GameFSM.Instance.CheckIfPositionInsideARadius(eventPosition, _userPosition, gpsRadius);
+		if (!isInRange)
 		{
 			return;
 		}
@@ -363,23 +363,23 @@ public class MultiplayerEventsWindow : FENLAREXWindow
 	/// </summary>
 	private MultiplayerEvent[] OrderMultiplayerEvents(MultiplayerEvent[] _multiplayerEvents)
 	{
-		MultiplayerEvent[] array = _multiplayerEvents;
-		for (int i = 0; i < array.Length; i++)
+		MultiplayerEvent[] multiplayerEvents = _multiplayerEvents;
+		for (int i = 0; i < multiplayerEvents.Length; i++)
 		{
-			for (int j = i + 1; j < array.Length; j++)
+			for (int j = i + 1; j < multiplayerEvents.Length; j++)
 			{
-				MultiplayerEvent multiplayerEvent = array[i];
-				MultiplayerEvent multiplayerEvent2 = array[j];
-				int orderIndex = multiplayerEvent.orderIndex;
-				int orderIndex2 = multiplayerEvent2.orderIndex;
+				MultiplayerEvent first = multiplayerEvents[i];
+				MultiplayerEvent second = multiplayerEvents[j];
+				int orderIndex = first.orderIndex;
+				int orderIndex2 = second.orderIndex;
 				if (orderIndex2 <= orderIndex)
 				{
-					MultiplayerEvent multiplayerEvent3 = multiplayerEvent;
-					array[i] = array[j];
-					array[j] = multiplayerEvent3;
+					MultiplayerEvent multiplayerEvent3 = first;
+					multiplayerEvents[i] = multiplayerEvents[j];
+					multiplayerEvents[j] = multiplayerEvent3;
 				}
 			}
 		}
-		return array;
+		return multiplayerEvents;
 	}
 }

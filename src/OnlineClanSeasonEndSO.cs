@@ -41,23 +41,23 @@ public class OnlineClanSeasonEndSO : ScriptableObject
     /// </summary>
     public int GetAmountOfRewardByUser(int _clanposition, int _userPosition)
     {
-        float num = 0f;
+        float reward = 0f;
         int amountOfReward = GetAmountOfReward(_clanposition - 1);
         if (Clan.Current != null)
         {
             float playerWeightByPosition = GetPlayerWeightByPosition(_userPosition);
-            float num2 = 0f;
-            float[] array = weights;
-            float num3;
-            foreach (float num4 in array)
+            float weightSum = 0f;
+            float[] bandWeights = weights;
+            float currentWeight;
+            foreach (float weight in bandWeights)
             {
-                num3 = (float)num4;
-                num2 += num3;
+                currentWeight = (float)weight;
+                weightSum += currentWeight;
             }
-            float num5 = playerWeightByPosition / num2 / 10f;
-            num = (float)amountOfReward * num5;
+            float playerShare = playerWeightByPosition / weightSum / 10f;
+            reward = (float)amountOfReward * playerShare;
         }
-        return Mathf.CeilToInt(num);
+        return Mathf.CeilToInt(reward);
     }
 
     /// <summary>
