@@ -279,10 +279,10 @@ public class ChestRewardGenerator : MonoBehaviour
         {
             for (int i = 0; i < _list.Count; i++)
             {
-                int num = _list[i].quantityOrRolls;
+                int quantity = _list[i].quantityOrRolls;
                 RewardCollection reward = new RewardCollection();
                 reward.rewardType = Resources.Load<RewardSO>(_list[i].itemOrPath);
-                reward.quantity = num;
+                reward.quantity = quantity;
 
                 // When the path loads as a RewardCollectionMonobehavior, its reward is registered
                 // once per unit of quantity. Otherwise a single collection carrying the whole
@@ -290,7 +290,7 @@ public class ChestRewardGenerator : MonoBehaviour
                 RewardCollectionMonobehavior _rewardResources = Resources.Load<RewardCollectionMonobehavior>(_list[i].itemOrPath);
                 if (_rewardResources != null)
                 {
-                    for (int j = 0; j < num; j++)
+                    for (int j = 0; j < quantity; j++)
                     {
                         if (_rewardResources != null)
                         {

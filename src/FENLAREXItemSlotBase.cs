@@ -265,8 +265,8 @@ public class FENLAREXItemSlotBase : FENLAREXSlotUI
 		string text = string.Empty;
 		if (_showPercentage)
 		{
-			int num = Mathf.RoundToInt((value - 1f) * 100f);
-			text = string.Format("{0} %", num);
+			int percent = Mathf.RoundToInt((value - 1f) * 100f);
+			text = string.Format("{0} %", percent);
 		}
 		else
 		{

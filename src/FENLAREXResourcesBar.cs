@@ -28,7 +28,7 @@ public class FENLAREXResourcesBar : MonoBehaviour
 
 	public virtual void ManualUpdate(int _quantity, bool _instantaneous = false)
 	{
-		int num = currentQuantity;
+		int previousQuantity = currentQuantity;
 		currentQuantity = _quantity;
 		label.text = _quantity.ToString();
 		// While a scene is loading, running tweens are killed without completing and no new ones
@@ -38,7 +38,7 @@ public class FENLAREXResourcesBar : MonoBehaviour
 			tweener.Kill(complete: false);
 			tweener = null;
 		}
-		if (_quantity >= num)
+		if (_quantity >= previousQuantity)
 		{
 			if (bar != null)
 			{

@@ -187,10 +187,10 @@ public class GladiatorShopWindows : MonoBehaviour
 		// the item, or it throws.
 		msg = RebornLocalization.Get("CONFIRM_SUBSCRIPTION_BODY_GOOGLE", shopInfoProductById.metadata.localizedPriceString);
 		// The window is still closed (inactive) here, so its labels are looked up among inactive children.
-		CustomLocalization componentInChildren = subscriptionInfoWindow.yesButton.GetComponentInChildren<CustomLocalization>(true);
-		componentInChildren.SetKey("_SUBSCRIBE");
-		CustomLocalization componentInChildren2 = subscriptionInfoWindow.noButton.GetComponentInChildren<CustomLocalization>(true);
-		componentInChildren2.SetKey("_CANCEL");
+		CustomLocalization yesLabel = subscriptionInfoWindow.yesButton.GetComponentInChildren<CustomLocalization>(true);
+		yesLabel.SetKey("_SUBSCRIBE");
+		CustomLocalization noLabel = subscriptionInfoWindow.noButton.GetComponentInChildren<CustomLocalization>(true);
+		noLabel.SetKey("_CANCEL");
 		subscriptionInfoWindow.Open(delegate(bool _subscribe)
 		{
 			if (_subscribe)
@@ -282,8 +282,8 @@ public class GladiatorShopWindows : MonoBehaviour
 		{
 			GameOffer specialOffer = ShopOffersManager.Instance.GetSpecialOffer();
 			// Special offers count as consumed per campaign id, so a new campaign shows again.
-			bool flag = GameFSM.gameData.specialOffersCampaingsIdConsumed.Contains(specialOffer.properties.consumeId);
-			if (!flag || specialOffer.properties.allowMultiplePurchases)
+			bool alreadyConsumed = GameFSM.gameData.specialOffersCampaingsIdConsumed.Contains(specialOffer.properties.consumeId);
+			if (!alreadyConsumed || specialOffer.properties.allowMultiplePurchases)
 			{
 				specialOfferColumn.gameObject.SetActive(true);
 				specialOfferColumn.Initialize(specialOffer);

@@ -52,13 +52,13 @@ public class HardCoinsSavingsButton : MonoBehaviour
 
 	public void UpdateSavings(int _quantity)
 	{
-		int num = currentQuantity;
+		int previousQuantity = currentQuantity;
 		// Gain shown by the popup, for example going from 40 to 55 shows "+15".
-		int num2 = _quantity - currentQuantity;
+		int gain = _quantity - currentQuantity;
 		currentQuantity = _quantity;
 		TryToEnableButton();
 		quantity.text = _quantity.ToString();
-		if (currentQuantity > num && !SceneLoader.AlreadyLoading)
+		if (currentQuantity > previousQuantity && !SceneLoader.AlreadyLoading)
 		{
 			if (tweener != null)
 			{
@@ -83,7 +83,7 @@ public class HardCoinsSavingsButton : MonoBehaviour
 			// the next popup after it drops 0.2 units and fades.
 			Vector3 positionAux = labelInfo.transform.position;
 			Color colorAux = labelInfo.color;
-			labelInfo.text = "+" + num2;
+			labelInfo.text = "+" + gain;
 			labelInfo.gameObject.SetActive(value: true);
 			labelMoveTweener = labelInfo.transform.DOMove(Vector3.down * 0.2f, 0.5f).SetRelative().SetEase(Ease.OutQuint)
 				.OnComplete(delegate

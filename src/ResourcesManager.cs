@@ -752,8 +752,8 @@ public abstract class ResourcesManager<T> : MonoBehaviour where T : struct, Syst
             if (resource.quantity == 0)
                 continue;
 
-            int aux = ConvertToHardCoin(resource.type, resource.quantity);
-            result += aux;
+            int hardCoins = ConvertToHardCoin(resource.type, resource.quantity);
+            result += hardCoins;
         }
 
         return result;
