@@ -3361,17 +3361,17 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 
             // The key pairs attacker and target names, so each pair draws from its own dependent
             // random stream.
-            int result2 = DRAVOLIN.Singleton<DRAVOLIN.DependentRandom>.instance.WhatProcked(string.Format("{0}{1}", _attacker.name, _attacked.name), probabilities.ToArray(), false);
+            int procIndex = DRAVOLIN.Singleton<DRAVOLIN.DependentRandom>.instance.WhatProcked(string.Format("{0}{1}", _attacker.name, _attacked.name), probabilities.ToArray(), false);
 
             // si toca defender puntua con negativo
-            if (result2 >= scale + 1)
+            if (procIndex >= scale + 1)
             {
-                result = -result2 + scale;
+                result = -procIndex + scale;
             }
             else
             {
                 // si toca atacar puntua con positivo
-                result = result2 + 1;
+                result = procIndex + 1;
             }
 
             if (myOwner.OnSuccesesCalculated != null)

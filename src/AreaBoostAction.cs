@@ -88,13 +88,13 @@ public class AreaBoostAction: PassiveActionController
             total += area.GetValue();
         }
 
-        var total2 = 0f;
+        var boostTotal = 0f;
         if (_positive)
-            total2 = total + GetValue();
+            boostTotal = total + GetValue();
         else
-            total2 = total;
+            boostTotal = total;
 
-        return total2.ToString();
+        return boostTotal.ToString();
     }
 
     /// <summary>

@@ -79,7 +79,7 @@ public class FighterEvolutionView : MonoBehaviour
             FighterManager.UnlockInfo unlockOrigin = fullOrderToMlUnlockTable[i];
             // An UnlockInfo with several entries produces one list item per entry, all sharing the
             // same metaLevel and next level.
-            foreach (FighterManager.UnlockInfo.UnlockEntry item2 in unlockOrigin.unlockEntries)
+            foreach (FighterManager.UnlockInfo.UnlockEntry unlockEntry in unlockOrigin.unlockEntries)
             {               
                 // The last element has no successor, so it uses its own level as the "next" level.
                 var nextMetalevel = fullOrderToMlUnlockTable[i].metaLevel;
@@ -89,7 +89,7 @@ public class FighterEvolutionView : MonoBehaviour
                 }
                 
                 UIFighterUnlockItemComponent unlockItem = null;
-                if (item2.unlockType == UnlockTypes.RankUp)
+                if (unlockEntry.unlockType == UnlockTypes.RankUp)
                 {
                     // worldPositionStays is true, so the copy keeps the template's world transform
                     // when parented.
@@ -102,7 +102,7 @@ public class FighterEvolutionView : MonoBehaviour
 
                 unlockItem.gameObject.SetActive(true);
                 unlockItem.Init();
-                unlockItem.ConfigureComponent(unlockOrigin.metaLevel, item2.unlockType, fighter, nextMetalevel);
+                unlockItem.ConfigureComponent(unlockOrigin.metaLevel, unlockEntry.unlockType, fighter, nextMetalevel);
                 SliderElements.Add(unlockItem.gameObject);
             }
         }
@@ -153,9 +153,9 @@ public class FighterEvolutionView : MonoBehaviour
             for (int i = 0; i < specificRankUnlocks.unlocks.Length; i++)
             {
                 FighterManager.UnlockInfo unlockOrigin = specificRankUnlocks.unlocks[i];
-                foreach (FighterManager.UnlockInfo.UnlockEntry item2 in unlockOrigin.unlockEntries)
+                foreach (FighterManager.UnlockInfo.UnlockEntry unlockEntry in unlockOrigin.unlockEntries)
                 {
-                    if (item2.unlockType == UnlockTypes.ArmorPart)
+                    if (unlockEntry.unlockType == UnlockTypes.ArmorPart)
                     {
                         thumbnailIndex++;
                         thumbnailsComponents[thumbnailIndex].ConfigureComponent(unlockOrigin.metaLevel, fighter);

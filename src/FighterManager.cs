@@ -314,7 +314,7 @@ public class FighterManager : MonoBehaviour
         }
 
         int metaLevel = 0;
-        float metalevelTwick = 0f;
+        float metalevelTweak = 0f;
         if (_preset.setMtlvl)
         {
             // Example: rank 2, level 3 gives 2 × 10 + 3 = metalevel 23.
@@ -326,7 +326,7 @@ public class FighterManager : MonoBehaviour
             metaLevel = GetMetaLevelBasedOnPower(type, power, _preset.setRealPowerForDevelopment);
             // The fractional part of the curve result is kept as AImetalevelTweak, so power
             // between two metalevels still scales stats.
-            metalevelTwick = GetMetalevelTweakForAI(type, power, _preset.setRealPowerForDevelopment);
+            metalevelTweak = GetMetalevelTweakForAI(type, power, _preset.setRealPowerForDevelopment);
         }
         else if (_isMetaLevel)
         {
@@ -335,7 +335,7 @@ public class FighterManager : MonoBehaviour
         else
         {
             metaLevel = GetMetaLevelBasedOnPower(type, _powerOrMetaLevel, true);
-            metalevelTwick = GetMetalevelTweakForAI(type, _powerOrMetaLevel, true);
+            metalevelTweak = GetMetalevelTweakForAI(type, _powerOrMetaLevel, true);
         }
 
         FighterData.LevelData levelData = GetLevelDataFromMetaLevel(metaLevel);
@@ -345,7 +345,7 @@ public class FighterManager : MonoBehaviour
 
         fighterData.normalizedHealth = 1f;
         fighterData.isAI = _isAI;
-        fighterData.AImetalevelTweak = metalevelTwick;
+        fighterData.AImetalevelTweak = metalevelTweak;
         fighterData.metalevelReference = _metalevelReference;
 
         if (_preset.setTraining)
@@ -707,11 +707,11 @@ public class FighterManager : MonoBehaviour
     public float GetMetalevelTweakForAI(FighterTypes _type, int _power, bool _realPower)
     {
         float metalevelTweak = GetTweakedMetalevel(_type, _power, _realPower);
-        int prevMetlavel = Mathf.FloorToInt(metalevelTweak);
+        int prevMetalevel = Mathf.FloorToInt(metalevelTweak);
         int nextMetalevel = Mathf.CeilToInt(metalevelTweak);
         // Returns the fraction within the metalevel. Example: 12.4 gives 0.4. For a whole value,
         // floor equals ceil and InverseLerp returns 0.
-        float normalizedTweak = Mathf.InverseLerp(prevMetlavel, nextMetalevel, metalevelTweak);
+        float normalizedTweak = Mathf.InverseLerp(prevMetalevel, nextMetalevel, metalevelTweak);
         return normalizedTweak;
     }
 
@@ -743,8 +743,8 @@ public class FighterManager : MonoBehaviour
                     break;
             }
         }
-        float metalevelTwick = assignPowerCurve.Evaluate(_power) - 1f;
-        return metalevelTwick;
+        float metalevelTweak = assignPowerCurve.Evaluate(_power) - 1f;
+        return metalevelTweak;
     }
 
     public string GetRandomName(bool _isFemale)

@@ -201,20 +201,20 @@ public class FighterWindow : FENLAREXWindow
 			base.Enter(_parameters);
 			// Unguarded cast: callers must always supply "ShowBackButton" or Enter throws.
 			parent.ToggleBackButton((bool)_parameters["ShowBackButton"]);
-			bool flag = false;
+			bool levelUpAnimation = false;
 			if (_parameters.ContainsKey("LevelUpAnimation"))
 			{
-				flag = (bool)_parameters["LevelUpAnimation"];
+				levelUpAnimation = (bool)_parameters["LevelUpAnimation"];
 			}
 			TrainingBuilding trainingBuilding = null;
 			if (_parameters.ContainsKey("TrainingBuilding"))
 			{
 				trainingBuilding = (_parameters["TrainingBuilding"] as TrainingBuilding);
 			}
-			bool flag2 = false;
+			bool isNewFighter = false;
 			if (_parameters.ContainsKey("NewFighter"))
 			{
-				flag2 = (bool)_parameters["NewFighter"];
+				isNewFighter = (bool)_parameters["NewFighter"];
 			}
 			string fromScene = null;
 			if (_parameters.ContainsKey("FromWhere"))
@@ -223,7 +223,7 @@ public class FighterWindow : FENLAREXWindow
 			}
 			// The window cannot be dismissed by the background during a level-up animation, for a
 			// new fighter, or while skills are still waiting to be selected.
-			parent.closeIfBackgroundIsClicked = (!flag && GameFSM.gameData.pendingSkillsToSelect.Count <= 0 && !flag2);
+			parent.closeIfBackgroundIsClicked = (!levelUpAnimation && GameFSM.gameData.pendingSkillsToSelect.Count <= 0 && !isNewFighter);
 			CityFighter cityFighter = _parameters["Fighter"] as CityFighter;
 			if (cityFighter == null)
 			{
@@ -235,7 +235,7 @@ public class FighterWindow : FENLAREXWindow
 				// below reads from CurrentFighter.
 				parent.CurrentFighter = cityFighter;
 			}
-			if (flag)
+			if (levelUpAnimation)
 			{
 				// During the level-up animation the level has already risen, so promotion is
 				// checked against the level one below the new one.
@@ -245,7 +245,7 @@ public class FighterWindow : FENLAREXWindow
 			{
 				isPromotion = FighterManager.Instance.CanPromote(cityFighter.Data);
 			}
-			if (flag2)
+			if (isNewFighter)
 			{
 				parent.SetWindowTitle(RebornLocalization.Get("NEW_FIGHTER"));
 			}
@@ -257,7 +257,7 @@ public class FighterWindow : FENLAREXWindow
 			{
 				parent.SetWindowTitle(RebornLocalization.Get("LEVEL_UP"));
 			}
-			promoteView.Open(parent.CurrentFighter, flag, trainingBuilding, flag2, fromScene);
+			promoteView.Open(parent.CurrentFighter, levelUpAnimation, trainingBuilding, isNewFighter, fromScene);
 			ReOpen();
 		}
 

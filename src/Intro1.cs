@@ -161,22 +161,22 @@ public class Intro1 : MatchIntro
             Camera.main.transform.rotation = Quaternion.identity;
             // Enemies are picked by their order in the snapshot: first is mindundi, second hulk,
             // third spear. Fewer than three leaves some null and the SetLife calls below throw.
-            int num = 0;
+            int enemyIndex = 0;
             foreach (KeyValuePair<string, FighterData> fighter in CombatManager.Instance.MatchSnapshot.enemyInfo.fighters)
             {
-                if (num == 0)
+                if (enemyIndex == 0)
                 {
                     mindundi = CombatManager.Instance.GetFighter(fighter.Key);
                 }
-                if (num == 1)
+                if (enemyIndex == 1)
                 {
                     hulk = CombatManager.Instance.GetFighter(fighter.Key);
                 }
-                if (num == 2)
+                if (enemyIndex == 2)
                 {
                     spear = CombatManager.Instance.GetFighter(fighter.Key);
                 }
-                num++;
+                enemyIndex++;
             }
             // Low life values keep the scripted kills to a single hit each.
             playerFighter.MyLifeModule.SetLife(10f);

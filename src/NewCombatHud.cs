@@ -215,8 +215,8 @@ public class NewCombatHud : MonoBehaviour
 
 		private void CreateEmptySlot()
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(emptyFighterSlotTemplate);
-			gameObject.transform.SetParent(scrollContent, worldPositionStays: false);
+			GameObject emptySlot = UnityEngine.Object.Instantiate(emptyFighterSlotTemplate);
+			emptySlot.transform.SetParent(scrollContent, worldPositionStays: false);
 		}
 
 		/// <summary>
@@ -1306,16 +1306,16 @@ public class NewCombatHud : MonoBehaviour
 				if (skillsManager.SelectedSkillTarget == null)
 				{
 					List<AbstractFighter> skillTargetCandidates = skillsManager.SkillTargetCandidates;
-					foreach (AbstractFighter item2 in skillTargetCandidates)
+					foreach (AbstractFighter candidate in skillTargetCandidates)
 					{
-						if (item2.IsDead())
+						if (candidate.IsDead())
 						{
 							continue;
 						}
-						FighterWorldMarker fighterMarker2 = myOwner.GetFighterMarker(item2);
+						FighterWorldMarker fighterMarker2 = myOwner.GetFighterMarker(candidate);
 						if (!(fighterMarker2 == null))
 						{
-							if (skill.showAreaInExecuter && item2 == skillsManager.SelectedExecuter)
+							if (skill.showAreaInExecuter && candidate == skillsManager.SelectedExecuter)
 							{
 								fighterMarker2.CanBeSelectedMarker(area);
 							}
