@@ -272,31 +272,31 @@ public class BuildingConfigurator : MonoBehaviour
     /// </summary>
     int GetInt(Dictionary<string, string[]> _csv, string _name, string _key, int _index, bool _showError = true)
     {
-        int num = 0;
-        string str = GetString(_csv, _name, _key, _index, _showError);
-        if (!string.IsNullOrEmpty(str))
+        int value = 0;
+        string cell = GetString(_csv, _name, _key, _index, _showError);
+        if (!string.IsNullOrEmpty(cell))
         {
-            if (!int.TryParse(str, out num) && _showError)
+            if (!int.TryParse(cell, out value) && _showError)
             {
             }
         }
-        return num;
+        return value;
     }
 
     float GetFloat(Dictionary<string, string[]> _csv, string _name, string _key, int _index, bool _showError = true)
     {
-        float num = 0.0f;
-        string str = GetString(_csv, _name, _key, _index, _showError);
-        if (!string.IsNullOrEmpty(str))
+        float value = 0.0f;
+        string cell = GetString(_csv, _name, _key, _index, _showError);
+        if (!string.IsNullOrEmpty(cell))
         {
             // Commas become dots so that a decimal comma in the table still parses. Parsing uses
             // the invariant culture.
-            str = str.Replace(',','.');
-            if (!float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out num) && _showError)
+            cell = cell.Replace(',','.');
+            if (!float.TryParse(cell, NumberStyles.Float, CultureInfo.InvariantCulture, out value) && _showError)
             {
             }
         }
-        return num;
+        return value;
     }
 
     string GetString(Dictionary<string, string[]> _csv, string _name, string _key, int _index, bool _showError = true)

@@ -35,13 +35,13 @@ public class GFFUIFloat : MonoBehaviour
 	{
 		myRectTransform = GetComponent<RectTransform>();
 		originalScale = myRectTransform.localScale;
-		GameObject[] array = GameObject.FindGameObjectsWithTag("HudCamera");
-		foreach (GameObject gameObject in array)
+		GameObject[] hudCameras = GameObject.FindGameObjectsWithTag("HudCamera");
+		foreach (GameObject hudCameraObject in hudCameras)
 		{
-			Canvas component = gameObject.GetComponent<Canvas>();
-			if (component != null)
+			Canvas canvas = hudCameraObject.GetComponent<Canvas>();
+			if (canvas != null)
 			{
-				uiCamera = component.worldCamera;
+				uiCamera = canvas.worldCamera;
 				break;
 			}
 		}
@@ -129,25 +129,25 @@ public class GFFUIFloat : MonoBehaviour
 		}
 		if (uiCamera == null)
 		{
-			GameObject gameObject = GameObject.FindGameObjectWithTag("HudCamera");
-			if (gameObject != null)
+			GameObject hudCameraObject = GameObject.FindGameObjectWithTag("HudCamera");
+			if (hudCameraObject != null)
 			{
-				uiCamera = gameObject.GetComponent<Canvas>().worldCamera;
+				uiCamera = hudCameraObject.GetComponent<Canvas>().worldCamera;
 			}
 		}
 		if (!(mainCamera == null) && !(uiCamera == null))
 		{
-			Vector3 vector = mainCamera.WorldToScreenPoint(_target.position + offset3D);
-			myRectTransform.position = uiCamera.ScreenToWorldPoint(vector) + new Vector3(offset2D.x, offset2D.y, 0f);
+			Vector3 screenPoint = mainCamera.WorldToScreenPoint(_target.position + offset3D);
+			myRectTransform.position = uiCamera.ScreenToWorldPoint(screenPoint) + new Vector3(offset2D.x, offset2D.y, 0f);
 			// Scale follows the curve at the screen-space depth, so the widget shrinks or grows
 			// with camera distance.
-			float d = zoomModifier.Evaluate(vector.z);
+			float zoomScale = zoomModifier.Evaluate(screenPoint.z);
 			Vector3 localPosition = myRectTransform.localPosition;
 			// Local z is flattened to 0 so that the widget stays on the canvas plane whatever
 			// depth the projection gave.
 			localPosition.z = 0f;
 			myRectTransform.localPosition = localPosition;
-			myRectTransform.localScale = originalScale * d;
+			myRectTransform.localScale = originalScale * zoomScale;
 		}
 	}
 }
