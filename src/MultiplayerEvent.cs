@@ -148,7 +148,7 @@ public class MultiplayerEvent : BaseMatch
     /// <summary>
     /// Seconds since the event ended; zero or less while it runs (or has no end date).
     /// </summary>
-    public double HasEnded(DateTime? _now)
+    public double SecondsSinceEnd(DateTime? _now)
     {
         DateTime? end = this.GetEndDate();
         if (!end.HasValue || !_now.HasValue)
@@ -184,7 +184,7 @@ public class MultiplayerEvent : BaseMatch
         {
             return ERROR_NOT_STARTED;
         }
-        if (this.HasEnded(_now) > 0.0)
+        if (this.SecondsSinceEnd(_now) > 0.0)
         {
             return ERROR_ENDED;
         }

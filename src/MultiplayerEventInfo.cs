@@ -78,8 +78,8 @@ public class MultiplayerEventInfo : MonoBehaviour
 		multiplayerEventData = GameFSM.gameData.SearchMultiplayerEvent(_multiplayerEvent.GetName());
 		if (_multiplayerEvent.IsReleased(_serverDateTime))
 		{
-			// HasEnded returns a number; zero or less means the event is still running.
-			if (_multiplayerEvent.HasEnded(_serverDateTime) <= 0.0)
+			// SecondsSinceEnd returns a number; zero or less means the event is still running.
+			if (_multiplayerEvent.SecondsSinceEnd(_serverDateTime) <= 0.0)
 			{
 				bool isLocked = false;
 				if (_multiplayerEvent.HasPassword())
@@ -222,7 +222,7 @@ public class MultiplayerEventInfo : MonoBehaviour
 	/// </summary>
 	public void Release(DateTime? _serverTime)
 	{
-		if (multiplayerEvent.HasEnded(_serverTime) <= 0.0)
+		if (multiplayerEvent.SecondsSinceEnd(_serverTime) <= 0.0)
 		{
 			bool isLocked = false;
 			if (multiplayerEvent.HasPassword())
