@@ -38,7 +38,7 @@ public class BetterWeaponAvailableBadge : MonoBehaviour
             {
                 continue;
             }
-            if (FighterManager.Instance.IsFighterBetterEquipped(_fighter, _stats, prefab.equipmentInfo, item) > 0)
+            if (FighterManager.Instance.GetPowerChangeIfEquipped(_fighter, _stats, prefab.equipmentInfo, item) > 0)
             {
                 return true;
             }

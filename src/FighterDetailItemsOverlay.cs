@@ -62,7 +62,7 @@ public class FighterDetailItemsOverlay : MonoBehaviour
             {
                 continue;
             }
-            int powerDifference = FighterManager.Instance.IsFighterBetterEquipped(_data, _stats, prefab.equipmentInfo, item);
+            int powerDifference = FighterManager.Instance.GetPowerChangeIfEquipped(_data, _stats, prefab.equipmentInfo, item);
             candidates.Add(new KeyValuePair<EquipableItemData, int>(item, powerDifference));
         }
         candidates.Sort((a, b) => b.Value.CompareTo(a.Value));

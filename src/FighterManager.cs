@@ -2186,7 +2186,7 @@ public class FighterManager : MonoBehaviour
     /// FighterData and then restores it. The restored old item goes through AddItem without a slot,
     /// so its slot is decided by AddItem.
     /// </summary>
-    public int IsFighterBetterEquipped(FighterData _fighterData, FighterStats _stats, EquipableItemDefinition _newItemDefinition, EquipableItemData _newItemData)
+    public int GetPowerChangeIfEquipped(FighterData _fighterData, FighterStats _stats, EquipableItemDefinition _newItemDefinition, EquipableItemData _newItemData)
     {
         int power = _stats.GetPower();
 
