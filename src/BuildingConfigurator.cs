@@ -178,7 +178,7 @@ public class BuildingConfigurator : MonoBehaviour
                 productionBuilding.productionLevels[i].maxCapacity = GetInt(csvDictionary, name, "CAPACITY_" + resourceName, i);
                 // The table gives production per hour and this stores it per second. For example,
                 // 360 per hour becomes 0.1 per second.
-                productionBuilding.productionLevels[i].ratioPerSecond = (float)GetFloat(csvDictionary, name, "PRODUCTION_" + resourceName, i) / 3600.0f;
+                productionBuilding.productionLevels[i].ratioPerSecond = GetFloat(csvDictionary, name, "PRODUCTION_" + resourceName, i) / 3600.0f;
             }
             else if (warehouse != null)
             {

@@ -2074,7 +2074,7 @@ public class FighterManager : MonoBehaviour
     {
         FighterStats stats = _stats;
         int metaLevel = _metaLevel;
-        float training = _training != -1f ? _training : (float)_data.training / (float)maxTraining;
+        float training = _training != -1f ? _training : (float)_data.training / maxTraining;
         
         InitializeFighterStats(stats, metaLevel, _data.rarity, training, _data.isAI, _data.AImetalevelTweak);
 

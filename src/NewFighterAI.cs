@@ -237,7 +237,7 @@ public class NewFighterAI : MonoBehaviour {
         HexCoord bestPosition = myAbstractFighter.GetPoint();
         int ignores = 0;
 
-        foreach (HexCoord coord in HexKit.Ring(myAbstractFighter.GetPoint(), (int)_attackRange,0)){
+        foreach (HexCoord coord in HexKit.Ring(myAbstractFighter.GetPoint(), _attackRange,0)){
             
           if(!myGrid.IsInsideGrid(coord))
             {

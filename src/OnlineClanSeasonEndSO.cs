@@ -51,11 +51,11 @@ public class OnlineClanSeasonEndSO : ScriptableObject
             float currentWeight;
             foreach (float weight in bandWeights)
             {
-                currentWeight = (float)weight;
+                currentWeight = weight;
                 weightSum += currentWeight;
             }
             float playerShare = playerWeightByPosition / weightSum / 10f;
-            reward = (float)amountOfReward * playerShare;
+            reward = amountOfReward * playerShare;
         }
         return Mathf.CeilToInt(reward);
     }

@@ -353,7 +353,7 @@ public class QualitySettingsConfigurator : MonoBehaviour
         float multiplier = resolutionMultiplier;
 
         int horizontalResolution = Screen.width;
-        float finalHorizontalResolution = (float)horizontalResolution * resolutionMultiplier;
+        float finalHorizontalResolution = horizontalResolution * resolutionMultiplier;
 
         if(finalHorizontalResolution < MIN_HORIZONTAL_RESOLUTION)
         {
@@ -363,7 +363,7 @@ public class QualitySettingsConfigurator : MonoBehaviour
         }
         else if(finalHorizontalResolution > MAX_HORIZONTAL_RESOLUTION)
         {
-            multiplier *= (float)MAX_HORIZONTAL_RESOLUTION / finalHorizontalResolution;
+            multiplier *= MAX_HORIZONTAL_RESOLUTION / finalHorizontalResolution;
         }
 
         return multiplier;
