@@ -262,7 +262,7 @@ public class FENLAREXItemSlotBase : FENLAREXSlotUI
 	public string GetStatToShow(EquipableItemData _item, FighterStatModifierSO.SerializableFighterStatModifier _stat, bool _showPercentage)
 	{
 		float value = _stat.GetValue(_item.GetForgeLevel(false));
-		string text = string.Empty;
+		string text;
 		if (_showPercentage)
 		{
 			int percent = Mathf.RoundToInt((value - 1f) * 100f);

@@ -180,12 +180,11 @@ public class GladiatorShopWindows : MonoBehaviour
 	public void OpenSubscriptionInfoWindow(NorrizaShopItem _item)
 	{
 		string titleText = "CONFIRM_SUBSCRIPTION_TITLE";
-		string msg = null;
 		string productId = _item.GetProductId(ShopManager.Instance.GetStorePlatform());
 		UnityEngine.Purchasing.Product shopInfoProductById = ShopManager.Instance.GetShopInfoProductById(productId);
 		// The Google body text is used for every store, and the call needs store product info for
 		// the item, or it throws.
-		msg = RebornLocalization.Get("CONFIRM_SUBSCRIPTION_BODY_GOOGLE", shopInfoProductById.metadata.localizedPriceString);
+		string msg = RebornLocalization.Get("CONFIRM_SUBSCRIPTION_BODY_GOOGLE", shopInfoProductById.metadata.localizedPriceString);
 		// The window is still closed (inactive) here, so its labels are looked up among inactive children.
 		CustomLocalization yesLabel = subscriptionInfoWindow.yesButton.GetComponentInChildren<CustomLocalization>(true);
 		yesLabel.SetKey("_SUBSCRIBE");
