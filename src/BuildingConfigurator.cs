@@ -316,9 +316,7 @@ public class BuildingConfigurator : MonoBehaviour
             return string.Empty;
         }
 
-        string str = _csv[_key][_index];
-
-        return str;
+        return _csv[_key][_index];
     }
 
 }

@@ -1364,24 +1364,21 @@ public class FighterManager : MonoBehaviour
     {
         string rank = GetReadableRank(_metaLvl);
         string lvl = GetReadableMetaLevel(_metaLvl);
-        string final = string.Format("{0} {1}", rank, lvl);
-        return final;
+        return string.Format("{0} {1}", rank, lvl);
     }
 
     public string GetReadableRank(int _metaLvl)
     {
         int rank = Mathf.FloorToInt((float)(_metaLvl / LEVELS_PER_RANK));
         // Both rank and level are shown 1-based. Metalevel 37 reads "Rk.4 Lv.8".
-        string fullRank = "Rk." + (rank + 1);
-        return fullRank;
+        return "Rk." + (rank + 1);
     }
 
     public string GetReadableMetaLevel(int _metaLvl)
     {
         int rank = Mathf.FloorToInt((float)(_metaLvl / LEVELS_PER_RANK));
         int lvl = _metaLvl - (rank * LEVELS_PER_RANK);
-        string fullLvl = "Lv." + (lvl + 1);
-        return fullLvl;
+        return "Lv." + (lvl + 1);
     }
 
     public FighterData.LevelData GetLevelData(int _rank, int _lvl)
@@ -1396,8 +1393,7 @@ public class FighterManager : MonoBehaviour
 
     public TaskTypes GetFighterCurrentTask(FighterData _fighter)
     {
-        TaskTypes tast = GameFSM.gameData.GetFighterCurrentTask(_fighter);
-        return tast;
+        return GameFSM.gameData.GetFighterCurrentTask(_fighter);
     }
 
     public void ResetTrainingLost(FighterData _fighter)
@@ -2212,8 +2208,7 @@ public class FighterManager : MonoBehaviour
             _fighterData.AddItem(oldItemData);
         }
 
-        int powerDif = secondPower - power;
-        return powerDif;
+        return secondPower - power;
     }
 
     /// <summary>

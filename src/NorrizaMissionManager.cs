@@ -595,14 +595,12 @@ public class NorrizaMissionManager : MonoBehaviour
         }
 
         // Plain concatenation, so missionsEditorPath must end with a separator.
-        string ret = missionsEditorPath + _id + ".asset";
-        return ret;
+        return missionsEditorPath + _id + ".asset";
     }
 
     public string GetMissionResourcesPath(string _id)
     {
-        string ret = "Missions/" + _id;
-        return ret;
+        return "Missions/" + _id;
     }    
     #endregion
 

@@ -4,8 +4,7 @@ public class RebornLocalization
 {
 	public static string Get (string _key)
     {
-        string text = GetRaw(_key);
-		return text;
+		return GetRaw(_key);
 	}
 	
 	public static string GetRaw (string _key)
@@ -65,8 +64,7 @@ public class RebornLocalization
     public static string[] GetAllText (string _key)
     {
         LocalizationManager localizationManager = LocalizationManager.getInstance();
-        string[] resu = localizationManager.GetAllText (_key);
-        return resu;
+        return localizationManager.GetAllText (_key);
     }
 
 }

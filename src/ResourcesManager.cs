@@ -765,19 +765,16 @@ public abstract class ResourcesManager<T> : MonoBehaviour where T : struct, Syst
         // We get the resource Options
         var opt = GetResourceOption(_type);
         // This throws if _type has no options entry.
-        int value = opt.hardCoinConversion.GetValue(_quantity);
-        return value;
+        return opt.hardCoinConversion.GetValue(_quantity);
     }
 
     public int ConvertToHardCoin(float _timeInSeconds)
     {
-        int result = skipTimeCost.GetValue(_timeInSeconds);
-        return result;
+        return skipTimeCost.GetValue(_timeInSeconds);
     }
 
     public int ConvertToHardCoinForChests(float _timeInSeconds)
     {
-        int result = skipTimeCostForChests.GetValue(_timeInSeconds);
-        return result;
+        return skipTimeCostForChests.GetValue(_timeInSeconds);
     }
 }
