@@ -3,7 +3,7 @@ using System.Collections;
 
 /// <summary>
 /// Turns the fighter's animation, life and attack events into sounds, particles, camera shake and
-/// skin tints. Handlers are attached in Start, attached again in OnEnable after a disable, and
+/// skin tints. Handlers are attached in Start, which OnEnable runs again after a disable, and
 /// detached in OnDisable.
 /// </summary>
 [RequireComponent(typeof(AudioSource))]
@@ -131,26 +131,10 @@ public class AbstractFighterFXAndSound : MonoBehaviour {
     }
 
     void OnEnable() {
-        // fighter is null before Start runs; Start attaches the handlers the first time.
+        // fighter is null before Start runs; Start attaches the handlers the first time, and
+        // again here after a disable.
         if (fighter != null) {
-            AnimationNotifier noti = fighter.GetComponent<AnimationNotifier>();
-            noti.OnHitGround += HandleOnHitGround;
-            noti.OnDummyBlock += HandleOnDummyBlock;
-            noti.OnAttackStart += HandleOnAttackStart;
-            noti.OnHeavyHitFloor += HandleOnHeavyHitFloor;
-            noti.OnShout += HandleOnShout;
-            noti.OnDodge += HandleOnDodge;
-            noti.OnTaunt += HandleOnTaunt;
-            noti.OnJump += HandleOnJump;
-            noti.OnSkillScream += HandleOnSkillScream;
-            noti.OnSkillFx += HandleOnSkillFx;
-
-            LifeModule life = fighter.GetComponent<LifeModule>();
-            life.OnLifeChange += HandleOnLifeChange;
-            life.OnKill += HandleOnKill;
-            fighter.OnConditionMiss += HandleOnConditionMiss;
-
-            fighter.OnAttack += HandleOnAttack;
+            Start();
         }
     }
 
