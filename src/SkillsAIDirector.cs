@@ -218,7 +218,7 @@ public class SkillsAIDirector : MonoBehaviour
         }
         else
         {
-            ForceAllSkillEvaluations(defenderEvaluator, triggersEvaluationTicksEnemy, defenderTimer);
+            ForceAllSkillEvaluations(defenderEvaluator, triggersEvaluationTicksPlayer, defenderTimer);
         }
     }
 
@@ -226,9 +226,8 @@ public class SkillsAIDirector : MonoBehaviour
     {
         if (attackerEvaluator.IsPlayer)
         {
-            // An enemy died; the reacting side is the one paired with the player dictionary when
-            // the player attacks, matching the Ally handler's pairing.
-            ForceAllSkillEvaluations(defenderEvaluator, triggersEvaluationTicksPlayer, defenderTimer);
+            // An enemy died; the enemy side defends, so its evaluator and trigger countdowns react.
+            ForceAllSkillEvaluations(defenderEvaluator, triggersEvaluationTicksEnemy, defenderTimer);
         }
         else
         {
