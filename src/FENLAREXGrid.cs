@@ -191,9 +191,8 @@ public class FENLAREXGrid : MonoBehaviour {
         {
             AbstractFighter enemyFighter = CombatManager.Instance.TurnsManager.StepTarget as AbstractFighter;
             // A click only counts as an enemy pick when its distance from the current step target
-            // equals ATTACK_RANGE exactly; cells closer or farther are ignored. With range 3, a
-            // cell 2 away does nothing.
-            bool isAccessible = (HexCoord.Distance(enemyFighter.GetPoint(), _clickGridPoint) == (int)enemyFighter.GetStatValue(StatType.ATTACK_RANGE));
+            // is within ATTACK_RANGE; farther cells are ignored.
+            bool isAccessible = (HexCoord.Distance(enemyFighter.GetPoint(), _clickGridPoint) <= (int)enemyFighter.GetStatValue(StatType.ATTACK_RANGE));
             isAccessible = isAccessible && IsInsideGrid(_clickGridPoint);
 
       
