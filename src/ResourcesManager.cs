@@ -353,8 +353,8 @@ public abstract class ResourcesManager<T> : MonoBehaviour where T : struct, Syst
             }
         }
 
-        // The spend savings hook runs even when the spend failed.
-        if (HardCoinsSavingsController.Instance.AddSavingsWhenSpend() && _resource.ToString().Contains("HARD_COIN"))
+        // The spend savings hook runs only when the spend went through.
+        if (diff >= 0 && HardCoinsSavingsController.Instance.AddSavingsWhenSpend() && _resource.ToString().Contains("HARD_COIN"))
         {
             HardCoinsSavingsController.Instance.AddHardCoins(_quantity);
         }
@@ -576,9 +576,8 @@ public abstract class ResourcesManager<T> : MonoBehaviour where T : struct, Syst
         }
         else
         {
-            // A resource with no entry yields 0, never a negative value, so it counts as
-            // affordable.
-            int res = 0;
+            // A resource with no entry is held at 0, so any positive amount falls short.
+            int res = -_quantity;
             if (GetQuantities() != null && GetQuantities().ContainsKey(_resource))
             {
                 res = GetQuantities()[_resource] - _quantity;
