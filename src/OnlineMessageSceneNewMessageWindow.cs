@@ -58,8 +58,8 @@ public class OnlineMessageSceneNewMessageWindow : MonoBehaviour
     public const string PINKORBMEDIUM = "Orbs/Pink Medium Orb Reward";
     public const string PINKORBBIG = "Orbs/Pink Big Orb Reward";
     /// <summary>
-    /// The four clan orb paths are empty, and GetGiftReward adds neither the clan orb nor the plain
-    /// orb fields, so whatever is typed into them is dropped.
+    /// The four clan orb paths are empty, and GetGiftReward does not add the clan orb fields, so
+    /// whatever is typed into them is dropped.
     /// </summary>
     public const string BLUECLANORB = "";
     public const string ORANGECLANORB = "";
@@ -304,6 +304,19 @@ public class OnlineMessageSceneNewMessageWindow : MonoBehaviour
         AddResource(ref _temp.guaranteeResources, SVREGULARKEYPATH, GetQuantity(svRegularKey), Rarity.R3);
         AddResource(ref _temp.guaranteeResources, SVSPECIALKEYPATH, GetQuantity(svSpecialKey), Rarity.R3);
         AddResource(ref _temp.guaranteeResources, SVTICKETPATH, GetQuantity(svTicket), Rarity.R3);
+        //Orbs
+        AddResource(ref _temp.guaranteeResources, BLUEORBSMALL, GetQuantity(blueOrbSmall), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, BLUEORBMEDIUM, GetQuantity(blueOrbMedium), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, BLUEORBBIG, GetQuantity(blueOrbBig), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, ORANGEORBSMALL, GetQuantity(orangeOrbSmall), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, ORANGEORBMEDIUM, GetQuantity(orangeOrbMedium), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, ORANGEORBBIG, GetQuantity(orangeOrbBig), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, GREENORBSMALL, GetQuantity(greenOrbSmall), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, GREENORBMEDIUM, GetQuantity(greenOrbMedium), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, GREENORBBIG, GetQuantity(greenOrbBig), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, PINKORBSMALL, GetQuantity(pinkOrbSmall), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, PINKORBMEDIUM, GetQuantity(pinkOrbMedium), Rarity.R3);
+        AddResource(ref _temp.guaranteeResources, PINKORBBIG, GetQuantity(pinkOrbBig), Rarity.R3);
         // These replace the lists outright instead of appending to them.
         _temp.guaranteeBoosters = boosters.GetItems();
         _temp.guaranteeConsumables = consumables.GetItems();
