@@ -1236,8 +1236,9 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
         }
 
 
-        // Death is decided before the life is actually lowered at the end of the method.
-        if (MyLifeModule.currentLife - _totalDamage > 0f)
+        // Death is decided before the life is actually lowered at the end of the method; an
+        // invulnerable fighter absorbs the damage and does not die.
+        if (MyLifeModule.invulnerable || MyLifeModule.currentLife - _totalDamage > 0f)
         {
             if (!IsDead())
             {
@@ -3840,6 +3841,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
         {
             base.Update();
             stunParticlesTransform.position = myOwner.MyTransform.position + Vector3.up * 2f;
+            currentStunTime -= Time.deltaTime;
             if (currentStunTime <= 0f)
             {
                 ChangeState(myOwner.idleState);
@@ -3873,6 +3875,8 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 
         private float timeWaitingAnimationStarts;
 
+        private Coroutine exitWhenSkillAnimationEndsCoroutine;
+
         public override void Enter(Hashtable _parameters)
         {
             base.Enter(_parameters);
@@ -3903,7 +3907,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 
                 if (!_shouldInterrupt || _activeSkill.forceWaitToAnimationEnds)
                 {
-                    myOwner.StartCoroutine(ExitWhenSkillAnimationEnds());
+                    exitWhenSkillAnimationEndsCoroutine = myOwner.StartCoroutine(ExitWhenSkillAnimationEnds());
                 }
                 else if(!_executedByDuplicator)
                 {
@@ -3971,7 +3975,11 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
             base.Exit(_nextState);
             ActionController.OnActionFinishes -= ExitWhenActionEnds;
             myOwner.OnAttackReceived -= MyOwner_OnAttackReceived;
-            myOwner.StopCoroutine(ExitWhenSkillAnimationEnds());
+            if (exitWhenSkillAnimationEndsCoroutine != null)
+            {
+                myOwner.StopCoroutine(exitWhenSkillAnimationEndsCoroutine);
+                exitWhenSkillAnimationEndsCoroutine = null;
+            }
         }
 
         public override void Update()

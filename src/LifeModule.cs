@@ -94,7 +94,8 @@ public class LifeModule : MonoBehaviour
     /// </summary>
     public void DoDamage(float _damage)
     {
-        if (this.IsDead())
+        // An invulnerable fighter absorbs damage; healing still reaches it.
+        if (this.IsDead() || (this.invulnerable && _damage > 0f))
         {
             return;
         }
