@@ -58,6 +58,8 @@ public class LostTrainingTutorial : CityTutorial {
 			}
 			case 4: {
 				CityHud.Instance.userFightersWindow.OnInitialize -= Resume;
+				// The first gladiator of the city is the one whose training is shown fading.
+				cachedFighter = CityManager.Instance.GetAllFighters()[0];
 				GameFSM.tutorialHelper.ShowArrowUI(CityHud.Instance.userFightersWindow.FindGladiator(cachedFighter).btn, this, 75f);
 				CityHud.Instance.FighterWindow.fighterView.OnInitialize += HandleOnInitialize;
 				break;
