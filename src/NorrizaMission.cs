@@ -410,13 +410,12 @@ public class NorrizaMission : ScriptableObject
     public RewardCollection GetReward()
     {
         int _currentDifficulty = GetCurrentDifficulty();
-        // Past the first tier, the reward shown is the previous one, except at the maximum
-        // difficulty.
+        // Past the first tier, the reward shown is the previous one, except on the last tier.
         if (_currentDifficulty == 0)
         {
 
         }
-        else if (_currentDifficulty == GetMaxDifficulty())
+        else if (_currentDifficulty == GetMaxDifficulty() - 1)
         {
 
         }
