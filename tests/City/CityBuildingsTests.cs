@@ -289,6 +289,9 @@ namespace Game.Tests
             Assert.Equal(800, Res(ResourceTypes.WOOD));
             Assert.Equal(5, wallet.ConvertToHardCoin(ResourceTypes.WOOD, 1000));
             Assert.Equal(3, wallet.ConvertToHardCoin(ResourceTypes.WOOD, 550));
+            // Once cleared, stone (never held) has no entry left: it counts as none held, so even 1 is out of reach.
+            wallet.Reset();
+            Assert.False(wallet.HasEnoughResource(ResourceTypes.STONE, 1));
         }
 
         [Fact]

@@ -70,6 +70,7 @@ namespace Game.Tests
 
             Assert.Empty(Commands("click messagesBtn", "click loginPreview", "frames 3", "click newMessage", "field titleKey GIFT_TITLE",
                 "pick type GIFT", "pick target BROADCAST", "toggle pushNotification on", "field hardCoins 25", "field itemsR2 2", "field gold 500",
+                "field blueOrbSmall 3",
                 "click createMessageButton", "field messageName Gift", "click acceptButton", "pick allMessages #4", "click sendMessage", "frames 2"));
 
             OnlineMessage gift = Message(Assert.Single(this.Sent("BROADCAST_MESSAGE")));
@@ -78,7 +79,10 @@ namespace Game.Tests
             ChestReward.ChestRewardInfo reward = JObject.Parse(gift.body)["chestReward"].ToObject<ChestReward.ChestRewardInfo>();
             Assert.Equal(25, reward.hardCoinsContent);
             Assert.Equal(Rarity.R2, Assert.Single(reward.guaranteeEquipable).rarity);
-            Assert.Equal(500, Assert.Single(reward.guaranteeResources).quantity);
+            Assert.Equal(500, Assert.Single(reward.guaranteeResources, r => r.reward == "Gold Reward").quantity);
+            ChestReward.ResourceAndQuantity orbs = Assert.Single(reward.guaranteeResources, r => r.reward == "Orbs/Blue Small Orb Reward");
+            Assert.Equal(3, orbs.quantity);
+            Assert.IsType<OrbReward>(Resources.Load<RewardSO>(orbs.reward));
         }
 
         [Fact]

@@ -83,6 +83,9 @@ namespace Game.Tests
             FENLAREXResourcesManager.Instance.TrySubstract(new FENLAREXResourcesCollection(ResourceTypes.HARD_COIN, 50));
             FENLAREXResourcesManager.Instance.TrySubstract(new FENLAREXResourcesCollection(ResourceTypes.HARD_COIN, 5));
             Assert.Equal(6, savings.GetSavings());
+            // A spend the player cannot afford is refused and feeds nothing.
+            FENLAREXResourcesManager.Instance.TrySubstract(new FENLAREXResourcesCollection(ResourceTypes.HARD_COIN, HardCoins() + 100));
+            Assert.Equal(6, savings.GetSavings());
 
             RewardsRegistry payout = savings.GetSavingsRegistry(true);
             Assert.Equal("Gift_Chest", payout.chestPath);
