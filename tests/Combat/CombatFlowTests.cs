@@ -97,6 +97,65 @@ namespace Game.Tests.Combat
         }
 
         [Fact]
+        public void PlayerManual_TappedEnemyCloserThanTheRange_IsTheOneAttacked()
+        {
+            Random.InitState(5);
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            PlaceFighter(cm, FighterTypes.SPEAR, new Vector3(-3f, 0f, 0f));
+            AbstractFighter mine = cm.GetFighters(true).Single();
+            mine.MyStats.GetStat(StatType.INITIATIVE).HackBaseValue(cm.GetFighters(false).Max(_f => _f.GetInitiative()) + 5f);
+            // A reach of 5 from (-2,0): the enemies on (1,1) and (2,-1) stand 4 away, the one on (3,0) 5 away.
+            mine.MyStats.ModifyStat(StatType.ATTACK_RANGE, 4f);
+            int range = (int)mine.GetStatValue(StatType.ATTACK_RANGE);
+            AbstractFighter nearer = cm.GetFighters(false).OrderBy(_f => HexCoord.Distance(_f.GetPoint(), mine.GetPoint())).First();
+            Assert.True(HexCoord.Distance(nearer.GetPoint(), mine.GetPoint()) < range);
+            Assert.True(cm.GetFighters(false).Count(_f => HexCoord.Distance(_f.GetPoint(), mine.GetPoint()) <= range) >= 2);
+            cm.autoMode = CombatManager.AUTO_MODE.PLAYER_MANUAL;
+            cm.StartCombat();
+            Assert.True(StepUntil(() => mine.Fsm.GetCurrentState() == mine.selectingTarget, 300));
+            AbstractFighter attacked = null;
+            mine.OnPreAttack += _result =>
+            {
+                attacked = attacked ?? _result.target;
+                return _result;
+            };
+
+            ArenaTests.Tap(nearer.GetPoint().Position3D());
+            Assert.True(StepUntil(() => attacked != null, 300));
+            Assert.Same(nearer, attacked);
+        }
+
+        [Fact]
+        public void PlayerManual_HitDuringAnAutoCastSkill_TheNextWalkEndsOnTheTappedCell()
+        {
+            Random.InitState(5);
+            CombatManager cm = BootToFirstCombat(this.dataFolder);
+            PlaceFighter(cm, FighterTypes.SWORD_SHIELD, new Vector3(-3f, 0f, 0f));
+            AbstractFighter mine = cm.GetFighters(true).Single();
+            AbstractFighter enemy = cm.GetFighters(false).First();
+            mine.MyStats.GetStat(StatType.INITIATIVE).HackBaseValue(cm.GetFighters(false).Max(_f => _f.GetInitiative()) + 5f);
+            cm.autoMode = CombatManager.AUTO_MODE.PLAYER_MANUAL;
+            cm.StartCombat();
+            Assert.True(StepUntil(() => mine.Fsm.GetCurrentState() == mine.selectingTarget, 300));
+
+            // Cast as the skills AI casts, the skill holds the fighter in the skill state until its animation ends;
+            // a hit (here a trap's) ends that state at once and gives the step back to the player.
+            cm.skillPointsManagerPlayer.AddSkillPoints(100, true);
+            Assert.True(cm.SkillsManager.ApplyActiveSkill(mine.activeSkills.First(), mine, enemy, enemy.transform.position, true));
+            Assert.True(mine.IsExecutingASkill());
+            mine.ApplyTrapDamage(1f, null);
+            Assert.Same(mine.selectingTarget, mine.Fsm.GetCurrentState());
+
+            // The tapped walk is not taken back by the skill's wait for its animation.
+            HexCoord cell = mine.GetPoint() + new HexCoord(-2, 0);
+            ArenaTests.Tap(cell.Position3D());
+            Assert.True(StepUntil(() => mine.Fsm.GetCurrentState() == mine.endStepState, 600));
+            Assert.Equal(cell, mine.GetPoint());
+            EngineLoop.Step(60);
+            Assert.Same(mine.endStepState, mine.Fsm.GetCurrentState());
+        }
+
+        [Fact]
         public void HudSkill_CastByThePlayer_RunsItsAction_AndCostsSkillPoints()
         {
             CombatManager cm = BootToFirstCombat(this.dataFolder);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Settworks.Hexagons;
 using UnityEngine;
@@ -153,6 +154,36 @@ namespace Game.Tests.Combat
             Assert.True(this.cm.SkillsManager.ApplyActiveSkill(this.mine.activeSkills.First(), this.mine, this.enemy, this.enemy.transform.position, true));
             Assert.Same(this.mine, turns.StepTarget);
             Assert.True(this.mine.IsExecutingASkill());
+        }
+
+        [Fact]
+        public void SkillsAI_AnEnemysDeath_OpensTheTriggerCountdownsOfTheEnemySide_NotThePlayers()
+        {
+            // The player attacks in the first combat; with the enemies nearly dead, the first death is an enemy's.
+            this.cm.StartCombat();
+            this.cm.ToggleAutoMode(true);
+            Dictionary<SkillAIEvaluationTrigger, int> player = this.cm.skillsAIDirector.GetTriggerDates(true);
+            Dictionary<SkillAIEvaluationTrigger, int> enemies = this.cm.skillsAIDirector.GetTriggerDates(false);
+            int? enemyTimer = null;
+            bool playerTimer = false;
+            foreach (AbstractFighter fighter in this.cm.GetFighters(false))
+            {
+                fighter.MyLifeModule.SetLifeProgress(0.05f);
+                fighter.MyLifeModule.OnKill += _who =>
+                {
+                    if (enemyTimer == null)
+                    {
+                        enemyTimer = enemies.TryGetValue(SkillAIEvaluationTrigger.Timer, out int ticks) ? ticks : int.MaxValue;
+                        playerTimer = player.ContainsKey(SkillAIEvaluationTrigger.Timer);
+                    }
+                };
+            }
+            Assert.True(StepUntil(() => enemyTimer != null, 3000));
+            Assert.False(this.mine.IsDead());
+
+            // The Timer trigger has no countdown of its own: only the forced evaluation a death brings writes it, as -1.
+            Assert.Equal(-1, enemyTimer);
+            Assert.False(playerTimer);
         }
 
         [Fact]
