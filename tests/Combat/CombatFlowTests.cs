@@ -69,18 +69,28 @@ namespace Game.Tests.Combat
             return course;
         }
 
-        [Fact]
-        public void PlayerManual_TappedCell_TheFighterWalksThereAlongTheGrid_ThenATapEndsItsStep()
+        /// <summary>The first combat in the scene's control mode in which the player moves its fighters by hand, with a
+        /// fighter of the type placed and starting before the enemies (_beforeStart changes it before the combat starts);
+        /// returns once that fighter selects its target.</summary>
+        private CombatManager StartPlayerManualStep(FighterTypes _type, out AbstractFighter _mine, System.Action<AbstractFighter> _beforeStart = null)
         {
             Random.InitState(5);
             CombatManager cm = BootToFirstCombat(this.dataFolder);
-            PlaceFighter(cm, FighterTypes.SWORD_SHIELD, new Vector3(-3f, 0f, 0f));
+            PlaceFighter(cm, _type, new Vector3(-3f, 0f, 0f));
             AbstractFighter mine = cm.GetFighters(true).Single();
             mine.MyStats.GetStat(StatType.INITIATIVE).HackBaseValue(cm.GetFighters(false).Max(_f => _f.GetInitiative()) + 5f);
-            // The scene's control mode in which the player moves its fighters by hand.
+            _beforeStart?.Invoke(mine);
             cm.autoMode = CombatManager.AUTO_MODE.PLAYER_MANUAL;
             cm.StartCombat();
             Assert.True(StepUntil(() => mine.Fsm.GetCurrentState() == mine.selectingTarget, 300));
+            _mine = mine;
+            return cm;
+        }
+
+        [Fact]
+        public void PlayerManual_TappedCell_TheFighterWalksThereAlongTheGrid_ThenATapEndsItsStep()
+        {
+            CombatManager cm = StartPlayerManualStep(FighterTypes.SWORD_SHIELD, out AbstractFighter mine);
             int points = mine.GetConsumableStatPoints(StatType.MOVEMENT_POINTS);
             HexCoord cell = mine.GetPoint() + new HexCoord(-2, 0);
             Assert.True(cm.Grid.IsInsideGrid(cell));
@@ -99,20 +109,12 @@ namespace Game.Tests.Combat
         [Fact]
         public void PlayerManual_TappedEnemyCloserThanTheRange_IsTheOneAttacked()
         {
-            Random.InitState(5);
-            CombatManager cm = BootToFirstCombat(this.dataFolder);
-            PlaceFighter(cm, FighterTypes.SPEAR, new Vector3(-3f, 0f, 0f));
-            AbstractFighter mine = cm.GetFighters(true).Single();
-            mine.MyStats.GetStat(StatType.INITIATIVE).HackBaseValue(cm.GetFighters(false).Max(_f => _f.GetInitiative()) + 5f);
             // A reach of 5 from (-2,0): the enemies on (1,1) and (2,-1) stand 4 away, the one on (3,0) 5 away.
-            mine.MyStats.ModifyStat(StatType.ATTACK_RANGE, 4f);
+            CombatManager cm = StartPlayerManualStep(FighterTypes.SPEAR, out AbstractFighter mine, _m => _m.MyStats.ModifyStat(StatType.ATTACK_RANGE, 4f));
             int range = (int)mine.GetStatValue(StatType.ATTACK_RANGE);
             AbstractFighter nearer = cm.GetFighters(false).OrderBy(_f => HexCoord.Distance(_f.GetPoint(), mine.GetPoint())).First();
             Assert.True(HexCoord.Distance(nearer.GetPoint(), mine.GetPoint()) < range);
             Assert.True(cm.GetFighters(false).Count(_f => HexCoord.Distance(_f.GetPoint(), mine.GetPoint()) <= range) >= 2);
-            cm.autoMode = CombatManager.AUTO_MODE.PLAYER_MANUAL;
-            cm.StartCombat();
-            Assert.True(StepUntil(() => mine.Fsm.GetCurrentState() == mine.selectingTarget, 300));
             AbstractFighter attacked = null;
             mine.OnPreAttack += _result =>
             {
@@ -128,15 +130,8 @@ namespace Game.Tests.Combat
         [Fact]
         public void PlayerManual_HitDuringAnAutoCastSkill_TheNextWalkEndsOnTheTappedCell()
         {
-            Random.InitState(5);
-            CombatManager cm = BootToFirstCombat(this.dataFolder);
-            PlaceFighter(cm, FighterTypes.SWORD_SHIELD, new Vector3(-3f, 0f, 0f));
-            AbstractFighter mine = cm.GetFighters(true).Single();
+            CombatManager cm = StartPlayerManualStep(FighterTypes.SWORD_SHIELD, out AbstractFighter mine);
             AbstractFighter enemy = cm.GetFighters(false).First();
-            mine.MyStats.GetStat(StatType.INITIATIVE).HackBaseValue(cm.GetFighters(false).Max(_f => _f.GetInitiative()) + 5f);
-            cm.autoMode = CombatManager.AUTO_MODE.PLAYER_MANUAL;
-            cm.StartCombat();
-            Assert.True(StepUntil(() => mine.Fsm.GetCurrentState() == mine.selectingTarget, 300));
 
             // Cast as the skills AI casts, the skill holds the fighter in the skill state until its animation ends;
             // a hit (here a trap's) ends that state at once and gives the step back to the player.
